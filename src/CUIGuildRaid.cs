@@ -1,0 +1,188 @@
+using UnityEngine;
+
+/// <summary>
+/// Guild dungeon panel that shows remaining attempts, the drop list, the kill count and the booty
+/// button for one raid.
+/// </summary>
+public class CUIGuildRaid : MonoBehaviour
+{
+	public UIImageButton m_GuildHG_Booty;
+	public UIImageButton m_BattleRaid;
+	public UISprite	m_Icon;
+    	
+	public UISprite m_imgStatus;
+
+	public UILabel m_txtRaidName;
+	public UILabel m_txtJoinCount;	
+	public UILabel m_txtStatus;
+	public UILabel m_Kill;
+	
+	public CUIBaseItemSlot[] items; 	   // 掉落物品
+	
+	private int nRaidID;
+	private int nRaidDesID;
+	
+	private int nQstIdx;
+	
+	void Start()
+	{
+		UIEventListener Inst = null;
+		
+		Inst = UIEventListener.Get(m_GuildHG_Booty.gameObject);
+		Inst.onClick = new UIEventListener.VoidDelegate(Booty);
+		
+		Inst = UIEventListener.Get(m_BattleRaid.gameObject);
+		Inst.onClick = new UIEventListener.VoidDelegate(BattleRaid);
+		
+		CGuildDropItem.Instance.RegChangeDropItem(ChangeDropItem);
+	}
+	
+	void OnDestroy()
+	{
+		CGuildDropItem.Instance.UnregChangeDropItem(ChangeDropItem);
+	}
+	
+	private void ChangeDropItem(int raidID, int dropID, CGuildDropItem.DropItem item)
+	{
+		CRaid raid = CGuildRaid.Instance.GetRaid(nRaidID);
+		// The booty button is enabled only if the raid allows picking and a drop exists for it.
+		if(raid.PickPro)
+		{
+			m_GuildHG_Booty.isEnabled = CGuildDropItem.Instance.GetRaidDrop(raid.ID) != null;
+		}
+		else
+			m_GuildHG_Booty.isEnabled = false;	
+	}
+	
+	// 帮会宝箱
+	private void Booty(GameObject go)
+	{
+		CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIGuildHG_Booty, new XTLoadTask.OnComplate(OpenBooty));
+	}
+	private void OpenBooty(Object obj, object data)
+	{
+		GameObject obj2 = (GameObject)obj;
+        CUIGuildHunderBooty ui = obj2.GetComponent<CUIGuildHunderBooty>();
+        ui.OtherOpen(nRaidID);
+	}
+	
+	private void BattleRaid(GameObject go)
+	{
+		// 检查次数是否已到上线
+		double val = 0;
+		CTBLInfo.Raid temp = CTBLInfo.Inst.GetRaidInfo(nRaidDesID);
+		
+		// Quest var group 6 counts attempts already used in this dungeon.
+		CRoleQuest.QuestSet.GetQuestVar(6/*帮会副本*/, temp.QstIdx, out val);
+		
+		// Attempts left start the fight with message type 8; otherwise a VIP player at the level
+		// from param 161 only sees the max-count box, and everyone else is offered a VIP purchase.
+		if( (int)val < temp.Dare )
+		{
+			UIWaitMgr.WaitTime(null, 0.6f);
+
+			CTMsg tmsg   = new CTMsg(CTMsg.EMMsg.MsgValue.ToString());
+			tmsg.SetInt("Type", 8);
+			tmsg.SetInt("Value", nRaidID);
+			CTMsgProc.Instance.SendTMsg(tmsg);		
+		}
+		else
+		{
+			if(CPlayer.Instance.m_info.nVipLevel == GlobalParam.Instance.GetInt(161))
+			{
+				CUIMessageBoxMgr.Instance.ShowMsgBox(CUIMessage.EM_MessageType.UseCountMax);
+			}
+			else
+				CUIMessageBoxMgr.Instance.ShowMsgBox(CUIMessage.EM_MessageType.NoCountBuyVip);
+		}
+
+	}
+			
+	private void ChangeRaid(CRaid raid)
+	{
+		Debug.LogWarning("ChangeRaid " + raid.ID + "  " + raid.GuildID + "  "  + raid.RaidDesID + "  " + raid.Kill + "  " + raid.PickPro + "  " + raid.RollCount);
+		
+		CTBLInfo.Raid info = CTBLInfo.Inst.GetRaidInfo(raid.RaidDesID);
+		m_txtRaidName.text = info.RaidName;
+		
+		double val = 0;
+		CRoleQuest.QuestSet.GetQuestVar(6, info.QstIdx, out val);
+		
+		if(raid.PickPro)
+		{
+			m_GuildHG_Booty.isEnabled = CGuildDropItem.Instance.GetRaidDrop(raid.ID) != null;	
+		}
+		else
+			m_GuildHG_Booty.isEnabled = false;		
+		
+		// Shows remaining and total attempts, so 1 used of 3 gives "2/3".
+		m_txtJoinCount.text = (info.Dare - (int)val) + "/" + info.Dare;
+		
+		// 初始掉落列表
+		if(nRaidDesID != raid.RaidDesID)
+		{
+			for(int i = 0; i < items.Length; i++)
+			{
+				items[i].SetBaseTBInfo(i < info.Drop.Count ? info.Drop[i] : 0,  0);
+			}
+			
+			switch(info.Difficulty)
+			{
+			case CTBLInfo.RaidDiff.First:
+				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(530));
+				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(540));
+				break;
+			case CTBLInfo.RaidDiff.Second:
+				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(531)); 
+				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(541));
+				
+				break;
+			case CTBLInfo.RaidDiff.Third:
+				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(532)); 
+				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(542));
+				break;
+			case CTBLInfo.RaidDiff.Last:
+				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(533)); 
+				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(543));
+				break;
+			}
+		}
+
+		string str = "";
+		// The remaining kill count turns red once it reaches zero or less.
+		if(info.Kill - raid.Kill <= 0)
+		{
+			str = UIHelpVars.Color2Encoding(Color.red);
+		}
+		else
+            str = UIHelpVars.Color2Encoding(Color.white);
+
+        m_Kill.text = str + (info.Kill - raid.Kill) + "[FFFFFF]/" + info.Kill;
+		// This is stored last so the template check above compares against the previous raid.
+		nRaidDesID = raid.RaidDesID;
+	}
+	
+	public void SetRaid(int raidID)
+	{
+		CRaid raid = CGuildRaid.Instance.GetRaid(raidID); 
+		
+		// ChangeRaid runs before nRaidID is set, so its booty check uses the raid passed in, not
+		// the stored id.
+		ChangeRaid(raid);
+		
+		CTBLInfo.Raid info = CTBLInfo.Inst.GetRaidInfo(raid.RaidDesID);
+
+        FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(info.Icon), FactoryManager.FactoryType.Type_FactoryLocalRes, OnLoadIconComplete, null);
+
+        nRaidID = raid.ID;
+        nQstIdx = info.QstIdx;
+	}
+
+    void OnLoadIconComplete(Object obj, object data)
+    {
+        FactoryManager.PictrueBaseData PicData = (FactoryManager.PictrueBaseData)data;
+        m_Icon.gameObject.SetActive(true);
+        m_Icon.atlas = ((GameObject)obj).GetComponent<UIAtlas>();
+        m_Icon.spriteName = PicData.name;
+	}
+}

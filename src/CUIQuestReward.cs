@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class CUIQuestReward : MonoBehaviour
+{
+	/// <summary>
+	/// Carries the target slot index through the asynchronous icon load back to SetIcon.
+	/// </summary>
+	public class CIconData : FactoryManager.PictrueBaseData
+	{
+		public int nIndx;
+	}
+
+	public UIButton m_UIButtonClose;
+
+	public UIImageButton m_UIButtonOK;
+
+	public List<UISprite> m_listSprite;
+
+	public List<UILabel> m_listLabelNum;
+
+	public List<UILabel> m_listLabelName;
+
+	private void Awake()
+	{
+		UIEventListener uIEventListener = null;
+		uIEventListener = UIEventListener.Get(m_UIButtonClose.gameObject);
+		uIEventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uIEventListener.onClick, new UIEventListener.VoidDelegate(OnClickClose));
+		uIEventListener = UIEventListener.Get(m_UIButtonOK.gameObject);
+		uIEventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uIEventListener.onClick, new UIEventListener.VoidDelegate(OnClickOK));
+	}
+
+	private void OnClickClose(GameObject go)
+	{
+		CSGMediaPlayer.Close();
+		CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIQuestReward, false, true);
+	}
+
+	private void OnClickOK(GameObject go)
+	{
+		CSGMediaPlayer.Close();
+		CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIQuestReward, false, true);
+	}
+
+	/// <summary>
+	/// An unknown quest id returns without touching any slot.
+	/// </summary>
+	public void Init(int nQuestID)
+	{
+		CQuest quest = CRoleQuest.QuestSet.GetQuest(nQuestID);
+		if (quest == null)
+		{
+			return;
+		}
+		CSGMediaPlayer.Instance.PlaySoundMulti(CSGMediaPlayer.AudioID.ReceiveAwards);
+		// num advances only for rewards that were read, so the filled slots stay packed, e.g.
+		// valid rewards 0 and 2 fill slots 0 and 1.
+		int num = 0;
+		for (int i = 0; i < quest.GetQuestConst().GetRewardSize(); i++)
+		{
+			CQuestConst.ST_Reward outReward = null;
+			if (quest.GetQuestConst().GetReward(i, out outReward))
+			{
+				int num2 = 0;
+				int num3 = 0;
+				string text = string.Empty;
+				if (outReward.emType == EM_QuestRewardType.EM_QuestRewardType_Attr)
+				{
+					// Attribute rewards take their icon id from a global parameter and their
+					// amount from fData, truncated to int.
+					if (outReward.nSecType == 1)
+					{
+						num2 = GlobalParam.Instance.GetInt(326);
+						text = "元宝";
+					}
+					else if (outReward.nSecType == 0)
+					{
+						num2 = GlobalParam.Instance.GetInt(325);
+						text = "金钱";
+					}
+					else if (outReward.nSecType == 3)
+					{
+						num2 = GlobalParam.Instance.GetInt(329);
+						text = "经验";
+					}
+					else if (outReward.nSecType == 9)
+					{
+						num2 = GlobalParam.Instance.GetInt(327);
+						text = "将魂";
+					}
+					else if (outReward.nSecType == 10)
+					{
+						num2 = GlobalParam.Instance.GetInt(328);
+						text = "功勋";
+					}
+					num3 = (int)outReward.fData;
+				}
+				else if (outReward.emType == EM_QuestRewardType.EM_QuestRewardType_Item)
+				{
+					// Item rewards keep the item table id in fData and the amount in nNum.
+					CTBLInfo.ST_BagObjInfo bagObjInfo = CTBLInfo.Inst.GetBagObjInfo((int)outReward.fData);
+					num2 = bagObjInfo.m_nIconID;
+					num3 = outReward.nNum;
+					text = bagObjInfo.m_strName;
+				}
+				else
+				{
+					// A reward of an unknown type is logged but still takes a slot, with icon id
+					// 0, count 0 and an empty name.
+					Debug.LogError("CUIQuestReward error reward!");
+				}
+				CIconData cIconData = new CIconData();
+				cIconData.nIndx = num;
+				FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(num2), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, cIconData);
+				// Index access assumes the quest has no more rewards than there are slots in the
+				// lists.
+				NGUITools.SetActiveByEnable(m_listSprite[num].gameObject, true, false);
+				m_listLabelNum[num].text = num3.ToString();
+				m_listLabelName[num].text = text;
+				num++;
+			}
+		}
+		// Slots past the last filled one are hidden, so leftovers from an earlier quest never
+		// show.
+		for (int j = num; j < m_listSprite.Count; j++)
+		{
+			NGUITools.SetActiveByEnable(m_listSprite[j].gameObject, false, false);
+		}
+	}
+
+	public void InitGuildQuest(int nType)
+	{
+		CTBLInfo.ST_GuildQuest guildQuest = CTBLInfo.Inst.GetGuildQuest(nType);
+		CTCheck.CHECK(guildQuest != null);
+		int num = 0;
+		// Column 0 of arryReward is the reward type code and column 1 the amount. These type codes
+		// are not the same as the nSecType codes used in Init.
+		for (int i = 0; i < guildQuest.nRewardCount; i++)
+		{
+			int num2 = guildQuest.arryReward[i, 1];
+			int num3 = 0;
+			string text = string.Empty;
+			if (guildQuest.arryReward[i, 0] == 1)
+			{
+				num3 = GlobalParam.Instance.GetInt(325);
+				text = "金钱";
+			}
+			else if (guildQuest.arryReward[i, 0] == 2)
+			{
+				num3 = GlobalParam.Instance.GetInt(326);
+				text = "元宝";
+			}
+			else if (guildQuest.arryReward[i, 0] == 3)
+			{
+				num3 = GlobalParam.Instance.GetInt(327);
+				text = "将魂";
+			}
+			else if (guildQuest.arryReward[i, 0] == 4)
+			{
+				num3 = GlobalParam.Instance.GetInt(329);
+				text = "经验";
+			}
+			else if (guildQuest.arryReward[i, 0] == 5)
+			{
+				num3 = GlobalParam.Instance.GetInt(328);
+				text = "功勋";
+			}
+			CIconData cIconData = new CIconData();
+			cIconData.nIndx = num;
+			FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(num3), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, cIconData);
+			m_listLabelNum[num].text = num2.ToString();
+			m_listLabelName[num].text = text;
+			NGUITools.SetActiveByEnable(m_listSprite[num].gameObject, true, false);
+			num++;
+		}
+		for (int j = num; j < m_listSprite.Count; j++)
+		{
+			NGUITools.SetActiveByEnable(m_listSprite[j].gameObject, false, false);
+		}
+	}
+
+	/// <summary>
+	/// Expects the data object to be a CIconData and the loaded object to be a GameObject that
+	/// carries a UIAtlas.
+	/// </summary>
+	public void SetIcon(UnityEngine.Object obj, object data)
+	{
+		CIconData cIconData = data as CIconData;
+		m_listSprite[cIconData.nIndx].atlas = ((GameObject)obj).GetComponent<UIAtlas>();
+		m_listSprite[cIconData.nIndx].spriteName = cIconData.name;
+	}
+}
