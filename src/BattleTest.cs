@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using big;
-using GSCmd;
-using CPCmd;
 
 
 

@@ -15,7 +15,7 @@ public class BulletPool
     static BulletPool instance = new BulletPool();
     public void AddBullet(Vector3 src, Vector3 dst) 
     {
-        CDart t = (CDart)FactoryManager.Instance.Load("Prefab", "dart", FactoryManager.FactoryType.Type_FactoryLocalRes, typeof(CDart)).data;
+        CDart t = (CDart)FactoryManager.Instance.Load("Prefab", "dart", FactoryManager.FactoryType.Type_FactoryLocalRes, type: typeof(CDart)).data;
         t.Init(src, dst);
         t.transform.parent = m_objParent.transform;
         darts.Add(t);

@@ -203,7 +203,7 @@ public class CArmyGroup
         return null;
     }
 
-    public CFormation GetNearestAndAtkCountIndexFormation(CFormation fmt, bool getHomeSide)
+    public CFormation GetNearestAndAtkCountIndexFormation(CFormation fmt, bool getHomeSide = false)
     {
         CFormation fmtMinE = null;
 
@@ -262,7 +262,7 @@ public class CArmyGroup
         return fmtMinE;
     }
 
-    public CFormation GetNearestIndexFormation(CFormation fmt, bool getHomeSide)
+    public CFormation GetNearestIndexFormation(CFormation fmt, bool getHomeSide = false)
     {
         CFormation fmtMinE = null;
 
@@ -308,7 +308,7 @@ public class CArmyGroup
         return fmtMinE;
     }
 
-    public List<CFormation> GetAllFormationByIndexType(CFormation fmt, bool getHomeSide)
+    public List<CFormation> GetAllFormationByIndexType(CFormation fmt, bool getHomeSide = false)
     {
         CFormation.EM_INDEXTYPE emType = fmt.m_emIndexType;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using XQ;
 
-using model;
 
 public class CEquiAvatarMgr
 {

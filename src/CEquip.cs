@@ -5,7 +5,7 @@
 public class CEquip : IBagObj {
     // constructor
     public CEquip( int nID )
-        : base( nID, (int)EM_SAtomCompRTTI.EM_SAtomCompRTTI_CEquip )
+        : base( nID, (int)EM_SAtomCompRTTI.EM_SACRTTI_EQUIP )
     {
         // The record is built against data type 20014 with this object's id, so LoadData can read
         // the equipment fields by name.
@@ -36,7 +36,7 @@ public class CEquip : IBagObj {
         // after the bag manager is initialised. Unlike CItem, no screen message is shown here.
         if (CBagObjMgr.Instance.BeInit() &&
             nOwnerID == CPlayer.Instance.GetID() &&
-            nBagType == (int)EM_BagObjType.EM_BagObjType_BagEquip)
+            nBagType == (int)CBag.EUM_BAGTYPE.PlayerEquipBag)
         {
             bool bNew = CBagObjMgr.Instance.BeNewBagObj(nID);
             if (bNew)

@@ -216,7 +216,7 @@ public class CFightingForce
 
 		if (generals == null)
 		{
-			int[] heroIDArr = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID).GetHeroIDArryByType((uint)(ArmyProperty.EM_HeroType.EM_Loc_Summit));
+			int[] heroIDArr = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID).GetHeroIDArryByType((int)(ArmyProperty.EM_HeroType.EM_Loc_Summit));
 			foreach (var heroID in heroIDArr)
 			{
 				if (heroID == 0)

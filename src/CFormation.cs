@@ -474,7 +474,7 @@ public class CFormation : IEnumerable,ISMUser
 
                 // The result comes from m_isRed alone. A red formation reaching this state records
                 // a win, and any other records a loss.
-                BattleTest.Instance.State = m_isRed ? BattleTest.FightState.FIGHT_WIN : BattleTest.FightState.FIGHT_LOSE;
+                BattleTest.Instance.State = m_isRed ? BattleTest.FightState.RED_WIN : BattleTest.FightState.BLUE_WIN;
 
                 foreach (var tmp in m_listRole)
                 {

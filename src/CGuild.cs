@@ -51,7 +51,7 @@ public class CGuild : ISynAtomComp
     
     //  构造器
     public CGuild(CTMsg msg)
-        : base(msg.GetInt("ID"), (int)EM_SAtomCompRTTI.EM_SAtomCompRTTI_CGuild)
+        : base(msg.GetInt("ID"), (int)EM_SAtomCompRTTI.EM_SACRTTI_Guild)
     {
         // 用 cmsg 为数据赋值
         this.m_nID = msg.GetInt("ID");
@@ -75,7 +75,7 @@ public class CGuild : ISynAtomComp
 
     //  构造器
     public CGuild(int nID)
-        : base(nID, (int)EM_SAtomCompRTTI.EM_SAtomCompRTTI_CGuild)
+        : base(nID, (int)EM_SAtomCompRTTI.EM_SACRTTI_Guild)
     {
         this.m_nID = nID;
         // Only this constructor creates m_pData. LoadData on a guild built from a message would

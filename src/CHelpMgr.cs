@@ -204,7 +204,7 @@ public class CHelpMgr {
                     List<CTBLInfo.ST_HelpVar> listVar = CTBLInfo.Inst.GetHelpVar_Multi(emType);
                     if (listVar != null) {
                         foreach (CTBLInfo.ST_HelpVar helpvar in listVar) {
-                            if (CLevelQuest.GetLevelStatus(helpvar.nTrggerValue01) != CLevelQuest.enLevelStatus.disable && CanTrigger(helpvar)) {
+                            if (CLevelQuest.GetLevelStatus(helpvar.nTrggerValue01) != CLevelQuest.EM_QuestStatus.Lock && CanTrigger(helpvar)) {
                                 DoShowUIBox(helpvar);
                             }
 
@@ -495,7 +495,7 @@ public class CHelpMgr {
             List<CTBLInfo.ST_HelpVar> listVar = CTBLInfo.Inst.GetHelpVar_Multi(EM_HelpTrigger.EnterWorld);
             if (listVar != null) {
                 foreach (CTBLInfo.ST_HelpVar helpvar in listVar) {
-                    if (CLevelQuest.GetLevelStatus(helpvar.nTrggerValue01) != CLevelQuest.enLevelStatus.disable && CanTrigger(helpvar))
+                    if (CLevelQuest.GetLevelStatus(helpvar.nTrggerValue01) != CLevelQuest.EM_QuestStatus.Lock && CanTrigger(helpvar))
                         return true;
                 }
             }

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class CItem : IBagObj
 {
-    public CItem(int nID) : base(nID, (int)EM_SAtomCompRTTI.EM_SAtomCompRTTI_CItem)
+    public CItem(int nID) : base(nID, (int)EM_SAtomCompRTTI.EM_SACRTTI_ITEM)
     {
         Debug.Log("CItem id = " + nID);
         m_pData = new CTData(20012, nID);
@@ -30,7 +30,7 @@ public class CItem : IBagObj
         // 新获得道具提示
         if (CBagObjMgr.Instance.BeInit() &&
             nOwnerID == CPlayer.Instance.GetID() && 
-            nBagType == (int)EM_BagObjType.EM_BagObjType_BagItem)
+            nBagType == (int)CBag.EUM_BAGTYPE.PlayerItemBag)
         {
             bool bNew = CBagObjMgr.Instance.BeNewBagObj(nID);
             if (bNew)

@@ -100,7 +100,7 @@ public class CLevelQuest
         }
 
 		//转发
-		if((int)QuestType.QuestStatus <= idQuest && idQuest < (int)QuestType.QuestMaxType)
+		if((int)QuestType.QuestStatus <= idQuest && idQuest < (int)QuestType.QuestMax)
 		{
 			if(dlgForwardChg != null)
 			{
@@ -178,7 +178,7 @@ public class CLevelQuest
         // If the lookup leaves the value untouched, -1 passes through, and it is not a named
         // status.
         double value1 = -1;
-        CRoleQuest.QuestSet.GetQuestVar((int)QuestVarIndex.QuestStatus, questID, out value1);
+        CRoleQuest.QuestSet.GetQuestVar((int)QuestType.QuestStatus, questID, out value1);
         return (EM_QuestStatus)(int)value1;
     }
     // 获得本关卡星级
@@ -191,7 +191,7 @@ public class CLevelQuest
     public static int GetLevelStar(int questID)
     {
         double value1 = -1;
-        CRoleQuest.QuestSet.GetQuestVar((int)QuestVarIndex.QuestStar, questID, out value1);
+        CRoleQuest.QuestSet.GetQuestVar((int)QuestType.QuestStar, questID, out value1);
         return (int)value1;
     }
     // 获得本关卡通关次数
@@ -204,7 +204,7 @@ public class CLevelQuest
     public static int GetLevelCount(int questID)
     {
         double value1 = -1;
-        CRoleQuest.QuestSet.GetQuestVar((int)QuestVarIndex.QuestCount, questID, out value1);
+        CRoleQuest.QuestSet.GetQuestVar((int)QuestType.QuestCount, questID, out value1);
         return (int)value1;
     }
     // 获得本章节星级 章节ID == 关卡ID
@@ -215,14 +215,14 @@ public class CLevelQuest
     public static int GetLeveChapterStar(int questID)
     {
         double value1 = -1;
-        CRoleQuest.QuestSet.GetQuestVar((int)QuestVarIndex.QuestChapterStar, questID, out value1);
+        CRoleQuest.QuestSet.GetQuestVar((int)QuestType.QuestChapterStar, questID, out value1);
         return (int)value1;
     }
     // 得到对应章节通关奖励状态
     public static int GetLeveChapterReward(int questID)
     {
         double value1 = -1;
-        CRoleQuest.QuestSet.GetQuestVar((int)QuestVarIndex.QuestChapterReward, questID, out value1); 
+        CRoleQuest.QuestSet.GetQuestVar((int)QuestType.QuestChapterReward, questID, out value1); 
         return (int)value1;
     }
 }

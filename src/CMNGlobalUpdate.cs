@@ -19,6 +19,12 @@ public class CMNGlobalUpdate : MonoBehaviour
 
     public int isNet = 1;
 
+    public enum BVSSTATUS
+    {
+        PVE = 0,
+        REQUERST_SERVER = 1,
+    }
+
     void Awake()
     {
 		// Registered first so that errors raised by the later setup steps in Awake are already

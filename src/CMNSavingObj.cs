@@ -7,7 +7,7 @@ public class CMNSavingObj : MonoBehaviour
     void Start()
     {
         GameDef.emPlatformType pt = PlatformSdk.GetPlatform();
-        if (pt == GameDef.emPlatformType.emPlatformType_Gfan)
+        if (pt == GameDef.emPlatformType.emPlatformType_GF)
         {
             StartGF();
         }

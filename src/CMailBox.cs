@@ -55,6 +55,7 @@ public class CMailBox
             EM_MailEvent_Receive,
             EM_MailEvent_MarkRead,
             EM_MailEvent_Delete,
+            EM_MailEvent_Invalid,
         }
 
         public CMailEvent(EM_MailEvent me, ITMsgProc.ENUM_CommonRetAck ack, object data)

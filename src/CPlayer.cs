@@ -126,7 +126,7 @@ class CPlayer : ISynAtomComp, IAttrProvider
     /// One change delegate per attribute slot. Only slots from EATTR_COUNT up to MAXCOUNT can be
     /// attached through AttachDlg.
     /// </summary>
-    protected CAttrChg.FDAttrChg[] m_arryDlgtAttrChg = new CAttrChg.FDAttrChg[(int)EM_ATTR_DEFINE.MAXCOUNT];
+    protected CAttrChg.FDAttrChg[] m_arryDlgtAttrChg = new CAttrChg.FDAttrChg[(int)EM_ATTR_DEFINE.max];
     //玩家除了装备，天赋，迷宫加成外附加属性
     public BuildInAttr m_addiAttr = new BuildInAttr();
     //最终属性
@@ -142,6 +142,30 @@ class CPlayer : ISynAtomComp, IAttrProvider
         public int nPos;
         public int[,] nEquip = new int[(int)CTConfig.EM_EquipCountDef.ECOUNT_SUM, 2];
         public int[,] nSkill = new int[(int)CTConfig.EM_Skill_Loc.EM_SKILL_LOC_NUM, 2];
+
+        public enum MIRROR_TYPE
+        {
+            MIRROR_ID,
+            MIRROR_LEVEL,
+            MIRROR_MAX_COUNT,
+        }
+        public enum MIRROR_EQUIP
+        {
+            EQUIP_MAX_COUNT = (int)CTConfig.EM_EquipCountDef.ECOUNT_SUM,
+        }
+        public enum MIRROR_SKILL
+        {
+            SKILL_MAX_COUNT = (int)CTConfig.EM_Skill_Loc.EM_SKILL_LOC_NUM,
+        }
+    }
+
+    public class ST_PlayerSkill
+    {
+        public enum MIRROR_SKILL
+        {
+            SKILL_ID,
+            SKILL_LEV,
+        }
     }
 
     /// <summary>
@@ -157,7 +181,7 @@ class CPlayer : ISynAtomComp, IAttrProvider
     private static CPlayer m_Instance = null;
 
     public CPlayer(int nID)
-        : base(nID, (int)EM_SAtomCompRTTI.EM_SACRTTI_PLAYER)
+        : base(nID, (int)EM_SAtomCompRTTI.EM_SACRTTI_Player)
     {
         m_PlayerID = nID;
         m_Instance = this;
@@ -191,7 +215,7 @@ class CPlayer : ISynAtomComp, IAttrProvider
     public void AttachDlg(EM_ATTR_DEFINE emAttr, CAttrChg.FDAttrChg dlg)
     {
         // Out-of-range attributes are ignored silently, so a wrong enum value never throws here.
-        if((int)emAttr >= (int)EM_ATTR_DEFINE.EATTR_COUNT && (int)emAttr < (int)EM_ATTR_DEFINE.MAXCOUNT)
+        if((int)emAttr >= (int)EM_ATTR_DEFINE.EATTR_COUNT && (int)emAttr < (int)EM_ATTR_DEFINE.max)
         {
             m_arryDlgtAttrChg[(int)emAttr] += dlg;
         }
@@ -199,7 +223,7 @@ class CPlayer : ISynAtomComp, IAttrProvider
 
     public void DetachDlg(EM_ATTR_DEFINE emAttr, CAttrChg.FDAttrChg dlg)
     {
-        if ((int)emAttr >= (int)EM_ATTR_DEFINE.EATTR_COUNT && (int)emAttr < (int)EM_ATTR_DEFINE.MAXCOUNT)
+        if ((int)emAttr >= (int)EM_ATTR_DEFINE.EATTR_COUNT && (int)emAttr < (int)EM_ATTR_DEFINE.max)
         {
             m_arryDlgtAttrChg[(int)emAttr] -= dlg;
         }

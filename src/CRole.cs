@@ -169,7 +169,7 @@ public class CRole : IMovableObj, ISMUser
         CRole newTarget = null;
         m_enmityList.SortEnmity();
 
-        foreach (var eny in m_enmityList)
+        foreach (Enmity eny in m_enmityList)
         {
             if (IsAtkable(eny.Role))
             {
@@ -446,7 +446,7 @@ public class CRole : IMovableObj, ISMUser
                     }
                     else if (m_targetFmt != null)
                     {
-                        foreach (var hrole in m_targetFmt)
+                        foreach (CRole hrole in m_targetFmt)
                         {
                             var dis = hrole.ObjRole.transform.position - ObjRole.transform.position;
                             if (dis.magnitude <= Sight)
@@ -1863,7 +1863,7 @@ public class CRole : IMovableObj, ISMUser
         {
             // Only single-area point skills land at the end of the animation. Other skill types
             // are resolved elsewhere.
-            if (m_pCurSkillAni.m_cSkill.nType == CTBLInfo.EM_PlayerSkillType.EM_PlayerSkill_SingleAreaPointAtk)
+            if (m_pCurSkillAni.m_cSkill.nType == (int)CFight.EM_SkillType.EM_SkillType_Normal)
             {
                 CFight.Instance.SkillHited(m_pCurSkillAni);
             }

@@ -47,7 +47,7 @@ internal static class CRoleQuest
         foreach (CQuest it in QuestSet)
         {
             // Only quests in the Act state get the player as attribute owner.
-            if (it.GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Act ) //當任務是Recv狀態時,因為reset後,在進block區域時會設定偏好屬性,所以不可以用 ORIGIN的屬性物件
+            if (it.GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Normal ) //當任務是Recv狀態時,因為reset後,在進block區域時會設定偏好屬性,所以不可以用 ORIGIN的屬性物件
             {
                 it.SetAttrOwner(player);
             }

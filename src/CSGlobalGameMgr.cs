@@ -47,7 +47,7 @@ public class CSGHome : CSceneBase
 
                 CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_FailureUpgrade);
             }
-            else if (BattleTest.emBattleType == ITMsgProc.ENUM_BattleType.ENUM_BattleType_NULL)         //胜利
+            else if (BattleTest.emBattleType == ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE)         //胜利
             {
                 // Here -1 means no item-source screen was waiting when a normal battle was won, so
                 // the chapter map is shown instead.
@@ -94,7 +94,7 @@ public class CSGHome : CSceneBase
             // the PVP screens are hidden first, so the tutorial shows on the home view.
             if (BattleTest.isLeave)
             {
-                if (BattleTest.emBattleType == ITMsgProc.ENUM_BattleType.ENUM_BattleType_NULL)
+                if (BattleTest.emBattleType == ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE)
                 {
                     //理论上不可能为空
                     CUIBase ui = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIHome);

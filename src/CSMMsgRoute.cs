@@ -7,6 +7,11 @@ using System.Collections.Generic;
 /// </summary>
 public class CSMMsg
 {
+    public enum EM_SMMsgType
+    {
+        eAttack = 400,
+    }
+
     public CSMMsg(SMOwner snd, SMOwner rcv, int nType, int nDeliveryTime = 0, object nInfo = null, int nState = -1)
     {
         SetSender(snd);

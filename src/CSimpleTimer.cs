@@ -52,7 +52,7 @@ public class CSimpleTimer
         return (time - timer[key].startTime) < timer[key].freezeTime;
     }
 
-    public void Freeze(int key, float time, bool realtime)
+    public void Freeze(int key, float time = 1f, bool realtime = false)
     {
         float curtime;
         if (realtime)

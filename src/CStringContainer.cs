@@ -541,6 +541,21 @@ public class CStringContainer
         /// One past the last SDK entry.
         /// </summary>
         EMCONTENT_MAX = 0x517,
+
+        EMCONTENT_UI_HeroStage1 = 0x520,    // 0x520起为各阶的提示
+        EMCONTENT_CHAT_HUAB = 0x530,
+        EMCONTENT_CHAT_0,
+        EMCONTENT__ENW_101,
+        EMCONTENT__ENW_102,
+        EMCONTENT__ENW_103,
+        EMCONTENT__ENW_104,
+        EMCONTENT__LGW_101,
+        EMCONTENT__LGW_102,
+        EMCONTENT__LGW_103,
+        EMCONTENT__LGW_104,
+        EMCONTENT__CHW_100,
+        EMCONTENT__CHW_101,
+        EMCONTENT__CHW_103,
     }
 
     public class ST_StringContent

@@ -83,6 +83,7 @@ public partial class CTBLInfo {
         EM_CharType_Archar,
         EM_CharType_Catapult,
         EM_CharType_Max,
+        EM_CharType_Hero,
     }
 
     /// <summary>

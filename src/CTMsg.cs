@@ -6,6 +6,13 @@ using UnityEngine;
 
 public class CTMsg
 {
+    // 消息名，ToString()即消息定义名
+    public enum EMMsg
+    {
+        MsgValue,
+        MsgArmyCharChg,
+    }
+
     protected byte[] m_buff;
     protected CTMsgDef m_def;
     protected CTMsgDef m_defHeader;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using XEngineActor;
 
 public class CTMsgProc : ITMsgProc
 {       
@@ -375,7 +374,7 @@ public class CTMsgProc : ITMsgProc
                                             CGuildRaid.Instance.ClearUp();
                                             CTMsg tMsg = new CTMsg((int)ITMsgProc.EM_TMSGDEF.EM_TMSG_MsgValue);
                                             tMsg.SetInt("Type", (int)resType);
-                                            tMsg.SetInt("Value", (int)ITMsgProc.ENUM_GuildRaid.ENUM_GuildRaid_Copy);
+                                            tMsg.SetInt("Value", (int)ITMsgProc.ENUM_GuildRaid.ENUM_GuildRaid_SynRaidReq);
                                             Instance.SendTMsg(tMsg);
                                         }
                                         break;
@@ -386,7 +385,7 @@ public class CTMsgProc : ITMsgProc
                                             CGuildDropItem.Instance.ClearUp();
                                             CTMsg tMsg = new CTMsg((int)ITMsgProc.EM_TMSGDEF.EM_TMSG_MsgValue);
                                             tMsg.SetInt("Type", (int)resType);
-                                            tMsg.SetInt("Value", (int)ITMsgProc.ENUM_GuildRaid.ENUM_GuildRaid_CopyDrop);
+                                            tMsg.SetInt("Value", (int)ITMsgProc.ENUM_GuildRaid.ENUM_GuildRaid_SynRaidDropReq);
                                             Instance.SendTMsg(tMsg);
                                         }
                                         break;
@@ -761,7 +760,7 @@ public class CTMsgProc : ITMsgProc
 
             // Campaign battles fill no preview data, because they go straight into the battle
             // scene without a ready-war screen.
-            if (emType != ENUM_BattleType.ENUM_BattleType_Campaign)
+            if (emType != ENUM_BattleType.ENUM_BattleType_PVE)
             {
                 corps[nPos].nTBID = nGeneralID;
                 corps[nPos].nLev = nLev;
@@ -774,7 +773,7 @@ public class CTMsgProc : ITMsgProc
             {
                 CCharactorBaseData pCharData = new CCharactorBaseData(nGeneralID, nLev);
                 pCharData.nID = nMonterID;
-                pCharData.nCharactorType = (int)XEngineActor.CCharactorBaseData.CHAR_TYPE.CHAR_MONSTER;
+                pCharData.nCharactorType = (int)CCharactorBaseData.CHAR_TYPE.CHAR_MONSTER;
                 pCharData.nCurSoldier = nSoldierID;
                 CTBLInfo.ST_General data = CTBLInfo.Inst.GetGeneralInfo(nGeneralID);
                 for (int j = 0; j < nMonsterSkillCount; j++)
@@ -807,7 +806,7 @@ public class CTMsgProc : ITMsgProc
         // Campaign goes straight to the battle scene. The level's map name is set before LoadScene
         // so the scene can read it; if the level is not in the table, the previous background name
         // stays.
-        if (emType == ENUM_BattleType.ENUM_BattleType_Campaign)
+        if (emType == ENUM_BattleType.ENUM_BattleType_PVE)
         {
             UIWaitMgr.Cancel();
             int nLevel = objTMsg.GetInt("LevelID");
@@ -848,7 +847,7 @@ public class CTMsgProc : ITMsgProc
             if (accountId == 0 || armyId == 0)
             {
                 CTMsg tMsg = new CTMsg("MsgFightWinReq");
-                tMsg.SetInt("type", (int)ITMsgProc.ENUM_FightType.ENUM_FightCampaignType_Trials);
+                tMsg.SetInt("type", (int)ITMsgProc.ENUM_BattleType.ENUM_BattleType_Trials);
                 tMsg.SetInt("Res", 1);
                 Instance.SendTMsg(tMsg);
             }
@@ -1610,8 +1609,8 @@ public class CTMsgProc : ITMsgProc
             {
                 CGuild.ST_MemberInfo member = guildPlayer.GetMemberInfo(nPlayerID);
                 CTCheck.CHECK(member != null);
-                member.nType = (int)ENUM_GuildMember_tpye.ENUM_GuildMember_tpye_normal;
-                member.nStep = (int)ENUM_GuildMember_step.ENUM_GuildMember_step_normal;
+                member.nType = (int)CGuild.EM_MemberType.Member;
+                member.nStep = (int)CGuild.EM_GuildStep.EM_GuildStep_Normal;
             }
             else
             {

@@ -371,5 +371,5 @@ class CTimeProcess
 
         return timespan;
     }
-
+    private static CTimeProcess m_Instance;
 }

@@ -1,8 +1,6 @@
 using System;
-using NetWork;
 using System.Collections.Generic;
 using UnityEngine;
-using ProtoTable;
 using System.Text.RegularExpressions;
 
 /// <summary>
@@ -426,8 +424,8 @@ public class CUIAlliance : MonoBehaviour {
         {
             CGuild.ST_MemberInfo info = stMemberInfos[i];
             // The viewer is left out because they already have their own card. Entries whose nType
-            // is not Player are left out as well.
-            if (info.nPlayerID != CPlayer.Instance.m_PlayerID && info.nType == (int)CGuild.EM_GuildMemberType.EM_GuildMemberType_Player)
+            // is not Member are left out as well.
+            if (info.nPlayerID != CPlayer.Instance.m_PlayerID && info.nType == (int)CGuild.EM_MemberType.Member)
             {
                 GameObject newItem = (GameObject)Instantiate(memberItem);
                 NGUITools.SetActiveSelf(newItem, true);

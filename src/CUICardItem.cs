@@ -43,7 +43,7 @@ public class CUICardItem : MonoBehaviour
     /// <summary>
     /// Puts the frame one depth above the card panel so that it draws on top.
     /// </summary>
-    public void SetCardInfo(Transform parent,int depth,float scale)
+    public void SetCardInfo(Transform parent,int depth,float scale = 1f)
     {
         gameObject.SetActive(true);
         transform.parent = parent;

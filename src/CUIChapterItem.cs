@@ -45,7 +45,7 @@ public class CUIChapterItem : MonoBehaviour
     /// Elite star vars sit half the quest's var size past the normal ones, e.g. size 40 and chapter
     /// 3 gives index 23.
     /// </summary>
-    public int GetEliteQuestVarIdx() { return ChapterID + CRoleQuest.QuestSet.GetQuest((int)CLevelQuest.EM_Quest.ChapterStarElite).GetVarSize() / 2; }
+    public int GetEliteQuestVarIdx() { return ChapterID + CRoleQuest.QuestSet.GetQuest((int)QuestType.QuestChapterStar).GetVarSize() / 2; }
 
 
     void ChapterStarChg(int nIdx, int nValue)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Games.GlobeDefine;
 
 /// <summary>
 /// Chapter detail panel: the left side holds the star rewards, the right side the level list, and a
@@ -187,16 +186,16 @@ public class CUIChapterNew : MonoBehaviour {
 		}
 		else if(index > reward) {
 			CSGMediaPlayer.Invalid();
-			CReturnCode.Instance.AnalyseCode((int)Games.GlobeDefine.NetReturnCode.Server_Msg_ChapterUnLock);	//章节奖励未解锁
+			CReturnCode.Instance.AnalyseCode((int)NetReturnCode.Server_Msg_ChapterUnLock);	//章节奖励未解锁
 		}
 	}
 
 	void OnChangeDifficulty(GameObject go) {
 		// Elite mode is only reachable once the chapter's elite levels are unlocked. The route is
 		// redrawn in either case.
-		if(CUIChapterControl.GetChapterStatus(currChapterInfo.LevelElite) == CUIChapterControl.LevelStatus.Lock) {
+		if(CUIChapterControl.GetChapterStatus(currChapterInfo.LevelElite) == CLevelQuest.EM_QuestStatus.Lock) {
 			CSGMediaPlayer.Invalid();
-			CReturnCode.Instance.AnalyseCode((int)Games.GlobeDefine.NetReturnCode.Server_Msg_EliteLevelLock);
+			CReturnCode.Instance.AnalyseCode((int)NetReturnCode.Server_Msg_EliteLevelLock);
 		}
 		else {
 			CSGMediaPlayer.Close();
@@ -216,7 +215,7 @@ public class CUIChapterNew : MonoBehaviour {
 		if(reward == 3) {
 			if(go != null) {
 				CSGMediaPlayer.Invalid();
-				CReturnCode.Instance.AnalyseCode((int)Games.GlobeDefine.NetReturnCode.Server_Msg_ChapterReceived);	//您已领取
+				CReturnCode.Instance.AnalyseCode((int)NetReturnCode.Server_Msg_ChapterReceived);	//您已领取
 			}
 			else {
 				go_Reward.SetActive(false);
@@ -372,7 +371,7 @@ public class CUIChapterNew : MonoBehaviour {
             OnCreateUnlockEffect(index);
             //ask server unlock level
             CTMsg msg = new CTMsg("MsgValue");
-            msg.SetInt("Type", (int)CUIChapterControl.ValueType.UnlockLevel);
+            msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_QuestLockAni);
             msg.SetInt("Value", info.nQuestIdx);
             CTMsgProc.Instance.SendTMsg(msg);
             CSGMediaPlayer.Instance.PlaySoundMulti(CSGMediaPlayer.AudioID.LevelUnlock);

@@ -149,8 +149,8 @@ public class CUICorpsTip : MonoBehaviour {
 
     void SetUnitIcon(UnityEngine.Object obj, System.Object data) {
 	    FactoryManager.PictrueBaseData iconPathData = (FactoryManager.PictrueBaseData)data;
-		// A default factory type is treated as a failed load, and the sprites are left unchanged.
-		if(iconPathData.Type != default(FactoryManager.FactoryType)) {
+		// A default picture type is treated as a failed load, and the sprites are left unchanged.
+		if(iconPathData.Type != default(CTBLInfo.PictureType)) {
 			switch((IconType)iconPathData.nAddi) {
 				case IconType.General:
 					img_GeneralIcon.atlas = ((GameObject)obj).GetComponent<UIAtlas>();

@@ -1,5 +1,4 @@
-using Games.LogicObj;
-using GameDef;
+using EM_Sex = GameDef.EM_Sex;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -152,7 +152,7 @@ public class CUIGeneralAddExp : MonoBehaviour
         m_UISliderExp.value = exp;
         CIconData cData = new CIconData();
         cData.uisprite = m_UISpriteGeneralIcon;
-        FactoryManager.PictrueBaseData tempData = FactoryManager.Instance.LoadPictrue(
+        FactoryManager.Instance.LoadPictrue(
             CTBLInfo.Inst.GetPictureInfo(general.nIconMID), FactoryManager.FactoryType.Type_FactoryLocalRes,
             SetIcon, cData);
 
@@ -270,7 +270,7 @@ public class CUIGeneralAddExp : MonoBehaviour
         m_listItemName[nIndx].text = objInfo.m_strName;
         CIconData cData = new CIconData();
         cData.uisprite = m_listItemIcon[nIndx];
-        FactoryManager.PictrueBaseData tempData = FactoryManager.Instance.LoadPictrue(
+        FactoryManager.Instance.LoadPictrue(
             CTBLInfo.Inst.GetPictureInfo(objInfo.m_nIconID), FactoryManager.FactoryType.Type_FactoryLocalRes,
             SetIcon, cData);
     }

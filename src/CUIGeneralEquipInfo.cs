@@ -1,5 +1,4 @@
 using UnityEngine;
-using Engine;
 
 /// <summary>
 /// Card for one equipped item: shows name, quality, icon and stats, and sends unequip or opens the

@@ -578,7 +578,7 @@ public class CUIGeneralInfo : MonoBehaviour
         for (int i = 0; i < pCharData.m_listSkill.Count; i++)
         {
 
-            CSkillBaseData pSkillSBData = CSkillMgr.Instance.GetSkill(pCharData.m_listSkill[i]);
+            CSkill pSkillSBData = CSkillMgr.Instance.GetSkill(pCharData.m_listSkill[i]);
             CTBLInfo.CSkillInfo pSkillInfo = CTBLInfo.Inst.GetSkillInfo(pSkillSBData.nTBID, 1);
             // Only skills with no troop level or step requirement at level 1 get a slot. Others
             // are left out of m_listSkills, which is also what the skill info screen receives.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Prog.Tbl;
 
 /// <summary>
 /// Preview of what releasing a hero or resetting its troop type gives back. Each Init fills the
@@ -67,6 +66,12 @@ public class CUIGeneralInfo_Discharge : MonoBehaviour
 	/// The OK button only opens a confirmation box. The char ID and the Type flag go with it as
 	/// plain ints, and the release or reset itself happens elsewhere.
 	/// </summary>
+	enum Type
+	{
+		None,
+		IsSoldier,
+	}
+
 	void OnClickOk(GameObject go)
 	{
 		Type t = Type.None;
@@ -97,7 +102,7 @@ public class CUIGeneralInfo_Discharge : MonoBehaviour
 		CCharactorBaseData tmpChar = CCharactorMgr.Instance.GetChar(nCharID);
 		if (!bSoldier)
 		{
-			Prog.Tbl.CTBLInfo.ST_General tmpInfo = Prog.Tbl.CTBLInfo.Inst.GetGeneralInfo(tmpChar.nTBLID);
+			CTBLInfo.ST_General tmpInfo = CTBLInfo.Inst.GetGeneralInfo(tmpChar.nTBLID);
 			// 飞升
 			m_UILabelInfo.text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_DischargeInfo), tmpInfo.strName, tmpChar.nLev);
 			m_UILabelButtonInfo.text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_ExtractExp);
@@ -171,7 +176,7 @@ public class CUIGeneralInfo_Discharge : MonoBehaviour
 		int iNum = tmpChar.nExp;
 
 		// 加上原等级级别的经验值
-		Prog.Tbl.CTBLInfo.ST_TmpLevExp tmpLevExp = Prog.Tbl.CTBLInfo.Inst.GetTmpLevExp((int)Prog.Tbl.CTBLInfo.EM_CharType.zhujiang);
+		CTBLInfo.ST_TmpLevExp tmpLevExp = CTBLInfo.Inst.GetTmpLevExp((int)CTBLInfo.EM_ExpType.EM_ExpType_Tmp2);
 		CTCheck.CHECK(tmpLevExp!=null);
 
 		int iLev = tmpChar.nLev;
@@ -243,7 +248,7 @@ public class CUIGeneralInfo_Discharge : MonoBehaviour
 	void SetSoldierRestoration(int nTBID)
 	{
 		CTBLInfo.ST_Soldier tmpSoldier = CTBLInfo.Inst.GetSoliderInfoByID(nTBID);
-		Prog.Tbl.CTBLInfo.EM_CharType emType = tmpSoldier.emType;
+		CTBLInfo.EM_CharType emType = tmpSoldier.emType;
 		int iStepLev = tmpSoldier.nStepLev;
 		int iStepType = tmpSoldier.nStepType;
 

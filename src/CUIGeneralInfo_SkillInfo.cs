@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Prog.Tbl;
 
 /// <summary>
 /// Panel listing a hero's skill rows. It collects the levels raised locally and sends them in one

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prog.Tbl;
 
 /// <summary>
 /// One skill row. It shows the cost of the next level, checks materials, gold, hero level and troop
@@ -104,7 +103,7 @@ public class CUIGeneralInfo_SkillItem : MonoBehaviour
         m_UISpriteIcon.spriteName = skillInfo.strIcon;
         m_UILabelName.text = skillInfo.strName;
 
-        Prog.Tbl.CTBLInfo.ST_BagObjInfo item = CTBLInfo.Inst.GetBagObjInfo(tmpSkillCost.nMaterial);
+        CTBLInfo.ST_BagObjInfo item = CTBLInfo.Inst.GetBagObjInfo(tmpSkillCost.nMaterial);
         FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(item.nIconID),
                                                 FactoryManager.FactoryType.Type_FactoryLocalRes, this.OnLoadItemComplete);
         CBag tmpBag = CPlayer.Instance.GetBagByType(item.m_nBagObjType);
@@ -253,7 +252,7 @@ public class CUIGeneralInfo_SkillItem : MonoBehaviour
         m_UISpriteIcon.spriteName = skillInfo.strIcon;
         m_UILabelName.text = skillInfo.strName;
 
-        Prog.Tbl.CTBLInfo.ST_BagObjInfo item = CTBLInfo.Inst.GetBagObjInfo(curSkillCost.nMaterial);
+        CTBLInfo.ST_BagObjInfo item = CTBLInfo.Inst.GetBagObjInfo(curSkillCost.nMaterial);
         FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(item.nIconID),
                                                 FactoryManager.FactoryType.Type_FactoryLocalRes, this.OnLoadItemComplete);
         CBag tmpBag = CPlayer.Instance.GetBagByType(item.m_nBagObjType);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Prog.Tbl;
 
 /// <summary>
 /// Troop info panel for one hero, with buttons to raise the troop step, switch troop type, and

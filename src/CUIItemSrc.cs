@@ -94,7 +94,7 @@ public class CUIItemSrc : MonoBehaviour
 		CLevelQuest.EM_QuestStatus status = CLevelQuest.GetLevelStatus(_level.nQuestIdx);
 
 		// A level with Null status is not yet reachable, so the click is refused with a message.
-		if (status == CLevelQuest.EM_QuestStatus.Null)
+		if (status == CLevelQuest.EM_QuestStatus.Lock)
 		{
 			CSGMediaPlayer.Invalid();
             CUIScreenTextMgr.Instance.AddLog(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_InvalidClickStart));

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Protocol;
-using Module.Log;
 
 /// <summary>
 /// Login screen. Picks the flow from the platform type: the default platform shows account and
@@ -32,7 +30,7 @@ public class CUILogin : MonoBehaviour
 
         GameDef.emPlatformType emPlatform = PlatformSdk.GetPlatform();
 
-        if (emPlatform == GameDef.emPlatformType.emPlatformType_Default)
+        if (emPlatform == GameDef.emPlatformType.emPlatformType_GF)
         {
             // Runs before the server lookup because StartGF may load the saved server names into
             // s_userAutoInfo.

@@ -138,7 +138,7 @@ public class CUIMailItem : MonoBehaviour
             }
         }
 
-        if (mail.Type == CMailBox.CMail.EM_Type.EM_Type_System)
+        if (mail.Type == CMailBox.CMail.EM_Type.EM_Type_Sys)
         {
             m_lbSender.text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_System);
         }
@@ -147,7 +147,7 @@ public class CUIMailItem : MonoBehaviour
             m_lbSender.text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_Person);
         }
 
-        if (mail.State == CMailBox.CMail.EM_State.EM_State_NewComes)
+        if (mail.State == CMailBox.CMail.EM_State.EM_State_New)
         {
             if (szAttachments != null)
             {

@@ -27,7 +27,7 @@ public class CUIMainMenu : MonoBehaviour {
         {
             System.Collections.Generic.KeyValuePair<int, CQuest> pairQuest = etorQuest.Current;
             CQuest tempQuest = pairQuest.Value;
-            if (tempQuest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_Main || tempQuest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_HighEnd)
+            if (tempQuest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_NewFish || tempQuest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_HighEnd)
             {
                 if (tempQuest.GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Succ)
                 {
@@ -291,7 +291,7 @@ public class CUIMainMenu : MonoBehaviour {
        if (me.MailEvent == CMailBox.CMailEvent.EM_MailEvent.EM_MailEvent_Invalid || me.MailEvent == CMailBox.CMailEvent.EM_MailEvent.EM_MailEvent_New)
         {
             //未读状态
-            if (((CMailBox.CMail)(me.MailData)).State == CMailBox.CMail.EM_MailState.EM_MailState_UNopen)
+            if (((CMailBox.CMail)(me.MailData)).State == CMailBox.CMail.EM_State.EM_State_New)
             {
                 //触发红点
                 NGUITools.SetActiveByEnable(m_spMailNew, true, false);

@@ -267,7 +267,7 @@ public class CUIDamageTextMgr
         m_Instance = null;
     }
 
-    public void AddLog(string strText, CRole objRole, CUIDamageText.DamageMode mode = CUIDamageText.DamageMode.Normal)
+    public void AddLog(string strText, CRole objRole, CUIDamageText.DamageMode mode = CUIDamageText.DamageMode.Hit)
     {
         bool hasDic = false;
         if (!textDic.TryGetValue(objRole, out hasDic))

@@ -836,7 +836,7 @@ public class CUIManager
         }
     }
 
-    public void CreateUI(CClientPreload_UI.UIIdentity emUIIdentity, bool bFristVisiable, XTLoadTask.OnComplate load, object data, bool bCreateMulti, bool bChgLvDestroy = false)
+    public void CreateUI(CClientPreload_UI.UIIdentity emUIIdentity, bool bFristVisiable, XTLoadTask.OnComplate load, object data, bool bCreateMulti = false, bool bChgLvDestroy = false)
     {
         CTBLInfo.CUIPrefab objCUIPrefab = CTBLInfo.Inst.GetUI((int)emUIIdentity);
         if (objCUIPrefab != null)

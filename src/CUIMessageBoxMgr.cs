@@ -38,7 +38,7 @@ public class CUIMessageBoxMgr
 		m_Instance = null;
 	}
 	
-    public void ShowMsgBox(CUIMessage.EM_MessageType msgType, string szMsgContent = "", string szBtnDes = "", CUIMessage.EM_MessageIncomeType incomeType = CUIMessage.EM_MessageIncomeType.Null, CUIMessage.EM_MessageCostType costType = CUIMessage.EM_MessageCostType.Null, params int[] nAddi)
+    public void ShowMsgBox(CUIMessage.EM_MessageType msgType, string szMsgContent = "", string szBtnDes = "", CUIMessage.EM_MessageIncomeType incomeType = CUIMessage.EM_MessageIncomeType.Default, CUIMessage.EM_MessageCostType costType = CUIMessage.EM_MessageCostType.Default, params int[] nAddi)
 	{
 		// Arguments are kept in fields because the first show completes in the load callback,
 		// which reads them there.

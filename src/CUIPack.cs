@@ -1,8 +1,5 @@
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.GameCenter;
 using System.Collections.Generic;
-using SG;
 
 
 /// <summary>

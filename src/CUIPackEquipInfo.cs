@@ -1,8 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.GameCenter;
-using SG;
 
 
 /// <summary>
@@ -150,7 +147,7 @@ public class CUIPackEquipInfo : MonoBehaviour
             {
                 bag = CPlayer.Instance.m_objEquipBag;
             }
-            else if (m_nCurEquipBagType == (int)CBag.EM_BAGOBJ.Charactor)
+            else if (m_nCurEquipBagType == (int)CBag.EUM_BAGTYPE.HeroCharactorBag)
             {
                 bag = CCharactorMgr.Instance.GetChar(m_nCurEquipSubID).m_objEquip;
             }

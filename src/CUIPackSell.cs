@@ -137,7 +137,7 @@ public class CUIPackSell : MonoBehaviour
         int nMoney = 0;
         IBagObj objInfo     = CBagObjMgr.Instance.GetBagObj(nID);
         CTBLInfo.ST_BagObjInfo pTBLInfo      = CTBLInfo.Inst.GetBagObjInfo(objInfo.nTBID);
-        if (pTBLInfo.m_nBagObjType == (int)CBag.EM_BAGTYPE.EM_BAGTYPE_EQUIP)
+        if (pTBLInfo.m_nBagObjType == (int)CBag.EUM_BAGTYPE.PlayerEquipBag)
         {
             CEquip equip = (CEquip)objInfo;
             int equipEmMoney = 0;

@@ -48,12 +48,12 @@ public class CUIPackSlot : CUIBaseItemSlot
 
         if ((null != m_uiSpriteEquip))
         {
-            if (BaseInfo.m_nBagObjType == (int)CBag.EM_BAGTYPE.EM_BAGTYPE_EQUIP)
+            if (BaseInfo.m_nBagObjType == (int)CBag.EUM_BAGTYPE.PlayerEquipBag)
             {
                 // Items whose table type is equipment must be CEquip objects, otherwise pEquip is
                 // null.
                 CEquip pEquip = objInfo as CEquip;
-                if (pEquip.nBagType == (int)CBag.EM_BAGTYPE.EM_BAGTYPE_EQUIPED1)
+                if (pEquip.nBagType == (int)CBag.EUM_BAGTYPE.HeroCharactorBag)
                 {
                     NGUITools.SetActive(m_uiSpriteEquip.gameObject, true);
                 }
@@ -76,7 +76,7 @@ public class CUIPackSlot : CUIBaseItemSlot
         }
         if (null != m_uiLabelEquipLev)
         {
-            if (BaseInfo.m_nBagObjType == (int)CBag.EM_BAGTYPE.EM_BAGTYPE_EQUIP)
+            if (BaseInfo.m_nBagObjType == (int)CBag.EUM_BAGTYPE.PlayerEquipBag)
             {
                 CEquip pEquip = objInfo as CEquip;
                 if (pEquip.nEquipLev > 0)

@@ -127,7 +127,7 @@ public class CUIPlayerAttrInfo : IMonoUIBase
         m_UILabelName.text = CPlayer.Instance.m_info.szName;
         m_UILabelLev.text = "Lv " + CPlayer.Instance.m_info.nLev;
 
-        CTBLInfo.ST_TmpLevExp lvInfo = CTBLInfo.Inst.GetTmpLevExp((int)CTBLInfo.EM_LevExp.EMLEVEXP_PLAYER_LEVEL_UP);
+        CTBLInfo.ST_TmpLevExp lvInfo = CTBLInfo.Inst.GetTmpLevExp((int)CTBLInfo.EM_ExpType.EM_ExpType_Tmp1);
         int exp = CPlayer.Instance.m_info.dwExp;
         // The level table is indexed by the current level, which must be within its bounds. A zero
         // entry would make the slider value divide by zero.

@@ -123,7 +123,7 @@ public class CUIQuest : MonoBehaviour
 			while (enumerator.MoveNext())
 			{
 				CQuest value = enumerator.Current.Value;
-				if (value.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_Common)
+				if (value.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_NewFish)
 				{
 					// The achievement list skips quests hidden by a dependency and finished ones.
 					if (!value.m_isHideByDepend && value.GetState() != CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Done)
@@ -246,7 +246,7 @@ public class CUIQuest : MonoBehaviour
 		CQuest quest = CRoleQuest.QuestSet.GetQuest(idQuest);
 		if (quest != null)
 		{
-			if (quest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_Common)
+			if (quest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_NewFish)
 			{
 				nAchNum++;
 			}
@@ -266,7 +266,7 @@ public class CUIQuest : MonoBehaviour
 		CQuest quest = CRoleQuest.QuestSet.GetQuest(idQuest);
 		if (quest != null)
 		{
-			if (quest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_Common)
+			if (quest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_NewFish)
 			{
 				nAchNum--;
 			}

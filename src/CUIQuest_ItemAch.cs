@@ -120,7 +120,7 @@ public class CUIQuest_ItemAch : MonoBehaviour
                 m_nTBID = (int)reward.fData;
             }
 
-            CTBLInfo.ST_PictureInfo picInfo = CTBLInfo.Inst.GetPictureInfo(nRes);
+            CTBLInfo.PictureInfo picInfo = CTBLInfo.Inst.GetPictureInfo(nRes);
             FactoryManager.Instance.LoadPictrue(picInfo, FactoryManager.FactoryType.Type_FactoryLocalRes, this.SetIcon);
             m_UILabelNum.text = nNum.ToString();
         }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameFramework;
 
 /// <summary>
 /// One guild quest row, keyed by guild quest type rather than quest id; rewards come from the guild
@@ -87,7 +86,7 @@ public class CUIQuest_ItemGuild : MonoBehaviour
 
             CIconData data = new CIconData();
             data.nIndx = realCount;
-            CTBLInfo.ST_PictureInfo picInfo = CTBLInfo.Inst.GetPictureInfo(nRes);
+            CTBLInfo.PictureInfo picInfo = CTBLInfo.Inst.GetPictureInfo(nRes);
             
             FactoryManager.Instance.LoadPictrue(picInfo, FactoryManager.FactoryType.Type_FactoryLocalRes, this.SetIcon, data);
             m_listNum[realCount].text = nNum.ToString();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameFramework;
 
 /// <summary>
 /// One daily task row: description, up to three rewards, progress of condition 0, and a VIP marker
@@ -153,7 +152,7 @@ public class CUIQuest_ItemTask : MonoBehaviour
                 
                 CIconData data = new CIconData();
                 data.nIndx = realCount;
-                CTBLInfo.ST_PictureInfo picInfo = CTBLInfo.Inst.GetPictureInfo(nRes);
+                CTBLInfo.PictureInfo picInfo = CTBLInfo.Inst.GetPictureInfo(nRes);
                 FactoryManager.Instance.LoadPictrue(picInfo, FactoryManager.FactoryType.Type_FactoryLocalRes, this.SetIcon, data);
                 m_listNum[realCount].text = nNum.ToString();
                 NGUITools.SetActiveByEnable(m_listIcon[realCount].gameObject, true);

@@ -172,15 +172,15 @@ public class CUIReadyWar : MonoBehaviour
 
 		if (CPlayer.Instance.m_info.nStamina < info.nStamina)
 		{
-			CReturnCode.Instance.AnalyseCode((int)CReturnCode.EM_RETURNCODE.EM_RETURNCODE_STAMINA_NULL);
+			CReturnCode.Instance.AnalyseCode((int)CReturnCode.ExceptionCode.StaminaInvalid);
 		}
 		else if (nLeftCount <= 0)
 		{
-			CReturnCode.Instance.AnalyseCode((int)CReturnCode.EM_RETURNCODE.EM_RETURNCODE_LEVELCOUNT_NULL);
+			CReturnCode.Instance.AnalyseCode((int)CReturnCode.ExceptionCode.JionCountInvalid);
 		}
 		else if (CLevelQuest.GetLevelStatus(info.nQuestIdx) != CLevelQuest.EM_QuestStatus.MaxStar)
 		{
-			CReturnCode.Instance.AnalyseCode((int)CReturnCode.EM_RETURNCODE.EM_RETURNCODE_NO_FULLSTAR);
+			CReturnCode.Instance.AnalyseCode((int)CReturnCode.ExceptionCode.StarInvalid);
 		}
 	}
 
@@ -317,7 +317,7 @@ public class CUIReadyWar : MonoBehaviour
 		else
 		{
 			CSGMediaPlayer.Invalid();
-			CReturnCode.Instance.AnalyseCode((int)CReturnCode.EM_RETURNCODE.EM_RETURNCODE_HERO_ILLEGAL);
+			CReturnCode.Instance.AnalyseCode((int)CReturnCode.ExceptionCode.BettleHeros);
 
 		}
 	}

@@ -14,7 +14,7 @@ public class CUIReadyWarActiv : CUIReadyWarBase
 
 	public CUIBaseItemSlot[] img_FestivalRewar;
 
-	CTBLInfo.EM_CharType type = CTBLInfo.EM_CharType.ST_TYPE_NORMAL;
+	CTBLInfo.EM_CharType type = CTBLInfo.EM_CharType.EM_CharType_Null;
 
 	[ContextMenu("Find Corps")]
 	private void FindCorps()

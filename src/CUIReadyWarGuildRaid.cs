@@ -1,6 +1,5 @@
 #define ENABLE_DEBUG
 using UnityEngine;
-using Daldevan.cUtililty;
 
 /// <summary>
 /// UI RaidWar 跳转逻辑
@@ -152,7 +151,7 @@ public class CUIReadyWarGuildRaid : CUIReadyWarBase
 	protected override void Close()
 	{
 		CTMsg msg = new CTMsg("MsgValue");
-		msg.SetInt("Type", (int)CTMsgProc.ValueType.CurrGuildRaid);
+		msg.SetInt("Type", (int)CTMsgProc.ENUM_ResultType.ENUM_ResultType_UnlockReq);
 		msg.SetInt("Value", CMNGlobalUpdate.BattleValueEx.CurrGuildRaid);
 		CTMsgProc.Instance.SendTMsg(msg);
 		

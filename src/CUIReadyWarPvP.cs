@@ -1,5 +1,4 @@
 using UnityEngine;
-using Daldevan.cUtililty;
 
 public class CUIReadyWarPvP : CUIReadyWarBase
 {
@@ -128,7 +127,7 @@ public class CUIReadyWarPvP : CUIReadyWarBase
 	public void StartBattle()
 	{
 		CTMsg msg = new CTMsg("MsgDuelEvent");
-		msg.SetInt("Type", (int)CTMsgProc.DuelEventEx.PVPStart);
+		msg.SetInt("Type", (int)CTMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_BattleStart);
 		
 		msg.SetInt("ID_A", (int)BattleTest.emBattleType);
 		CTMsgProc.Instance.SendTMsg(msg);

@@ -48,7 +48,7 @@ public class FactoryManager
 
         System.Type _type = null;
 
-        if (info.Type == CTBLInfo.PictureType.Sprite)
+        if (info.Type == CTBLInfo.PictureType.Texture)
         {
             _path = info.Path;
             _name = info.Name;
@@ -149,7 +149,7 @@ public class FactoryManager
         PaceageType type = (PaceageType)Enum.Parse(typeof(PaceageType), text[0]);
         switch (type)
         {
-            case PaceageType.PaceageType_BaseRes:
+            case PaceageType.BaseObj:
                 {
                     FactoryBaseObj.ReverseEngineering(text, ref partsList);
                 }

@@ -346,5 +346,57 @@ public class GlobalParam
         emPararmDef_Misc_FightingForce_Modulus = 1000, //战力跳动
         emPararmDef_Misc_RollingDigit_VerticalTime = 1001,//跳动数字的计时器
         emPararmDef_Misc_RollingDigit_HorizontalTime = 1002,//跳动数字的计时器
+        emPararmDef_Misc_CharactorResetRate = 1003,     //武将重置返还比率
+    }
+
+    public enum EmGlobalType
+    {
+        EGT_StaminaLevInit = (int)emPararmDef_Discharge.emPararmDef_PlayerLevUpStaminaBase,
+        EGT_StaminaLev = (int)emPararmDef_Discharge.emPararmDef_PlayerLevUpStaminaAdd,
+        EGT_BattleHeroBase = (int)emPararmDef_BattleNum.emPararmDef_BattleBaseNum,
+        EGT_BattleHeroLevStep = (int)emPararmDef_BattleNum.emPararmDef_BattleNumModulus,
+        EGT_BattleHeroMax = (int)emPararmDef_BattleNum.emPararmDef_BattleNumMax,
+    }
+
+    public static class EM
+    {
+        public const int CHAT_GLOBAL_CD = (int)emPararmDef_Chat.emPararmDef_Chat_GloalCD;
+        public const int CHAT_GLOBAL_PREFIX_COLOR = (int)emPararmDef_Chat.emPararmDef_Chat_GlobalPrefixColor;
+        public const int CHAT_GLOBAL_CONTENT_COLOR = (int)emPararmDef_Chat.emPararmDef_Chat_GlobalContentColor;
+        public const int CHAT_GLOBAL_POSTFIX_COLOR = (int)emPararmDef_Chat.emPararmDef_Chat_GlobalPostfixColor;
+        public const int CHAT_PRIVATE_CD = (int)emPararmDef_Chat.emPararmDef_Chat_PrivateCD;
+        public const int CHAT_PRIVATE_PREFIX_COLOR = (int)emPararmDef_Chat.emPararmDef_Chat_PrivatePrefixColor;
+        public const int CHAT_PRIVATE_CONTENT_COLOR = (int)emPararmDef_Chat.emPararmDef_Chat_PrivateContentColor;
+        public const int CHAT_PRIVATE_POSTFIX_COLOR = (int)emPararmDef_Chat.emPararmDef_Chat_PrivatePostfixColor;
+        public const int FIGHTINGFORCE_MODULUS = (int)emPararmDef_Misc.emPararmDef_Misc_FightingForce_Modulus;
+    }
+
+    public static class EMDATA
+    {
+        public const int EMDATA_RESETBACKVALUE = (int)emPararmDef_Discharge.emPararmDef_SoldierResetRate;
+        public const int EMDATA_CHARACTORRESETBACKVALUE = (int)emPararmDef_Misc.emPararmDef_Misc_CharactorResetRate;
+        public const int EMDATA_SOULBOTTLETEXTURE = 313;      // 英魂瓶图片
+        public const int EMDATA_NULLITEMTEXTURE = 314;        // 空物品图片
+        public const int EMDATA_SMALLCHARITEMID = (int)emPararmDef_HeroExpPill.emPararmDef_HeroExpPill01;
+        public const int EMDATA_SMALLCHAREXP = (int)emPararmDef_HeroExpPill.emPararmDef_HeroExpPill01Value;
+        public const int EMDATA_MIDDLECHARITEMID = (int)emPararmDef_HeroExpPill.emPararmDef_HeroExpPill02;
+        public const int EMDATA_MIDDLECHAREXP = (int)emPararmDef_HeroExpPill.emPararmDef_HeroExpPill02Value;
+        public const int EMDATA_BIGCHARITEMID = (int)emPararmDef_HeroExpPill.emPararmDef_HeroExpPill03;
+        public const int EMDATA_BIGCHAREXP = (int)emPararmDef_HeroExpPill.emPararmDef_HeroExpPill03Value;
+    }
+
+    public static class IconIndex
+    {
+        public const int IconIndex_Money = (int)emPararmDef_CommonIcon.emPararmDef_MoneyBoardIcon;
+        public const int IconIndex_Gold = (int)emPararmDef_CommonIcon.emPararmDef_RiceBoardIcon;
+        public const int IconIndex_Soul = (int)emPararmDef_CommonIcon.emPararmDef_SoulBoardIcon;
+        public const int IconIndex_Medal = (int)emPararmDef_CommonIcon.emPararmDef_MedalBoardIcon;
+        public const int IconIndex_Experience = (int)emPararmDef_CommonIcon.emPararmDef_ExpBoardIcon;
+    }
+
+    public static class GLOBAL
+    {
+        public const int DUEL_NUM = (int)emEquipAttribute_Icon.emPVPDuelMaxCount;
+        public const int DUEL_GUILD_NUM = 60;                 // 车头战次数
     }
 }

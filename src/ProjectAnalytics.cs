@@ -149,7 +149,7 @@ public static class ProjectAnalytics
         TalkingDataGA.OnEvent("商店购买", parameters);
     }
 
-    public static void Barrack(int price, CurrencyType priceType, bool ten)
+    public static void Barrack(int price, CurrencyType priceType, bool ten = false)
     {
         if (bEditor)
             return;

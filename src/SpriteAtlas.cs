@@ -365,9 +365,9 @@ public class SpriteAtlas : MonoBehaviour
         }
         if (currFrame >= 0)
         {
-            // Frames marked FrameEvent.Empty raise no event. The event fires before the frame's
+            // Frames marked FrameEvent.Nothing raise no event. The event fires before the frame's
             // sprite is shown.
-            if (runEvents[currFrame] != FrameEvent.Empty && CBEvent != null)
+            if (runEvents[currFrame] != FrameEvent.Nothing && CBEvent != null)
             {
                 CBEvent(runEvents[currFrame]);
             }
@@ -407,7 +407,7 @@ public class SpriteAtlas : MonoBehaviour
     /// <param name="bLoop"></param>
     /// <param name="fSpeed"></param>
     /// <param name="bAutoPlayer"></param>
-    public void PlayRoleAni(string szName, bool bLoop, float fSpeed, bool bAutoPlayer, VoidCallBack dlg = null)
+    public void PlayRoleAni(string szName, bool bLoop, float fSpeed = 1.0f, bool bAutoPlayer = true, VoidCallBack dlg = null)
     {
         // Complete is assigned before Play because Play steps a frame at once and may already
         // reach the end. Loop and Speed are set after Play, which leaves them untouched, and they

@@ -534,7 +534,7 @@ public class XTResouceLoad
 
     #region MyRegion
 
-    public XTGameObject LoadAsync(string strName,string strPerfabName,System.Type type, XTGameObject.OnLoad load,string strReplaceRes)
+    public XTGameObject LoadAsync(string strName,string strPerfabName,System.Type type, XTGameObject.OnLoad load,string strReplaceRes = null)
     {
         XTGameObject task = new XTGameObject(); //一个任务
         task.strResName = XTAppPath.ReplaceString(strName);

@@ -2,6 +2,7 @@ using UnityEngine;
 
 public enum EM_ATTR_DEFINE
 {
+    EATTR_COUNT = -1,
     money = 0,
     gold = 1,
     lev = 2,
@@ -369,7 +370,9 @@ public enum EM_AIFact
 	EM_AIF_ForceFormation_Event_Start,
 	EM_AIF_ForceFormation_Event_FormationDash,
 	EM_AIF_ForceFormation_Event_FormationSkill,
-	EM_AIF_ForceFormation_Event_End
+	EM_AIF_ForceFormation_Event_End,
+	EM_AIF_DeadTarget,
+	EM_AIF_LeaderDead,
 }
 enum EM_AIState
 {
@@ -413,6 +416,14 @@ enum EM_AIState
 	EM_AIS_Stage19        	,
 	EM_AIS_Stage20        	,
 	EM_AIS_EndStage        	,	//阵法战斗环节结束
+	EM_AIS_FormationRun		,
+	EM_AIS_NeedDestroy		,
+	EM_AIS_MoveToEnemy		,
+	EM_AIS_Crash			,
+	EM_AIS_FormationLooking	,
+	EM_AIS_FormationSkillRun	,
+	EM_AIS_FormationAtkRun	,
+	EM_AIS_FormationIdle	,
 	/// <summary>
 	/// StateCount is fixed at 20, the same value as EM_AIS_Stage2 (Stage1 is 19, EndStage is 39).
 	/// It is not the number of states, and the name looked up for 20 may be either member.

@@ -1,0 +1,4 @@
+// State named by a MsgSyncState; the client only logs it.
+public enum CommonSyncState
+{
+}

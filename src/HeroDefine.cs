@@ -1,0 +1,5 @@
+// Sizes of an army.
+public static class HeroDefine
+{
+    public const int MaxArmyHeroInBattle = CArmy.MAXHEROCOUNT;
+}

@@ -1,0 +1,4 @@
+// Stands in for NGUI's UIButton.
+public class UIButton : UIButtonColor
+{
+}

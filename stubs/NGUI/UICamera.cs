@@ -1,0 +1,58 @@
+// Stands in for NGUI's UICamera: the event camera and the touch being handled; Notify delivers an event message to an object.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+    public class MouseOrTouch
+    {
+        public Vector2 pos;
+        public Vector2 delta;
+        public GameObject current;
+        public GameObject pressed;
+        public Camera pressedCam;
+    }
+
+    public static List<UICamera> list = new List<UICamera>();
+    public static UICamera current;
+    public static Camera currentCamera;
+    public static MouseOrTouch currentTouch;
+    public static int currentTouchID = -1;
+
+    public static Camera mainCamera
+    {
+        get
+        {
+            return list.Count > 0 ? list[0].camera : null;
+        }
+    }
+
+    protected void Awake()
+    {
+        list.Add(this);
+        if (current == null)
+        {
+            current = this;
+            currentCamera = camera;
+        }
+    }
+
+    protected void OnDestroy()
+    {
+        list.Remove(this);
+        if (current == this)
+        {
+            current = list.Count > 0 ? list[0] : null;
+            currentCamera = current != null ? current.camera : null;
+        }
+    }
+
+    // Sends funcName (OnClick, OnPress, OnDrag, ...) with obj to the scripts on go; inactive objects get nothing.
+    public static void Notify(GameObject go, string funcName, object obj)
+    {
+        if (NGUITools.GetActive(go))
+        {
+            go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+        }
+    }
+}
