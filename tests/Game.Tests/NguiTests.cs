@@ -112,8 +112,6 @@ public class NguiTests
         EngineHost.RunFrame();
     }
 
-#if SERVERLIST_WINDOW
-    // Waits for src/CUIServerList.cs and src/CUIServerListItem.cs to build; then drop this #if.
     // CUIServerList fills its grid with one item per known server, keyed by the name's hash; the grid keeps them in
     // that order and lays them out one per row.
     [Fact]
@@ -153,5 +151,4 @@ public class NguiTests
         CServerList.Destroy();
         EngineHost.RunFrame();
     }
-#endif
 }

@@ -1,0 +1,44 @@
+// The scenes that the engine would load from its build, made of the objects and inspector values the scripts expect.
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class HostScenes
+{
+    public const string FirstScene = "Boot";
+
+    public static void Register()
+    {
+        EngineHost.RegisterScene(FirstScene, BuildBoot);
+        EngineHost.RegisterScene("Start", BuildStart);
+        foreach (string strScene in new string[] { "SG_Login", "SG_Home", "SG_CreateChar", "SG_GMTool", "BattleTest" })
+        {
+            EngineHost.RegisterScene(strScene, delegate() { });
+        }
+    }
+
+    static void BuildBoot()
+    {
+        GameObject objCamera = new GameObject("UI Camera");
+        objCamera.AddComponent<Camera>();
+        UICamera uiCamera = objCamera.AddComponent<UICamera>();
+
+        GameObject objStartUp = new GameObject("StartUp");
+        objStartUp.AddComponent<StartUp>().GlobalCamera = uiCamera;
+    }
+
+    static void BuildStart()
+    {
+        GameObject objBattleCamera = new GameObject("Battle Camera");
+        Camera battleCamera = objBattleCamera.AddComponent<Camera>();
+
+        GameObject objMain = new GameObject("Main");
+        CMNGlobalUpdate update = objMain.AddComponent<CMNGlobalUpdate>();
+        update.GlobalBattleCamera = battleCamera;
+        update.m_listSceneName = new List<string>(new string[] { "SG_Login", "SG_Home", "BattleTest", "SG_CreateChar", "SG_GMTool" });
+        update.m_listSceneScript = new List<string>(new string[] { "LoginTest", "CSGHome", "BattleTest", "", "" });
+        update.isNet = 1;
+
+        GameObject objAudio = new GameObject("AudioSystem");
+        objAudio.tag = "AudioSystem";
+    }
+}

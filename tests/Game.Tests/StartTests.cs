@@ -1,0 +1,87 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The start as examples/Host runs it: the first scene's StartUp fetches ServerList.ini from the FTP
+// server that .ci/run starts (GAME_FTP_PORT), parses it and loads "Start", whose CMNGlobalUpdate
+// boots the game and loads SG_Login.
+[Collection("Engine")]
+public class StartTests
+{
+    static string NewDataFolder(int nPort)
+    {
+        string strData = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        Directory.CreateDirectory(Path.Combine(strData, "Config"));
+        File.WriteAllText(Path.Combine(strData, "Config/ServerListCfg.txt"),
+            "Id\tIp\tPort\tDes\n1\t127.0.0.1\t" + nPort + "\tftp_server\n");
+        return strData;
+    }
+
+    static int FtpPort()
+    {
+        string strPort = Environment.GetEnvironmentVariable("GAME_FTP_PORT");
+        if (string.IsNullOrEmpty(strPort))
+        {
+            string strRoot = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(strRoot, "examples/Host/ftp-server.sh")))
+            {
+                strRoot = Path.GetDirectoryName(strRoot.TrimEnd('/'));
+            }
+            Process p = Process.Start(new ProcessStartInfo("bash", "examples/Host/ftp-server.sh " + Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()))
+                { WorkingDirectory = strRoot, RedirectStandardOutput = true, UseShellExecute = false });
+            strPort = p.StandardOutput.ReadToEnd().Trim();
+            p.WaitForExit();
+            Environment.SetEnvironmentVariable("GAME_FTP_PORT", strPort);
+        }
+        return int.Parse(strPort);
+    }
+
+    static void Boot(int nPort, Func<bool> done)
+    {
+        CTBLInfo.Destroy();
+        EngineHost.DataFolder = NewDataFolder(nPort);
+        HostScenes.Register();
+        EngineHost.LoadScene(HostScenes.FirstScene);
+        Stopwatch sw = Stopwatch.StartNew();
+        while (!done() && sw.Elapsed.TotalSeconds < 60)
+        {
+            EngineHost.RunFrame();
+            System.Threading.Thread.Sleep(10);
+        }
+    }
+
+    [Fact]
+    public void StartFetchesServerListAndReachesLogin()
+    {
+        CServerList.Destroy();
+        CGMList.Destroy();
+        Boot(FtpPort(), delegate() { return CSceneMgr.Instance.m_objCurScene is LoginTest; });
+
+        Assert.Equal(2, CServerList.Instance.GetServerCount());
+        Assert.Equal(10007, CServerList.Instance.GetServerInfoByName("Local 2").ServerPort);
+        Assert.True(CGMList.Instance.Exists("admin01"));
+        Assert.Equal("Welcome to the local servers.", GameDef.gameAD);
+        CMNGlobalUpdate update = GameObject.Find("Main").GetComponent<CMNGlobalUpdate>();
+        Assert.Equal(5, CSceneMgr.Instance.m_dicSceneInfo.Count);
+        Assert.Equal("SG_Login", CSceneMgr.Instance.m_objCurScene.szSceneName);
+        Assert.NotNull(GameObject.FindGameObjectWithTag("AudioSystem"));
+        Assert.Same(update.GlobalBattleCamera, CMNGlobalUpdate.pBattleCamera);
+    }
+
+    // StartUp stops on a failed download and leaves the connection state at EM_Error.
+    [Fact]
+    public void FailedDownloadLeavesConnectionInError()
+    {
+        System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        int nPort = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        CTMsgProc.Instance.m_emConnState = ITMsgProc.EM_CONNSTATE.EM_Disconnected;
+        Boot(nPort, delegate() { return CTMsgProc.Instance.m_emConnState == ITMsgProc.EM_CONNSTATE.EM_Error; });
+
+        Assert.Equal(ITMsgProc.EM_CONNSTATE.EM_Error, CTMsgProc.Instance.m_emConnState);
+        Assert.NotNull(GameObject.Find("StartUp"));
+    }
+}
