@@ -30,7 +30,7 @@ public class UIGrid : MonoBehaviour
         go.transform.localScale = Vector3.one;
     }
 
-    // Callers rebuild after ClearUp and never touch a removed element again, so the element objects go with their entries.
+    // Callers rebuild after ClearUp and RemoveEle, so the elements still in the grid go with their entries.
     public void ClearUp()
     {
         foreach (ST_GridItem item in m_listElement)
@@ -50,12 +50,10 @@ public class UIGrid : MonoBehaviour
 
     void DestroyEle(ST_GridItem item)
     {
-        if (item.objEle != null)
+        // An element that its caller has already moved out of the grid (CUILayout parks it) is kept.
+        if (item.objEle != null && item.objEle.transform.parent == transform)
         {
-            if (item.objEle.transform.parent == transform)
-            {
-                item.objEle.transform.parent = null;
-            }
+            item.objEle.transform.parent = null;
             Destroy(item.objEle);
         }
     }
