@@ -19,16 +19,12 @@ public class StartTests
         return strData;
     }
 
-    static int FtpPort()
+    static int FtpPort([System.Runtime.CompilerServices.CallerFilePath] string strSource = "")
     {
         string strPort = Environment.GetEnvironmentVariable("GAME_FTP_PORT");
         if (string.IsNullOrEmpty(strPort))
         {
-            string strRoot = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(strRoot, "examples/Host/ftp-server.sh")))
-            {
-                strRoot = Path.GetDirectoryName(strRoot.TrimEnd('/'));
-            }
+            string strRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(strSource), "../.."));
             Process p = Process.Start(new ProcessStartInfo("bash", "examples/Host/ftp-server.sh " + Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()))
                 { WorkingDirectory = strRoot, RedirectStandardOutput = true, UseShellExecute = false });
             strPort = p.StandardOutput.ReadToEnd().Trim();
