@@ -18,6 +18,8 @@ public static class Program
             EngineHost.RunFrame();
             Thread.Sleep((int)(EngineHost.FrameTime * 1000));
         }
+        Debug.Log("[Host] " + nFrames + " frames: scene " + CSceneMgr.Instance.m_objCurScene.szSceneName + ", " + CServerList.Instance.GetServerCount()
+            + " servers, ad \"" + GameDef.gameAD + "\"");
         return 0;
     }
 }
