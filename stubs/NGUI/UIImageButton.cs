@@ -1,26 +1,21 @@
 // Stands in for NGUI's UIImageButton: a button that shows its normal or disabled sprite on its target.
 using UnityEngine;
 
-public class UIImageButton : MonoBehaviour
+public class UIImageButton : UIButtonColor
 {
     public UISprite target;
     public string normalSprite;
     public string disabledSprite;
-    bool m_bEnabled = true;
 
-    public virtual bool isEnabled
+    public override bool isEnabled
     {
         get
         {
-            return enabled && (collider != null ? collider.enabled : m_bEnabled);
+            return base.isEnabled;
         }
         set
         {
-            m_bEnabled = value;
-            if (collider != null)
-            {
-                collider.enabled = value;
-            }
+            base.isEnabled = value;
             UpdateImage();
         }
     }
