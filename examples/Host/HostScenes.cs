@@ -10,7 +10,8 @@ public static class HostScenes
     {
         EngineHost.RegisterScene(FirstScene, BuildBoot);
         EngineHost.RegisterScene("Start", BuildStart);
-        foreach (string strScene in new string[] { "SG_Login", "SG_Home", "SG_CreateChar", "SG_GMTool", "BattleTest" })
+        EngineHost.RegisterScene("SG_Login", BuildLogin);
+        foreach (string strScene in new string[] { "SG_Home", "SG_CreateChar", "SG_GMTool", "BattleTest" })
         {
             EngineHost.RegisterScene(strScene, delegate() { });
         }
@@ -24,6 +25,22 @@ public static class HostScenes
 
         GameObject objStartUp = new GameObject("StartUp");
         objStartUp.AddComponent<StartUp>().GlobalCamera = uiCamera;
+    }
+
+    // A scene object made from its prefab resource, under the name that the scene gives it.
+    static GameObject Place(string strResource, string strName, bool bActive)
+    {
+        GameObject obj = (GameObject)Object.Instantiate(Resources.Load(strResource, typeof(GameObject)));
+        obj.name = strName;
+        obj.SetActive(bActive);
+        return obj;
+    }
+
+    // The login window, and the advert box that the scene holds hidden (LoginTest shows it only when it is found active).
+    static void BuildLogin()
+    {
+        Place("Scene/UIistar", "UIistar", true);
+        Place("UI/Prefab/UIAd", "UIADTip", false);
     }
 
     static void BuildStart()

@@ -29,6 +29,8 @@ namespace UnityEngine
         static Dictionary<string, Action> s_dicScene = new Dictionary<string, Action>();
         static Dictionary<Type, Dictionary<string, MethodInfo>> s_dicMethod = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         static int s_nDefer;
+        // Above 0 while a prefab resource is read: its objects are assets, outside the scene, and their scripts sleep.
+        internal static int s_nAsset;
         static string s_strLoadScene;
         static AsyncOperation s_loadOp;
         static bool s_bQuit;
@@ -242,7 +244,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = go;
             go.m_lstComp.Add(c);
-            if (c is MonoBehaviour)
+            if (c is MonoBehaviour && !go.m_bAsset)
             {
                 s_lstBehaviours.Add((MonoBehaviour)c);
             }
@@ -252,7 +254,7 @@ namespace UnityEngine
         internal static void Wake(Component c)
         {
             MonoBehaviour mb = c as MonoBehaviour;
-            if (mb == null || mb.m_bAwake || mb.m_bDestroyed || !mb.gameObject.activeInHierarchy)
+            if (mb == null || mb.m_bAwake || mb.m_bDestroyed || mb.gameObject.m_bAsset || !mb.gameObject.activeInHierarchy)
             {
                 return;
             }

@@ -137,6 +137,7 @@ namespace UnityEngine
         internal List<Component> m_lstComp = new List<Component>();
         internal bool m_bActiveSelf = true;
         internal bool m_bKeep;
+        internal bool m_bAsset;
         string m_strTag = "Untagged";
         Transform m_transform;
 
@@ -152,7 +153,11 @@ namespace UnityEngine
             m_transform = new Transform();
             m_transform.m_gameObject = this;
             m_lstComp.Add(m_transform);
-            EngineHost.s_lstObjects.Add(this);
+            m_bAsset = EngineHost.s_nAsset > 0;
+            if (!m_bAsset)
+            {
+                EngineHost.s_lstObjects.Add(this);
+            }
         }
 
         public Transform transform { get { return m_transform; } }

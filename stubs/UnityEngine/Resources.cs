@@ -1,4 +1,5 @@
-// Stands in for the engine's asset loading: Resources (the folder "Resources" beside the game assembly), TextAsset, AssetBundle and WWW.
+// Stands in for the engine's asset loading: Resources (the folder "Resources" beside the game assembly: text, prefab resources
+// read by PrefabLoader, blank art), TextAsset, AssetBundle and WWW.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -76,6 +77,11 @@ namespace UnityEngine
                         return t;
                     }
                 }
+            }
+            string prefab = Path.Combine(Folder, path + ".prefab");
+            if (type.IsAssignableFrom(typeof(GameObject)) && File.Exists(prefab))
+            {
+                return PrefabLoader.Load(prefab, path);
             }
             foreach (Type art in s_arrArt)
             {

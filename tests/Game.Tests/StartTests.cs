@@ -66,6 +66,24 @@ public class StartTests
         Assert.Same(update.GlobalBattleCamera, CMNGlobalUpdate.pBattleCamera);
     }
 
+    // The login window's server button opens the list of the served servers; picking the second one closes the list
+    // and puts its name on the login window and into the login settings.
+    [Fact]
+    public void LoginWindowPicksTheSecondServer()
+    {
+        Boot(FtpPort(), delegate() { return LoginUtility.s_uiLogin != null && GameObject.Find("UIistar") != null; });
+        int nWait = 0;
+        HostInput.Run("click UIistar/Panel/Server", ref nWait);
+        EngineHost.RunFrame();
+        EngineHost.RunFrame();
+        Assert.Contains("UIServerList/Grid/Item#1/Name: Local 2\n", HostInput.Show());
+
+        HostInput.Run("click UIServerList/Grid/Item#1", ref nWait);
+        Assert.Equal("Local 2", GameObject.Find("UIistar/Panel/Server/Name").GetComponent<UILabel>().text);
+        Assert.Equal("Local 2", LoginUtility.s_userAutoInfo.serverName);
+        Assert.False(CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIServerList));
+    }
+
     // StartUp stops on a failed download and leaves the connection state at EM_Error.
     [Fact]
     public void FailedDownloadLeavesConnectionInError()

@@ -1,0 +1,37 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection("Engine")]
+public class PrefabTests
+{
+    // Every prefab resource reads into an asset whose references all bind, and instantiates (held inactive, so that no
+    // script wakes) without an error in the log.
+    [Fact]
+    public void EveryPrefabResourceLoadsAndInstantiates()
+    {
+        string strRoot = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources");
+        List<string> listError = new List<string>();
+        Application.RegisterLogCallback(delegate(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Error || type == LogType.Exception)
+            {
+                listError.Add(condition);
+            }
+        });
+        foreach (string strFile in Directory.GetFiles(strRoot, "*.prefab", SearchOption.AllDirectories))
+        {
+            string strPath = strFile.Substring(strRoot.Length + 1, strFile.Length - strRoot.Length - 8).Replace('\\', '/');
+            GameObject asset = Resources.Load(strPath, typeof(GameObject)) as GameObject;
+            Assert.True(asset != null, strPath);
+            bool bActive = asset.activeSelf;
+            asset.SetActive(false);
+            UnityEngine.Object.DestroyImmediate(UnityEngine.Object.Instantiate(asset));
+            asset.SetActive(bActive);
+        }
+        Application.RegisterLogCallback(null);
+        Assert.Empty(listError);
+    }
+}
