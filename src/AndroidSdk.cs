@@ -44,8 +44,8 @@ public class AndroidSdk
     public static bool Login(string account, string password, string serverName, string uCode, bool checkLength)
     {
         // An empty uCode means no channel token yet, so the SDK login screen is opened and the
-        // result arrives later through OnLogin.
-        if (string.IsNullOrEmpty(uCode))
+        // token arrives later through OnUserAction; the game's own accounts (GF) need none.
+        if (string.IsNullOrEmpty(uCode) && m_Platform != GameDef.emPlatformType.emPlatformType_GF)
         {
             anysdk.AnySDKUser.login();
 
@@ -61,9 +61,22 @@ public class AndroidSdk
         }
     }
 
+    //sdk用户回调: 登录成功时带着token登录游戏服务器
+    public static void OnUserAction(anysdk.UserActionResultCode code, string msg)
+    {
+        if (code == anysdk.UserActionResultCode.kLoginSuccess)
+        {
+            PlatformSdk.Login(string.Empty, string.Empty, LoginUtility.s_userAutoInfo.serverName, msg, false);
+        }
+    }
+
     //静默登录
     public static bool QuicklyLogin()
     {
+        if (m_Platform == GameDef.emPlatformType.emPlatformType_GF)
+        {
+            return LoginUtility.QuicklyLogin((int)m_Platform);
+        }
         return true;
     }
 
@@ -71,8 +84,7 @@ public class AndroidSdk
     public static void OnLogin(bool isSucc, string userId, string userName, bool isBinding)
     {
         s_isLogged = isSucc;
-        // The binding argument is always passed as true, whatever the platform reported.
-        LoginUtility.OnLogin(isSucc, userId, userName, true);
+        LoginUtility.OnLogin(isSucc, userId, userName, isBinding);
     }
 
     //上传sdk角色信息
@@ -110,6 +122,10 @@ public class AndroidSdk
     //register
     public static void OnRegister(int regRet, int regType, int accId, string account, string password)
     {
+        if (m_Platform == GameDef.emPlatformType.emPlatformType_GF)
+        {
+            LoginUtility.OnRegister(regRet, regType, accId, account, password);
+        }
     }
 
     //pay
@@ -147,14 +163,22 @@ public class AndroidSdk
     }
 
     //regLogin
-    public static bool RegLogin(string account, string password, string confirmPsw, string serverName)
+    public static bool RegLogin(string account, string password, string confirmPsw, string serverName, ITMsgProc.EM_RegType regType)
     {
+        if (m_Platform == GameDef.emPlatformType.emPlatformType_GF)
+        {
+            return LoginUtility.RegLogin(account, password, confirmPsw, serverName, regType, (int)m_Platform);
+        }
         return false;
     }
 
     //bindAccount
     public static bool BindAccount(string account, string password, string confirmPsw)
     {
+        if (m_Platform == GameDef.emPlatformType.emPlatformType_GF)
+        {
+            return LoginUtility.BindAccount(account, password, confirmPsw, (int)m_Platform);
+        }
         return false;
     }
 
@@ -279,6 +303,11 @@ public class AndroidSdk
     //保存用户信息
     public static void SaveUserInfo(ref GameDef.UserInfo userInfo)
     {
+        if (m_Platform == GameDef.emPlatformType.emPlatformType_GF)
+        {
+            LoginUtility.SaveUserInfo(ref userInfo);
+        }
+        else
         {
             // The flag is forced to ServerName so the reader knows a server name follows the int.
             userInfo.flag = GameDef.UserInfo.emFlag.emFlag_ServerName;
@@ -335,6 +364,10 @@ public class AndroidSdk
     //获取最近一次的存盘信息
     public static bool GetSavingInfo(GameDef.UserInfo userInfo)
     {
+        if (m_Platform == GameDef.emPlatformType.emPlatformType_GF)
+        {
+            return LoginUtility.GetSavingInfo(userInfo);
+        }
         string s_Path = XTAppPath.DataFiles + "bak/";
         if (!Directory.Exists(s_Path))
         {
@@ -448,6 +481,10 @@ public class AndroidSdk
     {
         account = String.Empty;
         password = String.Empty;
+        if (m_Platform == GameDef.emPlatformType.emPlatformType_GF)
+        {
+            LoginUtility.MakeUserInfo(out account, out password);
+        }
     }
 }
 
@@ -591,8 +628,7 @@ public static class PlatformSdk
     //regLogin
     public static bool RegLogin(string account, string password, string confirmPsw, string serverName, ITMsgProc.EM_RegType regType)
     {
-        // regType is accepted for a shared signature but not passed on.
-        return AndroidSdk.RegLogin(account, password, confirmPsw, serverName);
+        return AndroidSdk.RegLogin(account, password, confirmPsw, serverName, regType);
     }
 
     //bindAccount

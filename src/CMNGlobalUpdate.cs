@@ -40,6 +40,7 @@ public class CMNGlobalUpdate : MonoBehaviour
 
 		PlatformSdk.SetAnalyticsDebug(analyticsDebugMode == 1 ? true : false);
 		PlatformSdk.StartAnalytics();
+		anysdk.AnySDKUser.setListener(AndroidSdk.OnUserAction);
 		ProjectAnalytics.SignIn(ProjectAnalytics.LoginType.StartUp);
 
         // Scene info is registered before anything can load a scene; Start relies on "SG_Login"

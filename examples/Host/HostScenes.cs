@@ -5,6 +5,8 @@ using UnityEngine;
 public static class HostScenes
 {
     public const string FirstScene = "Boot";
+    // "Main"'s isNet: 1 plays against the game server, else offline
+    public static int IsNet = 1;
 
     public static void Register()
     {
@@ -53,7 +55,7 @@ public static class HostScenes
         update.GlobalBattleCamera = battleCamera;
         update.m_listSceneName = new List<string>(new string[] { "SG_Login", "SG_Home", "BattleTest", "SG_CreateChar", "SG_GMTool" });
         update.m_listSceneScript = new List<string>(new string[] { "LoginTest", "CSGHome", "BattleTest", "", "" });
-        update.isNet = 1;
+        update.isNet = IsNet;
 
         GameObject objAudio = new GameObject("AudioSystem");
         objAudio.tag = "AudioSystem";

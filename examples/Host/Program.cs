@@ -9,11 +9,24 @@ public static class Program
 {
     static Queue<string> s_queLine = new Queue<string>();
 
-    // usage: Host [data folder] [frames; 0 runs until stopped]
+    // usage: Host [data folder] [frames; 0 runs until stopped] [gf] [offline]
+    //   gf: the build's channel is the game's own accounts (AndroidSdk.m_Platform GF), not the sign-in service (UC)
+    //   offline: "Main"'s isNet is 0, the login builds a local player
     public static int Main(string[] args)
     {
         EngineHost.DataFolder = System.IO.Path.GetFullPath(args.Length > 0 ? args[0] : "data");
         int nFrames = args.Length > 1 ? int.Parse(args[1]) : 0;
+        for (int a = 2; a < args.Length; a++)
+        {
+            if (args[a] == "gf")
+            {
+                AndroidSdk.m_Platform = GameDef.emPlatformType.emPlatformType_GF;
+            }
+            else if (args[a] == "offline")
+            {
+                HostScenes.IsNet = 0;
+            }
+        }
         Thread reader = new Thread(ReadInput);
         reader.IsBackground = true;
         reader.Start();

@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts Debian's pure-ftpd on 127.0.0.1 (installing it when missing) with the account that StartUp
-# signs in with, serving a ServerList.ini made for the run, and prints the port it listens on.
-# usage: ftp-server.sh FOLDER   (FOLDER receives the served files, the account database and the pid file)
+# signs in with, serving a ServerList.ini made for the run (two servers on 127.0.0.1 at the given ports, 10006 and
+# 10007 by default), and prints the port it listens on.
+# usage: ftp-server.sh FOLDER [PORT PORT]   (FOLDER receives the served files, the account database and the pid file)
 set -euo pipefail
 dir=$(realpath -m "$1")
 if ! command -v pure-ftpd >/dev/null 2>&1; then
@@ -16,8 +17,8 @@ cat > "$dir/root/ServerList/ServerList.ini" <<INI
 [AD]
 Welcome to the local servers.
 [ServerList]
-Local 1<>127.0.0.1:10006
-Local 2<>127.0.0.1:10007
+Local 1<>127.0.0.1:${2:-10006}
+Local 2<>127.0.0.1:${3:-10007}
 [GMList]
 admin01
 INI
