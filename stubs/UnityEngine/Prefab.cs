@@ -195,12 +195,28 @@ namespace UnityEngine
             return s.Length >= 2 && s[0] == '"' && s[s.Length - 1] == '"' ? s.Substring(1, s.Length - 2) : s;
         }
 
+        // Component types by name, from the loaded assemblies and those they reference (a script's assembly may not be
+        // loaded yet when its first prefab is read).
         internal static Type FindType(string name)
         {
             if (s_dicType == null)
             {
                 s_dicType = new Dictionary<string, Type>();
-                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+                List<Assembly> listAssembly = new List<Assembly>(AppDomain.CurrentDomain.GetAssemblies());
+                foreach (Assembly a in listAssembly.ToArray())
+                {
+                    foreach (AssemblyName an in a.GetReferencedAssemblies())
+                    {
+                        try
+                        {
+                            listAssembly.Add(Assembly.Load(an));
+                        }
+                        catch (Exception)
+                        {
+                        }
+                    }
+                }
+                foreach (Assembly a in listAssembly)
                 {
                     if (a is System.Reflection.Emit.AssemblyBuilder)
                     {
@@ -227,7 +243,6 @@ namespace UnityEngine
             Type found;
             if (!s_dicType.TryGetValue(name, out found))
             {
-                s_dicType = null;
                 throw new FormatException("no component type " + name);
             }
             return found;
