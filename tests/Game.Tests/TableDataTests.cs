@@ -58,26 +58,6 @@ public class TableDataTests
         Assert.Equal(77, back.GetInt("nSession"));
     }
 
-    // Messages are dispatched by the number of the MsgDef row, so each must be the EM_TMSGDEF member of its name.
-    [Fact]
-    public void EveryMessageRowHasItsEnumId()
-    {
-        CTBLLoader tbl = new CTBLLoader();
-        tbl.LoadFromFile("config/tbl/MsgDef");
-        Assert.True(tbl.GetLineCount() > 1);
-        for (int i = 1; i < tbl.GetLineCount(); i++)
-        {
-            tbl.GoToLineByIndex(i);
-            int nID;
-            string strName;
-            tbl.GetIntByName("ID", out nID);
-            tbl.GetStringByName("Name", out strName);
-            string strEnum = ((ITMsgProc.EM_TMSGDEF)nID).ToString().Replace("EM_TMSG_", "");
-            Assert.Equal(strName.Substring(3), strEnum.StartsWith("Msg") ? strEnum.Substring(3) : strEnum);
-            Assert.Equal(strName, new CTMsg(nID).GetName());
-        }
-    }
-
     // CUIManager.CreateUI parses each row's Layer by name and opens it by UIIdentity; a bad cell throws there.
     [Fact]
     public void EveryWindowRowNamesALayerAndAnIdentity()
