@@ -49,6 +49,7 @@ public class CCharactorBaseData : ISynAtomComp
     {
         nTBLID = nTBID;
         nLev = nLevel;
+        m_objEquip = new CBag(0, (int)EM_SAtomCompRTTI.EM_SACRTTI_BAG_HERO_EQUIP);
     }
 
     public override int LoadData(byte[] pData, int nSize)

@@ -12,6 +12,7 @@ public class CUICreateChar : MonoBehaviour {
 	/// Name pools by key: 0 is surnames, 1 is male given names, 2 is female given names.
 	/// </summary>
 	private Dictionary<int, List<string>> m_randomName = new Dictionary<int, List<string>>();
+	private EM_Sex m_emSex = EM_Sex.EM_Sex_Male;
 
 	// Use this for initialization
 	void Awake () {
@@ -79,9 +80,9 @@ public class CUICreateChar : MonoBehaviour {
 	void OnRoll( GameObject go )
 	{
 			int iFirstNameIdx = UnityEngine.Random.Range( 0, m_randomName[0].Count );
-			// Range(1,2) with ints excludes 2, so the given name always comes from the male pool
-			// (key 1).
-			int iSecondNameIdx= UnityEngine.Random.Range( 1,2 );
+			// the given name comes from the male (1) or the female (2) pool, and the sex with it
+			int iSecondNameIdx= UnityEngine.Random.Range( 1,3 );
+			m_emSex = iSecondNameIdx == 1 ? EM_Sex.EM_Sex_Male : EM_Sex.EM_Sex_Female;
 
 
 		int third = UnityEngine.Random.Range( 0, m_randomName[iSecondNameIdx].Count );
@@ -93,7 +94,6 @@ public class CUICreateChar : MonoBehaviour {
 
 	void OnConfirm( GameObject go )
 	{
-        // The character is always created as male, matching the rolled male names.
-        LoginUtility.CreateChar(m_uiCharName.value, EM_Sex.EM_Sex_Male);
+        LoginUtility.CreateChar(m_uiCharName.value, m_emSex);
 	}
 }

@@ -93,7 +93,7 @@ public static class HostInput
     static bool Touchable(GameObject go)
     {
         Collider c = go == null ? null : go.GetComponent<Collider>();
-        return c != null && c.enabled && go.activeInHierarchy && (UICamera.current == null || UICamera.current.enabled);
+        return c != null && c.enabled && go.activeInHierarchy && (UICamera.list.Count == 0 || UICamera.list[0].enabled);
     }
 
     static void Touch(GameObject go)

@@ -252,6 +252,15 @@ public static class LoginHandlers
             c.m_listGeneral.Add(g);
             c.m_arryFormation[(int)CArmy.EM_FormationType.EM_FormationType_Normal, i] = g.m_nID;
         }
+        CTBLLoader tbl = new CTBLLoader();
+        tbl.LoadFromFile("config/tbl/CoolDown");
+        for (int i = 0; i < tbl.GetLineCount(); i++)
+        {
+            tbl.GoToLineByIndex(i);
+            ServerCoolDown cd = new ServerCoolDown();
+            tbl.GetIntByName("ID", out cd.m_nTBLID);
+            c.m_mCoolDown[cd.m_nTBLID] = cd;
+        }
         acc.m_char = c;
         server.m_mChar.Add(c.m_nID, c);
         return c;
@@ -317,5 +326,85 @@ public static class LoginHandlers
     static void SyncArmy(ServerSession s)
     {
         s.SendSAtom(ServerSync.ArmyTree(s.Char));
+    }
+
+    [InitSync(30)]
+    static void SyncCoolDown(ServerSession s)
+    {
+        CTMsg msg = new CTMsg("MsgCoolDown");
+        int n = 0;
+        foreach (ServerCoolDown cd in s.Char.m_mCoolDown.Values)
+        {
+            string strSub = "msgSub[" + n++ + "].";
+            msg.SetInt(strSub + "TBLID", cd.m_nTBLID);
+            msg.SetInt(strSub + "Active", cd.m_bActive ? 1 : 0);
+            msg.SetInt(strSub + "Count", cd.m_nCount);
+            msg.SetInt(strSub + "LeftTime", cd.LeftTime);
+        }
+        msg.SetInt("Count", n);
+        s.Send(msg);
+    }
+
+    // no quest data yet: the client builds its quests from the quest table
+    [InitSync(40)]
+    static void SyncQuest(ServerSession s)
+    {
+        CTMsg msg = new CTMsg("MsgSyncQuestInfo");
+        msg.SetInt("questDataRealLen", 0);
+        msg.SetInt("addiAttrRealLen", 0);
+        s.Send(msg);
+    }
+
+    [InitSync(50)]
+    static void SyncHelpVar(ServerSession s)
+    {
+        CTMsg msg = new CTMsg("MsgSyncHelpVar");
+        int nCount = 0;
+        for (int i = 0; i < s.Char.m_arryHelpVar.Length; i++)
+        {
+            msg.SetInt("stHelpVar[" + i + "].nValue", s.Char.m_arryHelpVar[i]);
+            if (s.Char.m_arryHelpVar[i] != 0)
+            {
+                nCount = i + 1;
+            }
+        }
+        msg.SetInt("nCount", nCount);
+        s.Send(msg);
+    }
+
+    [InitSync(60)]
+    static void SyncBuildInAttr(ServerSession s)
+    {
+        foreach (KeyValuePair<int, int> kv in s.Char.m_mAttr)
+        {
+            CTMsg msg = new CTMsg("MsgSynBuildInAttr");
+            msg.SetInt("Type", kv.Key);
+            msg.SetInt("Value", kv.Value);
+            s.Send(msg);
+        }
+    }
+
+    [InitSync(70)]
+    static void SyncPlayerSkill(ServerSession s)
+    {
+        CTMsg msg = new CTMsg("MsgPlayerSkillListRes");
+        List<ServerPlayerSkill> list = s.Char.m_listPlayerSkill;
+        msg.SetInt("size", list.Count);
+        for (int i = 0; i < list.Count; i++)
+        {
+            msg.SetInt("skillIDs[" + i + "]", list[i].m_nSkillID);
+            msg.SetInt("levels[" + i + "]", list[i].m_nLev);
+            msg.SetInt("isActive[" + i + "]", list[i].m_bActive ? 1 : 0);
+        }
+        s.Send(msg);
+    }
+
+    // no mail yet
+    [InitSync(80)]
+    static void SyncMail(ServerSession s)
+    {
+        CTMsg msg = new CTMsg("MsgSynMails");
+        msg.SetInt("nCount", 0);
+        s.Send(msg);
     }
 }

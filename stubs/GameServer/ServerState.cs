@@ -53,6 +53,12 @@ public partial class ServerCharacter
 
     // built-in attributes by EM_ATTR_DEFINE (MsgSynBuildInAttr)
     public Dictionary<int, int> m_mAttr = new Dictionary<int, int>();
+    // the CoolDown table's cooldowns by id (MsgCoolDown)
+    public Dictionary<int, ServerCoolDown> m_mCoolDown = new Dictionary<int, ServerCoolDown>();
+    // help variables by sign (MsgSyncHelpVar)
+    public int[] m_arryHelpVar = new int[32];
+    // the lord's skills (MsgPlayerSkillListRes)
+    public List<ServerPlayerSkill> m_listPlayerSkill = new List<ServerPlayerSkill>();
 
     public ServerGeneral GetGeneral(int nID)
     {
@@ -172,4 +178,24 @@ public class ServerItem
     public int m_nTime;
     public bool m_bEquip;
     public int m_nEquipLev;
+}
+
+public class ServerCoolDown
+{
+    public int m_nTBLID;
+    public bool m_bActive;
+    public int m_nCount;
+    public System.DateTime m_end;
+
+    public int LeftTime
+    {
+        get { return m_bActive ? System.Math.Max(0, (int)(m_end - System.DateTime.Now).TotalSeconds) : 0; }
+    }
+}
+
+public class ServerPlayerSkill
+{
+    public int m_nSkillID;
+    public int m_nLev;
+    public bool m_bActive;
 }

@@ -1,4 +1,5 @@
 // Stands in for NGUI's UICamera: the event camera and the touch being handled; Notify delivers an event message to an object.
+// As in NGUI, current is the camera only while it delivers an event, and null between events.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,9 +31,8 @@ public class UICamera : MonoBehaviour
     protected void Awake()
     {
         list.Add(this);
-        if (current == null)
+        if (currentCamera == null)
         {
-            current = this;
             currentCamera = camera;
         }
     }
@@ -40,10 +40,9 @@ public class UICamera : MonoBehaviour
     protected void OnDestroy()
     {
         list.Remove(this);
-        if (current == this)
+        if (currentCamera == camera)
         {
-            current = list.Count > 0 ? list[0] : null;
-            currentCamera = current != null ? current.camera : null;
+            currentCamera = list.Count > 0 ? list[0].camera : null;
         }
     }
 
@@ -52,7 +51,10 @@ public class UICamera : MonoBehaviour
     {
         if (NGUITools.GetActive(go))
         {
+            UICamera prev = current;
+            current = current != null || list.Count == 0 ? current : list[0];
             go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
+            current = prev;
         }
     }
 }
