@@ -11,7 +11,9 @@ public static class HostScenes
         EngineHost.RegisterScene(FirstScene, BuildBoot);
         EngineHost.RegisterScene("Start", BuildStart);
         EngineHost.RegisterScene("SG_Login", BuildLogin);
-        foreach (string strScene in new string[] { "SG_Home", "SG_CreateChar", "SG_GMTool", "BattleTest" })
+        EngineHost.RegisterScene("SG_CreateChar", delegate() { Place("Scene/UICreateChar", "UICreateChar", true); });
+        EngineHost.RegisterScene("SG_GMTool", delegate() { Place("Scene/UIGMTool", "UIGMTool", true); });
+        foreach (string strScene in new string[] { "SG_Home", "BattleTest" })
         {
             EngineHost.RegisterScene(strScene, delegate() { });
         }
