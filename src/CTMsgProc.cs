@@ -240,6 +240,7 @@ public class CTMsgProc : ITMsgProc
                     // Result 1 shows nothing. Any other result disconnects.
                     if (objTMsg.GetInt("nResult") == 3)
                     {
+                        UIWaitMgr.Cancel();
                         CUIMessageBoxMgr.Instance.ShowCommonMsgBox(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_DuplicationChar));
                     }
                     else if (objTMsg.GetInt("nResult") != 1)

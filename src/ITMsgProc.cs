@@ -607,8 +607,8 @@ public class ITMsgProc
 	    {
             StrError = string.Empty;
 		m_timeoutObject.Reset();
-		m_ar = m_Client.BeginConnect(connectToIP, connectPort, SocketCallback, aos);
 		m_emConnState = EM_CONNSTATE.EM_Connecting;
+		m_ar = m_Client.BeginConnect(connectToIP, connectPort, SocketCallback, aos);
 	    }
 	    catch (ObjectDisposedException e)
 	    {
@@ -648,11 +648,13 @@ public class ITMsgProc
     {
 	if (m_emConnState == EM_CONNSTATE.EM_Connected)
 	{
-	    NetworkStream stream = m_Client.GetStream();
+	    // the new client is in place first, so the old one's callbacks know they are stale
+	    TcpClient client = m_Client;
+	    m_Client = new TcpClient();
+	    NetworkStream stream = client.GetStream();
 	    if (stream != null)
 		stream.Close();
-	    m_Client.Close();
-	    m_Client = new TcpClient();
+	    client.Close();
 	}
 	m_emConnState = EM_CONNSTATE.EM_Disconnected;
     }

@@ -1,51 +1,109 @@
 using UnityEngine;
 using Xunit;
 
+// The way in, typed on the login, create-character and advert windows against the game server stand-in (ServerGame).
 [Collection("Engine")]
 public class LoginTests
-{
-    [Fact]
-    public void SignInCreatesCharacterAndReachesHome()
-    {
-        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
-        anysdk.AnySDKUser.s_strAccount = "ucplayer1";
-        ServerGame.Input("click UIistar/Panel/PlatformLogin");
-        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
-        LoginUtility.CreateChar("Hero1234", GameDef.EM_Sex.EM_Sex_Male);
-        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null; }));
-        System.Console.WriteLine(HostInput.Show());
-        GameObject c = HostInput.Find("UIAd/Close");
-        UIEventListener l = c.GetComponent<UIEventListener>();
-        System.Console.WriteLine("LISTENER " + (l == null ? "none" : (l.onClick == null ? "noclick" : "ok")) + " " + c.transform.parent.GetComponent<CUIADTip>());
-        System.Console.WriteLine("CLICK:" + ServerGame.Input("click UIAd/Close"));
-        System.Console.WriteLine("SCENE:" + ServerGame.Scene);
-        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home"; }));
-        ServerGame.Frames(30);
-        System.Console.WriteLine(HostInput.Show());
-    }
-}
-
-[Collection("Engine")]
-public class RegisterTests
 {
     static bool Box(string strText)
     {
         return ServerGame.Until(delegate() { return ServerGame.MessageBox == strText; }, 10);
     }
 
+    static bool Advert()
+    {
+        return ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null; });
+    }
+
+    static ServerCharacter ServerChar(string strName)
+    {
+        lock (ServerGame.Server.m_lock)
+        {
+            foreach (ServerCharacter c in ServerGame.Server.m_mChar.Values)
+            {
+                if (c.m_strName == strName)
+                {
+                    return c;
+                }
+            }
+        }
+        return null;
+    }
+
+    // The sign-in service's button signs in; the new account's character is named, the advert shown and closed, and
+    // the home screen shows what the server gave it. Signing in again goes straight to the advert with the server's
+    // bags and army in the client's managers.
     [Fact]
-    public void RegisterLoginAndQuickLogin()
+    public void SignInCreatesCharacterAndReachesHome()
+    {
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        anysdk.AnySDKUser.s_strAccount = "ucplayer1";
+        ServerGame.Input("click UIistar/Panel/PlatformLogin");
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UICreateChar/Confirm") != null; }));
+        ServerGame.Input("type UICreateChar/Name Hero1234");
+        ServerGame.Input("click UICreateChar/Confirm");
+        Assert.True(Advert());
+        Assert.Contains("UIAd/Content: Welcome to the local servers.", HostInput.Show());
+        ServerGame.Input("click UIAd/Close");
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIHome/PlayerInfo/Name") != null; }));
+        string strHome = HostInput.Show();
+        Assert.Contains("UIHome/PlayerInfo/Name: Hero1234\n", strHome);
+        Assert.Contains("UIHome/PlayerInfo/Level: Lv1\n", strHome);
+        Assert.Contains("UIHome/PlayerInfo/Gold: 123\n", strHome);
+        Assert.Contains("UIHome/PlayerInfo/Money: 9999\n", strHome);
+        Assert.Contains("UIHome/PlayerInfo/Stamina: 100/100\n", strHome);
+
+        ServerCharacter c = ServerChar("Hero1234");
+        ServerItem item = new ServerItem();
+        ServerItem equip = new ServerItem();
+        lock (ServerGame.Server.m_lock)
+        {
+            item.m_nID = ServerGame.Server.NewID();
+            item.m_nTBID = 7;
+            item.m_nNum = 3;
+            c.m_bagItem.m_arrySlot[1] = item;
+            equip.m_nID = ServerGame.Server.NewID();
+            equip.m_nTBID = 8;
+            equip.m_bEquip = true;
+            equip.m_nEquipLev = 2;
+            c.m_bagEquip.m_arrySlot[0] = equip;
+            c.m_nGold = 50;
+        }
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        ServerGame.Input("click UIistar/Panel/PlatformLogin");
+        Assert.True(Advert());
+        Assert.Equal("SG_Login", ServerGame.Scene);
+        Assert.Equal(50, CPlayer.Instance.m_info.nGold);
+        Assert.Equal(item.m_nID, CPlayer.Instance.m_objItemBag.FindItem(1));
+        Assert.Equal(3, CBagObjMgr.Instance.GetBagObj(item.m_nID).nNum);
+        Assert.Equal(2, ((CEquip)CBagObjMgr.Instance.GetBagObj(CPlayer.Instance.m_objEquipBag.FindItem(0))).nEquipLev);
+        CArmy army = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID);
+        Assert.Equal(6, army.GetCollectCharCount());
+        CCharactorBaseData lord = CCharactorMgr.Instance.GetChar(army.GetCharID(2));
+        Assert.Equal(6, lord.nTBLID);
+        Assert.Equal(103, lord.nCurSoldier);
+        Assert.NotNull(lord.m_objEquip);
+    }
+
+    // The game's own accounts: an empty account is refused on the window, a registered account with another password
+    // by the server, and with its own it gets in; quick login makes a guest account and the login window offers it
+    // next time; binding names the guest.
+    [Fact]
+    public void RegisterLoginQuickLoginAndBind()
     {
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_GF, 1);
         ServerGame.Input("click UIistar/Panel/Login");
         Assert.Equal("Please enter a valid account.", ServerGame.MessageBox);
         ServerGame.Input("click UIMessageBox/Button");
-        System.Console.WriteLine(HostInput.Show());
 
-        Assert.True(PlatformSdk.RegLogin("gfplayer1", "secret01", "secret01", LoginUtility.s_userAutoInfo.serverName, ITMsgProc.EM_RegType.EM_RegType_Manual));
+        ServerGame.Input("click UIistar/Panel/Register");
+        ServerGame.Input("type UIRegister/Account gfplayer1");
+        ServerGame.Input("type UIRegister/Password secret01");
+        ServerGame.Input("type UIRegister/ConfirmPassword secret01");
+        ServerGame.Input("click UIRegister/Confirm");
         Assert.True(Box("Registered."));
         ServerGame.Input("click UIMessageBox/Button");
-        System.Console.WriteLine(HostInput.Show());
+        Assert.Contains("UIistar/Panel/Account [input]: gfplayer1\n", HostInput.Show());
         ServerGame.Input("type UIistar/Panel/Password secret02");
         ServerGame.Input("click UIistar/Panel/Login");
         Assert.True(Box("Wrong account or password."));
@@ -53,27 +111,69 @@ public class RegisterTests
         ServerGame.Input("type UIistar/Panel/Password secret01");
         ServerGame.Input("click UIistar/Panel/Login");
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
+        Assert.True(CUILogin.s_isBinding);
 
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_GF, 1);
-        System.Console.WriteLine(HostInput.Show());
         ServerGame.Input("click UIistar/Panel/QuickLogin");
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
-        System.Console.WriteLine("GUEST " + LoginUtility.s_userAutoInfo.account + " " + LoginUtility.s_userAutoInfo.accId + " " + LoginUtility.s_userAutoInfo.cookie);
+        Assert.False(CUILogin.s_isBinding);
+        int nGuest = CAccount.Instance.m_AccountID;
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_GF, 1);
-        System.Console.WriteLine(HostInput.Show());
-    }
-}
+        Assert.Contains("UIistar/Panel/Account [input]: guest" + nGuest.ToString("0000000") + "\n", HostInput.Show());
+        ServerGame.Input("click UIistar/Panel/Login");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
+        Assert.Equal(nGuest, CAccount.Instance.m_AccountID);
 
-[Collection("Engine")]
-public class OfflineTests
-{
+        Assert.True(PlatformSdk.BindAccount("gfbound1", "secret03", "secret03"));
+        Assert.True(Box("Account bound."));
+        ServerGame.Input("click UIMessageBox/Button");
+        Assert.True(CUILogin.s_isBinding);
+        Assert.Equal("gfbound1", LoginUtility.s_userAutoInfo.account);
+    }
+
+    // A name that another character has is refused with the duplicate-name box; a rolled name makes the character,
+    // of the sex of the name's pool.
+    [Fact]
+    public void CreateCharacterRefusesTakenName()
+    {
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        anysdk.AnySDKUser.s_strAccount = "ucplayer2";
+        ServerGame.Input("click UIistar/Panel/PlatformLogin");
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UICreateChar/Confirm") != null; }));
+        ServerGame.Input("type UICreateChar/Name Twin1234");
+        ServerGame.Input("click UICreateChar/Confirm");
+        Assert.True(Advert());
+        ServerGame.Input("click UIAd/Close");
+
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        anysdk.AnySDKUser.s_strAccount = "ucplayer3";
+        ServerGame.Input("click UIistar/Panel/PlatformLogin");
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UICreateChar/Confirm") != null; }));
+        ServerGame.Input("type UICreateChar/Name Twin1234");
+        ServerGame.Input("click UICreateChar/Confirm");
+        Assert.True(Box("That name is taken."));
+        ServerGame.Input("click UIMessageBox/Button");
+        ServerGame.Input("click UICreateChar/Roll");
+        string strName = HostInput.Find("UICreateChar/Name").GetComponent<UIInput>().value;
+        ServerGame.Input("click UICreateChar/Confirm");
+        Assert.True(Advert());
+        Assert.Equal(strName, CPlayer.Instance.m_info.szName);
+        Assert.Equal(strName.EndsWith("丽") ? 0 : 1, ServerChar(strName).m_nSex);
+    }
+
+    // isNet 0: the login builds the local player and army (each general with its troop and an equipment bag) and the
+    // home screen shows them.
     [Fact]
     public void OfflineLoginReachesHome()
     {
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_GF, 0);
         ServerGame.Input("click UIistar/Panel/Login");
-        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home"; }));
-        ServerGame.Frames(10);
-        System.Console.WriteLine(HostInput.Show());
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIHome/PlayerInfo/Name") != null; }));
+        string strHome = HostInput.Show();
+        Assert.Contains("UIHome/PlayerInfo/Name: Root\n", strHome);
+        Assert.Contains("UIHome/PlayerInfo/Gold: 123\n", strHome);
+        CCharactorBaseData lord = CCharactorMgr.Instance.GetChar(3);
+        Assert.Equal(10, lord.nSoldierNum);
+        Assert.NotNull(lord.m_objEquip);
     }
 }

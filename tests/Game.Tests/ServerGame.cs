@@ -54,6 +54,8 @@ static class ServerGame
             Directory.CreateDirectory(Path.Combine(strData, "Config"));
             File.WriteAllText(Path.Combine(strData, "Config/ServerListCfg.txt"), "Id\tIp\tPort\tDes\n1\t127.0.0.1\t" + s_nFtp + "\tftp_server\n");
             CTBLInfo.Destroy();
+            GlobalParam.Destroy();
+            CStringContainer.Destroy();
             CServerList.Destroy();
             CGMList.Destroy();
             GameDef.gameAD = string.Empty;
@@ -64,6 +66,10 @@ static class ServerGame
         }
         else
         {
+            // what the last test left open is dismissed
+            Until(delegate() { return CSceneMgr.Instance.m_listSceneTask.Count == 0; });
+            CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIAd, false, false);
+            CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIMessageBox, false, false);
             CTMsgProc.Instance.DisConnect();
             GameObject.Find("Main").GetComponent<CMNGlobalUpdate>().isNet = nIsNet;
             CSceneMgr.Instance.LoadScene("SG_Login");

@@ -37,6 +37,8 @@ public class StartTests
     static void Boot(int nPort, Func<bool> done)
     {
         CTBLInfo.Destroy();
+        GlobalParam.Destroy();
+        CStringContainer.Destroy();
         EngineHost.DataFolder = NewDataFolder(nPort);
         HostScenes.Register();
         EngineHost.LoadScene(HostScenes.FirstScene);
@@ -53,6 +55,7 @@ public class StartTests
     {
         CServerList.Destroy();
         CGMList.Destroy();
+        GameDef.gameAD = string.Empty;
         Boot(FtpPort(), delegate() { return CSceneMgr.Instance.m_objCurScene is LoginTest; });
 
         Assert.Equal(2, CServerList.Instance.GetServerCount());

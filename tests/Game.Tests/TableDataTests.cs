@@ -25,6 +25,8 @@ public class TableDataTests
             }
         });
         CTBLInfo.Destroy();
+        GlobalParam.Destroy();
+        CStringContainer.Destroy();
         try
         {
             CTBLInfo.Inst.Init();
