@@ -86,8 +86,8 @@ public class LoginTests
     }
 
     // The game's own accounts: an empty account is refused on the window, a registered account with another password
-    // by the server, and with its own it gets in; quick login makes a guest account and the login window offers it
-    // next time; binding names the guest.
+    // or another game version by the server, and with its own it gets in; quick login makes a guest account and the
+    // login window offers it next time; binding names the guest.
     [Fact]
     public void RegisterLoginQuickLoginAndBind()
     {
@@ -109,6 +109,11 @@ public class LoginTests
         Assert.True(Box("Wrong account or password."));
         ServerGame.Input("click UIMessageBox/Button");
         ServerGame.Input("type UIistar/Panel/Password secret01");
+        ServerGame.Server.m_strVersion = "0.7";
+        ServerGame.Input("click UIistar/Panel/Login");
+        Assert.True(Box("This version of the game does not match the server."));
+        ServerGame.Input("click UIMessageBox/Button");
+        ServerGame.Server.m_strVersion = CVersionFile.Instance.m_Version;
         ServerGame.Input("click UIistar/Panel/Login");
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
         Assert.True(CUILogin.s_isBinding);

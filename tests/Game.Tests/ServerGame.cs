@@ -25,6 +25,19 @@ static class ServerGame
             { WorkingDirectory = Root(), RedirectStandardOutput = true, UseShellExecute = false });
         string strPort = p.StandardOutput.ReadToEnd().Trim();
         p.WaitForExit();
+        // the daemon may still be starting
+        Until(delegate()
+        {
+            try
+            {
+                new System.Net.Sockets.TcpClient("127.0.0.1", int.Parse(strPort)).Close();
+                return true;
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                return false;
+            }
+        }, 10);
         AppDomain.CurrentDomain.ProcessExit += delegate
         {
             Process.Start("bash", "-c 'kill $(cat " + s_strFtp + "/pure-ftpd.pid)'").WaitForExit();
