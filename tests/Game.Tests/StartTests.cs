@@ -36,7 +36,10 @@ public class StartTests
 
     static void Boot(int nPort, Func<bool> done)
     {
+        // A fresh CTBLInfo.Init also refills the global parameters and strings, which would meet their own rows.
         CTBLInfo.Destroy();
+        GlobalParam.Destroy();
+        CStringContainer.Destroy();
         EngineHost.DataFolder = NewDataFolder(nPort);
         HostScenes.Register();
         EngineHost.LoadScene(HostScenes.FirstScene);
