@@ -5,8 +5,9 @@ using Xunit;
 [Collection("Engine")]
 public class LoginTests
 {
-    static bool Box(string strText)
+    static bool Box(CStringContainer.EMCONTENT emText)
     {
+        string strText = CStringContainer.Instance.GetStringContent(emText);
         return ServerGame.Until(delegate() { return ServerGame.MessageBox == strText; }, 10);
     }
 
@@ -51,7 +52,7 @@ public class LoginTests
         Assert.Contains("UIHome/PlayerInfo/Level: Lv1\n", strHome);
         Assert.Contains("UIHome/PlayerInfo/Gold: 123\n", strHome);
         Assert.Contains("UIHome/PlayerInfo/Money: 9999\n", strHome);
-        Assert.Contains("UIHome/PlayerInfo/Stamina: 100/100\n", strHome);
+        Assert.Contains("UIHome/PlayerInfo/Stamina: 100/" + GlobalParam.Instance.GetInt(74) + "\n", strHome);
 
         ServerCharacter c = ServerChar("Hero1234");
         ServerItem item = new ServerItem();
@@ -81,7 +82,7 @@ public class LoginTests
         Assert.Equal(6, army.GetCollectCharCount());
         CCharactorBaseData lord = CCharactorMgr.Instance.GetChar(army.GetCharID(2));
         Assert.Equal(6, lord.nTBLID);
-        Assert.Equal(103, lord.nCurSoldier);
+        Assert.Equal(CTBLInfo.Inst.GetGeneralInfo(6).listSoldierIDs[2], lord.nCurSoldier);
         Assert.NotNull(lord.m_objEquip);
     }
 
@@ -93,7 +94,7 @@ public class LoginTests
     {
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_GF, 1);
         ServerGame.Input("click UIistar/Panel/Login");
-        Assert.Equal("Please enter a valid account.", ServerGame.MessageBox);
+        Assert.True(Box(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_ErrorAccountInput));
         ServerGame.Input("click UIMessageBox/Button");
 
         ServerGame.Input("click UIistar/Panel/Register");
@@ -101,17 +102,17 @@ public class LoginTests
         ServerGame.Input("type UIRegister/Password secret01");
         ServerGame.Input("type UIRegister/ConfirmPassword secret01");
         ServerGame.Input("click UIRegister/Confirm");
-        Assert.True(Box("Registered."));
+        Assert.True(Box(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_RegisterSucc));
         ServerGame.Input("click UIMessageBox/Button");
         Assert.Contains("UIistar/Panel/Account [input]: gfplayer1\n", HostInput.Show());
         ServerGame.Input("type UIistar/Panel/Password secret02");
         ServerGame.Input("click UIistar/Panel/Login");
-        Assert.True(Box("Wrong account or password."));
+        Assert.True(Box(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_ErrorUserInfo));
         ServerGame.Input("click UIMessageBox/Button");
         ServerGame.Input("type UIistar/Panel/Password secret01");
         ServerGame.Server.m_strVersion = "0.7";
         ServerGame.Input("click UIistar/Panel/Login");
-        Assert.True(Box("This version of the game does not match the server."));
+        Assert.True(Box(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_VersionMismatch));
         ServerGame.Input("click UIMessageBox/Button");
         ServerGame.Server.m_strVersion = CVersionFile.Instance.m_Version;
         ServerGame.Input("click UIistar/Panel/Login");
@@ -130,7 +131,7 @@ public class LoginTests
         Assert.Equal(nGuest, CAccount.Instance.m_AccountID);
 
         Assert.True(PlatformSdk.BindAccount("gfbound1", "secret03", "secret03"));
-        Assert.True(Box("Account bound."));
+        Assert.True(Box(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_BindAccountSucc));
         ServerGame.Input("click UIMessageBox/Button");
         Assert.True(CUILogin.s_isBinding);
         Assert.Equal("gfbound1", LoginUtility.s_userAutoInfo.account);
@@ -156,14 +157,19 @@ public class LoginTests
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UICreateChar/Confirm") != null; }));
         ServerGame.Input("type UICreateChar/Name Twin1234");
         ServerGame.Input("click UICreateChar/Confirm");
-        Assert.True(Box("That name is taken."));
+        Assert.True(Box(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_DuplicationChar));
         ServerGame.Input("click UIMessageBox/Button");
         ServerGame.Input("click UICreateChar/Roll");
         string strName = HostInput.Find("UICreateChar/Name").GetComponent<UIInput>().value;
         ServerGame.Input("click UICreateChar/Confirm");
         Assert.True(Advert());
         Assert.Equal(strName, CPlayer.Instance.m_info.szName);
-        Assert.Equal(strName.EndsWith("丽") ? 0 : 1, ServerChar(strName).m_nSex);
+        CTBLLoader names = new CTBLLoader();
+        names.LoadFromFile("config/tbl/RandomName");
+        names.GoToLineByIndex(0);
+        string strFemale;
+        names.GetStringByName("Female", out strFemale);
+        Assert.Equal(strName.EndsWith(strFemale) ? 0 : 1, ServerChar(strName).m_nSex);
     }
 
     // isNet 0: the login builds the local player and army (each general with its troop and an equipment bag) and the
@@ -178,7 +184,7 @@ public class LoginTests
         Assert.Contains("UIHome/PlayerInfo/Name: Root\n", strHome);
         Assert.Contains("UIHome/PlayerInfo/Gold: 123\n", strHome);
         CCharactorBaseData lord = CCharactorMgr.Instance.GetChar(3);
-        Assert.Equal(10, lord.nSoldierNum);
+        Assert.Equal(CTBLInfo.Inst.GetSoliderInfoByID(lord.nCurSoldier).nNum, lord.nSoldierNum);
         Assert.NotNull(lord.m_objEquip);
     }
 }
