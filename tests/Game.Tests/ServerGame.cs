@@ -4,13 +4,11 @@ using System.IO;
 using UnityEngine;
 
 // The game started against the game server stand-in: one server in this process (fresh accounts per test by their
-// names), an FTP server whose ServerList.ini names it, and the game at its login window, driven by typed input.
-// One boot is shared; each test comes back to the login scene with the channel and isNet it asks for.
+// names), an FTP server whose ServerList.ini names it (for the boot only), and the game at its login window, driven
+// by typed input. One boot is shared; each test comes back to the login scene with the channel and isNet it asks for.
 static class ServerGame
 {
     public static GameServer Server;
-    static string s_strFtp;
-    static int s_nFtp;
     static bool s_bBooted;
 
     static string Root([System.Runtime.CompilerServices.CallerFilePath] string strSource = "")
@@ -18,10 +16,9 @@ static class ServerGame
         return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(strSource), "../.."));
     }
 
-    static int StartFtp(int nPort)
+    static int StartFtp(string strFtp, int nPort)
     {
-        s_strFtp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-        Process p = Process.Start(new ProcessStartInfo("bash", "examples/Host/ftp-server.sh " + s_strFtp + " " + nPort + " " + nPort)
+        Process p = Process.Start(new ProcessStartInfo("bash", "examples/Host/ftp-server.sh " + strFtp + " " + nPort + " " + nPort)
             { WorkingDirectory = Root(), RedirectStandardOutput = true, UseShellExecute = false });
         string strPort = p.StandardOutput.ReadToEnd().Trim();
         p.WaitForExit();
@@ -38,10 +35,6 @@ static class ServerGame
                 return false;
             }
         }, 10);
-        AppDomain.CurrentDomain.ProcessExit += delegate
-        {
-            Process.Start("bash", "-c 'kill $(cat " + s_strFtp + "/pure-ftpd.pid)'").WaitForExit();
-        };
         return int.Parse(strPort);
     }
 
@@ -59,13 +52,11 @@ static class ServerGame
         CServerList.ServerAddr addr = CServerList.Instance.GetServerInfoByIdx(0);
         if (!s_bBooted || addr == null || addr.ServerPort != Server.LoginPort)
         {
-            if (s_nFtp == 0)
-            {
-                s_nFtp = StartFtp(Server.LoginPort);
-            }
+            string strFtp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            int nFtp = StartFtp(strFtp, Server.LoginPort);
             string strData = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(Path.Combine(strData, "Config"));
-            File.WriteAllText(Path.Combine(strData, "Config/ServerListCfg.txt"), "Id\tIp\tPort\tDes\n1\t127.0.0.1\t" + s_nFtp + "\tftp_server\n");
+            File.WriteAllText(Path.Combine(strData, "Config/ServerListCfg.txt"), "Id\tIp\tPort\tDes\n1\t127.0.0.1\t" + nFtp + "\tftp_server\n");
             CTBLInfo.Destroy();
             GlobalParam.Destroy();
             CStringContainer.Destroy();
@@ -75,6 +66,8 @@ static class ServerGame
             EngineHost.DataFolder = strData;
             HostScenes.Register();
             EngineHost.LoadScene(HostScenes.FirstScene);
+            Until(delegate() { return LoginUtility.s_uiLogin != null; });
+            Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(strFtp, "pure-ftpd.pid")).Trim())).Kill();
             s_bBooted = true;
         }
         else
