@@ -43,6 +43,7 @@ public class CUIPVP : IMonoUIBase
     public UIImageButton m_uiButtonRecord;
     public UIButton m_uiButtonPvPShop;
 	public UIButton m_uiButtonClose;
+    public UIImageButton m_uiButtonReward;
     public CUIPVPChallenger[] m_uiChallengers;
 
     public List<ST_PlayerRankInfo> m_listCurChallenger = new List<ST_PlayerRankInfo>();
@@ -61,6 +62,7 @@ public class CUIPVP : IMonoUIBase
 
         UIEventListener.Get(m_uiButtonRefresh.gameObject).onClick += OnClickRefresh;
         UIEventListener.Get(m_uiButtonPvPShop.gameObject).onClick += OnClickPvPShop;
+        UIEventListener.Get(m_uiButtonReward.gameObject).onClick = OnClickReward;
 
         m_uiLabelRefresh.text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRefresh);
     }
@@ -191,6 +193,12 @@ public class CUIPVP : IMonoUIBase
     {
         CSGMediaPlayer.Click();
         CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIPVPRecord);
+    }
+
+    void OnClickReward(GameObject go)
+    {
+        CSGMediaPlayer.Click();
+        CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIPVPRankReward);
     }
 
     void OnClickClose(GameObject go)

@@ -7,6 +7,8 @@
 // - GameServer (this file): the listeners, the state (accounts, characters, ids) and the dispatch of
 //   each received message by its layout name to a static method marked [MsgHandler("MsgName")],
 //   found by reflection in this assembly, so a job adds a file of handlers and touches nothing else.
+//   Several jobs may handle one message (e.g. MsgShopInfoReq, MsgFightWinReq): each of their handlers
+//   runs, and each serves the requests of its own Type and leaves the others.
 //   Handlers run one at a time under the server's lock; they answer through the session.
 // - ServerSession: one connection; Send(CTMsg), SendSAtom(tree), the account and character it serves.
 // - ServerState: the account and the character (a partial class: a job adds its own fields in its
@@ -204,7 +206,9 @@ public partial class GameServer
             {
                 foreach (MsgHandlerAttribute attr in mi.GetCustomAttributes(typeof(MsgHandlerAttribute), false))
                 {
-                    mHandler.Add(attr.m_strName, (MsgHandler)Delegate.CreateDelegate(typeof(MsgHandler), mi));
+                    MsgHandler handler;
+                    mHandler.TryGetValue(attr.m_strName, out handler);
+                    mHandler[attr.m_strName] = handler + (MsgHandler)Delegate.CreateDelegate(typeof(MsgHandler), mi);
                 }
                 foreach (InitSyncAttribute attr in mi.GetCustomAttributes(typeof(InitSyncAttribute), false))
                 {

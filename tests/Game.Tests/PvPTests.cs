@@ -1,0 +1,188 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The arena, guild duels, trials and activities from the home screen against the game server stand-in (ServerGame),
+// with a second character on it as the opponent.
+[Collection("Engine")]
+public class PvPTests
+{
+    static ServerCharacter ServerChar(string strName)
+    {
+        lock (ServerGame.Server.m_lock)
+        {
+            foreach (ServerCharacter c in ServerGame.Server.m_mChar.Values)
+            {
+                if (c.m_strName == strName)
+                {
+                    return c;
+                }
+            }
+        }
+        return null;
+    }
+
+    // Waits for the condition; on a timeout fails with what the screen shows.
+    static void Wait(Func<bool> done)
+    {
+        Assert.True(ServerGame.Until(done, 10), HostInput.Show());
+    }
+
+    static void Shown(string strPath)
+    {
+        Wait(delegate() { return HostInput.Find(strPath) != null; });
+    }
+
+    static void SignIn(string strAccount)
+    {
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        anysdk.AnySDKUser.s_strAccount = strAccount;
+        ServerGame.Input("click UIistar/Panel/PlatformLogin");
+    }
+
+    // The character of the account (made with the name on its first sign-in), set up on the server by setup, signed in
+    // and at the home screen.
+    static ServerCharacter Enter(string strAccount, string strName, Action<ServerCharacter> setup)
+    {
+        if (ServerGame.Server == null || ServerChar(strName) == null)
+        {
+            SignIn(strAccount);
+            Shown("UICreateChar/Confirm");
+            ServerGame.Input("type UICreateChar/Name " + strName);
+            ServerGame.Input("click UICreateChar/Confirm");
+            Shown("UIAd/Close");
+        }
+        ServerCharacter c = ServerChar(strName);
+        lock (ServerGame.Server.m_lock)
+        {
+            setup(c);
+        }
+        SignIn(strAccount);
+        Shown("UIAd/Close");
+        ServerGame.Input("click UIAd/Close");
+        Shown("UIHome/PlayerInfo/Name");
+        return c;
+    }
+
+    static string Text(string strPath)
+    {
+        GameObject go = HostInput.Find(strPath);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+
+    static string Str(CStringContainer.EMCONTENT emText)
+    {
+        return CStringContainer.Instance.GetStringContent(emText);
+    }
+
+    // The path of the first object under strParent whose label at strLabel (below it) reads strText.
+    static string Row(string strParent, string strLabel, string strText)
+    {
+        foreach (Transform t in HostInput.Find(strParent).transform)
+        {
+            Transform label = t.Find(strLabel);
+            if (t.gameObject.activeInHierarchy && label != null && label.GetComponent<UILabel>().text == strText)
+            {
+                int n = 0;
+                foreach (Transform sibling in t.parent)
+                {
+                    if (sibling == t)
+                    {
+                        break;
+                    }
+                    n += sibling.name == t.name && sibling.gameObject.activeInHierarchy ? 1 : 0;
+                }
+                return strParent + "/" + t.name.Replace("(Clone)", "") + (n > 0 ? "#" + n : "");
+            }
+        }
+        return null;
+    }
+
+    static void Box(CStringContainer.EMCONTENT emText)
+    {
+        Wait(delegate() { return ServerGame.MessageBox != null && ServerGame.MessageBox.StartsWith(Str(emText).Split('{')[0]); });
+    }
+
+    // The arena: the challengers above the player and the rank list as the server holds them, an opponent's army, the
+    // duel count bought back and the cooldown cleared through the message box (each for its gold), the rank rewards,
+    // and the arena shop: its goods, a refresh paid in medals, a good bought and one refused for too few medals.
+    [Fact]
+    public void Arena()
+    {
+        ServerCharacter rival = Enter("pvprival", "Rival017", delegate(ServerCharacter c) { });
+        ServerCharacter me = Enter("pvpplayer", "Hero0017", delegate(ServerCharacter c)
+        {
+            c.m_nLev = 10;
+            c.m_nGold = 500;
+            c.m_nMedal = 100;
+            c.m_mAttr[(int)EM_ATTR_DEFINE.duelnum] = 5;
+            c.m_mCoolDown[3].m_bActive = true;
+            c.m_mCoolDown[3].m_end = DateTime.Now.AddMinutes(10);
+        });
+        Assert.True(rival.m_nRank > 0 && me.m_nRank > rival.m_nRank);
+        ServerGame.Input("click UIHome/Bookmarks/Left/PK");
+        Shown("UIPVP/Challenger0/Duel");
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPPlayerRank) + "\r\n" + me.m_nRank, Text("UIPVP/Rank"));
+        string strRival = Row("UIPVP", "Name", "Rival017");
+        Assert.NotNull(strRival);
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRecordRank) + "\r\n" + rival.m_nRank, Text(strRival + "/Rank"));
+
+        // the opponent's army
+        ServerGame.Input("click " + strRival);
+        Wait(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIPVPPreview); });
+        CorpsItem[] corps = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIPVPPreview).GetObj().GetComponent<CUIPVPPreview>().item_Corps;
+        Assert.Equal(rival.m_arryFormation[0, 2] == 0 ? 0 : rival.GetGeneral(rival.m_arryFormation[0, 2]).m_nTBID, corps[2].m_GeneralID);
+        ServerGame.Input("click UIPVPPreview/Close");
+
+        // the rank list and rewards
+        ServerGame.Input("click UIPVP/RankList");
+        Shown("UIPVPRank/List/Grid/PVPRankSlot");
+        Assert.Equal("Hero0017", Text(Row("UIPVPRank/List/Grid", "Rank", "" + me.m_nRank) + "/Name"));
+        ServerGame.Input("click UIPVPRank/Close");
+        ServerGame.Input("click UIPVP/Reward");
+        Shown("UIPVPRankReward/List/Grid/PVPRankRewardSlot#19");
+        Assert.Equal("" + CTBLInfo.Inst.GetPVPRankRewardInfoByRank(me.m_nRank).nGold, Text("UIPVPRankReward/Reward/Gold"));
+        ServerGame.Input("click UIPVPRankReward/Close");
+
+        // no duels left: bought back; then the cooldown cleared
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRefreshDuelNum), Text("UIPVP/Refresh/Text"));
+        ServerGame.Input("click UIPVP/Refresh");
+        Box(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPLastRefreshDuelNum);
+        ServerGame.Input("click UIMessageBox/Cost");
+        Wait(delegate() { return Text("UIPVP/PKCount").EndsWith("5/5"); });
+        Assert.Equal(500 - GlobalParam.Instance.GetInt(49), me.m_nGold);
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRefreshCD), Text("UIPVP/Refresh/Text"));
+        ServerGame.Input("click UIPVP/Refresh");
+        Box(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPDoRefreshCD);
+        ServerGame.Input("click UIMessageBox/Cost");
+        Wait(delegate() { return Text("UIPVP/CDTime") == ""; });
+        Assert.Equal(500 - GlobalParam.Instance.GetInt(49) - GlobalParam.Instance.GetInt(48), me.m_nGold);
+
+        // the arena shop
+        ServerGame.Input("click UIPVP/Shop");
+        Shown("UIPVPShop/Grid/PVPShopItem#5");
+        Assert.Equal("100", Text("UIPVPShop/Medal"));
+        ServerGame.Input("click UIPVPShop/Refresh");
+        Box(CStringContainer.EMCONTENT.EMCONTENT_UI_PvPShopRefresh);
+        ServerGame.Input("click UIMessageBox/Cost");
+        Wait(delegate() { return Text("UIPVPShop/Medal") == "" + (100 - GlobalParam.Instance.GetInt(75)); });
+        CTBLInfo.ST_PvPShopItem good = CTBLInfo.Inst.GetPvPShopItem(1);
+        string strGood = Row("UIPVPShop/Grid", "Name", CTBLInfo.Inst.GetBagObjInfo(good.nItemID).m_strName);
+        ServerGame.Input("click " + strGood);
+        Shown("UIShop_Detail/Buy");
+        ServerGame.Input("click UIShop_Detail/Buy");
+        int nMedal = 100 - GlobalParam.Instance.GetInt(75) - good.nPrice;
+        Wait(delegate() { return HostInput.Find(strGood + "/Bought") != null; });
+        Assert.Equal("" + nMedal, Text("UIPVPShop/Medal"));
+        Assert.Equal(good.nNum, CPlayer.Instance.GetBagByType(CTBLInfo.Inst.GetBagObjInfo(good.nItemID).m_nBagObjType).GetItemCountByTBID(good.nItemID));
+        CTBLInfo.ST_PvPShopItem dear = CTBLInfo.Inst.GetPvPShopItem(2);
+        Assert.True(dear.nPrice > nMedal);
+        ServerGame.Input("click " + Row("UIPVPShop/Grid", "Name", CTBLInfo.Inst.GetBagObjInfo(dear.nItemID).m_strName));
+        ServerGame.Input("click UIShop_Detail/Buy");
+        Box(CStringContainer.EMCONTENT.EMCONTENT_UI_PvPShopRefreshNoMedal);
+        Assert.Equal(nMedal, me.m_nMedal);
+        ServerGame.Input("click UIMessageBox/Button");
+        ServerGame.Input("click UIShop_Detail/Close");
+        ServerGame.Input("click UIPVPShop/Close");
+    }
+}
