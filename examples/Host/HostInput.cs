@@ -155,9 +155,10 @@ public static class HostInput
         UICamera.currentTouch.pos = new Vector2(target.transform.position.x, target.transform.position.y);
         UICamera.currentTouch.current = target;
         UICamera.Notify(go, "OnDrag", UICamera.currentTouch.delta);
+        // released as NGUI's UICamera releases a drag: the drag's end, the press's, then the drop on the target
+        UICamera.Notify(go, "OnDragEnd", null);
         UICamera.Notify(go, "OnPress", false);
         UICamera.Notify(target, "OnDrop", go);
-        UICamera.Notify(go, "OnDragEnd", null);
         UICamera.currentTouch = null;
         return "";
     }

@@ -39,9 +39,6 @@ public static class LayoutHandlers
             c.m_arryFormation[nType, i] = arryCorp[i];
         }
         s.SendSAtom(ServerSync.ArmyNode(c));
-        CTMsg ret = new CTMsg("MsgValue");
-        ret.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ReturnCode);
-        ret.SetInt("Value", (int)s_arryCode[nEvent]);
-        s.Send(ret);
+        PvPServer.ReturnCode(s, s_arryCode[nEvent]);
     }
 }

@@ -135,6 +135,28 @@ public static class PvPServer
         msg.SetInt("nCount", n);
     }
 
+    // The corps' general and troop stats times nPercent / 100.
+    public static void Strengthen(CTMsg msg, int nPercent)
+    {
+        string[] arryStat = { "GHp", "GAtk", "GDef", "SHp", "SAtk", "SDef" };
+        for (int i = 0; i < msg.GetInt("nCount"); i++)
+        {
+            foreach (string strStat in arryStat)
+            {
+                string strName = "Corps[" + i + "]." + strStat;
+                msg.SetInt(strName, msg.GetInt(strName) * nPercent / 100);
+            }
+        }
+    }
+
+    public static void ReturnCode(ServerSession s, CReturnCode.Code emCode)
+    {
+        CTMsg msg = new CTMsg("MsgValue");
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ReturnCode);
+        msg.SetInt("Value", (int)emCode);
+        s.Send(msg);
+    }
+
     public static int CorpsCount(ServerCharacter c, int nFormation)
     {
         int n = 0;

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -23,14 +24,14 @@ public class PvPTests
     }
 
     // Waits for the condition; on a timeout fails with what the screen shows.
-    static void Wait(Func<bool> done)
+    static void Wait(Func<bool> done, [CallerLineNumber] int nLine = 0)
     {
-        Assert.True(ServerGame.Until(done, 10), HostInput.Show());
+        Assert.True(ServerGame.Until(done, 10), "line " + nLine + "\n" + HostInput.Show());
     }
 
-    static void Shown(string strPath)
+    static void Shown(string strPath, [CallerLineNumber] int nLine = 0)
     {
-        Wait(delegate() { return HostInput.Find(strPath) != null; });
+        Wait(delegate() { return HostInput.Find(strPath) != null; }, nLine);
     }
 
     static void SignIn(string strAccount)
@@ -98,9 +99,9 @@ public class PvPTests
         return null;
     }
 
-    static void Box(CStringContainer.EMCONTENT emText)
+    static void Box(CStringContainer.EMCONTENT emText, [CallerLineNumber] int nLine = 0)
     {
-        Wait(delegate() { return ServerGame.MessageBox != null && ServerGame.MessageBox.StartsWith(Str(emText).Split('{')[0]); });
+        Wait(delegate() { return ServerGame.MessageBox != null && ServerGame.MessageBox.StartsWith(Str(emText).Split('{')[0]); }, nLine);
     }
 
     // The arena: the challengers above the player and the rank list as the server holds them, an opponent's army, the
@@ -184,5 +185,53 @@ public class PvPTests
         ServerGame.Input("click UIMessageBox/Button");
         ServerGame.Input("click UIShop_Detail/Close");
         ServerGame.Input("click UIPVPShop/Close");
+    }
+
+    // The trials: the floors from the character's progress, a chest floor won at once (its soul given, the next floor
+    // current), the reset from the message box (back to floor 1, the resets counted), a fight floor against another
+    // character mirrored (MsgSynMirroring) with its army in the ready-war window.
+    [Fact]
+    public void Trials()
+    {
+        ServerCharacter rival = Enter("pvprival", "Rival017", delegate(ServerCharacter c) { });
+        ServerCharacter me = Enter("pvpplayer", "Hero0017", delegate(ServerCharacter c)
+        {
+            c.m_nLev = 10;
+            c.m_nSoul = 0;
+            c.m_mAttr[(int)EM_ATTR_DEFINE.trialsFloor] = 4;
+            c.m_mAttr[(int)EM_ATTR_DEFINE.trialsReset] = 0;
+        });
+        ServerGame.Input("click UIHome/Bookmarks/Left/Adventure_One");
+        Shown("UIMenuTrials/Panel/Floor4");
+        CUIFloor[] floors = CUIManager.Instance.GetUIScript<CUITrials>(CClientPreload_UI.UIIdentity.UIIdentity_UIMenuTrials).floors;
+        Assert.Equal(CUIFloor.Status.Succ, floors[2].mFloorStatus);
+        Wait(delegate() { return floors[3].mFloorStatus == CUIFloor.Status.Curr; });
+        Assert.Equal(CUIFloor.Status.Lock, floors[4].mFloorStatus);
+        Assert.Equal("X" + CTBLInfo.Inst.GetTrials(1).Soul, Text("UIMenuTrials/Panel/Floor1/Soul"));
+
+        // the chest floor
+        ServerGame.Input("click UIMenuTrials/Panel/Floor4");
+        Wait(delegate() { return floors[4].mFloorStatus == CUIFloor.Status.Curr; });
+        Assert.Equal(CUIFloor.Status.Succ, floors[3].mFloorStatus);
+        Assert.Equal(CTBLInfo.Inst.GetTrials(4).Soul, me.m_nSoul);
+        Assert.Equal(5, PvPServer.Attr(me, EM_ATTR_DEFINE.trialsFloor));
+
+        // the reset
+        ServerGame.Input("click UIMenuTrials/Reset");
+        Box(CStringContainer.EMCONTENT.EMCONTENT_UI_FloorReset);
+        ServerGame.Input("click UIMessageBox/Button");
+        Wait(delegate() { return floors[0].mFloorStatus == CUIFloor.Status.Curr; });
+        Assert.Equal(string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_DareCount), 0), Text("UIMenuTrials/DareCount"));
+        Assert.Equal(1, PvPServer.Attr(me, EM_ATTR_DEFINE.trialsReset));
+
+        // a fight floor (once the chest's click lock of 3 seconds is over): the opponent mirrored, its army against the
+        // player's tower formation
+        ServerGame.Frames(90);
+        ServerGame.Input("click UIMenuTrials/Panel/Floor1");
+        Wait(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIReadyWarTrials); });
+        Assert.True(CPlayer.Instance.GetMirroringCount() > 0);
+        ServerGame.Input("drag UIReadyWarTrials/Heroes/ReadyWarHero UIReadyWarTrials/War/Left/L0");
+        Assert.NotEqual(0, HostInput.Find("UIReadyWarTrials/War/Left/L0").GetComponent<CUILayoutItem>().m_charID);
+        ServerGame.Input("click UIReadyWarTrials/Close");
     }
 }
