@@ -2416,6 +2416,7 @@ public class CTMsgProc : ITMsgProc
 
     void OnTMsgActivityBuyInfoRes(CTMsg objTMsg)
     {
+        OnActivityData(null, objTMsg);
     }
     void OnActivityData(Object obj, object data)
     {

@@ -278,8 +278,7 @@ public class CUIActivity : MonoBehaviour
                     labels4[index * 2].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivOpenDays), CTBLInfo.Inst.GetActivityInfo(activInfo.listChildren[i]).strOpenDays);
                     iBtns4[index].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
                     iBtns4[index].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
-                    // This line uses i instead of the mapped index, unlike the lines around it.
-                    UIEventListener.Get(iBtns4[i].gameObject).onClick = OnSwitch;
+                    UIEventListener.Get(iBtns4[index].gameObject).onClick = OnSwitch;
 
                     if (dic[activInfo.listChildren[i]].nIsOpen == 0)
                     {

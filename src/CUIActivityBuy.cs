@@ -158,7 +158,7 @@ public class CUIActivityBuy : IMonoUIBase
     /// Each time the shop is shown again the list is asked for anew, since stock may have changed
     /// while it was hidden.
     /// </summary>
-    public void OnVisibleChange(bool visible)
+    public override void OnVisibleChange(bool visible)
     {
         Debug.Log("abcabc" + visible);
         if (visible)

@@ -201,7 +201,7 @@ public class CUIReadyWarActiv : CUIReadyWarBase
 
 			// Sends the formation changes, and StartBattle runs once they are applied. StartBattle
 			// cancels the wait overlay before loading the scene.
-			CUILayout.AnalyzeDifferences(ReadyWarType, CurrData, true, CUILayout.EventTypeEX.ENUM_LayoutToPVE, StartBattle);
+			CUILayout.AnalyzeDifferences(ReadyWarType, CurrData, true, CUILayout.EventTypeEX.ENUM_LayoutToActiv, StartBattle);
 
 		}
 

@@ -234,4 +234,80 @@ public class PvPTests
         Assert.NotEqual(0, HostInput.Find("UIReadyWarTrials/War/Left/L0").GetComponent<CUILayoutItem>().m_charID);
         ServerGame.Input("click UIReadyWarTrials/Close");
     }
+
+    // The activities: the list from the server (the daily trials' layout), an activity's fights left and one fought
+    // into its ready-war window with the fight's monsters, the limited offers (their goods; one refused for too little
+    // money, one bought for gold and sold out), the tiger machine spun for its prize.
+    [Fact]
+    public void Activities()
+    {
+        Enter("pvprival", "Rival017", delegate(ServerCharacter c) { });
+        ServerCharacter me = Enter("pvpplayer", "Hero0017", delegate(ServerCharacter c)
+        {
+            c.m_nLev = 10;
+            c.m_nMoney = 100;
+            c.m_nGold = 500;
+            c.m_listActivBought.Clear();
+            c.m_mAttr[(int)EM_ATTR_DEFINE.activity_count_exp] = 0;
+            c.m_mAttr[(int)EM_ATTR_DEFINE.activity_count_tiger] = 0;
+        });
+        ServerGame.Input("click UIHome/Bookmarks/Top/Event");
+        Shown("UIActivitiy/Activities/Activ#1");
+        Assert.Equal(CTBLInfo.Inst.GetActivityInfo(7).strName, Text("UIActivitiy/Detail/Name"));
+        string strExp = Row("UIActivitiy/Detail/Four", "Name", CTBLInfo.Inst.GetActivityInfo(1).strName);
+        Assert.NotNull(strExp);
+
+        // a fight
+        ServerGame.Input("click " + strExp);
+        Shown("UIActivity_Detail/Level0");
+        int nFights = CTBLInfo.Inst.GetVipConfig(0, CTBLInfo.EM_VipModule.EM_VIP_EXPMONEYACTIV).nParam;
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivLeftCount) + nFights + "/" + nFights, Text("UIActivity_Detail/Times"));
+        ServerGame.Input("click UIActivity_Detail/Level0");
+        Wait(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIReadyWarActiv); });
+        Assert.Equal(CTBLInfo.Inst.GetActivityInfo(1).strName, Text("UIReadyWarActiv/Title"));
+        CTBLInfo.ST_MonsterTeam team = CTBLInfo.Inst.GetMonsterTeam(CTBLInfo.Inst.GetActivFightInfo(1).nMonsterTeam);
+        Assert.Equal(CTBLInfo.Inst.GetMonster(team.lstMonster[0]).nGeneralID, HostInput.Find("UIReadyWarActiv/War/Right/R" + team.lstMstPos[0]).GetComponent<CorpsItem>().m_GeneralID);
+        ServerGame.Input("click UIReadyWarActiv/Close");
+        ServerGame.Input("click UIActivity_Detail/Close");
+
+        // the limited offers
+        ServerGame.Input("click " + Row("UIActivitiy/Activities", "Name", CTBLInfo.Inst.GetActivityInfo(8).strName));
+        ServerGame.Input("click " + Row("UIActivitiy/Detail/Two", "Name", CTBLInfo.Inst.GetActivityInfo(9).strName));
+        Wait(delegate() { return Text("UIActivity_Buy/Good1/Price") != ""; });
+        CTBLInfo.CShopInfo money = CTBLInfo.Inst.GetShopInfo(2);
+        CTBLInfo.CShopInfo gold = CTBLInfo.Inst.GetShopInfo(7);
+        Assert.Equal(CTBLInfo.Inst.GetBagObjInfo(money.nItemId).m_strName, Text("UIActivity_Buy/Good0/Name"));
+        Assert.Equal("" + Math.Ceiling(money.nPrice * money.fDiscount), Text("UIActivity_Buy/Good0/Price"));
+        ServerGame.Input("click UIActivity_Buy/Good0/Buy");
+        Box(CStringContainer.EMCONTENT.EMCONTENT_UI_QuickBuyNoMoney);
+        ServerGame.Input("click UIMessageBox/Close");
+        ServerGame.Input("click UIActivity_Buy/Good1/Buy");
+        Wait(delegate() { return Text("UIActivity_Buy/Good1/Buy/Text") == Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivityBuySold); });
+        Assert.Equal(500 - (int)Math.Ceiling(gold.nPrice * gold.fDiscount), me.m_nGold);
+        Assert.Equal(100, me.m_nMoney);
+        Assert.Equal(gold.nNum, CPlayer.Instance.GetBagByType(CTBLInfo.Inst.GetBagObjInfo(gold.nItemId).m_nBagObjType).GetItemCountByTBID(gold.nItemId));
+        ServerGame.Input("click UIActivity_Buy/Close");
+
+        // the tiger machine
+        ServerGame.Input("click " + Row("UIActivitiy/Detail/Two", "Name", CTBLInfo.Inst.GetActivityInfo(10).strName));
+        Shown("UIActivity_TigerMachine/Spin");
+        int nSpins = CTBLInfo.Inst.GetVipConfig(0, CTBLInfo.EM_VipModule.EM_VIP_TIGERCOUNT).nParam;
+        Assert.Equal(string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivTigerCount), nSpins), Text("UIActivity_TigerMachine/LeftCount"));
+        Func<int> prizes = delegate()
+        {
+            int n = 0;
+            for (int i = 1; i <= CTBLInfo.Inst.GetActivTigerCount(); i++)
+            {
+                int nObj = CTBLInfo.Inst.getAcitvTiger(i).nObjID;
+                n += CPlayer.Instance.GetBagByType(CTBLInfo.Inst.GetBagObjInfo(nObj).m_nBagObjType).GetItemCountByTBID(nObj);
+            }
+            return n;
+        };
+        int nBefore = prizes();
+        ServerGame.Input("click UIActivity_TigerMachine/Spin");
+        Wait(delegate() { return Text("UIActivity_TigerMachine/LeftCount") == string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivTigerCount), nSpins - 1); });
+        Assert.Contains(prizes() - nBefore, new int[] { 3, 5, 9 });
+        ServerGame.Input("click UIActivity_TigerMachine/Close");
+        ServerGame.Input("click UIActivitiy/Close");
+    }
 }
