@@ -105,7 +105,7 @@ public class PvPTests
     }
 
     // The arena: the challengers above the player and the rank list as the server holds them, an opponent's army, the
-    // duel count bought back and the cooldown cleared through the message box (each for its gold), the rank rewards,
+    // records the server pushes, the duel count bought back and the cooldown cleared through the message box (each for its gold), the rank rewards,
     // and the arena shop: its goods, a refresh paid in medals, a good bought and one refused for too few medals.
     [Fact]
     public void Arena()
@@ -119,6 +119,13 @@ public class PvPTests
             c.m_mAttr[(int)EM_ATTR_DEFINE.duelnum] = 5;
             c.m_mCoolDown[3].m_bActive = true;
             c.m_mCoolDown[3].m_end = DateTime.Now.AddMinutes(10);
+            ServerDuelRecord r = new ServerDuelRecord();
+            r.m_nID = 7;
+            r.m_strEnemyName = "Rival017";
+            r.m_nEnemyRank = 9;
+            r.m_nRankLerp = -2;
+            c.m_listDuelRecord.Clear();
+            c.m_listDuelRecord.Add(r);
         });
         Assert.True(rival.m_nRank > 0 && me.m_nRank > rival.m_nRank);
         ServerGame.Input("click UIHome/Bookmarks/Left/PK");
@@ -134,6 +141,14 @@ public class PvPTests
         CorpsItem[] corps = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIPVPPreview).GetObj().GetComponent<CUIPVPPreview>().item_Corps;
         Assert.Equal(rival.m_arryFormation[0, 2] == 0 ? 0 : rival.GetGeneral(rival.m_arryFormation[0, 2]).m_nTBID, corps[2].m_GeneralID);
         ServerGame.Input("click UIPVPPreview/Close");
+
+        // the records that the server pushed
+        ServerGame.Input("click UIPVP/Record");
+        Shown("UIPVPRecord/List/Grid/PVPRecordSlot");
+        Assert.Equal("Rival017", Text("UIPVPRecord/List/Grid/PVPRecordSlot/Name"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRecordRank) + 9, Text("UIPVPRecord/List/Grid/PVPRecordSlot/Rank"));
+        Assert.Equal("2", Text("UIPVPRecord/List/Grid/PVPRecordSlot/RankBoard/Lerp"));
+        ServerGame.Input("click UIPVPRecord/Close");
 
         // the rank list and rewards
         ServerGame.Input("click UIPVP/RankList");
