@@ -44,6 +44,8 @@ public class CUISignIn : MonoBehaviour {
 
         UIEventListener.Get (close.gameObject).onClick += OnClose;
         UIEventListener.Get (signIn.gameObject).onClick += OnSignIn;
+        UIEventListener.Get (resignIn.gameObject).onClick += OnResignIn;
+        UIEventListener.Get (note.gameObject).onClick += OnNote;
 
         note.text = CStringContainer.Instance.GetStringContent (CStringContainer.EMCONTENT.EMCONTENT_UI_SignNote).Replace("\\n","\n");
     }
@@ -69,6 +71,7 @@ public class CUISignIn : MonoBehaviour {
             seleteItems[i] = obj.gameObject.GetComponent<CUISignInItem> ();
             seleteItems[i].Index = i;
             seleteItems[i].Date = i+1;
+            seleteItems[i].OnSelect = OnSelectItem;
             CSignInMgr.CSignInData data = CSignInMgr.Instance.getSignInDetail(i);
             // Days up to and including today are open; their signed and resigned states come from
             // the per-day data and nLastSign.

@@ -1,0 +1,74 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The home screen's services against the game server stand-in: sign-in, shop, VIP and pay, message boxes, help,
+// settings, GM tools and chat; a job a test, each on a new character of its own.
+static class Service
+{
+    // A new character of the sign-in service's account, at the home screen; its state on the server.
+    public static ServerCharacter Home(string strAccount)
+    {
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        anysdk.AnySDKUser.s_strAccount = strAccount;
+        ServerGame.Input("click UIistar/Panel/PlatformLogin");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
+        LoginUtility.CreateChar(strAccount, GameDef.EM_Sex.EM_Sex_Male);
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null; }));
+        ServerGame.Input("click UIAd/Close");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home"; }));
+        ServerGame.Frames(10);
+        return ServerGame.Server.m_mAccount["1:" + strAccount].m_char;
+    }
+
+    // Clicks, then runs frames until the server's answer has been handled.
+    public static void Click(string strPath, Func<bool> done)
+    {
+        Assert.Equal("", ServerGame.Input("click " + strPath));
+        Assert.True(ServerGame.Until(done, 10), "after click " + strPath);
+    }
+
+    public static string Label(string strPath)
+    {
+        GameObject go = HostInput.Find(strPath);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
+}
+
+[Collection("Engine")]
+public class SignInTests
+{
+    [Fact]
+    public void SignInTodayAndMakeUpAMissedDay()
+    {
+        SignInHandlers.Now = delegate() { return new DateTime(2024, 5, 8); };
+        ServerCharacter c = Service.Home("signer01");
+        Service.Click("UIHome/Bookmarks/Top/Signin", delegate() { return HostInput.Find("UISignIn/Grid/DayItem#30") != null; });
+        Assert.Equal("Month 5 sign-in", Service.Label("UISignIn/Month"));
+        Assert.Null(HostInput.Find("UISignIn/Grid/DayItem#31"));
+
+        // today, the 8th: 10 gold
+        Service.Click("UISignIn/SignIn", delegate() { return HostInput.Find("UIRewardList/Scroll/Grid/Item") != null; });
+        Assert.True(c.m_arrySigned[7]);
+        Assert.Equal(133, c.m_nGold);
+        Assert.Equal(133, CPlayer.Instance.m_info.nGold);
+        Assert.Equal("x10", Service.Label("UIRewardList/Scroll/Grid/Item/Num"));
+        Assert.StartsWith("nothing to click", ServerGame.Input("click UISignIn/SignIn"));
+        ServerGame.Input("click UIRewardList/Confirm");
+
+        // the 1st, missed: selected, then made up (1000 money); the 3rd can't be before the 2nd
+        ServerGame.Input("click UISignIn/Grid/DayItem");
+        Assert.NotNull(HostInput.Find("UISignIn/Grid/DayItem/Select"));
+        Service.Click("UISignIn/Resign", delegate() { return CPlayer.Instance.m_info.dwMoney == 10999; });
+        Assert.True(c.m_arrySigned[0]);
+        Assert.Equal(1, c.m_nResignUsed);
+        ServerGame.Input("click UISignIn/Grid/DayItem#2");
+        ServerGame.Input("click UISignIn/Resign");
+        Assert.Equal("Make up the earlier days first.", Service.Label("UIScreenText/Line3"));
+        Assert.Equal(1, c.m_nResignUsed);
+
+        ServerGame.Input("click UISignIn/Note");
+        Assert.Equal("签到说明\n暂无", Service.Label("UINote/Content"));
+        Console.WriteLine(HostInput.Show());
+    }
+}
