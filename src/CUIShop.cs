@@ -294,10 +294,8 @@ public class CUIShop : MonoBehaviour {
         this.page.RefreshPage();
         this.page.ResetSlotsPosition();
 
-        // += runs again on every Init, so each view switch or list update adds another drag
-        // handler and another refresh handler.
-        page.m_dlgDragMove += new UIPage.OnPageDragMove(OnDelegateDrogMove);
-        page.m_dlgRefreshPageSlotContent += new UIPage.DlgRefreshPageSlotContent(this.RefreshPageSlotContent);
+        page.m_dlgDragMove = new UIPage.OnPageDragMove(OnDelegateDrogMove);
+        page.m_dlgRefreshPageSlotContent = new UIPage.DlgRefreshPageSlotContent(this.RefreshPageSlotContent);
 
         // Called once directly so the end arrows match the first page before any drag.
         this.OnDelegateDrogMove();
@@ -402,7 +400,7 @@ public class CUIShop : MonoBehaviour {
                 CUIBaseItemSlot tmpSlot = itemInfo.objSlot.GetComponent<CUIBaseItemSlot>();
                 tmpSlot.SetBaseTBInfo(showItems[shopDicIndex[i]].nItemId, showItems[shopDicIndex[i]].nNum);
 
-                UISprite[] sprites = itemInfo.objSlot.GetComponentsInChildren<UISprite>();
+                UISprite[] sprites = itemInfo.objSlot.GetComponentsInChildren<UISprite>(true);
                 if (showItems[shopDicIndex[i]].nIsPurchased == 0)
                 {
                     NGUITools.SetActiveSelf(sprites[6].gameObject, false);
@@ -417,7 +415,7 @@ public class CUIShop : MonoBehaviour {
                 else if (showItems[shopDicIndex[i]].nBuyType == 2)
                     sprites[3].spriteName = "SGPIC-070";
 
-                UILabel[] labels = itemInfo.objSlot.GetComponentsInChildren<UILabel>();
+                UILabel[] labels = itemInfo.objSlot.GetComponentsInChildren<UILabel>(true);
                 labels[0].text = showItems[shopDicIndex[i]].nPrice.ToString();
 
                 if (showItems[shopDicIndex[i]].nVipLimit > 0)

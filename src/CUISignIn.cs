@@ -139,10 +139,12 @@ public class CUISignIn : MonoBehaviour {
             }else if(seleteItems[nDate-1].Type == 2){
                 CUIReward.ST_RewardPack reward = new CUIReward.ST_RewardPack();
                 reward.nGold = seleteItems[nDate-1].Num;
+                ui.GetObj ().GetComponent<CUIReward> ().InitItem (reward.dicItems);
                 ui.GetObj ().GetComponent<CUIReward> ().SetMoneyGold (reward);
             }else if(seleteItems[nDate-1].Type == 1){
                 CUIReward.ST_RewardPack reward = new CUIReward.ST_RewardPack();
                 reward.nMoney = seleteItems[nDate-1].Num;
+                ui.GetObj ().GetComponent<CUIReward> ().InitItem (reward.dicItems);
                 ui.GetObj ().GetComponent<CUIReward> ().SetMoneyGold (reward);
             }
         }

@@ -72,3 +72,50 @@ public class SignInTests
         Console.WriteLine(HostInput.Show());
     }
 }
+
+[Collection("Engine")]
+public class ShopTests
+{
+    // the item's detail, then its buy: done when the reward list or a message box shows
+    static void Buy(string strItem)
+    {
+        ServerGame.Input("click UIShop/Scroll/Page/PageSlot1/" + strItem);
+        Service.Click("UIShop_Detail/Buy", delegate() { return HostInput.Find("UIRewardList") != null || ServerGame.MessageBox != null; });
+    }
+
+    [Fact]
+    public void BuyRefreshAndRefusals()
+    {
+        ServerCharacter c = Service.Home("shopper1");
+        Service.Click("UIHome/Bookmarks/Top/Shop", delegate() { return HostInput.Find("UIShop/Scroll/Page/PageSlot1/ShopItem7") != null; });
+        Assert.EndsWith(" until the shop refreshes", Service.Label("UIShop/Time"));
+
+        // a War Standard for 50 gold at 0.8: 40 gold
+        Buy("ShopItem6");
+        Assert.Equal(83, c.m_nGold);
+        Assert.Contains(7, c.m_listShopBought);
+        Assert.Equal("War Standard", Service.Label("UIRewardList/Scroll/Grid/Item/Name"));
+        Assert.Equal(83, CPlayer.Instance.m_info.nGold);
+        Assert.Equal(1, CPlayer.Instance.m_objMatBag.GetItemCountByTBID(2004));
+        Assert.NotNull(HostInput.Find("UIShop/Scroll/Page/PageSlot1/ShopItem6/Bought"));
+        ServerGame.Input("click UIRewardList/Confirm");
+        Buy("ShopItem6");
+        Assert.Equal("Already bought.", ServerGame.MessageBox);
+        ServerGame.Input("click UIMessageBox/Button");
+
+        // the refresh, 50 gold through the message box: on sale again
+        ServerGame.Input("click UIShop/Refresh");
+        Service.Click("UIMessageBox/Cost", delegate() { return c.m_nGold == 33 && HostInput.Find("UIShop/Scroll/Page/PageSlot1/ShopItem6/Bought") == null; });
+        Assert.Empty(c.m_listShopBought);
+
+        // too little gold: the detail refuses a Recruit Order (100), the server a second refresh
+        Buy("ShopItem5");
+        Assert.Equal("元宝不足，是否跳转到充值界面", ServerGame.MessageBox);
+        ServerGame.Input("click UIMessageBox/Close");
+        ServerGame.Input("click UIShop/Refresh");
+        Service.Click("UIMessageBox/Cost", delegate() { return ServerGame.MessageBox == "Not enough gold to refresh the shop."; });
+        Assert.Equal(33, c.m_nGold);
+        Assert.Empty(c.m_listShopBought);
+        Console.WriteLine(HostInput.Show());
+    }
+}
