@@ -1232,6 +1232,7 @@ public class CTMsgProc : ITMsgProc
     {
         string OrderId = msg.GetString("OrderId");
         int nResult = msg.GetInt("nResult");
+        LoginUtility.s_isPaying = false;
     }
 
     void OnTMsgEquipAck(CTMsg msg)
@@ -1788,6 +1789,11 @@ public class CTMsgProc : ITMsgProc
             CUIVip cui = ui.GetObj().GetComponent<CUIVip>();
             cui.Init();
         }
+        CUIBase uiFirstPay = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIFirstPay);
+        if (uiFirstPay != null && uiFirstPay.GetVisiable())
+        {
+            uiFirstPay.GetObj().GetComponent<CUIFirstPay>().Init();
+        }
     }
 
     void OnTMsgVipRewardPick(CTMsg objTMsg)
@@ -1805,6 +1811,12 @@ public class CTMsgProc : ITMsgProc
         {
             CUIVip cui = ui.GetObj().GetComponent<CUIVip>();
             cui.UpdateInit();
+        }
+        CUIBase uiDetail = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIVIPDetail);
+        if (uiDetail != null && uiDetail.GetVisiable())
+        {
+            CUIVipDetail cuiDetail = uiDetail.GetObj().GetComponent<CUIVipDetail>();
+            cuiDetail.UpdateInit(cuiDetail.vipLevel);
         }
     }
 

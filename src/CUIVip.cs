@@ -194,6 +194,7 @@ public class CUIVip : MonoBehaviour
                     break;
             }
             go.GetComponent<SelectItem>().Index = show.nID;
+            UIEventListener.Get(go).onClick = OnRecharge;
             grid_VipRecharge.AddEle(i, go);
             rechargeGoArray[i] = go;
         }

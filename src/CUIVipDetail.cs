@@ -55,7 +55,7 @@ public class CUIVipDetail : MonoBehaviour {
 
     /// <summary>
     /// Rebuilds the gift grid for one tier from its claim state. State 0 shows the free pack, 1 the
-    /// paid pack, and 2 the paid pack marked sold out. The progress bar always reflects the
+    /// paid pack, and 11 the paid pack marked sold out. The progress bar always reflects the
     /// member's real tier.
     /// </summary>
     public void Init(int level)
@@ -108,7 +108,7 @@ public class CUIVipDetail : MonoBehaviour {
             pick.GetComponentInChildren<UILabel>().text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPBuy);
         }
         // free welfare and buy welfare got
-        else if (vipData.nCurState[level - 1] == 2)
+        else if (vipData.nCurState[level - 1] == 11)
         {
             itemTBIDList = cInfo.listBuyContent;
             itemQuantityList = cInfo.listBuyNum;

@@ -9,6 +9,10 @@ static class Service
     // A new character of the sign-in service's account, at the home screen; its state on the server.
     public static ServerCharacter Home(string strAccount)
     {
+        // what an earlier test left open on the layers that a scene change keeps
+        CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIRewardList, false);
+        CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIMessageBox, false);
+        CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIFirstPay, false);
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
         anysdk.AnySDKUser.s_strAccount = strAccount;
         ServerGame.Input("click UIistar/Panel/PlatformLogin");
@@ -26,6 +30,12 @@ static class Service
     {
         Assert.Equal("", ServerGame.Input("click " + strPath));
         Assert.True(ServerGame.Until(done, 10), "after click " + strPath);
+    }
+
+    // A toast (CUIScreenTextMgr) with the text, among the lines shown.
+    public static bool Toast(string strText)
+    {
+        return ServerGame.Until(delegate() { return Array.Exists(HostInput.Find("UIScreenText").GetComponentsInChildren<UILabel>(), delegate(UILabel l) { return l.text == strText; }); }, 5);
     }
 
     public static string Label(string strPath)
@@ -64,7 +74,7 @@ public class SignInTests
         Assert.Equal(1, c.m_nResignUsed);
         ServerGame.Input("click UISignIn/Grid/DayItem#2");
         ServerGame.Input("click UISignIn/Resign");
-        Assert.Equal("Make up the earlier days first.", Service.Label("UIScreenText/Line3"));
+        Assert.True(Service.Toast("Make up the earlier days first."));
         Assert.Equal(1, c.m_nResignUsed);
 
         ServerGame.Input("click UISignIn/Note");
@@ -116,6 +126,66 @@ public class ShopTests
         Service.Click("UIMessageBox/Cost", delegate() { return ServerGame.MessageBox == "Not enough gold to refresh the shop."; });
         Assert.Equal(33, c.m_nGold);
         Assert.Empty(c.m_listShopBought);
+        Console.WriteLine(HostInput.Show());
+    }
+}
+
+[Collection("Engine")]
+public class VipTests
+{
+    [Fact]
+    public void GiftsFirstPayAndUnpaidOrders()
+    {
+        ServerCharacter c = Service.Home("vipper01");
+        // VIP 2 comes only from paying, which nothing completes: set on both sides for the gifts
+        c.m_nVipLev = 2;
+        CPlayer.Instance.m_info.nVipLevel = 2;
+        Service.Click("UIHome/PlayerInfo/Button_Glod", delegate() { return HostInput.Find("UIVip/Recharge/Grid/PayItem#4") != null; });
+        Assert.Equal("VIP 2", Service.Label("UIVip/Level"));
+        Assert.Equal("Top up 600 more to reach VIP 3", Service.Label("UIVip/LevUp"));
+        // a recharge cell only says that there is no recharge
+        ServerGame.Input("click UIVip/Recharge/Grid/PayItem#2");
+        ServerGame.Frames(10);
+        Assert.Empty(c.m_mOrder);
+
+        // VIP 1's free gift, then its bought one (120 gold, through the message box)
+        ServerGame.Input("click UIVip/TabReward");
+        Service.Click("UIVip/Reward/Grid/GiftItem", delegate() { return c.m_arryVipState[0] == 1 && HostInput.Find("UIRewardList") != null; });
+        Assert.Equal(3, CPlayer.Instance.m_objMatBag.GetItemCountByTBID(2001));
+        Assert.Equal("Taken", Service.Label("UIVip/Reward/Grid/GiftItem/State"));
+        ServerGame.Input("click UIRewardList/Confirm");
+        ServerGame.Input("click UIVip/Reward/Grid/GiftItem#1");
+        Assert.Equal("Buy this VIP gift?", ServerGame.MessageBox);
+        Service.Click("UIMessageBox/Cost", delegate() { return c.m_arryVipState[0] == 11 && CPlayer.Instance.m_info.nGold == 3; });
+        Assert.Equal("Bought", Service.Label("UIVip/Reward/Grid/GiftItem#1/State"));
+        ServerGame.Input("click UIVip/Close");
+
+        // the first top-up, shown as the VIP detail's pay button shows it, filled by the VIP reply
+        CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIFirstPay, true);
+        Assert.True(ServerGame.Until(delegate() { return Service.Label("UIFirstPay/Gifts/Gift#1/Name") == "Gift Pouch"; }));
+        Assert.Equal("0/600", Service.Label("UIFirstPay/Exp/Value"));
+        // its detail: VIP 2's free gift
+        ServerGame.Input("click UIFirstPay/Detail");
+        Assert.Equal("VIP 2 gift", Service.Label("UIVIPDetail/GiftLev"));
+        Service.Click("UIVIPDetail/Pick", delegate() { return c.m_arryVipState[1] == 1 && Service.Label("UIVIPDetail/Pick/Text") == "Buy"; });
+        Assert.Equal("EXP Pill", Service.Label("UIRewardList/Scroll/Grid/Item/Name"));
+        ServerGame.Input("click UIVIPDetail/Lower");
+        Assert.Equal("Bought", Service.Label("UIVIPDetail/Pick/Text"));
+        Assert.StartsWith("nothing to click", ServerGame.Input("click UIVIPDetail/Pick"));
+
+        // paying: an order the server keeps unpaid, the billing stand-in asked and unpaid; a second order after the first's answer
+        Assert.True(PlatformSdk.Pay("3", "first top-up"));
+        Assert.True(ServerGame.Until(delegate() { return !LoginUtility.s_isPaying; }));
+        Assert.True(PlatformSdk.Pay("4", "gold"));
+        Assert.True(ServerGame.Until(delegate() { return c.m_mOrder.Count == 2 && !LoginUtility.s_isPaying; }));
+        foreach (var order in c.m_mOrder.Values)
+        {
+            Assert.False(order.Value);
+        }
+        ServerGame.Frames(30);
+        Assert.Equal(3, c.m_nGold);
+        Assert.Equal(0, c.m_nVipExp);
+        Assert.Equal(3, CPlayer.Instance.m_info.nGold);
         Console.WriteLine(HostInput.Show());
     }
 }
