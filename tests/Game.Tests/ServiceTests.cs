@@ -189,3 +189,54 @@ public class VipTests
         Console.WriteLine(HostInput.Show());
     }
 }
+
+[Collection("Engine")]
+public class MessageBoxTests
+{
+    // a quick buy's box: its text, what it gives and costs; its cost button, done when the server's change arrives
+    static void QuickBuy(string strText, string strIncome, string strCost, Func<bool> done)
+    {
+        Assert.Equal(strText, ServerGame.MessageBox);
+        Assert.Equal(strIncome, Service.Label("UIMessageBox/Income"));
+        Assert.Equal(strCost, Service.Label("UIMessageBox/Cost/Price"));
+        Service.Click("UIMessageBox/Cost", done);
+        Assert.True(Service.Toast("Purchase complete."));
+        Assert.Null(HostInput.Find("UIWait"));
+    }
+
+    [Fact]
+    public void QuickBuysWithGoldRefusalAndWaitTimeout()
+    {
+        ServerCharacter c = Service.Home("buyer001");
+        ServerGame.Input("click UIHome/PlayerInfo/BuyStamina");
+        QuickBuy("Buy stamina with gold?\r\nBought today: 0", "120", "50", delegate() { return CPlayer.Instance.m_info.nStamina == 220; });
+        ServerGame.Input("click UIHome/PlayerInfo/Button_Money");
+        QuickBuy("Buy money with gold?\r\nBought today: 0", "15000", "20", delegate() { return CPlayer.Instance.m_info.dwMoney == 24999; });
+        ServerGame.Input("click UIHome/PlayerInfo/Button_Money");
+        QuickBuy("Buy money with gold?\r\nBought today: 1", "15300", "25", delegate() { return CPlayer.Instance.m_info.dwMoney == 40299; });
+        // the soul box as the troops' step-up windows show it
+        CUIMessageBoxMgr.Instance.ShowMsgBox(CUIMessage.EM_MessageType.BuySoul, null, null, CUIMessage.EM_MessageIncomeType.Soul, CUIMessage.EM_MessageCostType.Rice);
+        QuickBuy("Buy souls with gold?\r\nBought today: 0", "1000", "20", delegate() { return CPlayer.Instance.m_info.nSouls == 1000; });
+        Assert.Equal(8, c.m_nGold);
+        Assert.Equal(2, c.m_mAttr[(int)EM_ATTR_DEFINE.moneybuycount]);
+        Assert.Equal("8", Service.Label("UIHome/PlayerInfo/Gold"));
+
+        // 30 gold for the third money: the box refuses and offers the recharge
+        ServerGame.Input("click UIHome/PlayerInfo/Button_Money");
+        ServerGame.Input("click UIMessageBox/Cost");
+        Assert.Equal("元宝不足，是否跳转到充值界面", ServerGame.MessageBox);
+        ServerGame.Input("click UIMessageBox/Button");
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIVip/Level") != null; }));
+        Assert.Equal(8, c.m_nGold);
+        ServerGame.Input("click UIVip/Close");
+
+        // a wait that nothing answers times out: its callback, the toast
+        bool bTimeOut = false;
+        UIWaitMgr.WaitTime(delegate() { bTimeOut = true; }, 0f, 1f);
+        Assert.NotNull(HostInput.Find("UIWait/Root/Spinner"));
+        Assert.True(ServerGame.Until(delegate() { return bTimeOut; }));
+        Assert.Null(HostInput.Find("UIWait"));
+        Assert.True(Service.Toast(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_NetworkTimeout)));
+        Console.WriteLine(HostInput.Show());
+    }
+}
