@@ -6,19 +6,28 @@ using Xunit;
 // settings, GM tools and chat; a job a test, each on a new character of its own.
 static class Service
 {
-    // A new character of the sign-in service's account, at the home screen; its state on the server.
+    // The sign-in service's account at the home screen, with a new character named after it the first time; its
+    // state on the server.
     public static ServerCharacter Home(string strAccount)
     {
-        // what an earlier test left open on the layers that a scene change keeps
-        CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIRewardList, false);
-        CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIMessageBox, false);
+        // an earlier test's windows, which would show its character: a new client has none
+        foreach (CClientPreload_UI.UIIdentity id in new CClientPreload_UI.UIIdentity[] { CClientPreload_UI.UIIdentity.UIIdentity_UISignIn,
+            CClientPreload_UI.UIIdentity.UIIdentity_UIShop, CClientPreload_UI.UIIdentity.UIIdentity_UIVip, CClientPreload_UI.UIIdentity.UIIdentity_UIVIPDetail,
+            CClientPreload_UI.UIIdentity.UIIdentity_UIOption, CClientPreload_UI.UIIdentity.UIIdentity_UIRewardList })
+        {
+            CUIManager.Instance.SetUIVisiable(id, false);
+            CUIManager.Instance.DeleteUI(id);
+        }
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIFirstPay, false);
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
         anysdk.AnySDKUser.s_strAccount = strAccount;
         ServerGame.Input("click UIistar/Panel/PlatformLogin");
-        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
-        LoginUtility.CreateChar(strAccount, GameDef.EM_Sex.EM_Sex_Male);
-        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null; }));
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar" || HostInput.Find("UIAd/Close") != null; }));
+        if (ServerGame.Scene == "SG_CreateChar")
+        {
+            LoginUtility.CreateChar(strAccount, GameDef.EM_Sex.EM_Sex_Male);
+            Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null; }));
+        }
         ServerGame.Input("click UIAd/Close");
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home"; }));
         ServerGame.Frames(10);
@@ -238,5 +247,26 @@ public class MessageBoxTests
         Assert.Null(HostInput.Find("UIWait"));
         Assert.True(Service.Toast(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_NetworkTimeout)));
         Console.WriteLine(HostInput.Show());
+    }
+}
+
+[Collection("Engine")]
+public class HelpTests
+{
+    [Fact]
+    public void HintShownUntilDoneAndKeptByTheServer()
+    {
+        ServerCharacter c = Service.Home("helper01");
+        Service.Click("UIHome/Bookmarks/Top/Signin", delegate() { return HostInput.Find("UISignIn/Grid/DayItem") != null; });
+        Assert.Equal("Sign in here every day for a reward.", Service.Label("UIHelpDialog/Clew/Info"));
+        Service.Click("UISignIn/SignIn", delegate() { return c.m_arryHelpVar[2] == 2; });
+        Assert.Null(HostInput.Find("UIHelpDialog"));
+        Assert.Equal(2, CPlayer.Instance.GetHelpVar(110));
+
+        // the same account again: the server's help vars say it is done
+        Service.Home("helper01");
+        Assert.Equal(2, CPlayer.Instance.GetHelpVar(110));
+        Service.Click("UIHome/Bookmarks/Top/Signin", delegate() { return HostInput.Find("UISignIn/Grid/DayItem") != null; });
+        Assert.Null(HostInput.Find("UIHelpDialog"));
     }
 }
