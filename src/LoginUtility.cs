@@ -163,6 +163,7 @@ public static class LoginUtility
 	static void OnRegTimeout()
 	{
 		s_isReging = false;
+		s_isBinding = false;
 	}
 
 	public static bool QuicklyLogin(int platform)

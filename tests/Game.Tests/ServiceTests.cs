@@ -22,6 +22,12 @@ static class Service
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
         anysdk.AnySDKUser.s_strAccount = strAccount;
         ServerGame.Input("click UIistar/Panel/PlatformLogin");
+        return Enter(strAccount, "1:" + strAccount);
+    }
+
+    // After the login: the character made when there is none, the advert closed, the home screen.
+    public static ServerCharacter Enter(string strAccount, string strKey)
+    {
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar" || HostInput.Find("UIAd/Close") != null; }));
         if (ServerGame.Scene == "SG_CreateChar")
         {
@@ -31,7 +37,7 @@ static class Service
         ServerGame.Input("click UIAd/Close");
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home"; }));
         ServerGame.Frames(10);
-        return ServerGame.Server.m_mAccount["1:" + strAccount].m_char;
+        return ServerGame.Server.m_mAccount[strKey].m_char;
     }
 
     // Clicks, then runs frames until the server's answer has been handled.
@@ -268,5 +274,69 @@ public class HelpTests
         Assert.Equal(2, CPlayer.Instance.GetHelpVar(110));
         Service.Click("UIHome/Bookmarks/Top/Signin", delegate() { return HostInput.Find("UISignIn/Grid/DayItem") != null; });
         Assert.Null(HostInput.Find("UIHelpDialog"));
+    }
+}
+
+[Collection("Engine")]
+public class OptionTests
+{
+    // Binding names the device's saved guest login; the device's saved logins are put back after.
+    [Fact]
+    public void MusicAndBindingAGuest()
+    {
+        GameDef.UserInfo device = LoginUtility.s_userAutoInfo;
+        string strBak = XTAppPath.DataFiles + "bak/";
+        System.Collections.Generic.Dictionary<string, byte[]> dicBak = new System.Collections.Generic.Dictionary<string, byte[]>();
+        foreach (string strFile in System.IO.Directory.Exists(strBak) ? System.IO.Directory.GetFiles(strBak) : new string[0])
+        {
+            dicBak[strFile] = System.IO.File.ReadAllBytes(strFile);
+        }
+        LoginUtility.s_userAutoInfo = new GameDef.UserInfo(1);
+        LoginUtility.s_userAutoInfo.serverName = device.serverName;
+        try
+        {
+            Bind();
+        }
+        finally
+        {
+            LoginUtility.s_userAutoInfo = device;
+            if (System.IO.Directory.Exists(strBak))
+            {
+                System.IO.Directory.Delete(strBak, true);
+            }
+            foreach (System.Collections.Generic.KeyValuePair<string, byte[]> kv in dicBak)
+            {
+                System.IO.Directory.CreateDirectory(strBak);
+                System.IO.File.WriteAllBytes(kv.Key, kv.Value);
+            }
+        }
+    }
+
+    static void Bind()
+    {
+        // a guest account of the game's own, as quick login makes one (here with a name of its own)
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_GF, 1);
+        Assert.True(PlatformSdk.RegLogin("optacct1", "secret01", "secret01", LoginUtility.s_userAutoInfo.serverName, ITMsgProc.EM_RegType.EM_RegType_Auto));
+        ServerCharacter c = Service.Enter("optacct1", "0:optacct1");
+        ServerGame.Input("click UIHome/BindAccount");
+        UISlider music = HostInput.Find("UIOption/Music").GetComponent<UISlider>();
+        music.value = 0;
+        Assert.True(CAudio.isMute);
+        music.value = 1;
+        Assert.False(CAudio.isMute);
+        Assert.StartsWith("nothing to click", ServerGame.Input("click UIOption/CDKey"));
+
+        ServerGame.Input("click UIOption/Bind");
+        ServerGame.Input("type UIRegister/Account optbound1");
+        ServerGame.Input("type UIRegister/Password secret02");
+        ServerGame.Input("type UIRegister/ConfirmPassword secret02");
+        Service.Click("UIRegister/Confirm", delegate() { return ServerGame.MessageBox == "Account bound."; });
+        ServerGame.Input("click UIMessageBox/Button");
+        Assert.StartsWith("nothing to click", ServerGame.Input("click UIOption/Bind"));
+        Assert.True(c.m_account.m_bBound);
+        Assert.Equal("optbound1", c.m_account.m_strName);
+        Console.WriteLine(HostInput.Show());
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_GF, 1);
+        Assert.Contains("UIistar/Panel/Account [input]: optbound1\n", HostInput.Show());
     }
 }
