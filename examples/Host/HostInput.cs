@@ -3,6 +3,7 @@
 //   click PATH        press, release and click on the object (it needs an enabled collider, as a touch does)
 //   type PATH TEXT    select the input, set its value, leave it
 //   drag PATH PATH    press the first object, drag it over the second and release it there
+//   key NAME          press a key (a KeyCode name, e.g. Return) for the next frame
 //   frames N          run N frames before the next command
 //   show              the open windows: the text of each active label and input in them, and their buttons
 //   quit              stop
@@ -33,6 +34,9 @@ public static class HostInput
                     return Type(parts[1], parts.Length > 2 ? parts[2] : "");
                 case "drag":
                     return Drag(parts[1], parts[2]);
+                case "key":
+                    Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), parts[1]));
+                    return "";
                 case "frames":
                     nFrames = int.Parse(parts[1]);
                     return "";

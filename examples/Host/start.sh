@@ -18,7 +18,7 @@ if ! kill -0 "$(cat "$data/server/pid" 2>/dev/null)" 2>/dev/null; then
     python3 -c 'import socket
 for i in range(2):
     s = socket.socket(); s.bind(("127.0.0.1", 0)); print(s.getsockname()[1])' > "$data/server/ports"
-    setsid mono "$data/server/bin/GameServer.exe" $(cat "$data/server/ports") > "$data/server/log" 2>&1 < /dev/null &
+    setsid mono "$data/server/bin/GameServer.exe" $(cat "$data/server/ports") "$data/ftp/root/ServerList/ServerList.ini" > "$data/server/log" 2>&1 < /dev/null &
     echo $! > "$data/server/pid"
 fi
 port=$(bash examples/Host/ftp-server.sh "$data/ftp" $(cat "$data/server/ports"))

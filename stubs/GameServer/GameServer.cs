@@ -235,15 +235,21 @@ public partial class GameServer
         CTMsgDefMgr.Instance.GetDefHeader();
     }
 
-    // usage: GameServer PORT [PORT...]: a server (login server and gate, with its own accounts) for
-    // each login port that ServerList.ini names; runs until stopped.
+    // usage: GameServer PORT [PORT...] [GMLIST]: a server (login server and gate, with its own accounts)
+    // for each login port that ServerList.ini names, its GM accounts those of that ServerList.ini's
+    // [GMList] (GMLIST, its path); runs until stopped.
     public static int Main(string[] args)
     {
         EngineHost.DataFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "GameServer");
         CTBLInfo.Inst.Init();
         foreach (string strPort in args)
         {
-            new GameServer(int.Parse(strPort), 0).Start();
+            if (char.IsDigit(strPort[0]))
+            {
+                GameServer server = new GameServer(int.Parse(strPort), 0);
+                server.m_strGMList = char.IsDigit(args[args.Length - 1][0]) ? null : args[args.Length - 1];
+                server.Start();
+            }
         }
         Thread.Sleep(Timeout.Infinite);
         return 0;

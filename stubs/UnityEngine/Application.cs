@@ -158,11 +158,15 @@ namespace UnityEngine
         LeftAlt = 308,
     }
 
+    // No mouse; a key that the host presses (Press) is down during the next frame.
     public static class Input
     {
+        static Dictionary<KeyCode, int> s_dicDown = new Dictionary<KeyCode, int>();
+
+        public static void Press(KeyCode key) { s_dicDown[key] = Time.s_nFrame + 1; }
         public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetKeyDown(KeyCode key) { return false; }
+        public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
+        public static bool GetKeyDown(KeyCode key) { int n; return s_dicDown.TryGetValue(key, out n) && n == Time.s_nFrame; }
         public static bool GetMouseButtonDown(int button) { return false; }
     }
 

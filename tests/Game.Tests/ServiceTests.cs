@@ -13,7 +13,7 @@ static class Service
         // an earlier test's windows, which would show its character: a new client has none
         foreach (CClientPreload_UI.UIIdentity id in new CClientPreload_UI.UIIdentity[] { CClientPreload_UI.UIIdentity.UIIdentity_UISignIn,
             CClientPreload_UI.UIIdentity.UIIdentity_UIShop, CClientPreload_UI.UIIdentity.UIIdentity_UIVip, CClientPreload_UI.UIIdentity.UIIdentity_UIVIPDetail,
-            CClientPreload_UI.UIIdentity.UIIdentity_UIOption, CClientPreload_UI.UIIdentity.UIIdentity_UIRewardList })
+            CClientPreload_UI.UIIdentity.UIIdentity_UIOption, CClientPreload_UI.UIIdentity.UIIdentity_UIRewardList, CClientPreload_UI.UIIdentity.UIIdentity_UIGMBox })
         {
             CUIManager.Instance.SetUIVisiable(id, false);
             CUIManager.Instance.DeleteUI(id);
@@ -50,7 +50,11 @@ static class Service
     // A toast (CUIScreenTextMgr) with the text, among the lines shown.
     public static bool Toast(string strText)
     {
-        return ServerGame.Until(delegate() { return Array.Exists(HostInput.Find("UIScreenText").GetComponentsInChildren<UILabel>(), delegate(UILabel l) { return l.text == strText; }); }, 5);
+        return ServerGame.Until(delegate()
+        {
+            GameObject go = HostInput.Find("UIScreenText");
+            return go != null && Array.Exists(go.GetComponentsInChildren<UILabel>(), delegate(UILabel l) { return l.text == strText; });
+        }, 5);
     }
 
     public static string Label(string strPath)
@@ -338,5 +342,48 @@ public class OptionTests
         Console.WriteLine(HostInput.Show());
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_GF, 1);
         Assert.Contains("UIistar/Panel/Account [input]: optbound1\n", HostInput.Show());
+    }
+}
+
+[Collection("Engine")]
+public class GMTests
+{
+    static void Send(string strCmd, Func<bool> done)
+    {
+        ServerGame.Input("type UIGMBox/Panel/Command " + strCmd);
+        Service.Click("UIGMBox/Panel/Send", done);
+    }
+
+    [Fact]
+    public void GMBoxCommandsAndGMAccount()
+    {
+        ServerCharacter c = Service.Home("gmuser01");
+        ServerGame.Input("key Return");
+        // a test payment reaches the server, which credits nothing
+        Send("testpay 6 1", delegate() { return Service.Toast("testpay: no payment; only the billing service confirms one."); });
+        Assert.Equal(123, c.m_nGold);
+        Assert.Equal(0, c.m_nVipExp);
+        Send("Load SG_GMTool", delegate() { return HostInput.Find("UIGMTool/OK") != null; });
+        ServerGame.Input("key Return");
+
+        // an account of the served GM list enters at the GM tool
+        string strIni = System.IO.Path.GetTempFileName();
+        System.IO.File.WriteAllText(strIni, "[ServerList]\n[GMList]\nadmin01\n");
+        ServerGame.Server.m_strGMList = strIni;
+        try
+        {
+            ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+            anysdk.AnySDKUser.s_strAccount = "admin01";
+            ServerGame.Input("click UIistar/Panel/PlatformLogin");
+            Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
+            LoginUtility.CreateChar("Keeper01", GameDef.EM_Sex.EM_Sex_Male);
+            Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIGMTool/OK") != null; }));
+            Assert.True(CPlayer.Instance.m_info.bIsGM);
+        }
+        finally
+        {
+            ServerGame.Server.m_strGMList = null;
+        }
+        Console.WriteLine(HostInput.Show());
     }
 }
