@@ -387,3 +387,24 @@ public class GMTests
         Console.WriteLine(HostInput.Show());
     }
 }
+
+[Collection("Engine")]
+public class ChatTests
+{
+    // The world channel, joined at login: a message goes through the server to everyone in the world, the sender too,
+    // its undue words starred on the way in; the channel's cooldown holds the next one back.
+    [Fact]
+    public void WorldChannelMessage()
+    {
+        Service.Home("chatter1");
+        ChatChannel chat = ChatChannel.Instance;
+        Assert.True(chat[emChatChannel.emChatChannel_Global]);
+        chat.SetChannel(emChatChannel.emChatChannel_Global);
+        Assert.True(chat.SendMsg("hello admin"));
+        Assert.False(chat.SendMsg("again"));
+        Assert.True(ServerGame.Until(delegate() { return chat.GetCurChatQue() != null && chat.GetCurChatQue().ToArray()[chat.GetCurChatQue().Count - 1].strName == "chatter1"; }));
+        ChatMsg msg = chat.GetCurChatQue().ToArray()[chat.GetCurChatQue().Count - 1];
+        Assert.Equal("hello *****", msg.strMsg);
+        Assert.Equal("[ffcc00]chatter1[-] : [ffffff]hello *****[-] [ffffff](" + msg.strTime + ")[-]", msg.strFinal);
+    }
+}
