@@ -408,3 +408,29 @@ public class ChatTests
         Assert.Equal("[ffcc00]chatter1[-] : [ffffff]hello *****[-] [ffffff](" + msg.strTime + ")[-]", msg.strFinal);
     }
 }
+
+[Collection("Engine")]
+public class RewardTests
+{
+    // What the server gives in a box: the box's animation, then the reward list with its items and money.
+    [Fact]
+    public void BoxRewardOpensTheRewardList()
+    {
+        Service.Home("boxer001");
+        CTMsg msg = new CTMsg("MsgShowBoxReward");
+        msg.SetInt("Type", (int)CUIReward.ST_RewardPack.EM_TYPE.EM_TYPE_Box);
+        msg.SetInt("Money", 500);
+        msg.SetInt("Count", 1);
+        msg.SetInt("Items[0]", 1006);
+        msg.SetInt("ItemNum[0]", 2);
+        lock (ServerGame.Server.m_lock)
+        {
+            ServerGame.Server.InWorld()[0].Send(msg);
+        }
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIBoxReward/Box") != null; }));
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIBoxReward") == null && HostInput.Find("UIRewardList/Scroll/Grid/Item#1") != null; }));
+        Assert.Equal("Bronze Chest", Service.Label("UIRewardList/Scroll/Grid/Item/Name"));
+        Assert.Equal("2", Service.Label("UIRewardList/Scroll/Grid/Item/Num"));
+        Assert.Equal("x500", Service.Label("UIRewardList/Scroll/Grid/Item#1/Num"));
+    }
+}
