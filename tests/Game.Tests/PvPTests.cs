@@ -45,6 +45,15 @@ public class PvPTests
     // and at the home screen.
     static ServerCharacter Enter(string strAccount, string strName, Action<ServerCharacter> setup)
     {
+        // the windows that follow an earlier character (CPlayer's delegates): a new client has none
+        foreach (CClientPreload_UI.UIIdentity id in new CClientPreload_UI.UIIdentity[] { CClientPreload_UI.UIIdentity.UIIdentity_UIPVP,
+            CClientPreload_UI.UIIdentity.UIIdentity_UIPVPRank, CClientPreload_UI.UIIdentity.UIIdentity_UIPVPRankReward,
+            CClientPreload_UI.UIIdentity.UIIdentity_UIPVPShop, CClientPreload_UI.UIIdentity.UIIdentity_UIPVPGuild,
+            CClientPreload_UI.UIIdentity.UIIdentity_UIMenuTrials, CClientPreload_UI.UIIdentity.UIIdentity_UIRewardList })
+        {
+            CUIManager.Instance.SetUIVisiable(id, false);
+            CUIManager.Instance.DeleteUI(id);
+        }
         if (ServerGame.Server == null || ServerChar(strName) == null)
         {
             SignIn(strAccount);
@@ -298,6 +307,9 @@ public class PvPTests
         ServerGame.Input("click UIMessageBox/Close");
         ServerGame.Input("click UIActivity_Buy/Good1/Buy");
         Wait(delegate() { return Text("UIActivity_Buy/Good1/Buy/Text") == Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivityBuySold); });
+        Shown("UIRewardList/Scroll/Grid/Item/Name");
+        Assert.Contains(CTBLInfo.Inst.GetBagObjInfo(gold.nItemId).m_strName, Text("UIRewardList/Scroll/Grid/Item/Name"));
+        ServerGame.Input("click UIRewardList/Confirm");
         Assert.Equal(500 - (int)Math.Ceiling(gold.nPrice * gold.fDiscount), me.m_nGold);
         Assert.Equal(100, me.m_nMoney);
         Assert.Equal(gold.nNum, CPlayer.Instance.GetBagByType(CTBLInfo.Inst.GetBagObjInfo(gold.nItemId).m_nBagObjType).GetItemCountByTBID(gold.nItemId));
@@ -322,6 +334,8 @@ public class PvPTests
         ServerGame.Input("click UIActivity_TigerMachine/Spin");
         Wait(delegate() { return Text("UIActivity_TigerMachine/LeftCount") == string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivTigerCount), nSpins - 1); });
         Assert.Contains(prizes() - nBefore, new int[] { 3, 5, 9 });
+        Shown("UIRewardList/Scroll/Grid/Item/Name");
+        ServerGame.Input("click UIRewardList/Confirm");
         ServerGame.Input("click UIActivity_TigerMachine/Close");
         ServerGame.Input("click UIActivitiy/Close");
     }
