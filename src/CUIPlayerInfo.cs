@@ -103,11 +103,7 @@ public class CUIPlayerInfo : MonoBehaviour
 
 
 
-    /// <summary>
-    /// Unity only calls OnDestroy, so with this spelling the method never runs automatically and
-    /// the delegate stays registered.
-    /// </summary>
-    void OnDestory()
+    void OnDestroy()
     {
         CPlayer.Instance.UnRegisterBaseInfoChgDel(RefreshPlayerInfo);
     }
