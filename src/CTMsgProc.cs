@@ -1316,13 +1316,13 @@ public class CTMsgProc : ITMsgProc
             case (int)EResult.R_MONEY_ERR:
                 {
                     //金钱不足
-                    CUIScreenTextMgr.Instance.AddLog(CStringContainer.Instance.GetStringContent("金钱不足"));
+                    CUIScreenTextMgr.Instance.AddLog(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_EquipNoMoney));
                 }
                 break;
             case (int)EResult.ER_RECRUITMONEY_ERR:
                 {
                     //元宝不足
-                    CUIScreenTextMgr.Instance.AddLog(CStringContainer.Instance.GetStringContent("元宝不足"));
+                    CUIScreenTextMgr.Instance.AddLog(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_GlodInvalid));
                 }
                 break;
             case (int)EResult.ER_NOHERO:

@@ -98,6 +98,12 @@ public class CUIGeneralInfo : MonoBehaviour
 
         listener = UIEventListener.Get(m_objPress);
         listener.onPress += OnPressDrag;
+
+        listener = UIEventListener.Get(m_UIButtonSoldier.gameObject);
+        listener.onClick += this.OnClickSoldier;
+
+        listener = UIEventListener.Get(m_objDischarge);
+        listener.onClick += this.OnClickDischarge;
     }
 
     void OnClickClose(GameObject go)
@@ -171,14 +177,14 @@ public class CUIGeneralInfo : MonoBehaviour
     void OnClickSoldier(GameObject go)
     {
         CSGMediaPlayer.Click();
-        CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UISoldierStepLevUp, OnDelegateSoldierLevUp);
+        CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UISoldierInfo, OnDelegateSoldierInfo);
         HideAnimation(false);
     }
-    void OnDelegateSoldierLevUp(Object obj, object data)
+    void OnDelegateSoldierInfo(Object obj, object data)
     {
         GameObject goUIInfo = (GameObject)obj;
 
-        CUISoldierStepLevUp ui_info = goUIInfo.GetComponent<CUISoldierStepLevUp>();
+        CUIGeneralInfo_SoldierInfo ui_info = goUIInfo.GetComponent<CUIGeneralInfo_SoldierInfo>();
         ui_info.Init(m_nCharID);
     }
 

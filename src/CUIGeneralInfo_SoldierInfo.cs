@@ -65,8 +65,8 @@ public class CUIGeneralInfo_SoldierInfo : MonoBehaviour
 	void OnDelegateSoldierLevUp(Object obj, object data)
 	{
 		GameObject tmpGameObject = (GameObject)obj;
-		CUISoldierStepLevUp tmpUISoldierStepLevUp = tmpGameObject.GetComponent<CUISoldierStepLevUp>();
-		tmpUISoldierStepLevUp.Init(m_nCharID);
+		CUIRoleModel_StepUp tmpUISoldierStepLevUp = tmpGameObject.GetComponent<CUIRoleModel_StepUp>();
+		tmpUISoldierStepLevUp.Init(m_nCharID, -1);
 	}
 
 	void OnClickChg(GameObject go)

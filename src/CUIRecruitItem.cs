@@ -134,7 +134,7 @@ public class CUIRecruitItem : IMonoUIBase
             CUIRecruitMain recruitMain = ui.GetObj().GetComponent<CUIRecruitMain>();
             for (int i = 0; i < recruitMain.listItem.Count; i++)
             {
-                CTBLInfo.ST_BagEquipInfo itemInfo = (CTBLInfo.ST_BagEquipInfo)CTBLInfo.Inst.GetBagObjInfo(recruitMain.listItem[i]);
+                CTBLInfo.ST_BagObjInfo itemInfo = CTBLInfo.Inst.GetBagObjInfo(recruitMain.listItem[i]);
                 CDelegateItemInfo delItem = new CDelegateItemInfo();
                 delItem.nIndx = i;
                 // Icon loading is asynchronous; nIndx carries the slot index so SetIcon fills the

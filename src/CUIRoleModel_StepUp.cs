@@ -278,8 +278,7 @@ public class CUIRoleModel_StepUp : MonoBehaviour
         oChar.RegistSoldireChgDlg(OnSoldierChg);
         oChar.RegistExpChgDlg(OnExpChg);
 
-        // This is added on every Init call and never removed here, so OnSoulChg can end up
-        // registered more than once.
+        CPlayer.Instance.UnRegisterBaseInfoChgDel(OnSoulChg);
         CPlayer.Instance.RegisterBaseInfoChgDel(OnSoulChg);
 
         CTBLInfo.ST_General generalInfo = CTBLInfo.Inst.GetGeneralInfo(oChar.nTBLID);

@@ -249,6 +249,7 @@ public static class LoginHandlers
             }
             g.m_nSoldier = listSoldier[s_arryTroop[i]];
             g.m_bagEquip = NewBag(server, CBag.EUM_BAGTYPE.HeroCharactorBag, g.m_nID);
+            c.InitGeneral(server, g);
             c.m_listGeneral.Add(g);
             c.m_arryFormation[(int)CArmy.EM_FormationType.EM_FormationType_Normal, i] = g.m_nID;
         }

@@ -17,7 +17,8 @@ static class HomeGame
         ServerGame.Input("click UIistar/Panel/PlatformLogin");
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
         LoginUtility.CreateChar(strName, GameDef.EM_Sex.EM_Sex_Male);
-        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null; }));
+        // the login advert, shown once a run
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null || ServerGame.Scene == "SG_Home"; }));
         ServerGame.Input("click UIAd/Close");
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home" && HostInput.Find("UIHome/PlayerInfo") != null; }));
         foreach (ServerCharacter c in ServerGame.Server.m_mChar.Values)
@@ -50,11 +51,20 @@ static class HomeGame
         return HostInput.Show();
     }
 
+    public static string Label(string strPath)
+    {
+        return HostInput.Find(strPath).GetComponent<UILabel>().text;
+    }
+
     // Waits until `show` prints the text.
     public static string Shows(string strText)
     {
         string strShow = null;
         ServerGame.Until(delegate() { strShow = HostInput.Show(); return strShow.Contains(strText); }, 10);
+        if (!strShow.Contains(strText))
+        {
+            Console.WriteLine(strShow);
+        }
         Assert.Contains(strText, strShow);
         return strShow;
     }
@@ -97,5 +107,97 @@ public class HomeTests
         Assert.Contains("UIHome/PlayerInfo/Level: Lv2", strShow);
         HomeGame.Run("click UIRoleLevUp/Close", "click UIHome/PlayerInfo/Button_PayterInfo");
         HomeGame.Shows("UIPlayerAttrInfo/Exp: 10/60");
+    }
+
+    // A free money draw starts its cooldown; ten rice draws are refused for too little rice, then with the rice
+    // the server gives they draw ten, take 900 and always bring Marshal Dorn (the ten draws' reward) to the barrack.
+    [Fact]
+    public void RecruitFreeAndTenDraws()
+    {
+        ServerCharacter c = HomeGame.Login();
+        int nHeld = c.m_listGeneral.Count + c.m_nSoul;
+        HomeGame.Run("click UIHome/Bookmarks/Bottom/Tavern", "click UIRecruitMain/MoneyOnce");
+        HomeGame.Shows("UIRecruitMain/MoneyOnce/Time: 00:09:5");
+        Assert.True(c.m_mCoolDown[11].m_bActive);
+        Assert.Equal(1, c.m_mAttr[(int)EM_ATTR_DEFINE.recruitcount]);
+        Assert.True(c.m_listGeneral.Count + c.m_nSoul > nHeld || c.CountItem(CTBLInfo.Inst.GetRecruit(1).nRewardID) + c.m_bagItem.FindEmpty() + c.m_bagMat.FindEmpty() + c.m_bagEquip.FindEmpty() > 0);
+
+        HomeGame.Run("click UIRecruitMain/RiceTen");
+        HomeGame.Shows("UIScreenText/Line3: Not enough gold.");
+        HomeGame.OnServer(c, delegate(ServerSession s) { c.m_nGold = 1000; HomeHandlers.SendBaseInfo(s); });
+        HomeGame.Run("click UIRecruitMain/RiceTen");
+        HomeGame.Shows("UIRecruitHero/Mask [button]");
+        Assert.Equal(100, c.m_nGold);
+        Assert.NotNull(c.FindGeneralByTBID(1));
+        for (int i = 0; i < 10 && HostInput.Find("UIRecruitHero/Mask") != null; i++)
+        {
+            HomeGame.Run("click UIRecruitHero/Mask");
+        }
+        HomeGame.Run("click UIRecruitItem/Ok", "click UIRecruitMain/Return", "click UIHome/Bookmarks/Bottom/Barrack");
+        string strShow = HomeGame.Shows("HeroItem0/Name: Marshal Dorn");
+        Assert.Contains("UIHome/PlayerInfo/Gold: 100", strShow);
+    }
+
+    // A general's experience pills, equipment on and off, skill levels, troop change, step-up and discharge, each
+    // changing what the server holds and shown on the general's windows.
+    [Fact]
+    public void GeneralPillsEquipSkillsTroopsAndDischarge()
+    {
+        ServerCharacter c = HomeGame.Login();
+        ServerGeneral g = c.FindGeneralByTBID(2);
+        HomeGame.OnServer(c, delegate(ServerSession s)
+        {
+            c.m_nLev = 20;
+            c.m_nSoul = 100;
+            g.m_nLev = 10;
+            c.AddItem(s.m_server, 1001, 2);
+            c.AddItem(s.m_server, 3001, 1);
+            c.AddItem(s.m_server, 2001, 1);
+            c.AddItem(s.m_server, 2003, 2);
+            HomeHandlers.SendBaseInfo(s);
+            HomeHandlers.SendBag(s, c.m_bagItem, null);
+            HomeHandlers.SendBag(s, c.m_bagEquip, null);
+            HomeHandlers.SendBag(s, c.m_bagMat, null);
+            GeneralHandlers.SendGeneral(s, g);
+        });
+        HomeGame.Run("click UIRoleLevUp/Close", "click UIHome/Bookmarks/Bottom/Barrack", "frames 2",
+            "click UIBarrack/List/Page/PageSlot1/HeroItem0", "click UIGeneralInfo/AddExp", "click UIGeneralAddExp/Pill0",
+            "click UIGeneralAddExp/Pill0", "click UIGeneralAddExp/Close");
+        HomeGame.Shows("UIGeneralInfo/Exp: 200/1000");
+        Assert.Equal(0, c.CountItem(1001));
+
+        // the sword's attack (20) on the general's
+        int nAtk = int.Parse(HomeGame.Label("UIGeneralInfo/Attr/Atk"));
+        HomeGame.Run("click UIGeneralInfo/Equip/Weapon/Back", "click UIGeneralEquipList/List/Grid/GeneralEquipListSlot/Equip");
+        HomeGame.Shows("UIGeneralInfo/Attr/Atk: " + (nAtk + 20));
+        Assert.Equal(3001, g.m_bagEquip.m_arrySlot[0].m_nTBID);
+        HomeGame.Run("click UIGeneralInfo/Equip/Weapon/Back", "click UIGeneralEquipInfo/UnEquip");
+        HomeGame.Shows("UIGeneralInfo/Attr/Atk: " + nAtk);
+        Assert.Null(g.m_bagEquip.m_arrySlot[0]);
+
+        HomeGame.Run("click UIGeneralInfo/Skills", "click UISkillInfo/Skill0/LevUp", "click UISkillInfo/Close");
+        HomeGame.Shows("UIGeneralInfo/Skills/Lev0: Lv 2");
+        Assert.Equal(9999 - 200, c.m_nMoney);
+
+        HomeGame.Run("click UIGeneralInfo/Troop", "click UISoldierInfo/Change", "click UISoldierChg/Troop0");
+        HomeGame.Shows("UISoldierInfo/Name: Spearmen");
+        Assert.Equal(301, g.m_nSoldier);
+        HomeGame.Run("click UISoldierInfo/LevUp");
+        HomeGame.Shows("UISoldierStepLevUp/Next/Name: Pikemen");
+        HomeGame.Run("click UISoldierStepLevUp/Ok");
+        HomeGame.Shows("UISoldierStepLevUp/Troop/Name: Pikemen");
+        Assert.Equal(302, g.m_nSoldier);
+        Assert.Equal(0, c.m_nSoul);
+        HomeGame.Run("click UISoldierStepLevUp/Close", "click UISoldierInfo/Close");
+
+        // a general under level 20 isn't discharged; at 20 the message box takes the rice and the server gives back
+        HomeGame.Run("click UIGeneralInfo/Discharge");
+        HomeGame.Shows("UIScreenText/Line3: Generals can be dismissed from level 20.");
+        HomeGame.OnServer(c, delegate(ServerSession s) { g.m_nLev = 20; GeneralHandlers.SendGeneral(s, g); });
+        HomeGame.Run("click UIGeneralInfo/Discharge", "click UIDischarge/Ok", "click UIMessageBox/Cost");
+        HomeGame.Shows("UIGeneralInfo/Lev: 1");
+        Assert.Equal(123 - 50, c.m_nGold);
+        Assert.Equal(301, g.m_nSoldier);
+        Assert.True(c.CountItem(1003) > 0 && c.CountItem(2003) > 0 && c.m_nSoul > 0);
     }
 }

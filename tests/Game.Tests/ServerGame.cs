@@ -54,6 +54,8 @@ static class ServerGame
             Directory.CreateDirectory(Path.Combine(strData, "Config"));
             File.WriteAllText(Path.Combine(strData, "Config/ServerListCfg.txt"), "Id\tIp\tPort\tDes\n1\t127.0.0.1\t" + s_nFtp + "\tftp_server\n");
             CTBLInfo.Destroy();
+            GlobalParam.Destroy();
+            CStringContainer.Destroy();
             CServerList.Destroy();
             CGMList.Destroy();
             GameDef.gameAD = string.Empty;
