@@ -134,6 +134,10 @@ public class CUIEquipStrengthEffectTen : IMonoUIBase
 		}
 		else
 		{
+			if( des != null )
+			{
+				des.m_dlg += this.OnEffectOver;
+			}
 			// Restarting the tween triggers this callback again, looping effects until the state
 			// goes idle.
 			UITweener.Begin_OriginCurve<TweenTransform>( m_objTweenEffect.gameObject, 0.6f );

@@ -38,7 +38,18 @@ static class HomeGame
         {
             action(ServerGame.Server.FindSession(c));
         }
-        ServerGame.Frames(10);
+        Wait(200);
+    }
+
+    // Frames over some real time, for the server's answers to come in.
+    public static void Wait(int nMs)
+    {
+        System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+        while (sw.ElapsedMilliseconds < nMs)
+        {
+            ServerGame.Frames(1);
+            System.Threading.Thread.Sleep(5);
+        }
     }
 
     // Typed commands, one a line; then what `show` prints.
@@ -47,6 +58,7 @@ static class HomeGame
         foreach (string strLine in arryLine)
         {
             ServerGame.Input(strLine);
+            ServerGame.Frames(1);
         }
         return HostInput.Show();
     }
@@ -175,7 +187,10 @@ public class HomeTests
         HomeGame.Shows("UIGeneralInfo/Attr/Atk: " + nAtk);
         Assert.Null(g.m_bagEquip.m_arrySlot[0]);
 
-        HomeGame.Run("click UIGeneralInfo/Skills", "click UISkillInfo/Skill0/LevUp", "click UISkillInfo/Close");
+        // where the skill's material comes from
+        HomeGame.Run("click UIGeneralInfo/Skills", "click UISkillInfo/Skill0/Material");
+        HomeGame.Shows("UIItemSrc/Rounds/Grid/Round/Title: Chapter 1 1-1");
+        HomeGame.Run("click UIItemSrc/Close", "click UISkillInfo/Skill0/LevUp", "click UISkillInfo/Close");
         HomeGame.Shows("UIGeneralInfo/Skills/Lev0: Lv 2");
         Assert.Equal(9999 - 200, c.m_nMoney);
 
@@ -199,5 +214,70 @@ public class HomeTests
         Assert.Equal(123 - 50, c.m_nGold);
         Assert.Equal(301, g.m_nSoldier);
         Assert.True(c.CountItem(1003) > 0 && c.CountItem(2003) > 0 && c.m_nSoul > 0);
+    }
+
+    // The bag's pages list what the server gave; a looked-at item loses its new mark, a money pouch used gives its
+    // money, and a sale takes the scrolls and pays their price.
+    [Fact]
+    public void BagListsUsesAndSells()
+    {
+        ServerCharacter c = HomeGame.Login();
+        HomeGame.OnServer(c, delegate(ServerSession s)
+        {
+            c.AddItem(s.m_server, 1005, 1);
+            c.AddItem(s.m_server, 2001, 3);
+            c.AddItem(s.m_server, 3001, 1);
+            HomeHandlers.SendBag(s, c.m_bagItem, null);
+            HomeHandlers.SendBag(s, c.m_bagEquip, null);
+            HomeHandlers.SendBag(s, c.m_bagMat, null);
+        });
+        string strShow = HomeGame.Run("click UIHome/Bookmarks/Bottom/Bag", "click UIPlayerBag/PackList/Grid/PackSlot");
+        Assert.Contains("UIPlayerBag/EquipInfo/Name: [ffffff]Iron Sword", strShow);
+        ServerGame.Until(delegate() { return c.m_bagEquip.m_arrySlot[0].m_nNew == 0; }, 10);
+        Assert.Equal(0, c.m_bagEquip.m_arrySlot[0].m_nNew);
+
+        strShow = HomeGame.Run("click UIPlayerBag/Items", "click UIPlayerBag/PackList/Grid/PackSlot");
+        Assert.Contains("Open it for 1000 money.", strShow);
+        HomeGame.Run("click UIPlayerBag/ItemInfo/Use");
+        strShow = HomeGame.Shows("UIPlayerBag/Money/Value: 10999");
+        Assert.DoesNotContain("Money Pouch", strShow);
+        Assert.Equal(0, c.CountItem(1005));
+
+        HomeGame.Run("click UIPlayerBag/Materials", "click UIPlayerBag/Sell", "click UIPlayerBag/SellList/Grid/SellSlot");
+        HomeGame.Run("click UIPlayerBag/SellInfo/DoSell");
+        HomeGame.Shows("Sold for money: 60");
+        strShow = HomeGame.Shows("UIPlayerBag/Money/Value: 11059");
+        Assert.DoesNotContain("Skill Scroll", strShow);
+        Assert.Equal(0, c.CountItem(2001));
+        Assert.Equal(11059, c.m_nMoney);
+    }
+
+    // One step raises the sword a level for its cost; the lord's level caps it with the code's message; ten steps
+    // need VIP 2, then run until the cap and list each step.
+    [Fact]
+    public void EquipmentStrengthensOneAndTenSteps()
+    {
+        ServerCharacter c = HomeGame.Login();
+        ServerGame.Server.m_dlgStrengthRoll = delegate() { return 99; };
+        HomeGame.OnServer(c, delegate(ServerSession s) { c.AddItem(s.m_server, 3001, 1); HomeHandlers.SendBag(s, c.m_bagEquip, null); });
+        HomeGame.Run("click UIHome/Bookmarks/Bottom/Bag", "click UIPlayerBag/PackList/Grid/PackSlot", "click UIPlayerBag/EquipInfo/Strength");
+        Assert.Equal("100", HomeGame.Label("UIEquipStrength/Cost"));
+        HomeGame.Run("click UIEquipStrength/One");
+        HomeGame.Shows("UIEquipStrength/Name: [ffffff]Iron Sword +1");
+        string strShow = HomeGame.Shows("UIHome/PlayerInfo/Money: 9899");
+        Assert.Contains("UIEquipStrength/Pro0: 24", strShow);
+        Assert.Equal(1, c.m_bagEquip.m_arrySlot[0].m_nEquipLev);
+        HomeGame.Run("click UIEquipStrength/One");
+        HomeGame.Shows("UIScreenText/Line3: This equipment is at its maximum level.");
+
+        HomeGame.Run("click UIEquipStrength/Ten");
+        HomeGame.Shows("UIMessageBox/Message: VIP2");
+        HomeGame.OnServer(c, delegate(ServerSession s) { c.m_nVipLev = 2; c.m_nLev = 4; HomeHandlers.SendBaseInfo(s); });
+        HomeGame.Run("click UIMessageBox/Close", "click UIRoleLevUp/Close", "click UIEquipStrength/Ten");
+        strShow = HomeGame.Shows("Stopped after 3 upgrades: the maximum level is reached.");
+        Assert.Contains("Money spent: 580", strShow);
+        Assert.Equal(4, c.m_bagEquip.m_arrySlot[0].m_nEquipLev);
+        Assert.Equal(9899 - 580, c.m_nMoney);
+        ServerGame.Server.m_dlgStrengthRoll = null;
     }
 }
