@@ -280,4 +280,59 @@ public class HomeTests
         Assert.Equal(9899 - 580, c.m_nMoney);
         ServerGame.Server.m_dlgStrengthRoll = null;
     }
+
+    // The skill window puts the first unlocked skill of each quality in use; a level up past the lord's level is
+    // refused with the code's message, then raises the skill for its material and coins; moving the row uses the
+    // next skill.
+    [Fact]
+    public void LordSkillsToggleAndLevelUp()
+    {
+        ServerCharacter c = HomeGame.Login();
+        HomeGame.Run("click UIHome/Bookmarks/Bottom/Skill");
+        ServerGame.Until(delegate() { return CPlayerSkillManager.Instance.m_listSelfSkills.Count == 1; }, 10);
+        Assert.Single(c.m_listPlayerSkill);
+        Assert.True(c.m_listPlayerSkill[0].m_nSkillID == 1 && c.m_listPlayerSkill[0].m_bActive);
+
+        HomeGame.Run("click UIPlayerSkill/Row1/Skill1", "click UIPlayerSkillTip/LevUp");
+        HomeGame.Shows("UIScreenText/Line3: The next level needs player level 5.");
+        HomeGame.OnServer(c, delegate(ServerSession s)
+        {
+            c.m_nLev = 5;
+            c.AddItem(s.m_server, 2005, 1);
+            HomeHandlers.SendBaseInfo(s);
+            HomeHandlers.SendBag(s, c.m_bagMat, null);
+        });
+        HomeGame.Run("click UIRoleLevUp/Close", "click UIPlayerSkillTip/LevUp");
+        string strShow = HomeGame.Shows("UIPlayerSkillTip/Comment: Fire Arrows, level 2.");
+        Assert.Contains("UIPlayerSkillTip/Money: 1000", strShow);
+        Assert.Contains("UIPlayerSkill/Row1/Skill1/Des: Fire Arrows, level 2.", strShow);
+        Assert.Equal(2, c.m_listPlayerSkill[0].m_nLev);
+        Assert.Equal(9999 - 500, c.m_nMoney);
+
+        HomeGame.Run("click UIPlayerSkillTip/Close", "click UIPlayerSkill/Right1");
+        HomeGame.Shows("UIPlayerSkill/Row1/Skill1/Name: Rally");
+        ServerGame.Until(delegate() { return CPlayerSkillManager.Instance.IsSameWith1(2); }, 10);
+        Assert.True(c.m_listPlayerSkill[1].m_bActive && !c.m_listPlayerSkill[0].m_bActive);
+    }
+
+    // Dragging a place onto another swaps their generals and closing saves the formation (the window closes when the
+    // server says so) that the window shows when opened again; a general at rest can't join a full formation.
+    [Fact]
+    public void FormationDragSaveAndReopen()
+    {
+        ServerCharacter c = HomeGame.Login();
+        int nFirst = c.m_arryFormation[0, 0];
+        HomeGame.OnServer(c, delegate(ServerSession s) { GeneralHandlers.SendGeneral(s, c.AddGeneral(s.m_server, 7, 0)); });
+        HomeGame.Run("click UIHome/Bookmarks/Bottom/Layout");
+        Assert.Contains("UIMenuLayout/Rest/Grid/LayoutHero/Name: Mira Vale", HomeGame.Shows("UIMenuLayout/BattleNum: 6/6"));
+        HomeGame.Run("drag UIMenuLayout/Rest/Grid/LayoutHero UIMenuLayout/Corps/Corp8");
+        HomeGame.Shows("UIScreenText/Line3: No more generals can join this battle.");
+
+        HomeGame.Run("drag UIMenuLayout/Corps/Corp0 UIMenuLayout/Corps/Corp7", "click UIMenuLayout/Close");
+        ServerGame.Until(delegate() { return HostInput.Find("UIMenuLayout") == null; }, 10);
+        Assert.Equal(nFirst, c.m_arryFormation[0, 7]);
+        Assert.Equal(0, c.m_arryFormation[0, 0]);
+        HomeGame.Run("click UIHome/Bookmarks/Bottom/Layout", "click UIMenuLayout/Corps/Corp7");
+        HomeGame.Shows("UICorpsTip/Name: " + CTBLInfo.Inst.GetGeneralInfo(c.GetGeneral(nFirst).m_nTBID).strName);
+    }
 }
