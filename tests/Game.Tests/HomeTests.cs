@@ -177,6 +177,8 @@ public class HomeTests
             "click UIGeneralAddExp/Pill0", "click UIGeneralAddExp/Close");
         HomeGame.Shows("UIGeneralInfo/Exp: 200/1000");
         Assert.Equal(0, c.CountItem(1001));
+        // the army's fighting force went up: its popup rolls to the new value
+        HomeGame.Shows("UIFightingForce/Value: ");
 
         // the sword's attack (20) on the general's
         int nAtk = int.Parse(HomeGame.Label("UIGeneralInfo/Attr/Atk"));
