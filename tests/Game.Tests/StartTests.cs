@@ -25,10 +25,16 @@ public class StartTests
         if (string.IsNullOrEmpty(strPort))
         {
             string strRoot = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(strSource), "../.."));
-            Process p = Process.Start(new ProcessStartInfo("bash", "examples/Host/ftp-server.sh " + Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()))
+            string strFtp = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Process p = Process.Start(new ProcessStartInfo("bash", "examples/Host/ftp-server.sh " + strFtp)
                 { WorkingDirectory = strRoot, RedirectStandardOutput = true, UseShellExecute = false });
             strPort = p.StandardOutput.ReadToEnd().Trim();
             p.WaitForExit();
+            // the daemon lives as long as the tests
+            AppDomain.CurrentDomain.ProcessExit += delegate
+            {
+                Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(strFtp, "pure-ftpd.pid")).Trim())).Kill();
+            };
             Environment.SetEnvironmentVariable("GAME_FTP_PORT", strPort);
         }
         return int.Parse(strPort);
