@@ -240,6 +240,7 @@ public class CTMsgProc : ITMsgProc
                     // Result 1 shows nothing. Any other result disconnects.
                     if (objTMsg.GetInt("nResult") == 3)
                     {
+                        UIWaitMgr.Cancel();
                         CUIMessageBoxMgr.Instance.ShowCommonMsgBox(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_DuplicationChar));
                     }
                     else if (objTMsg.GetInt("nResult") != 1)
@@ -1232,6 +1233,7 @@ public class CTMsgProc : ITMsgProc
     {
         string OrderId = msg.GetString("OrderId");
         int nResult = msg.GetInt("nResult");
+        LoginUtility.s_isPaying = false;
     }
 
     void OnTMsgEquipAck(CTMsg msg)
@@ -1788,6 +1790,11 @@ public class CTMsgProc : ITMsgProc
             CUIVip cui = ui.GetObj().GetComponent<CUIVip>();
             cui.Init();
         }
+        CUIBase uiFirstPay = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIFirstPay);
+        if (uiFirstPay != null && uiFirstPay.GetVisiable())
+        {
+            uiFirstPay.GetObj().GetComponent<CUIFirstPay>().Init();
+        }
     }
 
     void OnTMsgVipRewardPick(CTMsg objTMsg)
@@ -1805,6 +1812,12 @@ public class CTMsgProc : ITMsgProc
         {
             CUIVip cui = ui.GetObj().GetComponent<CUIVip>();
             cui.UpdateInit();
+        }
+        CUIBase uiDetail = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIVIPDetail);
+        if (uiDetail != null && uiDetail.GetVisiable())
+        {
+            CUIVipDetail cuiDetail = uiDetail.GetObj().GetComponent<CUIVipDetail>();
+            cuiDetail.UpdateInit(cuiDetail.vipLevel);
         }
     }
 
