@@ -92,8 +92,9 @@ public static class BagHandlers
                 listGot.Add(drop.lstDrop[UnityEngine.Random.Range(0, drop.lstDrop.Count)]);
             }
         }
+        // what was used leaves first: a place emptied and filled again in one sync would keep the old item in view
+        HomeHandlers.SendBag(s, c.m_bagItem, listGone);
         Dictionary<ServerBag, bool> mBag = new Dictionary<ServerBag, bool>();
-        mBag[c.m_bagItem] = true;
         foreach (CTBLInfo.Item got in listGot)
         {
             c.AddItem(s.m_server, got.ObjID, got.ObjNum);
@@ -101,7 +102,7 @@ public static class BagHandlers
         }
         foreach (ServerBag bag in mBag.Keys)
         {
-            HomeHandlers.SendBag(s, bag, bag == c.m_bagItem ? listGone : null);
+            HomeHandlers.SendBag(s, bag, null);
         }
         HomeHandlers.SendBaseInfo(s);
         if (drop != null)

@@ -245,6 +245,17 @@ public class HomeTests
         Assert.DoesNotContain("Money Pouch", strShow);
         Assert.Equal(0, c.CountItem(1005));
 
+        // a chest opens only with its key, then gives what its Drop row holds
+        HomeGame.OnServer(c, delegate(ServerSession s) { c.AddItem(s.m_server, 1006, 1); HomeHandlers.SendBag(s, c.m_bagItem, null); });
+        HomeGame.Run("click UIPlayerBag/PackList/Grid/PackSlot", "click UIPlayerBag/ItemInfo/Use");
+        HomeGame.Shows("UIScreenText/Line3: You do not have enough of the required item.");
+        HomeGame.OnServer(c, delegate(ServerSession s) { c.AddItem(s.m_server, 1007, 1); HomeHandlers.SendBag(s, c.m_bagItem, null); });
+        HomeGame.Run("click UIPlayerBag/PackList/Grid/PackSlot", "click UIPlayerBag/ItemInfo/Use");
+        strShow = HomeGame.Shows("UIRewardList/Scroll/Grid/Item/Name: Money Pouch");
+        Assert.DoesNotContain("Bronze Chest", strShow);
+        Assert.Equal(1, c.CountItem(1005));
+        HomeGame.Run("click UIRewardList/Close");
+
         HomeGame.Run("click UIPlayerBag/Materials", "click UIPlayerBag/Sell", "click UIPlayerBag/SellList/Grid/SellSlot");
         HomeGame.Run("click UIPlayerBag/SellInfo/DoSell");
         HomeGame.Shows("Sold for money: 60");
