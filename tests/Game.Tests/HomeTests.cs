@@ -11,24 +11,7 @@ static class HomeGame
     // A new character at the home screen; its state on the server.
     public static ServerCharacter Login()
     {
-        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
-        string strName = "Home" + (++s_nAccount) + "x" + (DateTime.Now.Ticks % 10000);
-        anysdk.AnySDKUser.s_strAccount = strName;
-        ServerGame.Input("click UIistar/Panel/PlatformLogin");
-        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
-        LoginUtility.CreateChar(strName, GameDef.EM_Sex.EM_Sex_Male);
-        // the login advert, shown once a run
-        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null || ServerGame.Scene == "SG_Home"; }));
-        ServerGame.Input("click UIAd/Close");
-        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home" && HostInput.Find("UIHome/PlayerInfo") != null; }));
-        foreach (ServerCharacter c in ServerGame.Server.m_mChar.Values)
-        {
-            if (c.m_strName == strName)
-            {
-                return c;
-            }
-        }
-        return null;
+        return ServerGame.Home("Home" + (++s_nAccount) + "x" + (DateTime.Now.Ticks % 10000));
     }
 
     // What the server does for the test (it holds the server's lock), then the frames that bring its syncs in.
@@ -67,19 +50,6 @@ static class HomeGame
     {
         return HostInput.Find(strPath).GetComponent<UILabel>().text;
     }
-
-    // Waits until `show` prints the text.
-    public static string Shows(string strText)
-    {
-        string strShow = null;
-        ServerGame.Until(delegate() { strShow = HostInput.Show(); return strShow.Contains(strText); }, 10);
-        if (!strShow.Contains(strText))
-        {
-            Console.WriteLine(strShow);
-        }
-        Assert.Contains(strText, strShow);
-        return strShow;
-    }
 }
 
 [Collection("Engine")]
@@ -110,15 +80,15 @@ public class HomeTests
 
         // the stamina cooldown runs out: a point comes back and the next one starts
         HomeGame.OnServer(c, delegate(ServerSession s) { c.m_mCoolDown[HomeHandlers.STAMINA_CD].m_end = DateTime.Now; });
-        HomeGame.Shows("UIHome/PlayerInfo/Stamina: 101/120");
+        ServerGame.Shows("UIHome/PlayerInfo/Stamina: 101/120");
         Assert.True(CCoolDownMgr.Inst.Get(HomeHandlers.STAMINA_CD).GetLeftTime() > 300);
 
         HomeGame.OnServer(c, delegate(ServerSession s) { c.AddExp(40); HomeHandlers.SendBaseInfo(s); });
-        strShow = HomeGame.Shows("UIRoleLevUp/Lev: Level 1 -> 2");
+        strShow = ServerGame.Shows("UIRoleLevUp/Lev: Level 1 -> 2");
         Assert.Contains("UIRoleLevUp/Stamina: Stamina 101 -> 113", strShow);
         Assert.Contains("UIHome/PlayerInfo/Level: Lv2", strShow);
         HomeGame.Run("click UIRoleLevUp/Close", "click UIHome/PlayerInfo/Button_PayterInfo");
-        HomeGame.Shows("UIPlayerAttrInfo/Exp: 10/60");
+        ServerGame.Shows("UIPlayerAttrInfo/Exp: 10/60");
     }
 
     // A free money draw starts its cooldown; ten rice draws are refused for too little rice, then with the rice
@@ -129,16 +99,16 @@ public class HomeTests
         ServerCharacter c = HomeGame.Login();
         int nHeld = c.m_listGeneral.Count + c.m_nSoul;
         HomeGame.Run("click UIHome/Bookmarks/Bottom/Tavern", "click UIRecruitMain/MoneyOnce");
-        HomeGame.Shows("UIRecruitMain/MoneyOnce/Time: 00:09:5");
+        ServerGame.Shows("UIRecruitMain/MoneyOnce/Time: 00:09:5");
         Assert.True(c.m_mCoolDown[11].m_bActive);
         Assert.Equal(1, c.m_mAttr[(int)EM_ATTR_DEFINE.recruitcount]);
         Assert.True(c.m_listGeneral.Count + c.m_nSoul > nHeld || c.CountItem(CTBLInfo.Inst.GetRecruit(1).nRewardID) + c.m_bagItem.FindEmpty() + c.m_bagMat.FindEmpty() + c.m_bagEquip.FindEmpty() > 0);
 
         HomeGame.Run("click UIRecruitMain/RiceTen");
-        HomeGame.Shows("UIScreenText/Line3: Not enough gold.");
+        ServerGame.Shows("UIScreenText/Line3: Not enough gold.");
         HomeGame.OnServer(c, delegate(ServerSession s) { c.m_nGold = 1000; HomeHandlers.SendBaseInfo(s); });
         HomeGame.Run("click UIRecruitMain/RiceTen");
-        HomeGame.Shows("UIRecruitHero/Mask [button]");
+        ServerGame.Shows("UIRecruitHero/Mask [button]");
         Assert.Equal(100, c.m_nGold);
         Assert.NotNull(c.FindGeneralByTBID(1));
         for (int i = 0; i < 10 && HostInput.Find("UIRecruitHero/Mask") != null; i++)
@@ -146,7 +116,7 @@ public class HomeTests
             HomeGame.Run("click UIRecruitHero/Mask");
         }
         HomeGame.Run("click UIRecruitItem/Ok", "click UIRecruitMain/Return", "click UIHome/Bookmarks/Bottom/Barrack");
-        string strShow = HomeGame.Shows("HeroItem0/Name: Marshal Dorn");
+        string strShow = ServerGame.Shows("HeroItem0/Name: Marshal Dorn");
         Assert.Contains("UIHome/PlayerInfo/Gold: 100", strShow);
     }
 
@@ -175,44 +145,44 @@ public class HomeTests
         HomeGame.Run("click UIRoleLevUp/Close", "click UIHome/Bookmarks/Bottom/Barrack", "frames 2",
             "click UIBarrack/List/Page/PageSlot1/HeroItem0", "click UIGeneralInfo/AddExp", "click UIGeneralAddExp/Pill0",
             "click UIGeneralAddExp/Pill0", "click UIGeneralAddExp/Close");
-        HomeGame.Shows("UIGeneralInfo/Exp: 200/1000");
+        ServerGame.Shows("UIGeneralInfo/Exp: 200/1000");
         Assert.Equal(0, c.CountItem(1001));
         // the army's fighting force went up: its popup rolls to the new value
-        HomeGame.Shows("UIFightingForce/Value: ");
+        ServerGame.Shows("UIFightingForce/Value: ");
 
         // the sword's attack (20) on the general's
         int nAtk = int.Parse(HomeGame.Label("UIGeneralInfo/Attr/Atk"));
         HomeGame.Run("click UIGeneralInfo/Equip/Weapon/Back", "click UIGeneralEquipList/List/Grid/GeneralEquipListSlot/Equip");
-        HomeGame.Shows("UIGeneralInfo/Attr/Atk: " + (nAtk + 20));
+        ServerGame.Shows("UIGeneralInfo/Attr/Atk: " + (nAtk + 20));
         Assert.Equal(3001, g.m_bagEquip.m_arrySlot[0].m_nTBID);
         HomeGame.Run("click UIGeneralInfo/Equip/Weapon/Back", "click UIGeneralEquipInfo/UnEquip");
-        HomeGame.Shows("UIGeneralInfo/Attr/Atk: " + nAtk);
+        ServerGame.Shows("UIGeneralInfo/Attr/Atk: " + nAtk);
         Assert.Null(g.m_bagEquip.m_arrySlot[0]);
 
         // where the skill's material comes from
         HomeGame.Run("click UIGeneralInfo/Skills", "click UISkillInfo/Skill0/Material");
-        HomeGame.Shows("UIItemSrc/Rounds/Grid/Round/Title: Chapter 1 1-1");
+        ServerGame.Shows("UIItemSrc/Rounds/Grid/Round/Title: Chapter 1 1-1");
         HomeGame.Run("click UIItemSrc/Close", "click UISkillInfo/Skill0/LevUp", "click UISkillInfo/Close");
-        HomeGame.Shows("UIGeneralInfo/Skills/Lev0: Lv 2");
+        ServerGame.Shows("UIGeneralInfo/Skills/Lev0: Lv 2");
         Assert.Equal(9999 - 200, c.m_nMoney);
 
         HomeGame.Run("click UIGeneralInfo/Troop", "click UISoldierInfo/Change", "click UISoldierChg/Troop0");
-        HomeGame.Shows("UISoldierInfo/Name: Spearmen");
+        ServerGame.Shows("UISoldierInfo/Name: Spearmen");
         Assert.Equal(301, g.m_nSoldier);
         HomeGame.Run("click UISoldierInfo/LevUp");
-        HomeGame.Shows("UISoldierStepLevUp/Next/Name: Pikemen");
+        ServerGame.Shows("UISoldierStepLevUp/Next/Name: Pikemen");
         HomeGame.Run("click UISoldierStepLevUp/Ok");
-        HomeGame.Shows("UISoldierStepLevUp/Troop/Name: Pikemen");
+        ServerGame.Shows("UISoldierStepLevUp/Troop/Name: Pikemen");
         Assert.Equal(302, g.m_nSoldier);
         Assert.Equal(0, c.m_nSoul);
         HomeGame.Run("click UISoldierStepLevUp/Close", "click UISoldierInfo/Close");
 
         // a general under level 20 isn't discharged; at 20 the message box takes the rice and the server gives back
         HomeGame.Run("click UIGeneralInfo/Discharge");
-        HomeGame.Shows("UIScreenText/Line3: Generals can be dismissed from level 20.");
+        ServerGame.Shows("UIScreenText/Line3: Generals can be dismissed from level 20.");
         HomeGame.OnServer(c, delegate(ServerSession s) { g.m_nLev = 20; GeneralHandlers.SendGeneral(s, g); });
         HomeGame.Run("click UIGeneralInfo/Discharge", "click UIDischarge/Ok", "click UIMessageBox/Cost");
-        HomeGame.Shows("UIGeneralInfo/Lev: 1");
+        ServerGame.Shows("UIGeneralInfo/Lev: 1");
         Assert.Equal(123 - 50, c.m_nGold);
         Assert.Equal(301, g.m_nSoldier);
         Assert.True(c.CountItem(1003) > 0 && c.CountItem(2003) > 0 && c.m_nSoul > 0);
@@ -241,25 +211,25 @@ public class HomeTests
         strShow = HomeGame.Run("click UIPlayerBag/Items", "click UIPlayerBag/PackList/Grid/PackSlot");
         Assert.Contains("Open it for 1000 money.", strShow);
         HomeGame.Run("click UIPlayerBag/ItemInfo/Use");
-        strShow = HomeGame.Shows("UIPlayerBag/Money/Value: 10999");
+        strShow = ServerGame.Shows("UIPlayerBag/Money/Value: 10999");
         Assert.DoesNotContain("Money Pouch", strShow);
         Assert.Equal(0, c.CountItem(1005));
 
         // a chest opens only with its key, then gives what its Drop row holds
         HomeGame.OnServer(c, delegate(ServerSession s) { c.AddItem(s.m_server, 1006, 1); HomeHandlers.SendBag(s, c.m_bagItem, null); });
         HomeGame.Run("click UIPlayerBag/PackList/Grid/PackSlot", "click UIPlayerBag/ItemInfo/Use");
-        HomeGame.Shows("UIScreenText/Line3: You do not have enough of the required item.");
+        ServerGame.Shows("UIScreenText/Line3: You do not have enough of the required item.");
         HomeGame.OnServer(c, delegate(ServerSession s) { c.AddItem(s.m_server, 1007, 1); HomeHandlers.SendBag(s, c.m_bagItem, null); });
         HomeGame.Run("click UIPlayerBag/PackList/Grid/PackSlot", "click UIPlayerBag/ItemInfo/Use");
-        strShow = HomeGame.Shows("UIRewardList/Scroll/Grid/Item/Name: Money Pouch");
+        strShow = ServerGame.Shows("UIRewardList/Scroll/Grid/Item/Name: Money Pouch");
         Assert.DoesNotContain("Bronze Chest", strShow);
         Assert.Equal(1, c.CountItem(1005));
         HomeGame.Run("click UIRewardList/Close");
 
         HomeGame.Run("click UIPlayerBag/Materials", "click UIPlayerBag/Sell", "click UIPlayerBag/SellList/Grid/SellSlot");
         HomeGame.Run("click UIPlayerBag/SellInfo/DoSell");
-        HomeGame.Shows("Sold for money: 60");
-        strShow = HomeGame.Shows("UIPlayerBag/Money/Value: 11059");
+        ServerGame.Shows("Sold for money: 60");
+        strShow = ServerGame.Shows("UIPlayerBag/Money/Value: 11059");
         Assert.DoesNotContain("Skill Scroll", strShow);
         Assert.Equal(0, c.CountItem(2001));
         Assert.Equal(11059, c.m_nMoney);
@@ -276,18 +246,18 @@ public class HomeTests
         HomeGame.Run("click UIHome/Bookmarks/Bottom/Bag", "click UIPlayerBag/PackList/Grid/PackSlot", "click UIPlayerBag/EquipInfo/Strength");
         Assert.Equal("100", HomeGame.Label("UIEquipStrength/Cost"));
         HomeGame.Run("click UIEquipStrength/One");
-        HomeGame.Shows("UIEquipStrength/Name: [ffffff]Iron Sword +1");
-        string strShow = HomeGame.Shows("UIHome/PlayerInfo/Money: 9899");
+        ServerGame.Shows("UIEquipStrength/Name: [ffffff]Iron Sword +1");
+        string strShow = ServerGame.Shows("UIHome/PlayerInfo/Money: 9899");
         Assert.Contains("UIEquipStrength/Pro0: 24", strShow);
         Assert.Equal(1, c.m_bagEquip.m_arrySlot[0].m_nEquipLev);
         HomeGame.Run("click UIEquipStrength/One");
-        HomeGame.Shows("UIScreenText/Line3: This equipment is at its maximum level.");
+        ServerGame.Shows("UIScreenText/Line3: This equipment is at its maximum level.");
 
         HomeGame.Run("click UIEquipStrength/Ten");
-        HomeGame.Shows("UIMessageBox/Message: VIP2");
+        ServerGame.Shows("UIMessageBox/Message: VIP2");
         HomeGame.OnServer(c, delegate(ServerSession s) { c.m_nVipLev = 2; c.m_nLev = 4; HomeHandlers.SendBaseInfo(s); });
         HomeGame.Run("click UIMessageBox/Close", "click UIRoleLevUp/Close", "click UIEquipStrength/Ten");
-        strShow = HomeGame.Shows("Stopped after 3 upgrades: the maximum level is reached.");
+        strShow = ServerGame.Shows("Stopped after 3 upgrades: the maximum level is reached.");
         Assert.Contains("Money spent: 580", strShow);
         Assert.Equal(4, c.m_bagEquip.m_arrySlot[0].m_nEquipLev);
         Assert.Equal(9899 - 580, c.m_nMoney);
@@ -307,7 +277,7 @@ public class HomeTests
         Assert.True(c.m_listPlayerSkill[0].m_nSkillID == 1 && c.m_listPlayerSkill[0].m_bActive);
 
         HomeGame.Run("click UIPlayerSkill/Row1/Skill1", "click UIPlayerSkillTip/LevUp");
-        HomeGame.Shows("UIScreenText/Line3: The next level needs player level 5.");
+        ServerGame.Shows("UIScreenText/Line3: The next level needs player level 5.");
         HomeGame.OnServer(c, delegate(ServerSession s)
         {
             c.m_nLev = 5;
@@ -316,14 +286,14 @@ public class HomeTests
             HomeHandlers.SendBag(s, c.m_bagMat, null);
         });
         HomeGame.Run("click UIRoleLevUp/Close", "click UIPlayerSkillTip/LevUp");
-        string strShow = HomeGame.Shows("UIPlayerSkillTip/Comment: Fire Arrows, level 2.");
+        string strShow = ServerGame.Shows("UIPlayerSkillTip/Comment: Fire Arrows, level 2.");
         Assert.Contains("UIPlayerSkillTip/Money: 1000", strShow);
         Assert.Contains("UIPlayerSkill/Row1/Skill1/Des: Fire Arrows, level 2.", strShow);
         Assert.Equal(2, c.m_listPlayerSkill[0].m_nLev);
         Assert.Equal(9999 - 500, c.m_nMoney);
 
         HomeGame.Run("click UIPlayerSkillTip/Close", "click UIPlayerSkill/Right1");
-        HomeGame.Shows("UIPlayerSkill/Row1/Skill1/Name: Rally");
+        ServerGame.Shows("UIPlayerSkill/Row1/Skill1/Name: Rally");
         ServerGame.Until(delegate() { return CPlayerSkillManager.Instance.IsSameWith1(2); }, 10);
         Assert.True(c.m_listPlayerSkill[1].m_bActive && !c.m_listPlayerSkill[0].m_bActive);
     }
@@ -337,15 +307,15 @@ public class HomeTests
         int nFirst = c.m_arryFormation[0, 0];
         HomeGame.OnServer(c, delegate(ServerSession s) { GeneralHandlers.SendGeneral(s, c.AddGeneral(s.m_server, 7, 0)); });
         HomeGame.Run("click UIHome/Bookmarks/Bottom/Layout");
-        Assert.Contains("UIMenuLayout/Rest/Grid/LayoutHero/Name: Mira Vale", HomeGame.Shows("UIMenuLayout/BattleNum: 6/6"));
+        Assert.Contains("UIMenuLayout/Rest/Grid/LayoutHero/Name: Mira Vale", ServerGame.Shows("UIMenuLayout/BattleNum: 6/6"));
         HomeGame.Run("drag UIMenuLayout/Rest/Grid/LayoutHero UIMenuLayout/Corps/Corp8");
-        HomeGame.Shows("UIScreenText/Line3: No more generals can join this battle.");
+        ServerGame.Shows("UIScreenText/Line3: No more generals can join this battle.");
 
         HomeGame.Run("drag UIMenuLayout/Corps/Corp0 UIMenuLayout/Corps/Corp7", "click UIMenuLayout/Close");
         ServerGame.Until(delegate() { return HostInput.Find("UIMenuLayout") == null; }, 10);
         Assert.Equal(nFirst, c.m_arryFormation[0, 7]);
         Assert.Equal(0, c.m_arryFormation[0, 0]);
         HomeGame.Run("click UIHome/Bookmarks/Bottom/Layout", "click UIMenuLayout/Corps/Corp7");
-        HomeGame.Shows("UICorpsTip/Name: " + CTBLInfo.Inst.GetGeneralInfo(c.GetGeneral(nFirst).m_nTBID).strName);
+        ServerGame.Shows("UICorpsTip/Name: " + CTBLInfo.Inst.GetGeneralInfo(c.GetGeneral(nFirst).m_nTBID).strName);
     }
 }

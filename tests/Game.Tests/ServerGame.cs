@@ -132,4 +132,54 @@ static class ServerGame
             return box == null ? null : box.GetComponent<UILabel>().text;
         }
     }
+
+    // The sign-in service's account at the home screen, with a new character named after it the first time; its
+    // state on the server.
+    public static ServerCharacter Home(string strAccount)
+    {
+        ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        anysdk.AnySDKUser.s_strAccount = strAccount;
+        Input("click UIistar/Panel/PlatformLogin");
+        return Enter(strAccount, "1:" + strAccount);
+    }
+
+    // After the login: the character made when there is none, the advert closed, the home screen.
+    public static ServerCharacter Enter(string strAccount, string strKey)
+    {
+        Xunit.Assert.True(Until(delegate() { return Scene == "SG_CreateChar" || HostInput.Find("UIAd/Close") != null; }));
+        if (Scene == "SG_CreateChar")
+        {
+            LoginUtility.CreateChar(strAccount, GameDef.EM_Sex.EM_Sex_Male);
+            Xunit.Assert.True(Until(delegate() { return HostInput.Find("UIAd/Close") != null; }));
+        }
+        Input("click UIAd/Close");
+        Xunit.Assert.True(Until(delegate() { return Scene == "SG_Home"; }));
+        Frames(10);
+        return Server.m_mAccount[strKey].m_char;
+    }
+
+    // Waits until `show` prints the text.
+    public static string Shows(string strText)
+    {
+        string strShow = null;
+        Until(delegate() { strShow = HostInput.Show(); return strShow.Contains(strText); }, 10);
+        Xunit.Assert.Contains(strText, strShow);
+        return strShow;
+    }
+
+    // A toast (CUIScreenTextMgr) with the text, among the lines shown.
+    public static bool Toast(string strText)
+    {
+        return Until(delegate()
+        {
+            GameObject go = HostInput.Find("UIScreenText");
+            return go != null && Array.Exists(go.GetComponentsInChildren<UILabel>(), delegate(UILabel l) { return l.text == strText; });
+        }, 5);
+    }
+
+    public static string Label(string strPath)
+    {
+        GameObject go = HostInput.Find(strPath);
+        return go == null ? null : go.GetComponent<UILabel>().text;
+    }
 }

@@ -19,25 +19,7 @@ static class Service
             CUIManager.Instance.DeleteUI(id);
         }
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIFirstPay, false);
-        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
-        anysdk.AnySDKUser.s_strAccount = strAccount;
-        ServerGame.Input("click UIistar/Panel/PlatformLogin");
-        return Enter(strAccount, "1:" + strAccount);
-    }
-
-    // After the login: the character made when there is none, the advert closed, the home screen.
-    public static ServerCharacter Enter(string strAccount, string strKey)
-    {
-        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar" || HostInput.Find("UIAd/Close") != null; }));
-        if (ServerGame.Scene == "SG_CreateChar")
-        {
-            LoginUtility.CreateChar(strAccount, GameDef.EM_Sex.EM_Sex_Male);
-            Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null; }));
-        }
-        ServerGame.Input("click UIAd/Close");
-        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home"; }));
-        ServerGame.Frames(10);
-        return ServerGame.Server.m_mAccount[strKey].m_char;
+        return ServerGame.Home(strAccount);
     }
 
     // Clicks, then runs frames until the server's answer has been handled.
@@ -45,22 +27,6 @@ static class Service
     {
         Assert.Equal("", ServerGame.Input("click " + strPath));
         Assert.True(ServerGame.Until(done, 10), "after click " + strPath);
-    }
-
-    // A toast (CUIScreenTextMgr) with the text, among the lines shown.
-    public static bool Toast(string strText)
-    {
-        return ServerGame.Until(delegate()
-        {
-            GameObject go = HostInput.Find("UIScreenText");
-            return go != null && Array.Exists(go.GetComponentsInChildren<UILabel>(), delegate(UILabel l) { return l.text == strText; });
-        }, 5);
-    }
-
-    public static string Label(string strPath)
-    {
-        GameObject go = HostInput.Find(strPath);
-        return go == null ? null : go.GetComponent<UILabel>().text;
     }
 }
 
@@ -73,7 +39,7 @@ public class SignInTests
         SignInHandlers.Now = delegate() { return new DateTime(2024, 5, 8); };
         ServerCharacter c = Service.Home("signer01");
         Service.Click("UIHome/Bookmarks/Top/Signin", delegate() { return HostInput.Find("UISignIn/Grid/DayItem#30") != null; });
-        Assert.Equal("Month 5 sign-in", Service.Label("UISignIn/Month"));
+        Assert.Equal("Month 5 sign-in", ServerGame.Label("UISignIn/Month"));
         Assert.Null(HostInput.Find("UISignIn/Grid/DayItem#31"));
 
         // today, the 8th: 10 gold
@@ -81,7 +47,7 @@ public class SignInTests
         Assert.True(c.m_arrySigned[7]);
         Assert.Equal(133, c.m_nGold);
         Assert.Equal(133, CPlayer.Instance.m_info.nGold);
-        Assert.Equal("x10", Service.Label("UIRewardList/Scroll/Grid/Item/Num"));
+        Assert.Equal("x10", ServerGame.Label("UIRewardList/Scroll/Grid/Item/Num"));
         Assert.StartsWith("nothing to click", ServerGame.Input("click UISignIn/SignIn"));
         ServerGame.Input("click UIRewardList/Confirm");
 
@@ -93,11 +59,11 @@ public class SignInTests
         Assert.Equal(1, c.m_nResignUsed);
         ServerGame.Input("click UISignIn/Grid/DayItem#2");
         ServerGame.Input("click UISignIn/Resign");
-        Assert.True(Service.Toast("Make up the earlier days first."));
+        Assert.True(ServerGame.Toast("Make up the earlier days first."));
         Assert.Equal(1, c.m_nResignUsed);
 
         ServerGame.Input("click UISignIn/Note");
-        Assert.Equal("签到说明\n暂无", Service.Label("UINote/Content"));
+        Assert.Equal("签到说明\n暂无", ServerGame.Label("UINote/Content"));
         Console.WriteLine(HostInput.Show());
     }
 }
@@ -117,13 +83,13 @@ public class ShopTests
     {
         ServerCharacter c = Service.Home("shopper1");
         Service.Click("UIHome/Bookmarks/Top/Shop", delegate() { return HostInput.Find("UIShop/Scroll/Page/PageSlot1/ShopItem7") != null; });
-        Assert.EndsWith(" until the shop refreshes", Service.Label("UIShop/Time"));
+        Assert.EndsWith(" until the shop refreshes", ServerGame.Label("UIShop/Time"));
 
         // a War Standard for 50 gold at 0.8: 40 gold
         Buy("ShopItem6");
         Assert.Equal(83, c.m_nGold);
         Assert.Contains(7, c.m_listShopBought);
-        Assert.Equal("War Standard", Service.Label("UIRewardList/Scroll/Grid/Item/Name"));
+        Assert.Equal("War Standard", ServerGame.Label("UIRewardList/Scroll/Grid/Item/Name"));
         Assert.Equal(83, CPlayer.Instance.m_info.nGold);
         Assert.Equal(1, CPlayer.Instance.m_objMatBag.GetItemCountByTBID(2004));
         Assert.NotNull(HostInput.Find("UIShop/Scroll/Page/PageSlot1/ShopItem6/Bought"));
@@ -160,8 +126,8 @@ public class VipTests
         c.m_nVipLev = 2;
         CPlayer.Instance.m_info.nVipLevel = 2;
         Service.Click("UIHome/PlayerInfo/Button_Glod", delegate() { return HostInput.Find("UIVip/Recharge/Grid/PayItem#4") != null; });
-        Assert.Equal("VIP 2", Service.Label("UIVip/Level"));
-        Assert.Equal("Top up 600 more to reach VIP 3", Service.Label("UIVip/LevUp"));
+        Assert.Equal("VIP 2", ServerGame.Label("UIVip/Level"));
+        Assert.Equal("Top up 600 more to reach VIP 3", ServerGame.Label("UIVip/LevUp"));
         // a recharge cell only says that there is no recharge
         ServerGame.Input("click UIVip/Recharge/Grid/PayItem#2");
         ServerGame.Frames(10);
@@ -171,25 +137,25 @@ public class VipTests
         ServerGame.Input("click UIVip/TabReward");
         Service.Click("UIVip/Reward/Grid/GiftItem", delegate() { return c.m_arryVipState[0] == 1 && HostInput.Find("UIRewardList") != null; });
         Assert.Equal(3, CPlayer.Instance.m_objMatBag.GetItemCountByTBID(2001));
-        Assert.Equal("Taken", Service.Label("UIVip/Reward/Grid/GiftItem/State"));
+        Assert.Equal("Taken", ServerGame.Label("UIVip/Reward/Grid/GiftItem/State"));
         ServerGame.Input("click UIRewardList/Confirm");
         ServerGame.Input("click UIVip/Reward/Grid/GiftItem#1");
         Assert.Equal("Buy this VIP gift?", ServerGame.MessageBox);
         Service.Click("UIMessageBox/Cost", delegate() { return c.m_arryVipState[0] == 11 && CPlayer.Instance.m_info.nGold == 3; });
-        Assert.Equal("Bought", Service.Label("UIVip/Reward/Grid/GiftItem#1/State"));
+        Assert.Equal("Bought", ServerGame.Label("UIVip/Reward/Grid/GiftItem#1/State"));
         ServerGame.Input("click UIVip/Close");
 
         // the first top-up, shown as the VIP detail's pay button shows it, filled by the VIP reply
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIFirstPay, true);
-        Assert.True(ServerGame.Until(delegate() { return Service.Label("UIFirstPay/Gifts/Gift#1/Name") == "Gift Pouch"; }));
-        Assert.Equal("0/600", Service.Label("UIFirstPay/Exp/Value"));
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Label("UIFirstPay/Gifts/Gift#1/Name") == "Gift Pouch"; }));
+        Assert.Equal("0/600", ServerGame.Label("UIFirstPay/Exp/Value"));
         // its detail: VIP 2's free gift
         ServerGame.Input("click UIFirstPay/Detail");
-        Assert.Equal("VIP 2 gift", Service.Label("UIVIPDetail/GiftLev"));
-        Service.Click("UIVIPDetail/Pick", delegate() { return c.m_arryVipState[1] == 1 && Service.Label("UIVIPDetail/Pick/Text") == "Buy"; });
-        Assert.Equal("EXP Pill", Service.Label("UIRewardList/Scroll/Grid/Item/Name"));
+        Assert.Equal("VIP 2 gift", ServerGame.Label("UIVIPDetail/GiftLev"));
+        Service.Click("UIVIPDetail/Pick", delegate() { return c.m_arryVipState[1] == 1 && ServerGame.Label("UIVIPDetail/Pick/Text") == "Buy"; });
+        Assert.Equal("EXP Pill", ServerGame.Label("UIRewardList/Scroll/Grid/Item/Name"));
         ServerGame.Input("click UIVIPDetail/Lower");
-        Assert.Equal("Bought", Service.Label("UIVIPDetail/Pick/Text"));
+        Assert.Equal("Bought", ServerGame.Label("UIVIPDetail/Pick/Text"));
         Assert.StartsWith("nothing to click", ServerGame.Input("click UIVIPDetail/Pick"));
 
         // paying: an order the server keeps unpaid, the billing stand-in asked and unpaid; a second order after the first's answer
@@ -216,10 +182,10 @@ public class MessageBoxTests
     static void QuickBuy(string strText, string strIncome, string strCost, Func<bool> done)
     {
         Assert.Equal(strText, ServerGame.MessageBox);
-        Assert.Equal(strIncome, Service.Label("UIMessageBox/Income"));
-        Assert.Equal(strCost, Service.Label("UIMessageBox/Cost/Price"));
+        Assert.Equal(strIncome, ServerGame.Label("UIMessageBox/Income"));
+        Assert.Equal(strCost, ServerGame.Label("UIMessageBox/Cost/Price"));
         Service.Click("UIMessageBox/Cost", done);
-        Assert.True(Service.Toast("Purchase complete."));
+        Assert.True(ServerGame.Toast("Purchase complete."));
         Assert.Null(HostInput.Find("UIWait"));
     }
 
@@ -238,7 +204,7 @@ public class MessageBoxTests
         QuickBuy("Buy souls with gold?\r\nBought today: 0", "1000", "20", delegate() { return CPlayer.Instance.m_info.nSouls == 1000; });
         Assert.Equal(8, c.m_nGold);
         Assert.Equal(2, c.m_mAttr[(int)EM_ATTR_DEFINE.moneybuycount]);
-        Assert.Equal("8", Service.Label("UIHome/PlayerInfo/Gold"));
+        Assert.Equal("8", ServerGame.Label("UIHome/PlayerInfo/Gold"));
 
         // 30 gold for the third money: the box refuses and offers the recharge
         ServerGame.Input("click UIHome/PlayerInfo/Button_Money");
@@ -255,7 +221,7 @@ public class MessageBoxTests
         Assert.NotNull(HostInput.Find("UIWait/Root/Spinner"));
         Assert.True(ServerGame.Until(delegate() { return bTimeOut; }));
         Assert.Null(HostInput.Find("UIWait"));
-        Assert.True(Service.Toast(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_NetworkTimeout)));
+        Assert.True(ServerGame.Toast(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_NetworkTimeout)));
         Console.WriteLine(HostInput.Show());
     }
 }
@@ -268,7 +234,7 @@ public class HelpTests
     {
         ServerCharacter c = Service.Home("helper01");
         Service.Click("UIHome/Bookmarks/Top/Signin", delegate() { return HostInput.Find("UISignIn/Grid/DayItem") != null; });
-        Assert.Equal("Sign in here every day for a reward.", Service.Label("UIHelpDialog/Clew/Info"));
+        Assert.Equal("Sign in here every day for a reward.", ServerGame.Label("UIHelpDialog/Clew/Info"));
         Service.Click("UISignIn/SignIn", delegate() { return c.m_arryHelpVar[2] == 2; });
         Assert.Null(HostInput.Find("UIHelpDialog"));
         Assert.Equal(2, CPlayer.Instance.GetHelpVar(110));
@@ -321,7 +287,7 @@ public class OptionTests
         // a guest account of the game's own, as quick login makes one (here with a name of its own)
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_GF, 1);
         Assert.True(PlatformSdk.RegLogin("optacct1", "secret01", "secret01", LoginUtility.s_userAutoInfo.serverName, ITMsgProc.EM_RegType.EM_RegType_Auto));
-        ServerCharacter c = Service.Enter("optacct1", "0:optacct1");
+        ServerCharacter c = ServerGame.Enter("optacct1", "0:optacct1");
         ServerGame.Input("click UIHome/BindAccount");
         UISlider music = HostInput.Find("UIOption/Music").GetComponent<UISlider>();
         music.value = 0;
@@ -360,7 +326,7 @@ public class GMTests
         ServerCharacter c = Service.Home("gmuser01");
         ServerGame.Input("key Return");
         // a test payment reaches the server, which credits nothing
-        Send("testpay 6 1", delegate() { return Service.Toast("testpay: no payment; only the billing service confirms one."); });
+        Send("testpay 6 1", delegate() { return ServerGame.Toast("testpay: no payment; only the billing service confirms one."); });
         Assert.Equal(123, c.m_nGold);
         Assert.Equal(0, c.m_nVipExp);
         Send("Load SG_GMTool", delegate() { return HostInput.Find("UIGMTool/OK") != null; });
@@ -429,8 +395,8 @@ public class RewardTests
         }
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIBoxReward/Box") != null; }));
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIBoxReward") == null && HostInput.Find("UIRewardList/Scroll/Grid/Item#1") != null; }));
-        Assert.Equal("Bronze Chest", Service.Label("UIRewardList/Scroll/Grid/Item/Name"));
-        Assert.Equal("2", Service.Label("UIRewardList/Scroll/Grid/Item/Num"));
-        Assert.Equal("x500", Service.Label("UIRewardList/Scroll/Grid/Item#1/Num"));
+        Assert.Equal("Bronze Chest", ServerGame.Label("UIRewardList/Scroll/Grid/Item/Name"));
+        Assert.Equal("2", ServerGame.Label("UIRewardList/Scroll/Grid/Item/Num"));
+        Assert.Equal("x500", ServerGame.Label("UIRewardList/Scroll/Grid/Item#1/Num"));
     }
 }
