@@ -8,21 +8,6 @@ using Xunit;
 [Collection("Engine")]
 public class PvPTests
 {
-    static ServerCharacter ServerChar(string strName)
-    {
-        lock (ServerGame.Server.m_lock)
-        {
-            foreach (ServerCharacter c in ServerGame.Server.m_mChar.Values)
-            {
-                if (c.m_strName == strName)
-                {
-                    return c;
-                }
-            }
-        }
-        return null;
-    }
-
     // Waits for the condition; on a timeout fails with what the screen shows.
     static void Wait(Func<bool> done, [CallerLineNumber] int nLine = 0)
     {
@@ -34,18 +19,10 @@ public class PvPTests
         Wait(delegate() { return HostInput.Find(strPath) != null; }, nLine);
     }
 
-    static void SignIn(string strAccount)
+    // The account's character set up on the server by setup, at the home screen with new arena, guild duel and trials
+    // windows (those of an earlier character follow its CPlayer).
+    static ServerCharacter Enter(string strAccount, Action<ServerCharacter> setup)
     {
-        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
-        anysdk.AnySDKUser.s_strAccount = strAccount;
-        ServerGame.Input("click UIistar/Panel/PlatformLogin");
-    }
-
-    // The character of the account (made with the name on its first sign-in), set up on the server by setup, signed in
-    // and at the home screen.
-    static ServerCharacter Enter(string strAccount, string strName, Action<ServerCharacter> setup)
-    {
-        // the windows that follow an earlier character (CPlayer's delegates): a new client has none
         foreach (CClientPreload_UI.UIIdentity id in new CClientPreload_UI.UIIdentity[] { CClientPreload_UI.UIIdentity.UIIdentity_UIPVP,
             CClientPreload_UI.UIIdentity.UIIdentity_UIPVPRank, CClientPreload_UI.UIIdentity.UIIdentity_UIPVPRankReward,
             CClientPreload_UI.UIIdentity.UIIdentity_UIPVPShop, CClientPreload_UI.UIIdentity.UIIdentity_UIPVPGuild,
@@ -54,30 +31,12 @@ public class PvPTests
             CUIManager.Instance.SetUIVisiable(id, false);
             CUIManager.Instance.DeleteUI(id);
         }
-        if (ServerGame.Server == null || ServerChar(strName) == null)
-        {
-            SignIn(strAccount);
-            Shown("UICreateChar/Confirm");
-            ServerGame.Input("type UICreateChar/Name " + strName);
-            ServerGame.Input("click UICreateChar/Confirm");
-            Shown("UIAd/Close");
-        }
-        ServerCharacter c = ServerChar(strName);
+        ServerCharacter c = ServerGame.Home(strAccount);
         lock (ServerGame.Server.m_lock)
         {
             setup(c);
         }
-        SignIn(strAccount);
-        Shown("UIAd/Close");
-        ServerGame.Input("click UIAd/Close");
-        Shown("UIHome/PlayerInfo/Name");
-        return c;
-    }
-
-    static string Text(string strPath)
-    {
-        GameObject go = HostInput.Find(strPath);
-        return go == null ? null : go.GetComponent<UILabel>().text;
+        return ServerGame.Home(strAccount);
     }
 
     static string Str(CStringContainer.EMCONTENT emText)
@@ -119,8 +78,8 @@ public class PvPTests
     [Fact]
     public void Arena()
     {
-        ServerCharacter rival = Enter("pvprival", "Rival017", delegate(ServerCharacter c) { });
-        ServerCharacter me = Enter("pvpplayer", "Hero0017", delegate(ServerCharacter c)
+        ServerCharacter rival = Enter("pvprival", delegate(ServerCharacter c) { });
+        ServerCharacter me = Enter("pvpplayer", delegate(ServerCharacter c)
         {
             c.m_nLev = 10;
             c.m_nGold = 500;
@@ -130,7 +89,7 @@ public class PvPTests
             c.m_mCoolDown[3].m_end = DateTime.Now.AddMinutes(10);
             ServerDuelRecord r = new ServerDuelRecord();
             r.m_nID = 7;
-            r.m_strEnemyName = "Rival017";
+            r.m_strEnemyName = rival.m_strName;
             r.m_nEnemyRank = 9;
             r.m_nRankLerp = -2;
             c.m_listDuelRecord.Clear();
@@ -139,10 +98,10 @@ public class PvPTests
         Assert.True(rival.m_nRank > 0 && me.m_nRank > rival.m_nRank);
         ServerGame.Input("click UIHome/Bookmarks/Left/PK");
         Shown("UIPVP/Challenger0/Duel");
-        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPPlayerRank) + "\r\n" + me.m_nRank, Text("UIPVP/Rank"));
-        string strRival = Row("UIPVP", "Name", "Rival017");
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPPlayerRank) + "\r\n" + me.m_nRank, ServerGame.Label("UIPVP/Rank"));
+        string strRival = Row("UIPVP", "Name", rival.m_strName);
         Assert.NotNull(strRival);
-        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRecordRank) + "\r\n" + rival.m_nRank, Text(strRival + "/Rank"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRecordRank) + "\r\n" + rival.m_nRank, ServerGame.Label(strRival + "/Rank"));
 
         // the opponent's army
         ServerGame.Input("click " + strRival);
@@ -154,43 +113,43 @@ public class PvPTests
         // the records that the server pushed
         ServerGame.Input("click UIPVP/Record");
         Shown("UIPVPRecord/List/Grid/PVPRecordSlot");
-        Assert.Equal("Rival017", Text("UIPVPRecord/List/Grid/PVPRecordSlot/Name"));
-        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRecordRank) + 9, Text("UIPVPRecord/List/Grid/PVPRecordSlot/Rank"));
-        Assert.Equal("2", Text("UIPVPRecord/List/Grid/PVPRecordSlot/RankBoard/Lerp"));
+        Assert.Equal(rival.m_strName, ServerGame.Label("UIPVPRecord/List/Grid/PVPRecordSlot/Name"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRecordRank) + 9, ServerGame.Label("UIPVPRecord/List/Grid/PVPRecordSlot/Rank"));
+        Assert.Equal("2", ServerGame.Label("UIPVPRecord/List/Grid/PVPRecordSlot/RankBoard/Lerp"));
         ServerGame.Input("click UIPVPRecord/Close");
 
         // the rank list and rewards
         ServerGame.Input("click UIPVP/RankList");
         Shown("UIPVPRank/List/Grid/PVPRankSlot");
-        Assert.Equal("Hero0017", Text(Row("UIPVPRank/List/Grid", "Rank", "" + me.m_nRank) + "/Name"));
+        Assert.Equal(me.m_strName, ServerGame.Label(Row("UIPVPRank/List/Grid", "Rank", "" + me.m_nRank) + "/Name"));
         ServerGame.Input("click UIPVPRank/Close");
         ServerGame.Input("click UIPVP/Reward");
         Shown("UIPVPRankReward/List/Grid/PVPRankRewardSlot#19");
-        Assert.Equal("" + CTBLInfo.Inst.GetPVPRankRewardInfoByRank(me.m_nRank).nGold, Text("UIPVPRankReward/Reward/Gold"));
+        Assert.Equal("" + CTBLInfo.Inst.GetPVPRankRewardInfoByRank(me.m_nRank).nGold, ServerGame.Label("UIPVPRankReward/Reward/Gold"));
         ServerGame.Input("click UIPVPRankReward/Close");
 
         // no duels left: bought back; then the cooldown cleared
-        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRefreshDuelNum), Text("UIPVP/Refresh/Text"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRefreshDuelNum), ServerGame.Label("UIPVP/Refresh/Text"));
         ServerGame.Input("click UIPVP/Refresh");
         Box(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPLastRefreshDuelNum);
         ServerGame.Input("click UIMessageBox/Cost");
-        Wait(delegate() { return Text("UIPVP/PKCount").EndsWith("5/5"); });
+        Wait(delegate() { return ServerGame.Label("UIPVP/PKCount").EndsWith("5/5"); });
         Assert.Equal(500 - GlobalParam.Instance.GetInt(49), me.m_nGold);
-        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRefreshCD), Text("UIPVP/Refresh/Text"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRefreshCD), ServerGame.Label("UIPVP/Refresh/Text"));
         ServerGame.Input("click UIPVP/Refresh");
         Box(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPDoRefreshCD);
         ServerGame.Input("click UIMessageBox/Cost");
-        Wait(delegate() { return Text("UIPVP/CDTime") == ""; });
+        Wait(delegate() { return ServerGame.Label("UIPVP/CDTime") == ""; });
         Assert.Equal(500 - GlobalParam.Instance.GetInt(49) - GlobalParam.Instance.GetInt(48), me.m_nGold);
 
         // the arena shop
         ServerGame.Input("click UIPVP/Shop");
         Shown("UIPVPShop/Grid/PVPShopItem#5");
-        Assert.Equal("100", Text("UIPVPShop/Medal"));
+        Assert.Equal("100", ServerGame.Label("UIPVPShop/Medal"));
         ServerGame.Input("click UIPVPShop/Refresh");
         Box(CStringContainer.EMCONTENT.EMCONTENT_UI_PvPShopRefresh);
         ServerGame.Input("click UIMessageBox/Cost");
-        Wait(delegate() { return Text("UIPVPShop/Medal") == "" + (100 - GlobalParam.Instance.GetInt(75)); });
+        Wait(delegate() { return ServerGame.Label("UIPVPShop/Medal") == "" + (100 - GlobalParam.Instance.GetInt(75)); });
         CTBLInfo.ST_PvPShopItem good = CTBLInfo.Inst.GetPvPShopItem(1);
         string strGood = Row("UIPVPShop/Grid", "Name", CTBLInfo.Inst.GetBagObjInfo(good.nItemID).m_strName);
         ServerGame.Input("click " + strGood);
@@ -198,7 +157,7 @@ public class PvPTests
         ServerGame.Input("click UIShop_Detail/Buy");
         int nMedal = 100 - GlobalParam.Instance.GetInt(75) - good.nPrice;
         Wait(delegate() { return HostInput.Find(strGood + "/Bought") != null; });
-        Assert.Equal("" + nMedal, Text("UIPVPShop/Medal"));
+        Assert.Equal("" + nMedal, ServerGame.Label("UIPVPShop/Medal"));
         Assert.Equal(good.nNum, CPlayer.Instance.GetBagByType(CTBLInfo.Inst.GetBagObjInfo(good.nItemID).m_nBagObjType).GetItemCountByTBID(good.nItemID));
         CTBLInfo.ST_PvPShopItem dear = CTBLInfo.Inst.GetPvPShopItem(2);
         Assert.True(dear.nPrice > nMedal);
@@ -217,8 +176,8 @@ public class PvPTests
     [Fact]
     public void Trials()
     {
-        ServerCharacter rival = Enter("pvprival", "Rival017", delegate(ServerCharacter c) { });
-        ServerCharacter me = Enter("pvpplayer", "Hero0017", delegate(ServerCharacter c)
+        ServerCharacter rival = Enter("pvprival", delegate(ServerCharacter c) { });
+        ServerCharacter me = Enter("pvpplayer", delegate(ServerCharacter c)
         {
             c.m_nLev = 10;
             c.m_nSoul = 0;
@@ -231,7 +190,7 @@ public class PvPTests
         Assert.Equal(CUIFloor.Status.Succ, floors[2].mFloorStatus);
         Wait(delegate() { return floors[3].mFloorStatus == CUIFloor.Status.Curr; });
         Assert.Equal(CUIFloor.Status.Lock, floors[4].mFloorStatus);
-        Assert.Equal("X" + CTBLInfo.Inst.GetTrials(1).Soul, Text("UIMenuTrials/Panel/Floor1/Soul"));
+        Assert.Equal("X" + CTBLInfo.Inst.GetTrials(1).Soul, ServerGame.Label("UIMenuTrials/Panel/Floor1/Soul"));
 
         // the chest floor
         ServerGame.Input("click UIMenuTrials/Panel/Floor4");
@@ -245,7 +204,7 @@ public class PvPTests
         Box(CStringContainer.EMCONTENT.EMCONTENT_UI_FloorReset);
         ServerGame.Input("click UIMessageBox/Button");
         Wait(delegate() { return floors[0].mFloorStatus == CUIFloor.Status.Curr; });
-        Assert.Equal(string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_DareCount), 0), Text("UIMenuTrials/DareCount"));
+        Assert.Equal(string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_DareCount), 0), ServerGame.Label("UIMenuTrials/DareCount"));
         Assert.Equal(1, PvPServer.Attr(me, EM_ATTR_DEFINE.trialsReset));
 
         // a fight floor (once the chest's click lock of 3 seconds is over): the opponent mirrored, its army against the
@@ -265,8 +224,8 @@ public class PvPTests
     [Fact]
     public void Activities()
     {
-        Enter("pvprival", "Rival017", delegate(ServerCharacter c) { });
-        ServerCharacter me = Enter("pvpplayer", "Hero0017", delegate(ServerCharacter c)
+        Enter("pvprival", delegate(ServerCharacter c) { });
+        ServerCharacter me = Enter("pvpplayer", delegate(ServerCharacter c)
         {
             c.m_nLev = 10;
             c.m_nMoney = 100;
@@ -277,7 +236,7 @@ public class PvPTests
         });
         ServerGame.Input("click UIHome/Bookmarks/Top/Event");
         Shown("UIActivitiy/Activities/Activ#1");
-        Assert.Equal(CTBLInfo.Inst.GetActivityInfo(7).strName, Text("UIActivitiy/Detail/Name"));
+        Assert.Equal(CTBLInfo.Inst.GetActivityInfo(7).strName, ServerGame.Label("UIActivitiy/Detail/Name"));
         string strExp = Row("UIActivitiy/Detail/Four", "Name", CTBLInfo.Inst.GetActivityInfo(1).strName);
         Assert.NotNull(strExp);
 
@@ -285,10 +244,10 @@ public class PvPTests
         ServerGame.Input("click " + strExp);
         Shown("UIActivity_Detail/Level0");
         int nFights = CTBLInfo.Inst.GetVipConfig(0, CTBLInfo.EM_VipModule.EM_VIP_EXPMONEYACTIV).nParam;
-        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivLeftCount) + nFights + "/" + nFights, Text("UIActivity_Detail/Times"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivLeftCount) + nFights + "/" + nFights, ServerGame.Label("UIActivity_Detail/Times"));
         ServerGame.Input("click UIActivity_Detail/Level0");
         Wait(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIReadyWarActiv); });
-        Assert.Equal(CTBLInfo.Inst.GetActivityInfo(1).strName, Text("UIReadyWarActiv/Title"));
+        Assert.Equal(CTBLInfo.Inst.GetActivityInfo(1).strName, ServerGame.Label("UIReadyWarActiv/Title"));
         CTBLInfo.ST_MonsterTeam team = CTBLInfo.Inst.GetMonsterTeam(CTBLInfo.Inst.GetActivFightInfo(1).nMonsterTeam);
         Assert.Equal(CTBLInfo.Inst.GetMonster(team.lstMonster[0]).nGeneralID, HostInput.Find("UIReadyWarActiv/War/Right/R" + team.lstMstPos[0]).GetComponent<CorpsItem>().m_GeneralID);
         ServerGame.Input("click UIReadyWarActiv/Close");
@@ -297,18 +256,18 @@ public class PvPTests
         // the limited offers
         ServerGame.Input("click " + Row("UIActivitiy/Activities", "Name", CTBLInfo.Inst.GetActivityInfo(8).strName));
         ServerGame.Input("click " + Row("UIActivitiy/Detail/Two", "Name", CTBLInfo.Inst.GetActivityInfo(9).strName));
-        Wait(delegate() { return Text("UIActivity_Buy/Good1/Price") != ""; });
+        Wait(delegate() { return ServerGame.Label("UIActivity_Buy/Good1/Price") != ""; });
         CTBLInfo.CShopInfo money = CTBLInfo.Inst.GetShopInfo(2);
         CTBLInfo.CShopInfo gold = CTBLInfo.Inst.GetShopInfo(7);
-        Assert.Equal(CTBLInfo.Inst.GetBagObjInfo(money.nItemId).m_strName, Text("UIActivity_Buy/Good0/Name"));
-        Assert.Equal("" + Math.Ceiling(money.nPrice * money.fDiscount), Text("UIActivity_Buy/Good0/Price"));
+        Assert.Equal(CTBLInfo.Inst.GetBagObjInfo(money.nItemId).m_strName, ServerGame.Label("UIActivity_Buy/Good0/Name"));
+        Assert.Equal("" + Math.Ceiling(money.nPrice * money.fDiscount), ServerGame.Label("UIActivity_Buy/Good0/Price"));
         ServerGame.Input("click UIActivity_Buy/Good0/Buy");
         Box(CStringContainer.EMCONTENT.EMCONTENT_UI_QuickBuyNoMoney);
         ServerGame.Input("click UIMessageBox/Close");
         ServerGame.Input("click UIActivity_Buy/Good1/Buy");
-        Wait(delegate() { return Text("UIActivity_Buy/Good1/Buy/Text") == Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivityBuySold); });
+        Wait(delegate() { return ServerGame.Label("UIActivity_Buy/Good1/Buy/Text") == Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivityBuySold); });
         Shown("UIRewardList/Scroll/Grid/Item/Name");
-        Assert.Contains(CTBLInfo.Inst.GetBagObjInfo(gold.nItemId).m_strName, Text("UIRewardList/Scroll/Grid/Item/Name"));
+        Assert.Contains(CTBLInfo.Inst.GetBagObjInfo(gold.nItemId).m_strName, ServerGame.Label("UIRewardList/Scroll/Grid/Item/Name"));
         ServerGame.Input("click UIRewardList/Confirm");
         Assert.Equal(500 - (int)Math.Ceiling(gold.nPrice * gold.fDiscount), me.m_nGold);
         Assert.Equal(100, me.m_nMoney);
@@ -319,7 +278,7 @@ public class PvPTests
         ServerGame.Input("click " + Row("UIActivitiy/Detail/Two", "Name", CTBLInfo.Inst.GetActivityInfo(10).strName));
         Shown("UIActivity_TigerMachine/Spin");
         int nSpins = CTBLInfo.Inst.GetVipConfig(0, CTBLInfo.EM_VipModule.EM_VIP_TIGERCOUNT).nParam;
-        Assert.Equal(string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivTigerCount), nSpins), Text("UIActivity_TigerMachine/LeftCount"));
+        Assert.Equal(string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivTigerCount), nSpins), ServerGame.Label("UIActivity_TigerMachine/LeftCount"));
         Func<int> prizes = delegate()
         {
             int n = 0;
@@ -332,7 +291,7 @@ public class PvPTests
         };
         int nBefore = prizes();
         ServerGame.Input("click UIActivity_TigerMachine/Spin");
-        Wait(delegate() { return Text("UIActivity_TigerMachine/LeftCount") == string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivTigerCount), nSpins - 1); });
+        Wait(delegate() { return ServerGame.Label("UIActivity_TigerMachine/LeftCount") == string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivTigerCount), nSpins - 1); });
         Assert.Contains(prizes() - nBefore, new int[] { 3, 5, 9 });
         Shown("UIRewardList/Scroll/Grid/Item/Name");
         ServerGame.Input("click UIRewardList/Confirm");
