@@ -350,6 +350,7 @@ public class BattleTest : CSceneBase
 
         m_redArmy.Run();
         m_blueArmy.Run();
+        CEnemySkillMgr.Instance.Update();
 
         CSMMsgRoute.Inst().DeliverDelayedMessages();
         CMoveSimMgr.Inst().Update();
@@ -514,7 +515,6 @@ public class BattleTest : CSceneBase
                 int index = 0;
                 for (int i = 0; i < 20; i++)
                 {
-                    isWin = 0;
                     int col = i % 5;
                     int row = i / 5;
                     CFormation formation = m_blueArmy.GetFormationByIndx(col, row);

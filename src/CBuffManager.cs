@@ -25,7 +25,7 @@ public class CBuffManager : MonoBehaviour
             public void OnComplete()
             {
                 removeBuffRate(m_role, m_buffInfo);
-                UnityEngine.Object.Destroy(m_objBuff);
+                CEffectManager.Instance.Desotry(m_objBuff);
             }
 
             public void OnAtkHandler()
@@ -69,6 +69,8 @@ public class CBuffManager : MonoBehaviour
         {
             CTBLInfo.CBuffInfo buffInfo = CTBLInfo.Inst.GetBuffInfo(buffId);
             if (buffInfo == null) return;
+            // The level's increments go on a copy, not on the shared table row.
+            buffInfo = buffInfo.Clone();
 
             #region 计算属性
 

@@ -82,7 +82,7 @@ public class CFight
                 // table id.
                 CTBLInfo.CSkillInfo pSkill = CTBLInfo.Inst.GetSkillInfo(( pAtker.m_nID != 0) ? tCSkill.nTBID : nSkill, 1);//用0判断主将
                 int curTime = (int)(Time.time * 1000);
-                if ((!m_mapCdPool.ContainsKey(pAtker) || !m_mapCdPool[pAtker].ContainsKey(nSkill) || m_mapCdPool[pAtker][nSkill] + pSkill.nCdTime <= curTime))
+                if ((!m_mapCdPool.ContainsKey(pAtker) || !m_mapCdPool[pAtker].ContainsKey(pSkill.idSkill) || m_mapCdPool[pAtker][pSkill.idSkill] + pSkill.nCdTime <= curTime))
                 {
                     // Normal attacks skip the range check; other skills must reach the target
                     // within fDistance.
@@ -112,9 +112,8 @@ public class CFight
             if (pAtker.bHero == true)
             {
                 //把hero info数据替换掉技能数值，但是并没有传递给role。
-                skill = CTBLInfo.Inst.GetSkillInfo(CSkillMgr.Instance.GetSkill(selSkiedId).nTBID, 1);
-                // Writing nLev onto the returned info changes the shared table object, if
-                // GetSkillInfo returns a shared one.
+                // A copy of the table row takes the hero's skill level.
+                skill = CTBLInfo.Inst.GetSkillInfo(CSkillMgr.Instance.GetSkill(selSkiedId).nTBID, 1).Clone();
                 skill.nLev               = CSkillMgr.Instance.GetSkill(selSkiedId).nLev;
             } else
             {
@@ -151,8 +150,8 @@ public class CFight
        {
            if (!m_mapCdPool.ContainsKey(pAtker))
                m_mapCdPool.Add(pAtker, new Dictionary<int, long>());
-           // The cooldown is stored under idSkill; hero checks read it under the CSkillMgr id, so
-           // the two keys must agree for hero cooldowns to take effect.
+           // The cooldown is stored under the table id, the key SelectSkill reads for heroes and
+           // soldiers alike.
            m_mapCdPool[pAtker][pSkill.idSkill] = (int)(Time.time * 1000);
        }
 

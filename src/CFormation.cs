@@ -280,6 +280,11 @@ public class CFormation : IEnumerable,ISMUser
                 break;
             case  EM_AIFact.EM_AIF_Crash:
                 return IsFallen();
+            case EM_AIFact.EM_AIF_DeadTarget:
+                // Every enemy formation has fallen.
+                return BattleTest.IsBattleStart() && !BattleTest.IsExistsEnemy(this);
+            case EM_AIFact.EM_AIF_LeaderDead:
+                return m_Hero.IsDead();
             case EM_AIFact.EM_AIF_WonFight:
                 if (CheckFact((int)EM_AIFact.EM_AIF_DeadTarget) && !CheckFact((int)EM_AIFact.EM_AIF_LeaderDead))
                 {
@@ -663,9 +668,9 @@ public class CFormation : IEnumerable,ISMUser
     
     public bool HasDie()
     {
-        // Compares with nSoldierNum, not the number created. It is also true when fewer were built
-        // or when recruits push the count above it.
-        return m_nMaxNum != m_listRole.Count;
+        // The hero is in m_listRole beside the nSoldierNum soldiers. It is also true when fewer were
+        // built or when recruits push the count above it.
+        return m_nMaxNum + 1 != m_listRole.Count;
     }
 
     public int GetAliveCount()
@@ -743,6 +748,10 @@ public class CFormation : IEnumerable,ISMUser
         if(m_listRole.Contains(role))
         {
             m_listRole.Remove(role);
+            if (!role.bHero)
+            {
+                BattleTest.Instance.DelUnit(role.RoleSecondType);
+            }
             if (m_listRole.Count == 0)
             {
                 m_isFallen = true;

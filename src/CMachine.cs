@@ -406,25 +406,6 @@ public abstract class StateMachine
         EM_SMEvent_StateEnter,
         EM_SMEvent_StateExit,
         EM_SMEvent_Message,
-
-        EM_Event_SevToReadyRunEnd = 300,
-        EM_Event_SevToAttackEndEnd,
-        EM_Event_Newborn,
-        EM_Event_Hit,
-        EM_Event_Dead,
-        EM_Event_AddSuperState,
-        EM_Event_Stop,
-        SM_Event_RemoveMe,
-        EM_Event_MoveEnd,
-        EM_Event_Disband,
-        EM_Event_Trigger,
-        EM_Event_TriggerOn,
-        EM_Event_TriggerOff,
-        EM_Event_StartMove2Pos,
-        EM_Event_DashA,
-        EM_Event_DashB,
-        EM_Event_Skill,
-        EM_Event_SkillEnd,
     }
         
     // 用于状态迁移

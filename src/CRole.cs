@@ -739,6 +739,7 @@ public class CRole : IMovableObj, ISMUser
                 }
                 break;
             case CStateDefine.E_SoldierFormationState.E_FormationState_ForceMove:
+            case CStateDefine.E_SoldierFormationState.E_RoleState_ForceMove:
                 {
                     bForceFormation = false;
                     bInvisible = false;
@@ -1174,6 +1175,8 @@ public class CRole : IMovableObj, ISMUser
 
     public virtual void ChgState()
     {
+        // Cleared first, so a state set below (Stay turned into Move) plays on the next Update.
+        m_bStateChg = false;
         switch (RoleState)
         {
             case CRoleManager.EM_RoleState.EM_RoleState_Stay:
@@ -1220,8 +1223,6 @@ public class CRole : IMovableObj, ISMUser
                 }
                 break;
         }
-
-        m_bStateChg = false;
     }
 
     public void MoveTo(Vector3 pos, DLG_OnMoveOver onMoveOver = null, bool bFoward = false)
@@ -1444,12 +1445,7 @@ public class CRole : IMovableObj, ISMUser
             // is skipped and any pending MoveTo callback does not fire.
             if (CTBLInfo.IsLongRange(RoleSecondType))
             {
-                var breakState = CMoveSimMgr.Inst().BreakMoving(this);
-
-                if (GetMyFormation().m_vFormationIndex == new Vector2(0, 0) && m_isRed && FormationIndex == 8)
-                {
-                    Debug.Log("" + FormationIndex + " StopSingleMove! " + breakState.State);
-                }
+                CMoveSimMgr.Inst().BreakMoving(this);
                 return;
             }
             else

@@ -12,51 +12,52 @@ public class CSM_TestFormation : StateMachine
 
     protected override void Install(CSMInstaller installer)
     {
-        // These six global events pass DoFlag_CombineChildren. Stop and RemoveMe below pass
-        // DoFlag_Null.
-        installer.InstallGlobalMsgTreeHandler((int)EM_SMEvent.EM_Event_SevToReadyRunEnd, SMOwner_Tree.DoFlag.DoFlag_CombineChildren);
-        installer.InstallGlobalMsgTreeHandler((int)EM_SMEvent.EM_Event_SevToAttackEndEnd, SMOwner_Tree.DoFlag.DoFlag_CombineChildren);
-        installer.InstallGlobalMsgTreeHandler((int)EM_SMEvent.EM_Event_Newborn, SMOwner_Tree.DoFlag.DoFlag_CombineChildren);
-        installer.InstallGlobalMsgTreeHandler((int)EM_SMEvent.EM_Event_Hit, SMOwner_Tree.DoFlag.DoFlag_CombineChildren);
-        installer.InstallGlobalMsgTreeHandler((int)EM_SMEvent.EM_Event_Dead, SMOwner_Tree.DoFlag.DoFlag_CombineChildren);
-        installer.InstallGlobalMsgTreeHandler((int)EM_SMEvent.EM_Event_AddSuperState, SMOwner_Tree.DoFlag.DoFlag_CombineChildren);
-        installer.InstallGlobalMsgTreeHandler((int)EM_SMEvent.EM_Event_Stop, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallGlobalMsgTreeHandler((int)EM_SMEvent.SM_Event_RemoveMe, SMOwner_Tree.DoFlag.DoFlag_Null);
+        // What the formation sends itself goes on to every unit (DoFlag_CombineChildren); what its
+        // units send it stays with the formation.
+        installer.InstallGlobalMsgTreeHandler((int)EM_AIMsg.EM_AIMsg_FindTarget, SMOwner_Tree.DoFlag.DoFlag_CombineChildren);
+        installer.InstallGlobalMsgTreeHandler((int)EM_AIMsg.EM_AIMsg_Crash, SMOwner_Tree.DoFlag.DoFlag_CombineChildren);
+        installer.InstallGlobalMsgTreeHandler((int)EM_AIMsg.EM_AIMsg_Formation, SMOwner_Tree.DoFlag.DoFlag_CombineChildren);
+        installer.InstallGlobalMsgTreeHandler((int)EM_AIMsg.EM_AIMsg_SeekingEnemy, SMOwner_Tree.DoFlag.DoFlag_Null);
+        installer.InstallGlobalMsgTreeHandler((int)EM_AIMsg.EM_AIMsg_AttackFind, SMOwner_Tree.DoFlag.DoFlag_Null);
+        installer.InstallGlobalMsgTreeHandler((int)EM_AIMsg.EM_AIMsg_SeekingForceEnemy, SMOwner_Tree.DoFlag.DoFlag_Null);
+        installer.InstallGlobalMsgTreeHandler((int)EM_AIMsg.EM_AIMsg_ForceStaryFormation, SMOwner_Tree.DoFlag.DoFlag_Null);
 
-        // Tree switchers take (from, event, to, bool, flag), and every row here passes true with
-        // DoFlag_Null. Charge takes the role Attack has in the soldier machine. No Dead
-        // transitions are wired, so Dead is handled only globally.
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Move, (int)EM_SMEvent.EM_Event_MoveEnd, (int)SM_State.EM_State_Idle, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        // Disband can be reached from Idle, Charge and MoveDash only.
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Idle, (int)EM_SMEvent.EM_Event_Disband, (int)SM_State.EM_State_Disband, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Idle, (int)EM_SMEvent.EM_Event_Trigger, (int)SM_State.EM_State_Ready, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Idle, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Charge, (int)EM_SMEvent.EM_Event_Disband, (int)SM_State.EM_State_Disband, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Charge, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        // Charge ends on SevToAttackEndEnd, the same way Attack does for a single unit.
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Charge, (int)EM_SMEvent.EM_Event_SevToAttackEndEnd, (int)SM_State.EM_State_SwitchToIdle, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_TriggerOn, (int)SM_State.EM_State_Charge, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_Trigger, (int)SM_State.EM_State_Ready, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_Stop, (int)SM_State.EM_State_Ready, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_AddSuperState, (int)SM_State.EM_State_Charge, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_TriggerOn, (int)SM_State.EM_State_Charge, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_Stop, (int)SM_State.EM_State_Idle, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        // MoveDash leaves on Stop as well as through the negative StartMove2Pos row.
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_MoveDash, (int)EM_SMEvent.EM_Event_Disband, (int)SM_State.EM_State_Disband, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_MoveDash, (int)EM_SMEvent.EM_Event_Stop, (int)SM_State.EM_State_SwitchToIdle, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        // This is not a tree switcher, so it takes no bool or flag.
-        installer.InstallStateNegativeSwitcher((int)SM_State.EM_State_MoveDash, (int)EM_SMEvent.EM_Event_StartMove2Pos, (int)SM_State.EM_State_SwitchToIdle);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_MoveDash, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        // Hit is wired from both sub-dash states, so a hit during either one leaves it.
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_MoveDashB, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_MoveDashA, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        // DashA and DashB enter the sub-dash states. The negative rows below, on the same events,
-        // lead back to MoveDash.
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_MoveDash, (int)EM_SMEvent.EM_Event_DashA, (int)SM_State.EM_State_MoveDashA, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateTreeSwitcher((int)SM_State.EM_State_MoveDash, (int)EM_SMEvent.EM_Event_DashB, (int)SM_State.EM_State_MoveDashB, true, SMOwner_Tree.DoFlag.DoFlag_Null);
-        installer.InstallStateNegativeSwitcher((int)SM_State.EM_State_MoveDashB, (int)EM_SMEvent.EM_Event_DashB, (int)SM_State.EM_State_MoveDash);
-        installer.InstallStateNegativeSwitcher((int)SM_State.EM_State_MoveDashA, (int)EM_SMEvent.EM_Event_DashA, (int)SM_State.EM_State_MoveDash);
+        int nMoveToEnemy = (int)EM_AIState.EM_AIS_MoveToEnemy;
+        int nLooking = (int)EM_AIState.EM_AIS_FormationLooking;
+        int nRun = (int)EM_AIState.EM_AIS_FormationRun;
+        int nAtkRun = (int)EM_AIState.EM_AIS_FormationAtkRun;
+        int nSkillRun = (int)EM_AIState.EM_AIS_FormationSkillRun;
+        int nCrash = (int)EM_AIState.EM_AIS_Crash;
+        int nNeedDestroy = (int)EM_AIState.EM_AIS_NeedDestroy;
+
+        // The battle's start sends every formation after the enemy.
+        installer.InstallStateTreeSwitcher((int)EM_AIState.EM_AIS_Initialize, (int)EM_AIFact.EM_AIF_Start, nMoveToEnemy);
+
+        // A formation whose units have all fallen crashes, whatever it does; one that sees no
+        // standing enemy formation has won (NeedDestroy records the result).
+        foreach (int nState in new int[] { nMoveToEnemy, nLooking, nRun, nAtkRun, nSkillRun })
+        {
+            installer.InstallStateTreeSwitcher(nState, (int)EM_AIFact.EM_AIF_Crash, nCrash);
+        }
+        foreach (int nState in new int[] { nMoveToEnemy, nLooking })
+        {
+            installer.InstallStateTreeSwitcher(nState, (int)EM_AIFact.EM_AIF_WonFight, nNeedDestroy);
+            installer.InstallStateTreeSwitcher(nState, (int)EM_AIFact.EM_AIF_SeesEnemy, nNeedDestroy, false);
+        }
+
+        // MoveToEnemy holds until a target formation is locked; FormationLooking sends the units at
+        // it, until it falls.
+        installer.InstallStateTreeSwitcher(nMoveToEnemy, (int)EM_AIFact.EM_AIF_CurStateFinished, nLooking);
+        installer.InstallStateTreeSwitcher(nLooking, (int)EM_AIFact.EM_AIF_InvalidTarget, nMoveToEnemy);
+
+        // A gathered skill (CFormation.StartFormation) re-forms the units, then dashes or casts once
+        // all stand; the formation goes back to its target when its units are released.
+        installer.InstallStateTreeSwitcher(nRun, (int)EM_AIFact.EM_AIF_ForceFormation_Event_FormationDash, nAtkRun);
+        installer.InstallStateTreeSwitcher(nRun, (int)EM_AIFact.EM_AIF_ForceFormation_Event_FormationSkill, nSkillRun);
+        installer.InstallStateTreeSwitcher(nRun, (int)EM_AIFact.EM_AIF_StateTimeOut, nLooking);
+        foreach (int nState in new int[] { nRun, nAtkRun, nSkillRun })
+        {
+            installer.InstallStateTreeSwitcher(nState, (int)EM_AIFact.EM_AIF_ForceFormation, nLooking, false);
+        }
     }
 }

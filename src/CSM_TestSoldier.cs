@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// State machine for a single unit. Install registers the global events, then the transitions
-/// allowed from each state.
+/// State machine for a single unit. Install registers the messages its formation sends it, then
+/// the transitions allowed from each state, on the facts and states that CRole handles.
 /// </summary>
 public class CSM_TestSoldier : StateMachine
 {
@@ -13,73 +13,54 @@ public class CSM_TestSoldier : StateMachine
 
     protected override void Install(CSMInstaller installer)
     {
-        // These events are also wired per state below. Registering an event here does not by
-        // itself add a transition.
-        installer.InstallGlobalMsgHandler((int)EM_SMEvent.EM_Event_TriggerOn);
-        installer.InstallGlobalMsgHandler((int)EM_SMEvent.EM_Event_SevToAttackEndEnd);
-        installer.InstallGlobalMsgHandler((int)EM_SMEvent.EM_Event_TriggerOff);
-        installer.InstallGlobalMsgHandler((int)EM_SMEvent.EM_Event_AddSuperState);
-        installer.InstallGlobalMsgHandler((int)EM_SMEvent.EM_Event_Newborn);
-        installer.InstallGlobalMsgHandler((int)EM_SMEvent.EM_Event_Hit);
-        installer.InstallGlobalMsgHandler((int)EM_SMEvent.EM_Event_Dead);
+        // Messages sent to the unit itself; those its formation passes on to all its units reach
+        // CRole.ProcMsg through the formation's tree handlers.
+        installer.InstallGlobalMsgHandler((int)CStateDefine.E_SoldierFormationState.E_FormationState_Event_FormationAtk);
+        installer.InstallGlobalMsgHandler((int)CStateDefine.E_SoldierFormationState.E_FormationState_Event_RoleAtk);
+        installer.InstallGlobalMsgHandler((int)CStateDefine.E_SoldierFormationState.E_FormationState_Event_LostFormation);
+        installer.InstallGlobalMsgHandler((int)CStateDefine.E_SoldierFormationState.E_FormationState_Event_ReSetFormation);
+        installer.InstallGlobalMsgHandler((int)CStateDefine.E_SoldierFormationState.E_FormationState_Event_FormationAtkAll);
 
-        // Each switcher reads (from state, event, to state). Hit and Dead are wired from nearly
-        // every state, so a unit can be hit or killed whatever it is doing. Neither Dead nor Hit
-        // is a from-state here, so this machine never leaves them.
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Move, (int)EM_SMEvent.EM_Event_Stop, (int)SM_State.EM_State_Idle);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Idle, (int)EM_SMEvent.EM_Event_Dead, (int)SM_State.EM_State_Dead);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Idle, (int)EM_SMEvent.EM_Event_Trigger, (int)SM_State.EM_State_Ready);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Idle, (int)EM_SMEvent.EM_Event_StartMove2Pos, (int)SM_State.EM_State_MoveDash);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Idle, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit);
-        // Attack goes to SwitchToIdle on AddSuperState or SevToAttackEndEnd, and moves on to
-        // Attck2 on SevToReadyRunEnd.
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attack, (int)EM_SMEvent.EM_Event_AddSuperState, (int)SM_State.EM_State_SwitchToIdle);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attack, (int)EM_SMEvent.EM_Event_Dead, (int)SM_State.EM_State_Dead);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attack, (int)EM_SMEvent.EM_Event_SevToAttackEndEnd, (int)SM_State.EM_State_SwitchToIdle);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attack, (int)EM_SMEvent.EM_Event_SevToReadyRunEnd, (int)SM_State.EM_State_Attck2);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attack, (int)EM_SMEvent.EM_Event_TriggerOff, (int)SM_State.EM_State_Ready);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attack, (int)EM_SMEvent.EM_Event_StartMove2Pos, (int)SM_State.EM_State_MoveDash);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attack, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attack, (int)EM_SMEvent.EM_Event_Skill, (int)SM_State.EM_State_Skill);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attck2, (int)EM_SMEvent.EM_Event_Dead, (int)SM_State.EM_State_Dead);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attck2, (int)EM_SMEvent.EM_Event_TriggerOff, (int)SM_State.EM_State_Ready);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attck2, (int)EM_SMEvent.EM_Event_SevToAttackEndEnd, (int)SM_State.EM_State_SwitchToIdle);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attck2, (int)EM_SMEvent.EM_Event_StartMove2Pos, (int)SM_State.EM_State_MoveDash);
-        // The return from Attck2 to Attack uses the negative form, on the same event that moved
-        // Attack into Attck2.
-        installer.InstallStateNegativeSwitcher((int)SM_State.EM_State_Attck2, (int)EM_SMEvent.EM_Event_SevToReadyRunEnd, (int)SM_State.EM_State_Attack);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attck2, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Attck2, (int)EM_SMEvent.EM_Event_Skill, (int)SM_State.EM_State_Skill);
-        // TriggerOn from SwitchToIdle goes straight back to Attack and skips Ready.
-        installer.InstallStateSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_TriggerOn, (int)SM_State.EM_State_Attack);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_TriggerOff, (int)SM_State.EM_State_Ready);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_Trigger, (int)SM_State.EM_State_Ready);
-        // Stop here lands in Ready, not Idle. A second Stop from Ready reaches Idle.
-        installer.InstallStateSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_Stop, (int)SM_State.EM_State_Ready);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_StartMove2Pos, (int)SM_State.EM_State_MoveDash);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_Dead, (int)SM_State.EM_State_Dead);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_SwitchToIdle, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit);
-        // Ready enters Attack on AddSuperState or TriggerOn, the same two events that send Attack
-        // or Attck2 onward.
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_AddSuperState, (int)SM_State.EM_State_Attack);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_TriggerOn, (int)SM_State.EM_State_Attack);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_Stop, (int)SM_State.EM_State_Idle);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_StartMove2Pos, (int)SM_State.EM_State_MoveDash);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_Dead, (int)SM_State.EM_State_Dead);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Ready, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Skill, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Skill, (int)EM_SMEvent.EM_Event_Dead, (int)SM_State.EM_State_Dead);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Skill, (int)EM_SMEvent.EM_Event_StartMove2Pos, (int)SM_State.EM_State_MoveDash);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Skill, (int)EM_SMEvent.EM_Event_SevToReadyRunEnd, (int)SM_State.EM_State_Attck2);
-        // Skill falls back to Attck2 when the skill ends or on SevToReadyRunEnd.
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Skill, (int)EM_SMEvent.EM_Event_SkillEnd, (int)SM_State.EM_State_Attck2);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_Skill, (int)EM_SMEvent.EM_Event_SevToAttackEndEnd, (int)SM_State.EM_State_SwitchToIdle);
-        // Skill leaves for SwitchToIdle through the negative form of its own event.
-        installer.InstallStateNegativeSwitcher((int)SM_State.EM_State_Skill, (int)EM_SMEvent.EM_Event_Skill, (int)SM_State.EM_State_SwitchToIdle);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_MoveDash, (int)EM_SMEvent.EM_Event_Dead, (int)SM_State.EM_State_Dead);
-        // MoveDash has no Stop row. Apart from Dead and Hit, its only exit is this negative
-        // switcher on StartMove2Pos.
-        installer.InstallStateNegativeSwitcher((int)SM_State.EM_State_MoveDash, (int)EM_SMEvent.EM_Event_StartMove2Pos, (int)SM_State.EM_State_SwitchToIdle);
-        installer.InstallStateSwitcher((int)SM_State.EM_State_MoveDash, (int)EM_SMEvent.EM_Event_Hit, (int)SM_State.EM_State_Hit);
+        // Each switcher reads (from state, fact, to state); the first that holds wins. Dead comes
+        // first from every fighting state, then the won fight, which stands the unit still.
+        int nAwait = (int)CStateDefine.E_SoldierFormationState.E_FormationState_Await;
+        int nCharge = (int)CStateDefine.E_SoldierFormationState.E_FormationState_Charge;
+        int nAttack = (int)CStateDefine.E_SoldierFormationState.E_FormationState_Attack;
+        int nPatrol = (int)CStateDefine.E_SoldierFormationState.E_RoleState_Patrol;
+        int nForceMove = (int)CStateDefine.E_SoldierFormationState.E_RoleState_ForceMove;
+        int nDead = (int)CStateDefine.E_SoldierFormationState.E_FormationState_Dead;
+        int nMove = (int)CStateDefine.E_SoldierFormationState.E_RoleState_Move;
+        foreach (int nState in new int[] { nAwait, nCharge, nAttack, nPatrol, nForceMove })
+        {
+            installer.InstallStateSwitcher(nState, (int)EM_AIFact.EM_AIF_Dead, nDead);
+            installer.InstallStateSwitcher(nState, (int)EM_AIFact.EM_AIF_WonFight, nMove);
+        }
+
+        // Await picks the target; a target in reach is attacked, any other is charged.
+        installer.InstallStateSwitcher(nAwait, (int)EM_AIFact.EM_AIF_InAtkRange, nAttack);
+        installer.InstallStateSwitcher(nAwait, (int)EM_AIFact.EM_AIF_CurStateFinished, nCharge);
+
+        // Charge runs at the target until it is in reach; a target busy with another unit is
+        // circled instead, and a move that ends short of it picks again.
+        installer.InstallStateSwitcher(nCharge, (int)EM_AIFact.EM_AIF_InvalidTarget, nAwait);
+        installer.InstallStateSwitcher(nCharge, (int)EM_AIFact.EM_AIF_ChgEnemy, nAwait);
+        installer.InstallStateSwitcher(nCharge, (int)EM_AIFact.EM_AIF_InAtkRange, nAttack);
+        installer.InstallStateSwitcher(nCharge, (int)EM_AIFact.EM_AIF_EnemyAtk, nPatrol);
+        installer.InstallStateSwitcher(nCharge, (int)EM_AIFact.EM_AIF_CurStateFinished, nAwait);
+
+        // Attack lasts while the target is alive, kept and in reach.
+        installer.InstallStateSwitcher(nAttack, (int)EM_AIFact.EM_AIF_InvalidTarget, nAwait);
+        installer.InstallStateSwitcher(nAttack, (int)EM_AIFact.EM_AIF_ChgEnemy, nAwait);
+        installer.InstallStateNegativeSwitcher(nAttack, (int)EM_AIFact.EM_AIF_InAtkRange, nCharge);
+
+        // Patrol ends in an attack once the unit holds an attacker slot, or when the target is
+        // free again.
+        installer.InstallStateSwitcher(nPatrol, (int)EM_AIFact.EM_AIF_InvalidTarget, nAwait);
+        installer.InstallStateSwitcher(nPatrol, (int)EM_AIFact.EM_AIF_PatrolReadyAtk, nAttack);
+        installer.InstallStateSwitcher(nPatrol, (int)EM_AIFact.EM_AIF_InAtkRange, nAttack);
+        installer.InstallStateNegativeSwitcher(nPatrol, (int)EM_AIFact.EM_AIF_EnemyAtk, nCharge);
+
+        // The formation's forced move lasts until the formation releases its units.
+        installer.InstallStateNegativeSwitcher(nForceMove, (int)EM_AIFact.EM_AIF_ForceFormation, nAwait);
     }
 }

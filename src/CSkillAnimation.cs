@@ -268,9 +268,8 @@ public class CSkillAnimation : MonoBehaviour
 				{
 					for (int i = 0; i < pAni.m_cSkill.listBuffs.Count; i++)
 					{
-						// A new CBuffManager is added on every pass, while GetComponent returns
-						// the first one on the object, so buffs all go to that first manager.
-						pAni.m_target.ObjRole.AddComponent<CBuffManager>().Initialization(pAni.m_target);
+						// The role's own CBuffManager, added with the role, takes the buff.
+						pAni.m_target.ObjRole.GetComponent<CBuffManager>().Initialization(pAni.m_target);
 						pAni.m_target.ObjRole.GetComponent<CBuffManager>().AddBuff(pAni.m_cSkill.listBuffs[i], pAni.m_cSkill.nLev);
 					}
 				}
@@ -284,7 +283,7 @@ public class CSkillAnimation : MonoBehaviour
 					{
 						for (int j = 0; j < pAni.m_cSkill.listBuffs.Count; j++)
 						{
-							item.ObjRole.AddComponent<CBuffManager>().Initialization(item);
+							item.ObjRole.GetComponent<CBuffManager>().Initialization(item);
 							item.ObjRole.GetComponent<CBuffManager>().AddBuff(pAni.m_cSkill.listBuffs[j], pAni.m_cSkill.nLev);
 						}
 					}
@@ -303,7 +302,7 @@ public class CSkillAnimation : MonoBehaviour
 					{
 						for (int k = 0; k < pAni.m_cSkill.listBuffs.Count; k++)
 						{
-							item.ObjRole.AddComponent<CBuffManager>().Initialization(item);
+							item.ObjRole.GetComponent<CBuffManager>().Initialization(item);
 							item.ObjRole.GetComponent<CBuffManager>().AddBuff(pAni.m_cSkill.listBuffs[k], pAni.m_cSkill.nLev);
 							Debug.Log(pAni.m_cSkill.nLev);
 						}

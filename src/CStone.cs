@@ -77,15 +77,16 @@ public class CStone : MonoBehaviour
                 //销毁该石头
                 DestroyEffect();
                 //范围攻击
-                CArmyGroup temp = new CArmyGroup(ani.m_target.m_isRed);
+                CArmyGroup temp = BattleTest.GetArmyGroup(ani.m_target.m_isRed);
                 // Every role of the target's side within the skill's choose range around the
-                // target's local position takes the skill's damage.
+                // target's local position takes the stone's damage, with counters and crit.
+                int damage = CFight.CalcCrit(ani, CFight.CalcFinalDamage(ani));
                 foreach (CArmyGroup.ST_FormationNode st in temp.GetAllFormation())
                 {
                     st.formation.Roles.ForEach(role => {
                         if (CFight.Instance.IsInSkill(role.ObjRole.gameObject.transform.localPosition, ani.m_target.ObjRole.gameObject.transform.localPosition, ani.m_cSkill.nChooseRange))
                         {
-                            role.BeAttacked(ani.m_atker, ani.m_cSkill.nDamage, true);
+                            role.BeAttacked(ani.m_atker, damage, true);
                         }
                     });
                 }

@@ -1221,6 +1221,11 @@ public partial class CTBLInfo {
         public float fHpUp;                 //提高生命值加成
 
         public bool bPartical = true;       //攻击命中是否有粒子效果
+
+        public CSkillInfo Clone()
+        {
+            return MemberwiseClone() as CSkillInfo;
+        }
     };
 
     public class CBuffInfo {
@@ -1241,6 +1246,11 @@ public partial class CTBLInfo {
         public float fDefRateAdtUp;
         public float fDamageRateUp;
         public float fRetardRateUp;
+
+        public CBuffInfo Clone()
+        {
+            return MemberwiseClone() as CBuffInfo;
+        }
     };
 
     public class CServerInfo {

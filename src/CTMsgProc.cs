@@ -706,23 +706,22 @@ public class CTMsgProc : ITMsgProc
         }
 
 
+        // The enemy's lord skills, installed for the battle (none clears the last battle's).
         int nBufCount = objTMsg.GetInt("SkillCount");
-        if (nBufCount > 0)
+        int[] skillIDs = new int[nBufCount];
+        int[] skillLvs = new int[nBufCount];
+        for (int i = 0; i < nBufCount; i++)
         {
-            int[] skillIDs = new int[nBufCount];
-            int[] skillLvs = new int[nBufCount];
-            for (int i = 0; i < nBufCount; i++)
-            {
-                skillIDs[i] = objTMsg.GetInt("SkillID[" + i + "]");
-                skillLvs[i] = objTMsg.GetInt("SkillLV[" + i + "]");
-                Debug.Log("Monster Skill[" + skillIDs[i] + "] = " + skillLvs[i]);
-            }                    
+            skillIDs[i] = objTMsg.GetInt("SkillID[" + i + "]");
+            skillLvs[i] = objTMsg.GetInt("SkillLV[" + i + "]");
+            Debug.Log("Monster Skill[" + skillIDs[i] + "] = " + skillLvs[i]);
         }
+        CEnemySkillMgr.Instance.InitSkillInfo(skillIDs, skillLvs, nBufCount);
         
 
         // Monster skills get IDs counting down from SkillID (-1, -2, -3, ...), so they stay apart
         // from positive server skill IDs. The counter restarts at SkillID on every battle message,
-        // so IDs from an earlier battle are reused.
+        // so an earlier battle's skill under the same ID is dropped first.
         int skID = SkillID; 
         int acID = AccountID;        
         // Preview slots are indexed by the corps' "Pos" field, not by the loop index. The array is
@@ -784,6 +783,10 @@ public class CTMsgProc : ITMsgProc
                     // continues at -4.
                     CSkill pSkill = new CSkill(skID, monsterSkillIDs[j], monsterSkillLvs[j]);
                     pCharData.m_listSkill.Add(skID);
+                    if (CSkillMgr.Instance.GetSkill(skID) != null)
+                    {
+                        CSkillMgr.Instance.DelSkill(skID);
+                    }
                     CSkillMgr.Instance.AddSkill(pSkill);
                     skID--;
                 }

@@ -13,10 +13,8 @@ public static class HostScenes
         EngineHost.RegisterScene("SG_Login", BuildLogin);
         EngineHost.RegisterScene("SG_CreateChar", delegate() { Place("Scene/UICreateChar", "UICreateChar", true); });
         EngineHost.RegisterScene("SG_GMTool", delegate() { Place("Scene/UIGMTool", "UIGMTool", true); });
-        foreach (string strScene in new string[] { "SG_Home", "BattleTest" })
-        {
-            EngineHost.RegisterScene(strScene, delegate() { });
-        }
+        EngineHost.RegisterScene("SG_Home", delegate() { });
+        EngineHost.RegisterScene("BattleTest", delegate() { Place("Scene/ObjParent", "ObjParent", true); });
     }
 
     static void BuildBoot()
@@ -47,8 +45,7 @@ public static class HostScenes
 
     static void BuildStart()
     {
-        GameObject objBattleCamera = new GameObject("Battle Camera");
-        Camera battleCamera = objBattleCamera.AddComponent<Camera>();
+        Camera battleCamera = Place("Scene/BattleCamera", "Battle Camera", true).GetComponent<Camera>();
 
         GameObject objMain = new GameObject("Main");
         CMNGlobalUpdate update = objMain.AddComponent<CMNGlobalUpdate>();

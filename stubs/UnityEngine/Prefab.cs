@@ -12,7 +12,8 @@
 //   Values: a number, true/false, an enum member's name, text (in double quotes when it holds spaces or commas),
 //   null, (x,y,z) for vectors and colours, [a,b,...] for arrays and lists. For a field that holds an object:
 //     .               the root; a path such as Panel/Name the object at that path below the root;
-//     @UI/Prefab/Item another prefab resource (its asset, for the code to instantiate);
+//     @UI/Prefab/Item another prefab resource (its asset, for the code to instantiate); for a field of art (a Sprite,
+//                     a Texture) the blank placeholder that Resources.Load gives for that path, named after it;
 //   the component that the field's type asks for is taken from that object; "Path:Type" names it where the field's
 //   type doesn't.
 using System;
@@ -436,6 +437,10 @@ namespace UnityEngine
                 value = value.Substring(0, nColon);
             }
             value = Unquote(value);
+            if (value[0] == '@' && strType == null && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && type != typeof(Object))
+            {
+                return Resources.Load(value.Substring(1), type);
+            }
             GameObject go;
             if (value[0] == '@')
             {
