@@ -411,7 +411,8 @@ public class CUILogin : MonoBehaviour
 
     /// <summary>
     /// Offline preset army: six characters, each in its own slot (0–5) of army 1, plus an empty
-    /// enemy army with id 2. CPlayer must already exist, because the army id comes from InitPlayer.
+    /// enemy army under CTMsgProc.ArmyID. CPlayer must already exist, because the army id comes
+    /// from InitPlayer.
     /// </summary>
     void InitArmy()
     {
@@ -421,10 +422,10 @@ public class CUILogin : MonoBehaviour
         CCharactorBaseData warriorData = new CCharactorBaseData(2, 1);
         warriorData.nID = 1;
         warriorData.nCharactorType = 2;
-        warriorData.RefreshFinalPro();
 
         CTBLInfo.ST_General warriorG = CTBLInfo.Inst.GetGeneralInfo(warriorData.nTBLID);
         warriorData.nCurSoldier = warriorG.listSoldierIDs[0];
+        warriorData.RefreshFinalPro();
         CCharactorMgr.Instance.AddChar(warriorData);
         myArmy.SetCharID(warriorData.nID, 0, 0);
         InitSkill(warriorData.nID);
@@ -433,10 +434,10 @@ public class CUILogin : MonoBehaviour
         CCharactorBaseData archerData = new CCharactorBaseData(3, 1);
         archerData.nID = 2;
         archerData.nCharactorType = 2;
-        archerData.RefreshFinalPro();
 
         CTBLInfo.ST_General archerG = CTBLInfo.Inst.GetGeneralInfo(archerData.nTBLID);
         archerData.nCurSoldier = archerG.listSoldierIDs[0];
+        archerData.RefreshFinalPro();
         CCharactorMgr.Instance.AddChar(archerData);
         myArmy.SetCharID(archerData.nID, 1, 0);
         InitSkill(archerData.nID);
@@ -445,12 +446,12 @@ public class CUILogin : MonoBehaviour
         CCharactorBaseData leaderData = new CCharactorBaseData(6, 1);
         leaderData.nID = 3;
         leaderData.nCharactorType = 2;
-        leaderData.RefreshFinalPro();
 
         CTBLInfo.ST_General leaderG = CTBLInfo.Inst.GetGeneralInfo(leaderData.nTBLID);
         // The leader uses soldier entry index 2, so its table must list at least three soldiers.
         // The others use index 0.
         leaderData.nCurSoldier = leaderG.listSoldierIDs[2];
+        leaderData.RefreshFinalPro();
         CCharactorMgr.Instance.AddChar(leaderData);
         myArmy.SetCharID(leaderData.nID, 2, 0);
         InitSkill(leaderData.nID);
@@ -459,10 +460,10 @@ public class CUILogin : MonoBehaviour
         CCharactorBaseData rabbitData = new CCharactorBaseData(15, 1);
         rabbitData.nID = 4;
         rabbitData.nCharactorType = 2;
-        rabbitData.RefreshFinalPro();
 
         CTBLInfo.ST_General rabbitG = CTBLInfo.Inst.GetGeneralInfo(rabbitData.nTBLID);
         rabbitData.nCurSoldier = rabbitG.listSoldierIDs[0];
+        rabbitData.RefreshFinalPro();
         CCharactorMgr.Instance.AddChar(rabbitData);
         myArmy.SetCharID(rabbitData.nID, 3, 0);
         InitSkill(rabbitData.nID);
@@ -471,10 +472,10 @@ public class CUILogin : MonoBehaviour
         CCharactorBaseData riderData = new CCharactorBaseData(5, 1);
         riderData.nID = 5;
         riderData.nCharactorType = 2;
-        riderData.RefreshFinalPro();
 
         CTBLInfo.ST_General riderG = CTBLInfo.Inst.GetGeneralInfo(riderData.nTBLID);
         riderData.nCurSoldier = riderG.listSoldierIDs[0];
+        riderData.RefreshFinalPro();
         CCharactorMgr.Instance.AddChar(riderData);
         myArmy.SetCharID(riderData.nID, 4, 0);
         InitSkill(riderData.nID);
@@ -483,18 +484,18 @@ public class CUILogin : MonoBehaviour
         CCharactorBaseData magicianData = new CCharactorBaseData(4, 1);
         magicianData.nID = 6;
         magicianData.nCharactorType = 2;
-        magicianData.RefreshFinalPro();
 
         CTBLInfo.ST_General magicianG = CTBLInfo.Inst.GetGeneralInfo(magicianData.nTBLID);
         magicianData.nCurSoldier = magicianG.listSoldierIDs[0];
+        magicianData.RefreshFinalPro();
         CCharactorMgr.Instance.AddChar(magicianData);
         myArmy.SetCharID(magicianData.nID, 5, 0);
         InitSkill(magicianData.nID);
 
         CArmyMgr.Instance.AddArmy(myArmy);
 
-        //enemy
-        CArmy enemyArmy = new CArmy(2);
+        //enemy: the battle takes the enemy from the army of CTMsgProc.ArmyID
+        CArmy enemyArmy = new CArmy(CTMsgProc.ArmyID);
         CArmyMgr.Instance.AddArmy(enemyArmy);
     }
 
@@ -514,7 +515,19 @@ public class CUILogin : MonoBehaviour
         CPlayer.Instance.m_info.nArmyID = 1;
     }
 
+    /// <summary>
+    /// The general's skills from its General table row, as the server would give them; the last
+    /// is the slot of its base attack.
+    /// </summary>
     void InitSkill(int nCharID)
     {
+        CCharactorBaseData pChar = CCharactorMgr.Instance.GetChar(nCharID);
+        int[] arrSkillIDs = CTBLInfo.Inst.GetGeneralInfo(pChar.nTBLID).listSkillIDs;
+        for (int i = 0; i < arrSkillIDs.Length; i++)
+        {
+            int nSkillID = nCharID * 10 + i;
+            CSkillMgr.Instance.AddSkill(new CSkill(nSkillID, arrSkillIDs[i], 1));
+            pChar.m_listSkill.Add(nSkillID);
+        }
     }
 }
