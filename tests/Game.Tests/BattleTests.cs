@@ -133,7 +133,7 @@ public class BattleTests
     static void Fight(int nLev, int[] arrRed)
     {
         PlayerArmy(nLev, arrRed);
-        BattleAsk(1, new int[] { 15, 4, 6 }, 300, 30, 80, 8);
+        BattleAsk(1, new int[] { 9, 10, 4 }, 300, 30, 80, 8);
         int n = RunUntil(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIWinLose); }, 30 * 300);
         Report(n);
         Assert.True(s_listError.Count == 0, string.Join("\n", s_listError.GetRange(0, Math.Min(3, s_listError.Count)).ToArray()));
