@@ -602,13 +602,14 @@ public class CFormation : IEnumerable,ISMUser
                 CRole role = (CRole)msg.GetInfoAdd();
                 // A soldier asking for an enemy is given the current target. If that target is no
                 // longer attackable, the formation drops it and switches to MoveToEnemy, whose
-                // update picks a new one.
+                // update picks a new one; one that has won stays in NeedDestroy, which records the
+                // result once.
                 if (IsAtkable(m_targetFmt))
                 {
                     //通知士兵可以中战斗了
                     SMEngine.SendMsg(role.SMEngine, (int)EM_AIMsg.EM_AIMsg_FindTarget, 0, m_targetFmt, -1);
                 }
-                else
+                else if (SMEngine.GetState() != (int)EM_AIState.EM_AIS_NeedDestroy)
                 {
                     //找敌对阵型
                     SetTargetFmt(null);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -23,10 +24,7 @@ public class BattleTests
             CTBLInfo.Destroy();
             HostScenes.Register();
             EngineHost.LoadScene("Start");
-            for (int i = 0; i < 10; i++)
-            {
-                EngineHost.RunFrame();
-            }
+            Frames(10, null);
         }
         s_listError.Clear();
         Application.RegisterLogCallback(delegate(string condition, string stackTrace, LogType type)
@@ -37,10 +35,11 @@ public class BattleTests
             }
         });
         CTMsgProc.Instance.m_emConnState = ITMsgProc.EM_CONNSTATE.EM_MockRemote;
+        CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIWinLose, false);
     }
 
-    // The player's army in formation 0 as CUILogin.LocalInit builds it: a general of each table id at level nLev, its
-    // skills as the server gives them (a CSkill per General table skill).
+    // The player's army in formations 0 and 6 (trials), as CUILogin.LocalInit builds it: a general of each table id at
+    // level nLev, with its skills as the server gives them (a CSkill of level 3 per General table skill).
     static void PlayerArmy(int nLev, int[] arrTBID)
     {
         new CPlayer(1);
@@ -56,28 +55,45 @@ public class BattleTests
         army.Clear();
         for (int i = 0; i < arrTBID.Length; i++)
         {
-            CCharactorBaseData pChar = new CCharactorBaseData(arrTBID[i], nLev);
-            pChar.nID = 100 + i;
-            CTBLInfo.ST_General general = CTBLInfo.Inst.GetGeneralInfo(arrTBID[i]);
-            pChar.nCurSoldier = general.listSoldierIDs[0];
-            pChar.RefreshFinalPro();
-            for (int j = 0; j < general.listSkillIDs.Length; j++)
-            {
-                int nSkill = pChar.nID * 10 + j;
-                CSkillMgr.Instance.AddSkill(new CSkill(nSkill, general.listSkillIDs[j], 1));
-                pChar.m_listSkill.Add(nSkill);
-            }
-            CCharactorMgr.Instance.AddChar(pChar);
+            CCharactorBaseData pChar = NewChar(100 + i, arrTBID[i], nLev);
             army.SetCharID(pChar.nID, i, 0);
+            army.SetCharID(pChar.nID, i, 6);
         }
     }
 
-    // The server's answer to MsgBattle for a chapter level: the enemy corps, one a slot.
-    static void BattleAsk(int nLevel, int[] arrTBID, int nHp, int nAtk, int nSHp, int nSAtk)
+    static CCharactorBaseData NewChar(int nID, int nTBID, int nLev)
+    {
+        CCharactorBaseData pChar = new CCharactorBaseData(nTBID, nLev);
+        pChar.nID = nID;
+        CTBLInfo.ST_General general = CTBLInfo.Inst.GetGeneralInfo(nTBID);
+        pChar.nCurSoldier = general.listSoldierIDs[0];
+        pChar.RefreshFinalPro();
+        for (int j = 0; j < general.listSkillIDs.Length; j++)
+        {
+            int nSkill = pChar.nID * 10 + j;
+            if (CSkillMgr.Instance.GetSkill(nSkill) != null)
+            {
+                CSkillMgr.Instance.DelSkill(nSkill);
+            }
+            CSkillMgr.Instance.AddSkill(new CSkill(nSkill, general.listSkillIDs[j], 3));
+            pChar.m_listSkill.Add(nSkill);
+        }
+        CCharactorMgr.Instance.AddChar(pChar);
+        return pChar;
+    }
+
+    // The server's answer to MsgBattle: the enemy corps (a general of each table id with its table skills, one a slot)
+    // and the enemy lord's skill 1; a trials fight starts as its ready-war window starts it. Returns once it started.
+    static void BattleAsk(ITMsgProc.ENUM_BattleType emType, int[] arrTBID, int nHp, int nAtk, int nSHp, int nSAtk)
     {
         CTMsg msg = new CTMsg("MsgBattleAsk");
-        msg.SetInt("Type", (int)ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE);
-        msg.SetInt("LevelID", nLevel);
+        msg.SetInt("Type", (int)emType);
+        msg.SetInt("LevelID", 1);
+        msg.SetInt("PlayerID", 7);
+        msg.SetInt("ArmyID", 7);
+        msg.SetInt("SkillCount", 1);
+        msg.SetInt("SkillID[0]", 1);
+        msg.SetInt("SkillLV[0]", 1);
         msg.SetInt("nCount", arrTBID.Length);
         for (int i = 0; i < arrTBID.Length; i++)
         {
@@ -102,51 +118,147 @@ public class BattleTests
                 msg.SetInt(strCorp + "SkillLV[" + j + "]", 1);
             }
         }
+        BattleTest last = BattleTest.Instance;
         CTMsgProc.Instance.ProcTMsg(msg);
+        if (emType == ITMsgProc.ENUM_BattleType.ENUM_BattleType_Trials)
+        {
+            BattleTest.emBattleType = emType;
+            CSceneMgr.Instance.LoadScene("BattleTest");
+        }
+        Frames(30 * 60, delegate() { return BattleTest.Instance != last && BattleTest.IsBattleStart(); });
     }
 
-    static int RunUntil(Func<bool> done, int nMaxFrames)
+    // Runs frames until done (or an error is logged); the frames it took.
+    static int Frames(int nMax, Func<bool> done)
     {
         int i = 0;
-        for (; i < nMaxFrames && !done() && s_listError.Count == 0; i++)
+        for (; i < nMax && (done == null || !done()) && s_listError.Count == 0; i++)
         {
             EngineHost.RunFrame();
         }
         return i;
     }
 
-    static void Report(int n)
+    static void AssertNoError()
     {
-        Console.WriteLine("frames " + n + " state " + (BattleTest.Instance == null ? "-" : BattleTest.Instance.State.ToString()));
-        foreach (bool bRed in new bool[] { true, false })
-        {
-            CArmyGroup g = BattleTest.GetArmyGroup(bRed);
-            string str = bRed + " hp " + g.AllHp + "/" + (bRed ? BattleTest.Instance.m_fightUI.MaxHp1P : BattleTest.Instance.m_fightUI.MaxHp2P);
-            foreach (CArmyGroup.ST_FormationNode node in g.GetAllFormation())
-            {
-                str += " [" + node.formation.GetAliveCount() + " fallen " + node.formation.IsFallen() + " st " + (EM_AIState)node.formation.SMEngine.GetState() + "]";
-            }
-            Console.WriteLine(str);
-        }
-    }
-
-    static void Fight(int nLev, int[] arrRed)
-    {
-        PlayerArmy(nLev, arrRed);
-        BattleAsk(1, new int[] { 9, 10, 4 }, 300, 30, 80, 8);
-        int n = RunUntil(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIWinLose); }, 30 * 300);
-        Report(n);
         Assert.True(s_listError.Count == 0, string.Join("\n", s_listError.GetRange(0, Math.Min(3, s_listError.Count)).ToArray()));
     }
 
+    static List<CFormation> Formations(bool bRed)
+    {
+        List<CFormation> list = new List<CFormation>();
+        foreach (CArmyGroup.ST_FormationNode node in BattleTest.GetArmyGroup(bRed).GetAllFormation())
+        {
+            list.Add(node.formation);
+        }
+        return list;
+    }
+
+    // A chapter level fought to its result: the result window opens with the server's answer.
+    static void Fight(int nLev, int[] arrRed, int[] arrBlue)
+    {
+        PlayerArmy(nLev, arrRed);
+        BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE, arrBlue, 300, 30, 80, 8);
+        Assert.True(Formations(true).TrueForAll(delegate(CFormation f) { return !f.HasDie(); }));
+        Frames(30 * 300, delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIWinLose); });
+        AssertNoError();
+        foreach (CFormation f in Formations(true).Concat(Formations(false)))
+        {
+            Assert.Equal(f.GetAliveCount() != f.m_pCurrentCharBase.nSoldierNum + 1, f.HasDie());
+        }
+        Assert.Equal("1024", GameObject.Find("UIWinLose(Clone)/Coin").GetComponent<UILabel>().text);
+    }
+
+    // The same level won by a strong army and lost by a weak one, each decided by the fight itself; the enemy lord's
+    // skills are installed and cooling, the monsters' skills are the last battle's no more, a formation that lost
+    // units counts as having dead (HasDie), one intact not.
     [Fact]
     public void StrongArmyWinsWeakArmyLoses()
     {
         StartGame();
-        Fight(20, new int[] { 2, 3, 5 });
+        Fight(20, new int[] { 2, 3, 5 }, new int[] { 9, 10, 4 });
         Assert.Equal(BattleTest.FightState.RED_WIN, BattleTest.Instance.State);
+        Assert.Same(CTBLInfo.Inst.GetPlayerSkill(1, 1), CEnemySkillMgr.Instance.pSkills[0]);
+        Assert.True(CEnemySkillMgr.Instance.fCurSkillCD[0] < CEnemySkillMgr.Instance.pSkills[0].fCDTime);
+        Assert.Equal(500, CSkillMgr.Instance.GetSkill(-1).nTBID);
+
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIWinLose, false);
-        Fight(1, new int[] { 15 });
+        Fight(1, new int[] { 15 }, new int[] { 10, 9, 4 });
         Assert.Equal(BattleTest.FightState.BLUE_WIN, BattleTest.Instance.State);
+        Assert.Equal(101, CSkillMgr.Instance.GetSkill(-1).nTBID);
+    }
+
+    // A general's skill waits out its cooldown, whose key is the table id of the skill that the general's own skill id
+    // names; the level that the general's skill has goes into the general's copy, not into the shared table row.
+    [Fact]
+    public void HeroSkillCoolsDownUnderItsTableId()
+    {
+        StartGame();
+        CCharactorBaseData pChar = NewChar(300, 2, 5);
+        CRole hero = new CRole(pChar, true, true);
+        hero.Hero = hero;
+        CRole target = new CRole(NewChar(301, 9, 1), false, true);
+        hero.ObjRole = new GameObject("Hero");
+        hero.ObjRole.AddComponent<SpriteAtlas>();
+        target.ObjRole = new GameObject("Target");
+        target.ObjRole.transform.localPosition = new Vector3(30f, 0f, 0f);
+        hero.Skills = new int[] { pChar.m_listSkill[0] };
+        typeof(CRole).GetField("m_targetRole", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(hero, target);
+
+        CTBLInfo.CSkillInfo skill = CFight.Instance.SelectSkill(hero, target);
+        Assert.Equal(101, skill.idSkill);
+        Assert.Equal(3, skill.nLev);
+        Assert.Equal(0, CTBLInfo.Inst.GetSkillInfo(101).nLev);
+        CFight.Instance.UseSkill(hero, skill, target);
+        Assert.Null(CFight.Instance.SelectSkill(hero, target));
+        Frames((int)(skill.nCdTime * 1.1f / 1000f / EngineHost.FrameTime), null);
+        AssertNoError();
+        Assert.Equal(101, CFight.Instance.SelectSkill(hero, target).idSkill);
+        UnityEngine.Object.Destroy(hero.ObjRole);
+        UnityEngine.Object.Destroy(target.ObjRole);
+        AssertNoError();
+    }
+
+    // A catapult's stone hurts the units of the target's army around its target, by the damage it was thrown with.
+    [Fact]
+    public void StoneHitsTheTargetsArmy()
+    {
+        StartGame();
+        PlayerArmy(5, new int[] { 2 });
+        CCharactorMgr.Instance.GetChar(100).nCurSoldier = 501;
+        CCharactorMgr.Instance.GetChar(100).RefreshFinalPro();
+        BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE, new int[] { 9 }, 300, 30, 80, 8);
+        CRole thrower = Formations(true)[0].Roles.Find(delegate(CRole r) { return !r.bHero; });
+        CRole target = Formations(false)[0].GetHero();
+        float fHP = target.HP;
+        CSkillAni ani = new CSkillAni();
+        ani.m_atker = thrower;
+        ani.m_target = target;
+        ani.m_fDamage = 50;
+        ani.m_cSkill = CTBLInfo.Inst.GetSkillInfo(502);
+        GameObject stone = CEffectManager.Instance.GetEffect("Stone", "Effect/Prefab");
+        stone.GetComponent<CStone>().ani = ani;
+        stone.GetComponent<CStone>().Init();
+        Frames(60, delegate() { return !stone.activeSelf; });
+        Assert.False(stone.activeSelf);
+        Assert.Equal(fHP - 50, target.HP);
+        AssertNoError();
+    }
+
+    // A trials fight whose enemy generals have all fallen is won, though the enemy's soldiers stand.
+    [Fact]
+    public void TrialsWonWhenEnemyGeneralsFall()
+    {
+        StartGame();
+        PlayerArmy(1, new int[] { 9 });
+        BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_Trials, new int[] { 11, 11 }, 300, 30, 900, 60);
+        foreach (CFormation f in Formations(false))
+        {
+            f.GetHero().HP = 0;
+        }
+        Frames(30 * 300, delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIWinLose); });
+        AssertNoError();
+        Assert.True(Formations(false).Exists(delegate(CFormation f) { return !f.IsFallen(); }));
+        Assert.Equal(BattleTest.FightState.RED_WIN, BattleTest.Instance.State);
     }
 }
