@@ -83,8 +83,9 @@ public class BattleTests
     }
 
     // The server's answer to MsgBattle: the enemy corps (a general of each table id with its table skills, one a slot)
-    // and the enemy lord's skill 1; a trials fight starts as its ready-war window starts it. Returns once it started.
-    static void BattleAsk(ITMsgProc.ENUM_BattleType emType, int[] arrTBID, int nHp, int nAtk, int nSHp, int nSAtk)
+    // and the enemy lord's skill 1; a trials fight starts as its ready-war window starts it. Returns once the armies
+    // stand, and with bStart once the fight started.
+    static void BattleAsk(ITMsgProc.ENUM_BattleType emType, int[] arrTBID, int nHp, int nAtk, int nSHp, int nSAtk, bool bStart = true)
     {
         CTMsg msg = new CTMsg("MsgBattleAsk");
         msg.SetInt("Type", (int)emType);
@@ -125,7 +126,7 @@ public class BattleTests
             BattleTest.emBattleType = emType;
             CSceneMgr.Instance.LoadScene("BattleTest");
         }
-        Frames(30 * 60, delegate() { return BattleTest.Instance != last && BattleTest.IsBattleStart(); });
+        Frames(30 * 60, delegate() { return BattleTest.Instance != last && (BattleTest.IsBattleStart() || !bStart); });
     }
 
     // Runs frames until done (or an error is logged); the frames it took.
@@ -219,7 +220,8 @@ public class BattleTests
         AssertNoError();
     }
 
-    // A catapult's stone hurts the units of the target's army around its target, by the damage it was thrown with.
+    // A catapult's stone hurts the units of the target's army around its target, by the damage it was thrown with
+    // (thrown while the fight's banner shows, before any unit acts).
     [Fact]
     public void StoneHitsTheTargetsArmy()
     {
@@ -227,7 +229,7 @@ public class BattleTests
         PlayerArmy(5, new int[] { 2 });
         CCharactorMgr.Instance.GetChar(100).nCurSoldier = 501;
         CCharactorMgr.Instance.GetChar(100).RefreshFinalPro();
-        BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE, new int[] { 9 }, 300, 30, 80, 8);
+        BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE, new int[] { 9 }, 300, 30, 80, 8, false);
         CRole thrower = Formations(true)[0].Roles.Find(delegate(CRole r) { return !r.bHero; });
         CRole target = Formations(false)[0].GetHero();
         float fHP = target.HP;
