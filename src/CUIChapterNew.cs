@@ -308,6 +308,9 @@ public class CUIChapterNew : MonoBehaviour {
 	}
 
 	public void CheckLevelStaus() {
+		// A window that never opened a chapter (the offline battle's way home) has none to refresh.
+		if(currChapterInfo == null)
+			return;
 		ShowRoute();
         ResetCurrChapter();
 		// Recomputed after the reset, because ResetCurrChapter may have requested unlocks.

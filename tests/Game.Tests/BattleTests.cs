@@ -8,8 +8,14 @@ using Xunit;
 // The battle scene fought frame by frame through the game's own AI: the player's army set up as the offline login
 // sets it up, the enemy's from a MsgBattleAsk as the server sends it, the result answered by the offline server.
 [Collection("Engine")]
-public class BattleTests
+public class BattleTests : System.IDisposable
 {
+    // The armies these fights leave (the player's, the enemy's) go, as a new run of the game starts without them.
+    public void Dispose()
+    {
+        CArmyMgr.Destroy();
+    }
+
     static List<string> s_listError = new List<string>();
 
     // The scene "Start" as StartUp leaves it (tables, message layouts, preloaded windows), once for all battle tests.
