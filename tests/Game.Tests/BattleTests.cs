@@ -269,4 +269,41 @@ public class BattleTests : System.IDisposable
         Assert.True(Formations(false).Exists(delegate(CFormation f) { return !f.IsFallen(); }));
         Assert.Equal(BattleTest.FightState.RED_WIN, BattleTest.Instance.State);
     }
+
+    // The battle's controls: speed (up to the VIP table's cap), pause, the units' HP bars, and the lord's skills, which
+    // the auto button casts on the enemy once their cooldown is over (the enemy lord casts its own on the player).
+    [Fact]
+    public void ControlsSpeedPauseHPBarsAndLordSkills()
+    {
+        StartGame();
+        PlayerArmy(5, new int[] { 2 });
+        List<CPlayerSkillManager.ST_PlayerSkillData> listSkill = new List<CPlayerSkillManager.ST_PlayerSkillData>();
+        CPlayerSkillManager.ST_PlayerSkillData data = new CPlayerSkillManager.ST_PlayerSkillData();
+        data.m_pSkillInfo = CTBLInfo.Inst.GetPlayerSkill(1, 1);
+        data.IsActive = true;
+        listSkill.Add(data);
+        CPlayerSkillManager.Instance.Init(listSkill);
+        BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE, new int[] { 9, 10 }, 900, 20, 400, 5);
+        int nWait = 0;
+        Assert.Equal("", HostInput.Run("click UIFight/SpeedUp", ref nWait));
+        Frames(1, null);
+        Assert.Equal(2f, Time.timeScale);
+        HostInput.Run("click UIFight/Pause", ref nWait);
+        Frames(1, null);
+        Assert.Equal(0f, Time.timeScale);
+        HostInput.Run("click UIFight/Pause", ref nWait);
+        HostInput.Run("click UIFight/HPBar", ref nWait);
+        Assert.True(Formations(true)[0].Roles.TrueForAll(delegate(CRole r) { return !r.objHPBar.gameObject.activeSelf; }));
+
+        HostInput.Run("click UIFight/Auto", ref nWait);
+        Func<CPlayerSkill> cast = delegate()
+        {
+            return Array.Find(BattleTest.Instance.m_objParent.GetComponentsInChildren<CPlayerSkill>(), delegate(CPlayerSkill c) { return !c.m_bIsSelf; });
+        };
+        Frames((int)(data.m_pSkillInfo.fCDTime / 2f / EngineHost.FrameTime) + 30, delegate() { return cast() != null; });
+        Assert.NotNull(cast());
+        Assert.Same(data.m_pSkillInfo, cast().m_pSkillData);
+        AssertNoError();
+        CPlayerSkillManager.Instance.Init(new List<CPlayerSkillManager.ST_PlayerSkillData>());
+    }
 }
