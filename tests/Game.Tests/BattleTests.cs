@@ -227,7 +227,7 @@ public class BattleTests : System.IDisposable
     }
 
     // A catapult's stone hurts the units of the target's army around its target, by the damage it was thrown with
-    // (thrown while the fight's banner shows, before any unit acts).
+    // (thrown while the fight's banner is held up, before any unit acts).
     [Fact]
     public void StoneHitsTheTargetsArmy()
     {
@@ -236,6 +236,9 @@ public class BattleTests : System.IDisposable
         CCharactorMgr.Instance.GetChar(100).nCurSoldier = 501;
         CCharactorMgr.Instance.GetChar(100).RefreshFinalPro();
         BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE, new int[] { 9 }, 300, 30, 80, 8, false);
+        Frames(1, null);
+        CUIFightLoading loading = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIFightLoading).GetObj().GetComponent<CUIFightLoading>();
+        loading.enabled = false;
         CRole thrower = Formations(true)[0].Roles.Find(delegate(CRole r) { return !r.bHero; });
         CRole target = Formations(false)[0].GetHero();
         float fHP = target.HP;
@@ -250,6 +253,7 @@ public class BattleTests : System.IDisposable
         Frames(60, delegate() { return !stone.activeSelf; });
         Assert.False(stone.activeSelf);
         Assert.Equal(fHP - 50, target.HP);
+        loading.enabled = true;
         AssertNoError();
     }
 
