@@ -4,7 +4,7 @@
 // level's enemy corps (LevelList -> MonsterTeam -> Monster), the battle's result (MsgFightWinReq:
 // money, experience, stamina, stars, the next level opened), the chapters' star rewards
 // (MsgChapterAward) and sweeps (MsgSweep, with the level drop's fixed items), each refused as CReturnCode reports it when stamina,
-// attempts, stars or VIP don't allow it. Generals get the skills of their General table row.
+// attempts, stars or VIP don't allow it.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,8 +12,6 @@ public partial class ServerCharacter
 {
     // quest variables (CLevelQuest): by QuestType, by index
     public Dictionary<int, Dictionary<int, int>> m_mQuestVar = new Dictionary<int, Dictionary<int, int>>();
-    // the skills (CSkill) of the generals
-    public List<ServerSkill> m_listSkill = new List<ServerSkill>();
     // the level of the battle that MsgBattle asked for, until its result
     public int m_nBattleLevel;
 
@@ -23,15 +21,6 @@ public partial class ServerCharacter
         int nValue;
         return m_mQuestVar.TryGetValue((int)emType, out mVar) && mVar.TryGetValue(nIdx, out nValue) ? nValue : 0;
     }
-}
-
-// A general's skill: its component id, General table skill and level.
-public class ServerSkill
-{
-    public int m_nID;
-    public int m_nTBID;
-    public int m_nLev = 1;
-    public int m_nCharID;
 }
 
 static class BattleHandlers
@@ -54,51 +43,6 @@ static class BattleHandlers
         msg.SetInt("nIdx", nIdx);
         msg.SetFloat("fValue", nValue);
         s.Send(msg);
-    }
-
-    static void ReturnCode(ServerSession s, int nCode)
-    {
-        CTMsg msg = new CTMsg("MsgValue");
-        msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ReturnCode);
-        msg.SetInt("Value", nCode);
-        s.Send(msg);
-    }
-
-    // A new character's generals have the skills of their General table row; the player's component
-    // tree carries them, the generals' records name them (the army tree follows).
-    [InitSync(14)]
-    static void SyncSkills(ServerSession s)
-    {
-        ServerCharacter c = s.Char;
-        foreach (ServerGeneral g in c.m_listGeneral)
-        {
-            if (g.m_arrySkill[0] != 0)
-            {
-                continue;
-            }
-            int[] arrTBID = CTBLInfo.Inst.GetGeneralInfo(g.m_nTBID).listSkillIDs;
-            for (int i = 0; i < arrTBID.Length && i < g.m_arrySkill.Length; i++)
-            {
-                ServerSkill skill = new ServerSkill();
-                skill.m_nID = s.m_server.NewID();
-                skill.m_nTBID = arrTBID[i];
-                skill.m_nCharID = g.m_nID;
-                c.m_listSkill.Add(skill);
-                g.m_arrySkill[i] = skill.m_nID;
-            }
-        }
-        SAtomNode node = ServerSync.PlayerNode(c);
-        foreach (ServerSkill skill in c.m_listSkill)
-        {
-            ServerRecord r = new ServerRecord((int)ITMsgProc.EM_TMSGDEF.EM_TDATA_SKILL, skill.m_nID);
-            r.SetInt("id", skill.m_nID);
-            r.SetInt("OwnerID", c.m_nID);
-            r.SetInt("SubID", skill.m_nCharID);
-            r.SetInt("TBID", skill.m_nTBID);
-            r.SetInt("Lev", skill.m_nLev);
-            node.Add(new SAtomNode((int)EM_SAtomCompRTTI.EM_SACRTTI_SKILL, skill.m_nID, r));
-        }
-        s.SendSAtom(node);
     }
 
     // The character's progress: a new one has the first level to open.
@@ -214,7 +158,7 @@ static class BattleHandlers
         int nCode = Check(s.Char, level, 1, false);
         if (nCode != 0)
         {
-            ReturnCode(s, nCode);
+            LayoutHandlers.SendReturnCode(s, nCode);
             return;
         }
         s.Char.m_nBattleLevel = level.nID;
@@ -256,8 +200,8 @@ static class BattleHandlers
         s.Send(ask);
     }
 
-    // A level won nCount times with the given stars: its money and experience (the player's and, per
-    // general of the normal formation, the general's), its stamina and attempts; the stars, the
+    // A level won nCount times with the given stars: its money and experience (the lord's and, per
+    // general of the normal formation, the general's, not past the lord's level), its stamina and attempts; the stars, the
     // level's status, the chapter's stars and the next level opened. Returns the player's level before.
     static int Win(ServerSession s, CTBLInfo.LevelInfo level, int nStar, int nCount)
     {
@@ -266,13 +210,7 @@ static class BattleHandlers
         c.m_nMoney += level.nGlod * nCount;
         c.m_nSoul += level.nSoul * nCount;
         c.m_nStamina -= level.nStamina * nCount;
-        c.m_nExp += level.nExp * nCount;
-        CTBLInfo.ST_TmpLevExp playerExp = CTBLInfo.Inst.GetTmpLevExp((int)CTBLInfo.EM_ExpType.EM_ExpType_Tmp1);
-        while (c.m_nLev < playerExp.nLevExp.Length - 1 && playerExp.nLevExp[c.m_nLev] > 0 && c.m_nExp >= playerExp.nLevExp[c.m_nLev])
-        {
-            c.m_nExp -= playerExp.nLevExp[c.m_nLev];
-            c.m_nLev++;
-        }
+        c.AddExp(level.nExp * nCount);
         CTBLInfo.ST_TmpLevExp generalExp = CTBLInfo.Inst.GetTmpLevExp((int)CTBLInfo.EM_ExpType.EM_ExpType_Tmp2);
         SAtomNode army = ServerSync.ArmyNode(c);
         for (int i = 0; i < CArmy.MAXHEROCOUNT; i++)
@@ -283,10 +221,14 @@ static class BattleHandlers
                 continue;
             }
             g.m_nExp += level.nExp * nCount;
-            while (g.m_nLev < c.m_nLev && g.m_nLev < generalExp.nLevExp.Length - 1 && generalExp.nLevExp[g.m_nLev] > 0 && g.m_nExp >= generalExp.nLevExp[g.m_nLev])
+            while (g.m_nLev < c.m_nLev && g.m_nExp >= generalExp.nLevExp[g.m_nLev])
             {
                 g.m_nExp -= generalExp.nLevExp[g.m_nLev];
                 g.m_nLev++;
+            }
+            if (g.m_nLev >= c.m_nLev)
+            {
+                g.m_nExp = 0;
             }
             army.Add(ServerSync.GeneralNode(g, false));
         }
@@ -361,59 +303,20 @@ static class BattleHandlers
         CTBLInfo.AwardPack pack = CTBLInfo.Inst.GetChapterAwards(nChapter, nReward, bNormal);
         if (pack == null)
         {
-            ReturnCode(s, (int)CReturnCode.ExceptionCode.ChapterRewardOver);
+            LayoutHandlers.SendReturnCode(s, (int)CReturnCode.ExceptionCode.ChapterRewardOver);
             return;
         }
         if (c.GetQuestVar(QuestType.QuestChapterStar, nIdx) < pack.m_Line)
         {
-            ReturnCode(s, (int)CReturnCode.ExceptionCode.ChapterStarLack);
+            LayoutHandlers.SendReturnCode(s, (int)CReturnCode.ExceptionCode.ChapterStarLack);
             return;
         }
-        List<ServerBag> listBag = new List<ServerBag>();
         foreach (CTBLInfo.Award award in pack.m_Awards)
         {
-            ServerBag bag = GiveItem(s.m_server, c, award.BagID, award.BagNum);
-            if (bag != null && !listBag.Contains(bag))
-            {
-                listBag.Add(bag);
-            }
+            ServerReward.AddItem(s, award.BagID, award.BagNum);
         }
-        SAtomNode player = ServerSync.PlayerNode(c);
-        foreach (ServerBag bag in listBag)
-        {
-            player.Add(ServerSync.BagNode(bag, true));
-        }
-        s.SendSAtom(player);
         SetQuestVar(s, QuestType.QuestChapterReward, nIdx, nReward + 1);
-        ReturnCode(s, (int)CReturnCode.Code.ChapterAwardComplate);
-    }
-
-    // An item of the BagObj table into the bag of its type: onto a stack of it, else an empty place.
-    static ServerBag GiveItem(GameServer server, ServerCharacter c, int nTBID, int nNum)
-    {
-        CTBLInfo.ST_BagObjInfo info = CTBLInfo.Inst.GetBagObjInfo(nTBID);
-        ServerBag bag = c.GetBag(info.m_nBagObjType);
-        foreach (ServerItem item in bag.m_arrySlot)
-        {
-            if (item != null && item.m_nTBID == nTBID && item.m_nNum + nNum <= info.m_nMaxNum)
-            {
-                item.m_nNum += nNum;
-                return bag;
-            }
-        }
-        int nSlot = bag.FindEmpty();
-        if (nSlot < 0)
-        {
-            return null;
-        }
-        ServerItem newItem = new ServerItem();
-        newItem.m_nID = server.NewID();
-        newItem.m_nTBID = nTBID;
-        newItem.m_nNum = nNum;
-        newItem.m_nNew = 1;
-        newItem.m_bEquip = info.m_nBagObjType == (int)CBag.EM_BAGOBJ.Equip;
-        bag.m_arrySlot[nSlot] = newItem;
-        return bag;
+        LayoutHandlers.SendReturnCode(s, (int)CReturnCode.Code.ChapterAwardComplate);
     }
 
     // A cleared level (three stars) swept nCount times: each time its rewards, as a won battle gives
@@ -427,7 +330,7 @@ static class BattleHandlers
         int nCode = Check(c, level, nCount, true);
         if (nCode != 0)
         {
-            ReturnCode(s, nCode);
+            LayoutHandlers.SendReturnCode(s, nCode);
             return;
         }
         int nLevBefore = Win(s, level, 3, nCount);
@@ -452,27 +355,16 @@ static class BattleHandlers
         ack.SetInt("HeroCount", nHero);
         int nItem = 0;
         CTBLInfo.DropInfo drop = CTBLInfo.Inst.GetDropInfo(level.nDrop);
-        List<ServerBag> listBag = new List<ServerBag>();
         for (int n = 0; drop != null && n < nCount; n++)
         {
             foreach (CTBLInfo.Item item in drop.lstMDrop)
             {
-                ServerBag bag = GiveItem(s.m_server, c, item.ObjID, item.ObjNum);
-                if (bag != null && !listBag.Contains(bag))
-                {
-                    listBag.Add(bag);
-                }
+                ServerReward.AddItem(s, item.ObjID, item.ObjNum);
                 ack.SetInt("Item[" + nItem + "].ItemID", item.ObjID);
                 ack.SetInt("Item[" + nItem++ + "].Count", item.ObjNum);
             }
         }
         ack.SetInt("ItemCount", nItem);
-        SAtomNode player = ServerSync.PlayerNode(c);
-        foreach (ServerBag bag in listBag)
-        {
-            player.Add(ServerSync.BagNode(bag, true));
-        }
-        s.SendSAtom(player);
         s.Send(ack);
     }
 }
