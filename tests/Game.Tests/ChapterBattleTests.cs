@@ -12,34 +12,6 @@ public class ChapterBattleTests : System.IDisposable
         CArmyMgr.Destroy();
     }
 
-    // Signs in through the sign-in service's button (a new account names its character) and closes the advert.
-    static ServerCharacter SignInToHome(string strAccount)
-    {
-        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
-        anysdk.AnySDKUser.s_strAccount = strAccount;
-        ServerGame.Input("click UIistar/Panel/PlatformLogin");
-        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UICreateChar/Confirm") != null || HostInput.Find("UIAd/Close") != null; }));
-        if (HostInput.Find("UICreateChar/Confirm") != null)
-        {
-            ServerGame.Input("type UICreateChar/Name " + strAccount);
-            ServerGame.Input("click UICreateChar/Confirm");
-            Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null; }));
-        }
-        ServerGame.Input("click UIAd/Close");
-        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIHome/PlayerInfo/Name") != null; }));
-        lock (ServerGame.Server.m_lock)
-        {
-            foreach (ServerCharacter c in ServerGame.Server.m_mChar.Values)
-            {
-                if (c.m_strName == strAccount)
-                {
-                    return c;
-                }
-            }
-        }
-        return null;
-    }
-
     // The first chapter's first level, from the map to its ready-war window (a chapter left open goes back first; the
     // map takes a touch once it stands still).
     static void ToReadyWar()
@@ -71,7 +43,7 @@ public class ChapterBattleTests : System.IDisposable
     [Fact]
     public void LevelFoughtFromTheChapterMap()
     {
-        SignInToHome("fighter1");
+        ServerGame.Home("fighter1");
         ToReadyWar();
         ServerGame.Input("click UIReadyWarPve/ReadyWar/Start");
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIWinLose/Ok") != null; }, 120));
@@ -99,7 +71,7 @@ public class ChapterBattleTests : System.IDisposable
     [Fact]
     public void SweepGivesRewardsAndRefusesBeyondStamina()
     {
-        ServerCharacter c = SignInToHome("sweeper1");
+        ServerCharacter c = ServerGame.Home("sweeper1");
         CTBLInfo.LevelInfo level = CTBLInfo.Inst.GetLevelInfo(1);
         lock (ServerGame.Server.m_lock)
         {
@@ -109,7 +81,7 @@ public class ChapterBattleTests : System.IDisposable
             c.m_mQuestVar[(int)QuestType.QuestStar] = new System.Collections.Generic.Dictionary<int, int>();
             c.m_mQuestVar[(int)QuestType.QuestStar][level.nQuestIdx] = 3;
         }
-        SignInToHome("sweeper1");
+        ServerGame.Home("sweeper1");
         ToReadyWar();
         ServerGame.Input("click UIReadyWarPve/ReadyWar/PVE/Sweep");
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UISweepTip/Single") != null; }));
@@ -123,11 +95,7 @@ public class ChapterBattleTests : System.IDisposable
 
         ServerGame.Input("click UISweep/Ok");
         ServerGame.Input("click UIReadyWarPve/ReadyWar/PVE/Sweep");
-        Assert.True(ServerGame.Until(delegate()
-        {
-            GameObject text = HostInput.Find("UIScreenText");
-            return text != null && HostInput.Show().Contains(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_StaminaInvalid));
-        }, 5));
+        Assert.True(ServerGame.Toast(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_StaminaInvalid)));
         Assert.Null(HostInput.Find("UISweepTip/Single"));
     }
 
