@@ -350,6 +350,7 @@ public class BattleTest : CSceneBase
 
         m_redArmy.Run();
         m_blueArmy.Run();
+        // The enemy's lord skills, installed by OnTMsgBattleAsk, run beside the armies.
         CEnemySkillMgr.Instance.Update();
 
         CSMMsgRoute.Inst().DeliverDelayedMessages();
@@ -513,6 +514,8 @@ public class BattleTest : CSceneBase
             if (playerArmyData != null)
             {
                 int index = 0;
+                // isWin is no longer reset to 0 on each pass, so a trial is lost only while an
+                // enemy general stands.
                 for (int i = 0; i < 20; i++)
                 {
                     int col = i % 5;

@@ -739,6 +739,7 @@ public class CRole : IMovableObj, ISMUser
                 }
                 break;
             case CStateDefine.E_SoldierFormationState.E_FormationState_ForceMove:
+            // a role's own forced move leaves as the formation's does: visible and free again
             case CStateDefine.E_SoldierFormationState.E_RoleState_ForceMove:
                 {
                     bForceFormation = false;
@@ -1445,6 +1446,7 @@ public class CRole : IMovableObj, ISMUser
             // is skipped and any pending MoveTo callback does not fire.
             if (CTBLInfo.IsLongRange(RoleSecondType))
             {
+                // (a debug log for one soldier of the first formation dropped)
                 CMoveSimMgr.Inst().BreakMoving(this);
                 return;
             }
