@@ -411,7 +411,8 @@ public class CUILogin : MonoBehaviour
 
     /// <summary>
     /// Offline preset army: six characters, each in its own slot (0–5) of army 1, plus an empty
-    /// enemy army with id 2. CPlayer must already exist, because the army id comes from InitPlayer.
+    /// enemy army under CTMsgProc.ArmyID. CPlayer must already exist, because the army id comes
+    /// from InitPlayer.
     /// </summary>
     void InitArmy()
     {
@@ -493,8 +494,8 @@ public class CUILogin : MonoBehaviour
 
         CArmyMgr.Instance.AddArmy(myArmy);
 
-        //enemy
-        CArmy enemyArmy = new CArmy(2);
+        //enemy: the battle takes the enemy from the army of CTMsgProc.ArmyID
+        CArmy enemyArmy = new CArmy(CTMsgProc.ArmyID);
         CArmyMgr.Instance.AddArmy(enemyArmy);
     }
 
@@ -514,7 +515,19 @@ public class CUILogin : MonoBehaviour
         CPlayer.Instance.m_info.nArmyID = 1;
     }
 
+    /// <summary>
+    /// The general's skills from its General table row, as the server would give them; the last
+    /// is the slot of its base attack.
+    /// </summary>
     void InitSkill(int nCharID)
     {
+        CCharactorBaseData pChar = CCharactorMgr.Instance.GetChar(nCharID);
+        int[] arrSkillIDs = CTBLInfo.Inst.GetGeneralInfo(pChar.nTBLID).listSkillIDs;
+        for (int i = 0; i < arrSkillIDs.Length; i++)
+        {
+            int nSkillID = nCharID * 10 + i;
+            CSkillMgr.Instance.AddSkill(new CSkill(nSkillID, arrSkillIDs[i], 1));
+            pChar.m_listSkill.Add(nSkillID);
+        }
     }
 }
