@@ -270,6 +270,11 @@ static class BattleHandlers
     [MsgHandler("MsgFightWinReq")]
     static void OnFightWin(ServerSession s, CTMsg msg)
     {
+        // the other battle types' results are their jobs' (see GameServer.cs)
+        if (msg.GetInt("type") != (int)ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE)
+        {
+            return;
+        }
         CTMsg res = new CTMsg("MsgFightWinRes");
         CTBLInfo.LevelInfo level = CTBLInfo.Inst.GetLevelInfo(msg.GetInt("fId"));
         bool bWin = msg.GetInt("Res") == 1 && msg.GetInt("type") == (int)ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE

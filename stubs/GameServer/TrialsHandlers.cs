@@ -113,11 +113,11 @@ public static class TrialsHandlers
             PvPServer.SetAttr(s, EM_ATTR_DEFINE.trialsFloor, nFloor + 1);
             s.Send(LoginHandlers.BaseInfo(c));
         }
+        PvPServer.ReturnCode(s, CReturnCode.Code.TrialsComplate);
         CTMsg ret = new CTMsg("MsgFightWinRes");
         ret.SetInt("win", nWin);
         ret.SetInt("spOver", nSoul);
         s.Send(ret);
-        PvPServer.ReturnCode(s, CReturnCode.Code.TrialsComplate);
     }
 
     static void SetDeath(ServerSession s, ServerGeneral g, bool bDead)

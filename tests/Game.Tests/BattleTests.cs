@@ -263,6 +263,8 @@ public class BattleTests : System.IDisposable
     {
         StartGame();
         PlayerArmy(1, new int[] { 9 });
+        // on the trials' first floor, as the server starts a player (the trials' ready-war window shows its soul)
+        CPlayer.Instance.SetAttr(EM_ATTR_DEFINE.trialsFloor, 1);
         BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_Trials, new int[] { 11, 11 }, 300, 30, 900, 60);
         foreach (CFormation f in Formations(false))
         {

@@ -39,6 +39,42 @@ public class PvPTests
         return ServerGame.Home(strAccount);
     }
 
+    // The battle that the ready-war window started, fought frame by frame to its result window, then home through it.
+    static void Fight()
+    {
+        Wait(delegate() { return ServerGame.Scene == "BattleTest"; });
+        for (int i = 0; i < 30 * 600 && HostInput.Find("UIWinLose/Ok") == null; i++)
+        {
+            EngineHost.RunFrame();
+        }
+        Shown("UIWinLose/Ok");
+        ServerGame.Input("click UIWinLose/Ok");
+        Wait(delegate() { return ServerGame.Scene == "SG_Home"; });
+    }
+
+    // The generals of the ready-war window's list dragged into its first places.
+    static void Place(string strWindow, int nCount)
+    {
+        for (int i = 0; i < nCount; i++)
+        {
+            ServerGame.Input("drag " + strWindow + "/Heroes/ReadyWarHero " + strWindow + "/War/Left/L" + i);
+        }
+    }
+
+    // The character's generals at level 20, alive and out of the formation (the player places them).
+    static void Veterans(ServerCharacter c, CArmy.EM_FormationType emFormation)
+    {
+        foreach (ServerGeneral g in c.m_listGeneral)
+        {
+            g.m_nLev = 20;
+            g.m_arryDeath[(int)emFormation] = false;
+        }
+        for (int i = 0; i < CArmy.MAXHEROCOUNT; i++)
+        {
+            c.m_arryFormation[(int)emFormation, i] = 0;
+        }
+    }
+
     static string Str(CStringContainer.EMCONTENT emText)
     {
         return CStringContainer.Instance.GetStringContent(emText);
@@ -73,16 +109,27 @@ public class PvPTests
     }
 
     // The arena: the challengers above the player and the rank list as the server holds them, an opponent's army, the
-    // records the server pushes, the duel count bought back and the cooldown cleared through the message box (each for its gold), the rank rewards,
-    // and the arena shop: its goods, a refresh paid in medals, a good bought and one refused for too few medals.
+    // records the server pushes, the duel count bought back and the cooldown cleared through the message box (each for
+    // its gold), the rank rewards, the arena shop (its goods, a refresh paid in medals, a good bought and one refused for
+    // too few medals), and a duel from the PvP ready-war window won over the better rank: the ranks swapped, the record.
     [Fact]
     public void Arena()
     {
-        ServerCharacter rival = Enter("pvprival", delegate(ServerCharacter c) { });
+        // the opponent defends with one general
+        ServerCharacter rival = Enter("pvprival", delegate(ServerCharacter c)
+        {
+            for (int i = 0; i < CArmy.MAXHEROCOUNT; i++)
+            {
+                c.m_arryFormation[(int)CArmy.EM_FormationType.EM_FormationType_PVP, i] = i == 0 ? c.m_listGeneral[0].m_nID : 0;
+            }
+        });
         ServerCharacter me = Enter("pvpplayer", delegate(ServerCharacter c)
         {
             c.m_nLev = 10;
             c.m_nGold = 500;
+            c.m_nRank = 0;
+            c.m_listPvPShopBought.Clear();
+            Veterans(c, CArmy.EM_FormationType.EM_FormationType_PVP);
             c.m_nMedal = 100;
             c.m_mAttr[(int)EM_ATTR_DEFINE.duelnum] = 5;
             c.m_mCoolDown[3].m_bActive = true;
@@ -107,7 +154,8 @@ public class PvPTests
         ServerGame.Input("click " + strRival);
         Wait(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIPVPPreview); });
         CorpsItem[] corps = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIPVPPreview).GetObj().GetComponent<CUIPVPPreview>().item_Corps;
-        Assert.Equal(rival.m_arryFormation[0, 2] == 0 ? 0 : rival.GetGeneral(rival.m_arryFormation[0, 2]).m_nTBID, corps[2].m_GeneralID);
+        Assert.Equal(rival.m_listGeneral[0].m_nTBID, corps[0].m_GeneralID);
+        Assert.Equal(0, corps[1].m_GeneralID);
         ServerGame.Input("click UIPVPPreview/Close");
 
         // the records that the server pushed
@@ -168,11 +216,31 @@ public class PvPTests
         ServerGame.Input("click UIMessageBox/Button");
         ServerGame.Input("click UIShop_Detail/Close");
         ServerGame.Input("click UIPVPShop/Close");
+
+        // a duel: the PvP ready-war window with the opponent's army, the player's generals placed, the battle, the
+        // result (a win over the better rank takes it), the record and the duels left
+        int nMyRank = me.m_nRank;
+        int nRivalRank = rival.m_nRank;
+        ServerGame.Input("click " + strRival + "/Duel");
+        Shown("UIReadyWarPVP/Start");
+        Assert.Equal(rival.m_listGeneral[0].m_nTBID, HostInput.Find("UIReadyWarPVP/War/Right/R0").GetComponent<CorpsItem>().m_GeneralID);
+        Place("UIReadyWarPVP", me.m_listGeneral.Count);
+        Assert.Equal(me.m_listGeneral.Count + "/" + CPlayer.Instance.BattleMaxHeros, ServerGame.Label("UIReadyWarPVP/HeroCount"));
+        ServerGame.Input("click UIReadyWarPVP/Start");
+        Fight();
+        Assert.Equal(nRivalRank, me.m_nRank);
+        Assert.Equal(nMyRank, rival.m_nRank);
+        Shown("UIPVP/Challenger0");
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPPlayerRank) + "\r\n" + nRivalRank, ServerGame.Label("UIPVP/Rank"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPDuelNum) + "4/5", ServerGame.Label("UIPVP/PKCount"));
+        ServerGame.Input("click UIPVP/Record");
+        Assert.Equal("" + (nMyRank - nRivalRank), ServerGame.Label(Row("UIPVPRecord/List/Grid", "Rank", Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRecordRank) + nMyRank) + "/RankBoard/Lerp"));
+        Assert.Equal(me.m_nID, CUIPVPRecord.m_listRecords.Find(delegate(CUIPVPRecord.ST_DuelRecord r) { return r.nEnemyID == rival.m_nID && r.nWin == 1; }).nPlayerID);
     }
 
     // The trials: the floors from the character's progress, a chest floor won at once (its soul given, the next floor
     // current), the reset from the message box (back to floor 1, the resets counted), a fight floor against another
-    // character mirrored (MsgSynMirroring) with its army in the ready-war window.
+    // character mirrored (MsgSynMirroring), fought from the ready-war window to a win: the next floor and its soul.
     [Fact]
     public void Trials()
     {
@@ -183,6 +251,7 @@ public class PvPTests
             c.m_nSoul = 0;
             c.m_mAttr[(int)EM_ATTR_DEFINE.trialsFloor] = 4;
             c.m_mAttr[(int)EM_ATTR_DEFINE.trialsReset] = 0;
+            Veterans(c, CArmy.EM_FormationType.EM_FormationType_Tower);
         });
         ServerGame.Input("click UIHome/Bookmarks/Left/Adventure_One");
         Shown("UIMenuTrials/Panel/Floor4");
@@ -213,13 +282,19 @@ public class PvPTests
         ServerGame.Input("click UIMenuTrials/Panel/Floor1");
         Wait(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIReadyWarTrials); });
         Assert.True(CPlayer.Instance.GetMirroringCount() > 0);
-        ServerGame.Input("drag UIReadyWarTrials/Heroes/ReadyWarHero UIReadyWarTrials/War/Left/L0");
-        Assert.NotEqual(0, HostInput.Find("UIReadyWarTrials/War/Left/L0").GetComponent<CUILayoutItem>().m_charID);
-        ServerGame.Input("click UIReadyWarTrials/Close");
+        Assert.True(HostInput.Find("UIReadyWarTrials/War/Right/R" + CPlayer.Instance.GetMirroringByIndx(0).nPos).GetComponent<CorpsItem>().m_GeneralID > 0);
+        Place("UIReadyWarTrials", me.m_listGeneral.Count);
+        ServerGame.Input("click UIReadyWarTrials/Start");
+        Fight();
+        Shown("UIMenuTrials/Panel/Floor2");
+        Wait(delegate() { return floors[1].mFloorStatus == CUIFloor.Status.Curr; });
+        Assert.DoesNotContain("UIMenuTrials/Panel/Floor1 [button]", HostInput.Show());
+        Assert.Equal(2, PvPServer.Attr(me, EM_ATTR_DEFINE.trialsFloor));
+        Assert.Equal(CTBLInfo.Inst.GetTrials(4).Soul + CTBLInfo.Inst.GetTrials(1).Soul, me.m_nSoul);
     }
 
     // The activities: the list from the server (the daily trials' layout), an activity's fights left and one fought
-    // into its ready-war window with the fight's monsters, the limited offers (their goods; one refused for too little
+    // from its ready-war window (with the fight's monsters) to a win, its stamina, count and reward; the limited offers (their goods; one refused for too little
     // money, one bought for gold and sold out), the tiger machine spun for its prize.
     [Fact]
     public void Activities()
@@ -231,8 +306,13 @@ public class PvPTests
             c.m_nMoney = 100;
             c.m_nGold = 500;
             c.m_listActivBought.Clear();
+            c.m_nStamina = 100;
             c.m_mAttr[(int)EM_ATTR_DEFINE.activity_count_exp] = 0;
             c.m_mAttr[(int)EM_ATTR_DEFINE.activity_count_tiger] = 0;
+            foreach (ServerGeneral g in c.m_listGeneral)
+            {
+                g.m_nLev = 20;
+            }
         });
         ServerGame.Input("click UIHome/Bookmarks/Top/Event");
         Shown("UIActivitiy/Activities/Activ#1");
@@ -250,7 +330,16 @@ public class PvPTests
         Assert.Equal(CTBLInfo.Inst.GetActivityInfo(1).strName, ServerGame.Label("UIReadyWarActiv/Title"));
         CTBLInfo.ST_MonsterTeam team = CTBLInfo.Inst.GetMonsterTeam(CTBLInfo.Inst.GetActivFightInfo(1).nMonsterTeam);
         Assert.Equal(CTBLInfo.Inst.GetMonster(team.lstMonster[0]).nGeneralID, HostInput.Find("UIReadyWarActiv/War/Right/R" + team.lstMstPos[0]).GetComponent<CorpsItem>().m_GeneralID);
-        ServerGame.Input("click UIReadyWarActiv/Close");
+        CTBLInfo.CActivFight fight = CTBLInfo.Inst.GetActivFightInfo(1);
+        CBag bag = CPlayer.Instance.GetBagByType(CTBLInfo.Inst.GetBagObjInfo(fight.listReward[0]).m_nBagObjType);
+        int nReward = bag.GetItemCountByTBID(fight.listReward[0]);
+        ServerGame.Input("click UIReadyWarActiv/Start");
+        Fight();
+        Shown(strExp);
+        ServerGame.Input("click " + strExp);
+        Wait(delegate() { return ServerGame.Label("UIActivity_Detail/Times") == Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivLeftCount) + (nFights - 1) + "/" + nFights; });
+        Assert.Equal(100 - fight.nCostStamina, CPlayer.Instance.m_info.nStamina);
+        Assert.Equal(nReward + 1, CPlayer.Instance.GetBagByType(CTBLInfo.Inst.GetBagObjInfo(fight.listReward[0]).m_nBagObjType).GetItemCountByTBID(fight.listReward[0]));
         ServerGame.Input("click UIActivity_Detail/Close");
 
         // the limited offers

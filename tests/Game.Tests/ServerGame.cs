@@ -77,6 +77,13 @@ static class ServerGame
             CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIAd, false, false);
             CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIMessageBox, false, false);
             CTMsgProc.Instance.DisConnect();
+            // an offline client has fought no server battle: an earlier test's enemy army (the offline login makes its
+            // own) and battle type are gone
+            if (nIsNet == 0)
+            {
+                CArmyMgr.Instance.DelArmy(CTMsgProc.ArmyID);
+                BattleTest.emBattleType = ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE;
+            }
             GameObject.Find("Main").GetComponent<CMNGlobalUpdate>().isNet = nIsNet;
             CSceneMgr.Instance.LoadScene("SG_Login");
         }
