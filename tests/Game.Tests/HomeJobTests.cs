@@ -1,0 +1,176 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The home screen's alliance, guild raid, mail and quest jobs against the game server stand-in, each through its
+// windows as a player types it. Characters are signed in one after the other on the shared server, as two runs of
+// the game would be; what the client keeps of a character in memory is dropped between them.
+static class HomeGame
+{
+    static readonly CClientPreload_UI.UIIdentity[] s_arryWindow =
+    {
+        CClientPreload_UI.UIIdentity.UIIdentity_UIHome, CClientPreload_UI.UIIdentity.UIIdentity_UIAlliance,
+        CClientPreload_UI.UIIdentity.UIIdentity_UIAlliance_Manager, CClientPreload_UI.UIIdentity.UIIdentity_UIAlliance_Support,
+        CClientPreload_UI.UIIdentity.UIIdentity_UIAlliance_Create, CClientPreload_UI.UIIdentity.UIIdentity_UIGuildHG,
+        CClientPreload_UI.UIIdentity.UIIdentity_UIGuildHG_Booty, CClientPreload_UI.UIIdentity.UIIdentity_UIMail,
+        CClientPreload_UI.UIIdentity.UIIdentity_UIMailTip, CClientPreload_UI.UIIdentity.UIIdentity_UIQuest,
+        CClientPreload_UI.UIIdentity.UIIdentity_UIQuestReward,
+    };
+
+    // A new run of the game: the windows and models of the previous character are gone.
+    static void Fresh()
+    {
+        foreach (CClientPreload_UI.UIIdentity id in s_arryWindow)
+        {
+            CUIBase ui = CUIManager.Instance.GetUI(id);
+            if (ui != null)
+            {
+                GameObject go = ui.GetObj();
+                CUIManager.Instance.DeleteUI(id);
+                UnityEngine.Object.Destroy(go);
+            }
+        }
+        CGuildMgr.Destroy();
+        CGuildRaid.Destroy();
+        CGuildDropItem.Destroy();
+        CMailBox.Release();
+        ServerGame.Frames(2);
+    }
+
+    // Signs the account in (a new one makes its character) and closes the advert: the home screen.
+    public static ServerCharacter Enter(string strAccount)
+    {
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        Fresh();
+        anysdk.AnySDKUser.s_strAccount = strAccount;
+        ServerGame.Input("click UIistar/Panel/PlatformLogin");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar" || HostInput.Find("UIAd/Close") != null; }));
+        if (ServerGame.Scene == "SG_CreateChar")
+        {
+            ServerGame.Input("type UICreateChar/Name " + strAccount);
+            ServerGame.Input("click UICreateChar/Confirm");
+            Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIAd/Close") != null; }));
+        }
+        ServerGame.Input("click UIAd/Close");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home" && HostInput.Find("UIHome") != null; }));
+        return Char(strAccount);
+    }
+
+    public static ServerCharacter Char(string strName)
+    {
+        lock (ServerGame.Server.m_lock)
+        {
+            foreach (ServerCharacter c in ServerGame.Server.m_mChar.Values)
+            {
+                if (c.m_strName == strName)
+                {
+                    return c;
+                }
+            }
+        }
+        return null;
+    }
+
+    // What the server's operator does to a character, told to its client when it is in the game.
+    public static void Operate(ServerCharacter c, Action<ServerCharacter> act)
+    {
+        lock (ServerGame.Server.m_lock)
+        {
+            act(c);
+            ServerSession s = ServerGame.Server.Online(c.m_nID);
+            if (s != null)
+            {
+                s.Send(LoginHandlers.BaseInfo(c));
+            }
+        }
+        ServerGame.Frames(5);
+    }
+
+    // The text at the path once it is there.
+    public static string Text(string strPath)
+    {
+        ServerGame.Until(delegate() { return HostInput.Find(strPath) != null; }, 10);
+        GameObject go = HostInput.Find(strPath);
+        if (go == null)
+        {
+            return null;
+        }
+        UIInput input = go.GetComponent<UIInput>();
+        return input != null ? input.value : go.GetComponent<UILabel>().text;
+    }
+
+    public static bool Shows(string strText)
+    {
+        return ServerGame.Until(delegate() { return HostInput.Show().Contains(strText); }, 10);
+    }
+
+    public static string Toast
+    {
+        get
+        {
+            GameObject go = HostInput.Find("UIScreenText/Line3");
+            return go == null ? null : go.GetComponent<UILabel>().text;
+        }
+    }
+
+    // Clicks once the object is there (a reply may bring it).
+    public static void Click(string strPath)
+    {
+        ServerGame.Until(delegate() { return HostInput.Find(strPath) != null; }, 10);
+        Assert.Equal("", ServerGame.Input("click " + strPath));
+        ServerGame.Frames(5);
+    }
+}
+
+[Collection("Engine")]
+public class AllianceTests
+{
+    // One founds a guild, the other applies and is taken in, both see each other and the notice that the leader
+    // writes; an empty and a taken name are refused.
+    [Fact]
+    public void FoundApplyAcceptAndNotice()
+    {
+        ServerCharacter a = HomeGame.Enter("wolfa1");
+        HomeGame.Operate(a, delegate(ServerCharacter c) { c.m_nLev = 4; c.m_nGold = 2000; });
+        HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeGame.Click("UIAlliance/Join/Create");
+        HomeGame.Click("UIAlliance_Create/Submit");
+        Assert.Equal("Enter a guild name.", HomeGame.Toast);
+        ServerGame.Input("type UIAlliance_Create/Name Iron Wolves");
+        HomeGame.Click("UIAlliance_Create/Submit");
+        Assert.True(HomeGame.Shows("UIAlliance/Home/Name: Guild: Iron Wolves"));
+        Assert.Equal(1000, a.m_nGold);
+
+        ServerCharacter b = HomeGame.Enter("wolfb1");
+        HomeGame.Operate(b, delegate(ServerCharacter c) { c.m_nLev = 4; c.m_nGold = 2000; });
+        HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
+        Assert.Equal("Iron Wolves", HomeGame.Text("UIAlliance/Join/Grid/JoinItem/Name"));
+        HomeGame.Click("UIAlliance/Join/Create");
+        ServerGame.Input("type UIAlliance_Create/Name Iron Wolves");
+        HomeGame.Click("UIAlliance_Create/Submit");
+        Assert.True(ServerGame.Until(delegate() { return HomeGame.Toast == "已经有同样的公会名字了"; }, 10));
+        HomeGame.Click("UIAlliance/Join/Grid/JoinItem/Join");
+        Assert.True(ServerGame.Until(delegate() { return HomeGame.Toast == "Application sent."; }, 10));
+
+        HomeGame.Enter("wolfa1");
+        HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeGame.Click("UIAlliance/Home/Grand");
+        HomeGame.Click("UIAlliance/Grand/Manager");
+        HomeGame.Click("UIAlliance_Manager/Tabs/RecruitManage");
+        Assert.Equal("wolfb1", HomeGame.Text("UIAlliance_Manager/RecruitManage/Grid/RecruitItem/Name"));
+        HomeGame.Click("UIAlliance_Manager/RecruitManage/Grid/RecruitItem/Permit");
+        Assert.True(HomeGame.Shows("UIAlliance/Members/Grid/MemberItem/Name: wolfb1"));
+        HomeGame.Click("UIAlliance_Manager/Close");
+        HomeGame.Click("UIAlliance/Close");
+        ServerGame.Input("type UIAlliance/Home/Notice Meet at dawn");
+        HomeGame.Click("UIAlliance/Home/NoticeEdit");
+        Assert.True(ServerGame.Until(delegate() { return CGuildMgr.Instance.GetGuild(a.m_nGuildID).Notice == "Meet at dawn"; }, 10));
+
+        HomeGame.Enter("wolfb1");
+        HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
+        Assert.Equal("Meet at dawn", HomeGame.Text("UIAlliance/Home/Notice"));
+        HomeGame.Click("UIAlliance/Home/Grand");
+        Assert.True(HomeGame.Shows("UIAlliance/Members/Grid/MemberItem/Name: wolfa1"));
+        Console.WriteLine(HostInput.Show());
+    }
+}
