@@ -405,7 +405,7 @@ public static class GuildHandlers
         {
             s.Send(Ack(ITMsgProc.ENUM_CommonRetAck.ENUM_CommonRetAck_QuitGuild));
         }
-        ServerReward.StartCoolDown(server, m.m_char, APPLY_COOLDOWN);
+        ServerGive.StartCoolDown(server, m.m_char, APPLY_COOLDOWN);
     }
 
     [MsgHandler("MsgKickMember")]
@@ -481,7 +481,7 @@ public static class GuildHandlers
         ServerGuildMember m = g == null ? null : g.Get(msg.GetInt("PlayerID"));
         CTBLInfo.CAllianceSupport sup = CTBLInfo.Inst.getAllianceSupInfo(msg.GetInt("Type"));
         if (m == null || m.m_nType != (int)CGuild.EM_MemberType.Member || sup == null || sup.nID > g.UpInfo.nHelp
-            || ServerReward.GetAttr(c, EM_ATTR_DEFINE.usesupportcount) != 0 || c.m_nLev <= m.m_char.m_nLev)
+            || ServerGive.GetAttr(c, EM_ATTR_DEFINE.usesupportcount) != 0 || c.m_nLev <= m.m_char.m_nLev)
         {
             return;
         }
@@ -505,7 +505,7 @@ public static class GuildHandlers
             g.m_arryQuestVar[(int)CGuild.EM_GuildQuestType.EM_GuildQuestType_Gold] += sup.nSupCost;
         }
         s.Send(LoginHandlers.BaseInfo(c));
-        ServerReward.SetAttr(server, c, EM_ATTR_DEFINE.usesupportcount, 1);
+        ServerGive.SetAttr(server, c, EM_ATTR_DEFINE.usesupportcount, 1);
         m.m_char.m_nSupport++;
         ServerSession other = server.Online(m.m_char.m_nID);
         if (other != null)
@@ -525,7 +525,7 @@ public static class GuildHandlers
         {
             int nMoney = c.m_nSupport * SUPPORT_MONEY;
             c.m_nSupport = 0;
-            ServerReward.Give(s.m_server, c, RewardProp.money, 0, nMoney);
+            ServerGive.Give(s.m_server, c, RewardProp.money, 0, nMoney);
         }
     }
 
@@ -536,7 +536,7 @@ public static class GuildHandlers
         GameServer server = s.m_server;
         ServerCharacter c = s.Char;
         ServerGuild g = GuildOf(s);
-        if (g == null || ServerReward.GetAttr(c, EM_ATTR_DEFINE.getguildreward) != 0)
+        if (g == null || ServerGive.GetAttr(c, EM_ATTR_DEFINE.getguildreward) != 0)
         {
             return;
         }
@@ -545,10 +545,10 @@ public static class GuildHandlers
         int n1 = random.Next(info.dicReward01.Count);
         int n2 = random.Next(info.dicReward02.Count);
         int n3 = random.Next(info.dicReward03.Count);
-        ServerReward.Give(server, c, RewardProp.item, info.dicReward01[n1].nItemID, info.dicReward01[n1].nNum);
-        ServerReward.Give(server, c, RewardProp.item, info.dicReward02[n2].nItemID, info.dicReward02[n2].nNum);
-        ServerReward.Give(server, c, RewardProp.item, info.dicReward03[n3].nItemID, info.dicReward03[n3].nNum);
-        ServerReward.SetAttr(server, c, EM_ATTR_DEFINE.getguildreward, 1);
+        ServerGive.Give(server, c, RewardProp.item, info.dicReward01[n1].nItemID, info.dicReward01[n1].nNum);
+        ServerGive.Give(server, c, RewardProp.item, info.dicReward02[n2].nItemID, info.dicReward02[n2].nNum);
+        ServerGive.Give(server, c, RewardProp.item, info.dicReward03[n3].nItemID, info.dicReward03[n3].nNum);
+        ServerGive.SetAttr(server, c, EM_ATTR_DEFINE.getguildreward, 1);
         s.Send(Ack(ITMsgProc.ENUM_CommonRetAck.ENUM_CommonRetAck_GetGuildReward, g.m_nLev, n1, n2, n3));
     }
 
@@ -565,15 +565,15 @@ public static class GuildHandlers
         int nType = msg.GetInt("Type");
         CTBLInfo.ST_GuildQuest quest = CTBLInfo.Inst.GetGuildQuest(nType);
         EM_ATTR_DEFINE emTaken = (EM_ATTR_DEFINE)(EM_ATTR_DEFINE.guildguest_gold + nType - 1);
-        if (g == null || quest == null || g.m_nLev < quest.nNeedLev || g.m_arryQuestVar[nType] < quest.nRightVar || ServerReward.GetAttr(c, emTaken) != 0)
+        if (g == null || quest == null || g.m_nLev < quest.nNeedLev || g.m_arryQuestVar[nType] < quest.nRightVar || ServerGive.GetAttr(c, emTaken) != 0)
         {
             return;
         }
         for (int i = 0; i < quest.nRewardCount; i++)
         {
-            ServerReward.Give(server, c, s_arryQuestReward[quest.arryReward[i, 0]], 0, quest.arryReward[i, 1]);
+            ServerGive.Give(server, c, s_arryQuestReward[quest.arryReward[i, 0]], 0, quest.arryReward[i, 1]);
         }
-        ServerReward.SetAttr(server, c, emTaken, 1);
+        ServerGive.SetAttr(server, c, emTaken, 1);
         s.Send(Ack(ITMsgProc.ENUM_CommonRetAck.ENUM_CommonRetAck_GetReward, nType));
     }
 }

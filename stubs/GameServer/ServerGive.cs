@@ -3,7 +3,7 @@
 // attributes through MsgSynBuildInAttr, cooldowns through MsgCoolDown. The mail, guild and quest handlers share it.
 using System;
 
-public static class ServerReward
+public static class ServerGive
 {
     // A reward as mail attachments and the GM tool write it (CMailBox.Attachment): "money 0 500", "item 1001 2".
     public static void Give(GameServer server, ServerCharacter c, string strReward)
