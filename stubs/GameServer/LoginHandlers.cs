@@ -399,12 +399,9 @@ public static class LoginHandlers
         s.Send(msg);
     }
 
-    // no mail yet
     [InitSync(80)]
     static void SyncMail(ServerSession s)
     {
-        CTMsg msg = new CTMsg("MsgSynMails");
-        msg.SetInt("nCount", 0);
-        s.Send(msg);
+        MailHandlers.SyncMails(s);
     }
 }

@@ -174,3 +174,52 @@ public class AllianceTests
         Console.WriteLine(HostInput.Show());
     }
 }
+
+[Collection("Engine")]
+public class MailTests
+{
+    // The row of the grid whose label Title reads strTitle, as a path.
+    static string Row(string strGrid, string strTitle)
+    {
+        for (int i = 0; HostInput.Find(strGrid + "/Item#" + i) != null; i++)
+        {
+            if (HomeGame.Text(strGrid + "/Item#" + i + "/Title") == strTitle)
+            {
+                return strGrid + "/Item#" + i;
+            }
+        }
+        return null;
+    }
+
+    // Mail that the server sends raises the dot on the main menu; a mail is read, its attachment taken (the gold
+    // shows), the others' taken together, the read ones cleared.
+    [Fact]
+    public void ReadTakeAndClear()
+    {
+        ServerCharacter c = HomeGame.Enter("postm1");
+        MailHandlers.Send(ServerGame.Server, c, "Court gift", "The court sends you gold.", "gold 0 50", "item 1001 2");
+        MailHandlers.Send(ServerGame.Server, c, "Pay", "Your pay.", "money 0 300");
+        MailHandlers.Send(ServerGame.Server, c, "Welcome", "Welcome, lord.");
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIHome/Bookmarks/Top/Mail/New").GetComponent<UISprite>().enabled; }, 10));
+        HomeGame.Click("UIHome/Bookmarks/Top/Mail");
+        Assert.False(HostInput.Find("UIHome/Bookmarks/Top/Mail/New").GetComponent<UISprite>().enabled);
+        Assert.True(ServerGame.Until(delegate() { return Row("UIMail/Grid", "Welcome") != null; }, 10));
+
+        HomeGame.Click(Row("UIMail/Grid", "Court gift"));
+        Assert.Equal("The court sends you gold.", HomeGame.Text("UIMailTip/Content"));
+        HomeGame.Click("UIMailTip/Close");
+        HomeGame.Click(Row("UIMail/Grid", "Court gift") + "/Function");
+        Assert.True(HomeGame.Shows("UIHome/PlayerInfo/Gold: 173"));
+        Assert.Equal(2, CPlayer.Instance.GetBagByType((int)CBag.EUM_BAGTYPE.PlayerItemBag).GetItemCountByTBID(1001));
+        HomeGame.Click("UIMail/Receive");
+        Assert.True(HomeGame.Shows("UIHome/PlayerInfo/Money: 10299"));
+        HomeGame.Click(Row("UIMail/Grid", "Welcome") + "/Function");
+        Assert.True(ServerGame.Until(delegate() { return HomeGame.Text(Row("UIMail/Grid", "Welcome") + "/State") == CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_Read); }, 10));
+        HomeGame.Click("UIMail/ClearRead");
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIMail/Grid/Item") == null; }, 10));
+        lock (ServerGame.Server.m_lock)
+        {
+            Assert.Empty(c.m_listMail);
+        }
+    }
+}
