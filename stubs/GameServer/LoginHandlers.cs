@@ -345,14 +345,10 @@ public static class LoginHandlers
         s.Send(msg);
     }
 
-    // no quest data yet: the client builds its quests from the quest table
     [InitSync(40)]
     static void SyncQuest(ServerSession s)
     {
-        CTMsg msg = new CTMsg("MsgSyncQuestInfo");
-        msg.SetInt("questDataRealLen", 0);
-        msg.SetInt("addiAttrRealLen", 0);
-        s.Send(msg);
+        QuestHandlers.SyncQuests(s);
     }
 
     [InitSync(50)]

@@ -42,6 +42,7 @@ public static class ServerGive
         {
             s.Send(LoginHandlers.BaseInfo(c));
         }
+        QuestHandlers.SyncAttrs(server, c);
     }
 
     static void AddItem(GameServer server, ServerCharacter c, int nTBID, int nNum)

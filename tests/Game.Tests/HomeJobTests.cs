@@ -223,3 +223,29 @@ public class MailTests
         }
     }
 }
+
+[Collection("Engine")]
+public class QuestTests
+{
+    // An achievement's progress moves as its job is done, the finished one is claimed, its rewards show and the
+    // achievement that waited on it takes its row.
+    [Fact]
+    public void FinishClaimAndReward()
+    {
+        ServerCharacter c = HomeGame.Enter("questq1");
+        HomeGame.Click("UIHome/Bookmarks/Top/Mission");
+        Assert.Equal("First Blood", HomeGame.Text("UIQuest/Ach/ItemAch/Name"));
+        Assert.EndsWith("0/1", HomeGame.Text("UIQuest/Ach/ItemAch/Condition"));
+        lock (ServerGame.Server.m_lock)
+        {
+            QuestHandlers.Count(ServerGame.Server, c, "Battles_won", 1);
+        }
+        HomeGame.Click("UIQuest/Ach/ItemAch/Get");
+        Assert.Equal("500", HomeGame.Text("UIQuestReward/Reward0/Num"));
+        Assert.Equal("Small EXP Pill", HomeGame.Text("UIQuestReward/Reward1/Name"));
+        Assert.True(HomeGame.Shows("UIHome/PlayerInfo/Money: 10499"));
+        HomeGame.Click("UIQuestReward/OK");
+        Assert.True(HomeGame.Shows("UIQuest/Ach/ItemAch/Name: Rising Lord"));
+        Console.WriteLine(HostInput.Show());
+    }
+}
