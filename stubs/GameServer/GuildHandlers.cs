@@ -15,7 +15,7 @@ public class ServerGuildMember
     public int m_nType;
 }
 
-public class ServerGuild
+public partial class ServerGuild
 {
     public int m_nID;
     public string m_strName;
@@ -176,18 +176,19 @@ public static class GuildHandlers
         return msg;
     }
 
-    static void Log(GameServer server, ServerGuild g, string strLog)
+    static void Log(GameServer server, ServerGuild g, string strLog, int nExceptID)
     {
         g.m_listLog.Add(strLog);
-        ToMembers(server, g, LogInfo(new List<string>(new string[] { strLog })), 0);
+        ToMembers(server, g, LogInfo(new List<string>(new string[] { strLog })), nExceptID);
     }
 
-    // everything a member's client keeps of its guild: the record, the members and applicants, the log
+    // everything a member's client keeps of its guild: the record, the members and applicants, the log, the raids
     static void SendAll(ServerSession s, ServerGuild g)
     {
         s.SendSAtom(GuildNode(g));
         s.Send(MemberInfo(g, g.m_listMember));
         s.Send(LogInfo(g.m_listLog));
+        RaidHandlers.SendRaidReset(s);
     }
 
     [InitSync(90)]
@@ -328,7 +329,7 @@ public static class GuildHandlers
         m.m_char.m_nGuildID = g.m_nID;
         LeaveApplications(server, m.m_char);
         ToMembers(server, g, Ack(ITMsgProc.ENUM_CommonRetAck.ENUM_CommonRetAck_ProcApplyInfo, 1, m.m_char.m_nID), m.m_char.m_nID);
-        Log(server, g, m.m_char.m_strName + " joined the guild.");
+        Log(server, g, m.m_char.m_strName + " joined the guild.", m.m_char.m_nID);
         ServerSession s = server.Online(m.m_char.m_nID);
         if (s != null)
         {
@@ -399,7 +400,7 @@ public static class GuildHandlers
         g.m_listMember.Remove(m);
         m.m_char.m_nGuildID = 0;
         ToMembers(server, g, Ack(ITMsgProc.ENUM_CommonRetAck.ENUM_CommonRetAck_DelMember, m.m_char.m_nID), 0);
-        Log(server, g, strLog);
+        Log(server, g, strLog, 0);
         ServerSession s = server.Online(m.m_char.m_nID);
         if (s != null)
         {
@@ -514,7 +515,7 @@ public static class GuildHandlers
         }
         g.AddExp(sup.nReward);
         SendGuild(server, g);
-        Log(server, g, c.m_strName + " supported " + m.m_char.m_strName + ".");
+        Log(server, g, c.m_strName + " supported " + m.m_char.m_strName + ".", 0);
     }
 
     [MsgHandler("MsgGetSupportMoney")]

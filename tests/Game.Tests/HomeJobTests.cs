@@ -83,7 +83,7 @@ static class HomeGame
                 s.Send(LoginHandlers.BaseInfo(c));
             }
         }
-        ServerGame.Frames(5);
+        ServerGame.Until(delegate() { return CPlayer.Instance.m_info.nLev == c.m_nLev && CPlayer.Instance.m_info.nGold == c.m_nGold; }, 10);
     }
 
     // The text at the path once it is there.
@@ -172,6 +172,63 @@ public class AllianceTests
         HomeGame.Click("UIAlliance/Home/Grand");
         Assert.True(HomeGame.Shows("UIAlliance/Members/Grid/MemberItem/Name: wolfa1"));
         Console.WriteLine(HostInput.Show());
+    }
+    // Approval turned off lets an applicant in at once; an officer supports a lower member once, promotes and
+    // removes him; the daily guild reward is taken once; the leader dissolves the guild.
+    [Fact]
+    public void SettingsSupportStepsKickRewardDissolve()
+    {
+        ServerCharacter a = HomeGame.Enter("beara1");
+        HomeGame.Operate(a, delegate(ServerCharacter c) { c.m_nLev = 5; c.m_nGold = 2000; });
+        HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeGame.Click("UIAlliance/Join/Create");
+        ServerGame.Input("type UIAlliance_Create/Name Bear Clan");
+        HomeGame.Click("UIAlliance_Create/Submit");
+        HomeGame.Click("UIAlliance/Home/Grand");
+        HomeGame.Click("UIAlliance/Grand/Manager");
+        HomeGame.Click("UIAlliance_Manager/RecruitInfo/Verify");
+        ServerGame.Input("type UIAlliance_Manager/RecruitInfo/Ad Bears welcome");
+        HomeGame.Click("UIAlliance_Manager/RecruitInfo/Edit");
+        Assert.True(ServerGame.Until(delegate() { return CGuildMgr.Instance.GetGuild(a.m_nGuildID).RecruitInfo == "Bears welcome"; }, 10));
+        Assert.False(ServerGame.Server.m_mGuild[a.m_nGuildID].m_bVerify);
+
+        ServerCharacter b = HomeGame.Enter("bearb1");
+        HomeGame.Operate(b, delegate(ServerCharacter c) { c.m_nLev = 4; });
+        int nGuildID = a.m_nGuildID;
+        HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeGame.Text("UIAlliance/Join/Grid/JoinItem/Name");
+        ServerGame.Input("type UIAlliance/Join/Search " + nGuildID);
+        HomeGame.Click("UIAlliance/Join/SearchButton");
+        Assert.Equal("Bears welcome", HomeGame.Text("UIAlliance/Join/Grid/JoinItem/Info"));
+        HomeGame.Click("UIAlliance/Join/Grid/JoinItem/Join");
+        Assert.True(HomeGame.Shows("UIAlliance/Home/Name: Guild: Bear Clan"));
+
+        HomeGame.Enter("beara1");
+        HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeGame.Click("UIAlliance/Home/Lib");
+        Assert.True(ServerGame.Until(delegate() { return CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.getguildreward) == 1; }, 10));
+        HomeGame.Click("UIAlliance/Home/Lib");
+        Assert.True(ServerGame.Until(delegate() { return HomeGame.Toast == "No guild reward to claim."; }, 10));
+        HomeGame.Click("UIAlliance/Home/Grand");
+        HomeGame.Click("UIAlliance/Members/Grid/MemberItem/Support");
+        HomeGame.Click("UIAlliance_Support/Panel/Grid/SupportItem/Give");
+        Assert.True(ServerGame.Until(delegate() { return b.m_nSupport == 1 && ServerGame.Server.m_mGuild[a.m_nGuildID].m_nExp == 10; }, 10));
+        HomeGame.Click("UIAlliance_Support/Panel/Grid/SupportItem/Give");
+        Assert.True(ServerGame.Until(delegate() { return HomeGame.Toast == "No support left today."; }, 10));
+        HomeGame.Click("UIAlliance_Support/Close");
+        HomeGame.Click("UIAlliance/Grand/Manager");
+        HomeGame.Click("UIAlliance_Manager/Tabs/MemberManage");
+        HomeGame.Click("UIAlliance_Manager/MemberManage/Grid/MemberItem#1/Up");
+        Assert.True(HomeGame.Shows("UIAlliance_Manager/MemberManage/Grid/MemberItem#1/Step: Deputy"));
+        HomeGame.Click("UIAlliance_Manager/MemberManage/Grid/MemberItem#1/Kick");
+        HomeGame.Click("UIMessageBox/Button");
+        Assert.True(ServerGame.Until(delegate() { return b.m_nGuildID == 0 && HostInput.Find("UIAlliance_Manager/MemberManage/Grid/MemberItem#1") == null; }, 10));
+        HomeGame.Click("UIAlliance_Manager/Close");
+        HomeGame.Click("UIAlliance/Grand/Quit");
+        HomeGame.Click("UIMessageBox/Button");
+        Assert.True(HomeGame.Shows("UIAlliance/Join/Create [button]"));
+        Assert.Equal(0, a.m_nGuildID);
+        Assert.False(ServerGame.Server.m_mGuild.ContainsKey(nGuildID));
     }
 }
 

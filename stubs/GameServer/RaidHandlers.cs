@@ -1,0 +1,201 @@
+// The guild raids of the game server stand-in (see GameServer.cs): each guild has a raid of each Raid table row,
+// with the enemies its members have killed (Kill), and, once cleared, its drops, which each member may roll for
+// (RollCount rolls, counted in the quest value store RaidRollCount at the raid's QstIdx; the attempts are counted in
+// RaidJionCount). The client keeps them in CGuildRaid (MsgSynRaid) and CGuildDropItem (MsgSynRaidDrop), which it
+// asks for when the server tells it to start over (MsgValue RaidReq ClearRaid/ClearRaidDrop, answered by the
+// SynRaidReq/SynRaidDropReq that CTMsgProc sends back). One member at a time fights a raid: the others are told it
+// is locked (MsgValue GuildRaid 0).
+using System;
+using System.Collections.Generic;
+
+public class ServerRaidDrop
+{
+    public int m_nID;
+    public int m_nItemID;
+    public int m_nNum = 1;
+    // how many of the best rolls win it
+    public int m_nGroup = 1;
+    // the rolls, best first: character id and roll
+    public List<KeyValuePair<int, int>> m_listRoll = new List<KeyValuePair<int, int>>();
+}
+
+public class ServerRaid
+{
+    public int m_nID;
+    public CTBLInfo.Raid m_info;
+    public int m_nKill;
+    // the character fighting it now, 0 when free
+    public int m_nFighter;
+    public List<ServerRaidDrop> m_listDrop = new List<ServerRaidDrop>();
+
+    // its drops may be rolled for once it is cleared
+    public bool PickPro
+    {
+        get { return m_nKill >= m_info.Kill; }
+    }
+
+    // a member's rolls: one a drop
+    public int RollCount
+    {
+        get { return m_listDrop.Count; }
+    }
+}
+
+public partial class ServerGuild
+{
+    List<ServerRaid> m_listRaid;
+
+    public List<ServerRaid> Raids(GameServer server)
+    {
+        if (m_listRaid == null)
+        {
+            m_listRaid = new List<ServerRaid>();
+            CTBLLoader tbl = new CTBLLoader();
+            tbl.LoadFromFile("config/tbl/Raid");
+            for (int i = 0; i < tbl.GetLineCount(); i++)
+            {
+                tbl.GoToLineByIndex(i);
+                int nDesID;
+                tbl.GetIntByName("ID", out nDesID);
+                ServerRaid raid = new ServerRaid();
+                raid.m_nID = server.NewID();
+                raid.m_info = CTBLInfo.Inst.GetRaidInfo(nDesID);
+                m_listRaid.Add(raid);
+            }
+        }
+        return m_listRaid;
+    }
+}
+
+public static class RaidHandlers
+{
+    const int ROLL_MAX = 100;
+    static Random s_random = new Random();
+
+    static CTMsg Value(ITMsgProc.ENUM_ResultType emType, int nValue)
+    {
+        CTMsg msg = new CTMsg("MsgValue");
+        msg.SetInt("Type", (int)emType);
+        msg.SetInt("Value", nValue);
+        return msg;
+    }
+
+    // the client drops what it keeps of the raids and asks for them again
+    public static void SendRaidReset(ServerSession s)
+    {
+        s.Send(Value(ITMsgProc.ENUM_ResultType.ENUM_ResultType_RaidReq, (int)ITMsgProc.ENUM_GuildRaid.ENUM_GuildRaid_ClearRaid));
+        s.Send(Value(ITMsgProc.ENUM_ResultType.ENUM_ResultType_RaidReq, (int)ITMsgProc.ENUM_GuildRaid.ENUM_GuildRaid_ClearRaidDrop));
+    }
+
+    public static CTMsg RaidInfo(ServerGuild g, ServerRaid raid)
+    {
+        CTMsg msg = new CTMsg("MsgSynRaid");
+        msg.SetInt("RaidID", raid.m_nID);
+        msg.SetInt("GuildID", g.m_nID);
+        msg.SetInt("RaidDesID", raid.m_info.ID);
+        msg.SetInt("Kill", raid.m_nKill);
+        msg.SetInt("PickPro", raid.PickPro ? 1 : 0);
+        msg.SetInt("RollCount", raid.RollCount);
+        return msg;
+    }
+
+    public static CTMsg DropInfo(ServerRaid raid, ServerRaidDrop drop)
+    {
+        CTMsg msg = new CTMsg("MsgSynRaidDrop");
+        msg.SetInt("RaidID", raid.m_nID);
+        msg.SetInt("DropID", drop.m_nID);
+        msg.SetInt("ItemID", drop.m_nItemID);
+        msg.SetInt("ItemNum", drop.m_nNum);
+        msg.SetInt("Group", drop.m_nGroup);
+        msg.SetInt("RollCount", drop.m_listRoll.Count);
+        for (int i = 0; i < drop.m_listRoll.Count; i++)
+        {
+            msg.SetInt("Player[" + i + "]", drop.m_listRoll[i].Key);
+            msg.SetInt("Roll[" + i + "]", drop.m_listRoll[i].Value);
+        }
+        return msg;
+    }
+
+    static void ToMembers(GameServer server, ServerGuild g, CTMsg msg)
+    {
+        foreach (ServerGuildMember m in g.Members)
+        {
+            ServerSession s = server.Online(m.m_char.m_nID);
+            if (s != null)
+            {
+                s.Send(msg);
+            }
+        }
+    }
+
+    // the answers to ClearRaid and ClearRaidDrop
+    [MsgValueHandler(ITMsgProc.ENUM_ResultType.ENUM_ResultType_RaidReq)]
+    static void OnRaidReq(ServerSession s, int nValue)
+    {
+        ServerGuild g = GuildHandlers.GuildOf(s);
+        if (g == null)
+        {
+            return;
+        }
+        foreach (ServerRaid raid in g.Raids(s.m_server))
+        {
+            if (nValue == (int)ITMsgProc.ENUM_GuildRaid.ENUM_GuildRaid_SynRaidReq)
+            {
+                s.Send(RaidInfo(g, raid));
+            }
+            else if (nValue == (int)ITMsgProc.ENUM_GuildRaid.ENUM_GuildRaid_SynRaidDropReq)
+            {
+                foreach (ServerRaidDrop drop in raid.m_listDrop)
+                {
+                    s.Send(DropInfo(raid, drop));
+                }
+            }
+        }
+    }
+
+    public static ServerRaid FindRaid(ServerSession s, Predicate<ServerRaid> match)
+    {
+        ServerGuild g = GuildHandlers.GuildOf(s);
+        return g == null ? null : g.Raids(s.m_server).Find(match);
+    }
+
+    // The ready-war window closed without a fight: the raid is free again (its Value is the Raid table id).
+    [MsgValueHandler(ITMsgProc.ENUM_ResultType.ENUM_ResultType_UnlockReq)]
+    static void OnUnlock(ServerSession s, int nDesID)
+    {
+        ServerRaid raid = FindRaid(s, delegate(ServerRaid r) { return r.m_info.ID == nDesID; });
+        if (raid != null && raid.m_nFighter == s.Char.m_nID)
+        {
+            raid.m_nFighter = 0;
+        }
+    }
+
+    // A roll for a drop of a cleared raid (RaidDesID carries the raid's id, ItemID the drop's, as UIRaidDorp sends
+    // them): one a drop, while the member has rolls left; the roll comes back, and the drop's ranking to the members.
+    [MsgHandler("MsgRollDropItem")]
+    static void OnRoll(ServerSession s, CTMsg msg)
+    {
+        GameServer server = s.m_server;
+        ServerCharacter c = s.Char;
+        int nRaidID = msg.GetInt("RaidDesID");
+        int nDropID = msg.GetInt("ItemID");
+        ServerRaid raid = FindRaid(s, delegate(ServerRaid r) { return r.m_nID == nRaidID; });
+        ServerRaidDrop drop = raid == null ? null : raid.m_listDrop.Find(delegate(ServerRaidDrop d) { return d.m_nID == nDropID; });
+        int nRollQuest = (int)QuestType.RaidRollCount;
+        if (drop == null || !raid.PickPro || QuestHandlers.GetVar(c, nRollQuest, raid.m_info.QstIdx) >= raid.RollCount
+            || drop.m_listRoll.Exists(delegate(KeyValuePair<int, int> kv) { return kv.Key == c.m_nID; }))
+        {
+            return;
+        }
+        int nRoll = s_random.Next(1, ROLL_MAX + 1);
+        int nAt = drop.m_listRoll.FindIndex(delegate(KeyValuePair<int, int> kv) { return kv.Value < nRoll; });
+        drop.m_listRoll.Insert(nAt < 0 ? drop.m_listRoll.Count : nAt, new KeyValuePair<int, int>(c.m_nID, nRoll));
+        QuestHandlers.SetVar(server, c, nRollQuest, raid.m_info.QstIdx, QuestHandlers.GetVar(c, nRollQuest, raid.m_info.QstIdx) + 1);
+        CTMsg ret = new CTMsg("MsgRollDropItem");
+        ret.SetInt("RaidDesID", nRaidID);
+        ret.SetInt("ItemID", nDropID);
+        ret.SetInt("Roll", nRoll);
+        s.Send(ret);
+        ToMembers(server, GuildHandlers.GuildOf(s), DropInfo(raid, drop));
+    }
+}
