@@ -607,8 +607,8 @@ public class ITMsgProc
 	    {
             StrError = string.Empty;
 		m_timeoutObject.Reset();
-		m_ar = m_Client.BeginConnect(connectToIP, connectPort, SocketCallback, aos);
 		m_emConnState = EM_CONNSTATE.EM_Connecting;
+		m_ar = m_Client.BeginConnect(connectToIP, connectPort, SocketCallback, aos);
 	    }
 	    catch (ObjectDisposedException e)
 	    {

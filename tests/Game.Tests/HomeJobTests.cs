@@ -104,19 +104,31 @@ static class HomeGame
         return ServerGame.Until(delegate() { return HostInput.Show().Contains(strText); }, 10);
     }
 
-    public static string Toast
+    // A toast line (UIScreenText shows them one after the other) reads strText.
+    public static bool Toasted(string strText)
     {
-        get
+        return ServerGame.Until(delegate()
         {
-            GameObject go = HostInput.Find("UIScreenText/Line3");
-            return go == null ? null : go.GetComponent<UILabel>().text;
-        }
+            for (int i = 0; i < 4; i++)
+            {
+                GameObject go = HostInput.Find("UIScreenText/Line" + i);
+                if (go != null && go.GetComponent<UILabel>().text == strText)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }, 10);
     }
 
-    // Clicks once the object is there (a reply may bring it).
+    // Clicks once the object is there and takes a touch (a reply may bring it or enable it).
     public static void Click(string strPath)
     {
-        ServerGame.Until(delegate() { return HostInput.Find(strPath) != null; }, 10);
+        ServerGame.Until(delegate()
+        {
+            GameObject go = HostInput.Find(strPath);
+            return go != null && go.GetComponent<Collider>() != null && go.GetComponent<Collider>().enabled;
+        }, 10);
         Assert.Equal("", ServerGame.Input("click " + strPath));
         ServerGame.Frames(5);
     }
@@ -135,7 +147,7 @@ public class AllianceTests
         HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
         HomeGame.Click("UIAlliance/Join/Create");
         HomeGame.Click("UIAlliance_Create/Submit");
-        Assert.Equal("Enter a guild name.", HomeGame.Toast);
+        Assert.True(HomeGame.Toasted("Enter a guild name."));
         ServerGame.Input("type UIAlliance_Create/Name Iron Wolves");
         HomeGame.Click("UIAlliance_Create/Submit");
         Assert.True(HomeGame.Shows("UIAlliance/Home/Name: Guild: Iron Wolves"));
@@ -148,9 +160,9 @@ public class AllianceTests
         HomeGame.Click("UIAlliance/Join/Create");
         ServerGame.Input("type UIAlliance_Create/Name Iron Wolves");
         HomeGame.Click("UIAlliance_Create/Submit");
-        Assert.True(ServerGame.Until(delegate() { return HomeGame.Toast == "已经有同样的公会名字了"; }, 10));
+        Assert.True(HomeGame.Toasted("已经有同样的公会名字了"));
         HomeGame.Click("UIAlliance/Join/Grid/JoinItem/Join");
-        Assert.True(ServerGame.Until(delegate() { return HomeGame.Toast == "Application sent."; }, 10));
+        Assert.True(HomeGame.Toasted("Application sent."));
 
         HomeGame.Enter("wolfa1");
         HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
@@ -208,13 +220,13 @@ public class AllianceTests
         HomeGame.Click("UIAlliance/Home/Lib");
         Assert.True(ServerGame.Until(delegate() { return CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.getguildreward) == 1; }, 10));
         HomeGame.Click("UIAlliance/Home/Lib");
-        Assert.True(ServerGame.Until(delegate() { return HomeGame.Toast == "No guild reward to claim."; }, 10));
+        Assert.True(HomeGame.Toasted("No guild reward to claim."));
         HomeGame.Click("UIAlliance/Home/Grand");
         HomeGame.Click("UIAlliance/Members/Grid/MemberItem/Support");
         HomeGame.Click("UIAlliance_Support/Panel/Grid/SupportItem/Give");
         Assert.True(ServerGame.Until(delegate() { return b.m_nSupport == 1 && ServerGame.Server.m_mGuild[a.m_nGuildID].m_nExp == 10; }, 10));
         HomeGame.Click("UIAlliance_Support/Panel/Grid/SupportItem/Give");
-        Assert.True(ServerGame.Until(delegate() { return HomeGame.Toast == "No support left today."; }, 10));
+        Assert.True(HomeGame.Toasted("No support left today."));
         HomeGame.Click("UIAlliance_Support/Close");
         HomeGame.Click("UIAlliance/Grand/Manager");
         HomeGame.Click("UIAlliance_Manager/Tabs/MemberManage");
@@ -267,7 +279,7 @@ public class MailTests
         HomeGame.Click("UIMailTip/Close");
         HomeGame.Click(Row("UIMail/Grid", "Court gift") + "/Function");
         Assert.True(HomeGame.Shows("UIHome/PlayerInfo/Gold: 173"));
-        Assert.Equal(2, CPlayer.Instance.GetBagByType((int)CBag.EUM_BAGTYPE.PlayerItemBag).GetItemCountByTBID(1001));
+        Assert.True(ServerGame.Until(delegate() { return CPlayer.Instance.GetBagByType((int)CBag.EUM_BAGTYPE.PlayerItemBag).GetItemCountByTBID(1001) == 2; }, 10));
         HomeGame.Click("UIMail/Receive");
         Assert.True(HomeGame.Shows("UIHome/PlayerInfo/Money: 10299"));
         HomeGame.Click(Row("UIMail/Grid", "Welcome") + "/Function");
