@@ -56,6 +56,7 @@ public class StartTests
     {
         CServerList.Destroy();
         CGMList.Destroy();
+        GameDef.gameAD = string.Empty;
         Boot(FtpPort(), delegate() { return CSceneMgr.Instance.m_objCurScene is LoginTest; });
 
         Assert.Equal(2, CServerList.Instance.GetServerCount());
