@@ -185,8 +185,9 @@ public class AllianceTests
         Assert.True(HomeGame.Shows("UIAlliance/Members/Grid/MemberItem/Name: wolfa1"));
         Console.WriteLine(HostInput.Show());
     }
-    // Approval turned off lets an applicant in at once; an officer supports a lower member once, promotes and
-    // removes him; the daily guild reward is taken once; the leader dissolves the guild.
+    // Approval turned off lets an applicant in at once; an officer supports a lower member once (who collects it)
+    // and promotes and removes him; the daily guild reward is taken once; the guild quests are listed; the leader
+    // dissolves the guild.
     [Fact]
     public void SettingsSupportStepsKickRewardDissolve()
     {
@@ -232,6 +233,24 @@ public class AllianceTests
         HomeGame.Click("UIAlliance_Manager/Tabs/MemberManage");
         HomeGame.Click("UIAlliance_Manager/MemberManage/Grid/MemberItem#1/Up");
         Assert.True(HomeGame.Shows("UIAlliance_Manager/MemberManage/Grid/MemberItem#1/Step: Deputy"));
+
+        HomeGame.Enter("bearb1");
+        HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeGame.Click("UIAlliance/Home/NoticeBar");
+        Assert.Equal("Donate gold to the guild", HomeGame.Text("UIQuest/Guild/ItemGuild/Info"));
+        Assert.EndsWith("0/100", HomeGame.Text("UIQuest/Guild/ItemGuild/Condition"));
+        HomeGame.Click("UIQuest/Close");
+        HomeGame.Click("UIAlliance/Home/Grand");
+        Assert.Equal("Deputy", HomeGame.Text("UIAlliance/Members/Step/Text"));
+        HomeGame.Click("UIAlliance/Members/GetSupport");
+        HomeGame.Click("UIMessageBox/Button");
+        Assert.True(HomeGame.Shows("UIHome/PlayerInfo/Money: 14999"));
+
+        HomeGame.Enter("beara1");
+        HomeGame.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeGame.Click("UIAlliance/Home/Grand");
+        HomeGame.Click("UIAlliance/Grand/Manager");
+        HomeGame.Click("UIAlliance_Manager/Tabs/MemberManage");
         HomeGame.Click("UIAlliance_Manager/MemberManage/Grid/MemberItem#1/Kick");
         HomeGame.Click("UIMessageBox/Button");
         Assert.True(ServerGame.Until(delegate() { return b.m_nGuildID == 0 && HostInput.Find("UIAlliance_Manager/MemberManage/Grid/MemberItem#1") == null; }, 10));
