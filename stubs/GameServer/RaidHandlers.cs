@@ -4,7 +4,9 @@
 // RaidJionCount). The client keeps them in CGuildRaid (MsgSynRaid) and CGuildDropItem (MsgSynRaidDrop), which it
 // asks for when the server tells it to start over (MsgValue RaidReq ClearRaid/ClearRaidDrop, answered by the
 // SynRaidReq/SynRaidDropReq that CTMsgProc sends back). One member at a time fights a raid: the others are told it
-// is locked (MsgValue GuildRaid 0).
+// is locked (MsgValue GuildRaid 0). A raid's enemies are the MonsterTeam of its Raid table id; those left alive come
+// back to the next fight with the hit points and soldiers they had left, the killed ones count toward Kill and are
+// replaced by fresh ones.
 using System;
 using System.Collections.Generic;
 
@@ -19,6 +21,13 @@ public class ServerRaidDrop
     public List<KeyValuePair<int, int>> m_listRoll = new List<KeyValuePair<int, int>>();
 }
 
+// an enemy of a raid that survived a fight: it comes back with what it had left
+public class ServerRaidCorp
+{
+    public int m_nHP;
+    public int m_nSoldier;
+}
+
 public class ServerRaid
 {
     public int m_nID;
@@ -27,6 +36,8 @@ public class ServerRaid
     // the character fighting it now, 0 when free
     public int m_nFighter;
     public List<ServerRaidDrop> m_listDrop = new List<ServerRaidDrop>();
+    // the enemies that survived the last fight, by place
+    public Dictionary<int, ServerRaidCorp> m_mCorp = new Dictionary<int, ServerRaidCorp>();
 
     // its drops may be rolled for once it is cleared
     public bool PickPro
@@ -197,5 +208,129 @@ public static class RaidHandlers
         ret.SetInt("Roll", nRoll);
         s.Send(ret);
         ToMembers(server, GuildHandlers.GuildOf(s), DropInfo(raid, drop));
+    }
+
+    // The fight asked from the raid window (its Value is the raid's id): the raid's enemies for the ready-war window
+    // (MsgBattleAsk), or MsgValue GuildRaid 0 when another member fights it, it is cleared or the attempts are spent.
+    [MsgValueHandler(ITMsgProc.ENUM_ResultType.ENUM_ResultType_GuildRaid)]
+    static void OnFight(ServerSession s, int nRaidID)
+    {
+        ServerCharacter c = s.Char;
+        ServerGuild g = GuildHandlers.GuildOf(s);
+        ServerRaid raid = FindRaid(s, delegate(ServerRaid r) { return r.m_nID == nRaidID; });
+        if (raid == null || g.UpInfo.nPve == 0 || raid.PickPro || (raid.m_nFighter != 0 && raid.m_nFighter != c.m_nID)
+            || QuestHandlers.GetVar(c, (int)QuestType.RaidJionCount, raid.m_info.QstIdx) >= raid.m_info.Dare)
+        {
+            s.Send(Value(ITMsgProc.ENUM_ResultType.ENUM_ResultType_GuildRaid, 0));
+            return;
+        }
+        raid.m_nFighter = c.m_nID;
+        s.Send(BattleAsk(raid));
+    }
+
+    // the id of the enemy at a place, apart from the player's generals
+    const int CORP_ID = 900000;
+
+    static CTMsg BattleAsk(ServerRaid raid)
+    {
+        CTBLInfo.ST_MonsterTeam team = CTBLInfo.Inst.GetMonsterTeam(raid.m_info.ID);
+        CTMsg msg = new CTMsg("MsgBattleAsk");
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_BattleType.ENUM_BattleType_GuildRaid);
+        msg.SetInt("LevelID", raid.m_info.ID);
+        msg.SetInt("SkillCount", team.lstSkillID.Count);
+        for (int i = 0; i < team.lstSkillID.Count; i++)
+        {
+            msg.SetInt("SkillID[" + i + "]", team.lstSkillID[i]);
+            msg.SetInt("SkillLV[" + i + "]", team.lstSkillLV[i]);
+        }
+        msg.SetInt("nCount", team.lstMonster.Count);
+        for (int i = 0; i < team.lstMonster.Count; i++)
+        {
+            int nPos = team.lstMstPos[i];
+            CTBLInfo.ST_Monster monster = CTBLInfo.Inst.GetMonster(team.lstMonster[i]);
+            ServerRaidCorp corp;
+            if (!raid.m_mCorp.TryGetValue(nPos, out corp))
+            {
+                corp = new ServerRaidCorp();
+                corp.m_nHP = monster.nGHp;
+                corp.m_nSoldier = CTBLInfo.Inst.GetSoliderInfoByID(monster.nSoldierID).nNum;
+            }
+            string strSub = "Corps[" + i + "].";
+            msg.SetInt(strSub + "Char", CORP_ID + nPos);
+            msg.SetInt(strSub + "Pos", nPos);
+            msg.SetInt(strSub + "GeneralID", monster.nGeneralID);
+            msg.SetInt(strSub + "SoldierID", monster.nSoldierID);
+            msg.SetInt(strSub + "GLv", monster.nGLv);
+            msg.SetInt(strSub + "GHp", corp.m_nHP);
+            msg.SetInt(strSub + "GAtk", monster.nGAtk);
+            msg.SetInt(strSub + "GDef", monster.nGDef);
+            msg.SetInt(strSub + "SHp", monster.nSHp);
+            msg.SetInt(strSub + "SAtk", monster.nSAtk);
+            msg.SetInt(strSub + "SDef", monster.nSDef);
+            msg.SetInt(strSub + "SNum", corp.m_nSoldier);
+            msg.SetInt(strSub + "SkillCount", monster.lstSkillID.Count);
+            for (int j = 0; j < monster.lstSkillID.Count; j++)
+            {
+                msg.SetInt(strSub + "SkillID[" + j + "]", monster.lstSkillID[j]);
+                msg.SetInt(strSub + "SkillLV[" + j + "]", monster.lstSkillLV[j]);
+            }
+        }
+        return msg;
+    }
+
+    // A raid fight's end (MsgFightWinReq of type GuildRaid, fId the Raid table id, blueDeads what each enemy has
+    // left): the attempt counts, the killed enemies count toward Kill, the others are kept for the next fight; a
+    // raid whose Kill is reached is cleared and drops its ShowDrop items for the members to roll for. The members
+    // hear of it (MsgSynRaid, MsgSynRaidDrop); a won fight counts as a battle won.
+    public static void OnFightEnd(ServerSession s, CTMsg msg)
+    {
+        GameServer server = s.m_server;
+        ServerCharacter c = s.Char;
+        int nDesID = msg.GetInt("fId");
+        ServerGuild g = GuildHandlers.GuildOf(s);
+        ServerRaid raid = FindRaid(s, delegate(ServerRaid r) { return r.m_info.ID == nDesID && r.m_nFighter == c.m_nID; });
+        if (raid == null)
+        {
+            return;
+        }
+        raid.m_nFighter = 0;
+        int nJoin = (int)QuestType.RaidJionCount;
+        QuestHandlers.SetVar(server, c, nJoin, raid.m_info.QstIdx, QuestHandlers.GetVar(c, nJoin, raid.m_info.QstIdx) + 1);
+        for (int i = 0; i < msg.GetInt("blueCount"); i++)
+        {
+            string strSub = "blueDeads[" + i + "].";
+            int nPos = msg.GetInt(strSub + "Pos");
+            if (msg.GetInt(strSub + "MonsterHP") <= 0)
+            {
+                raid.m_nKill++;
+                raid.m_mCorp.Remove(nPos);
+            }
+            else
+            {
+                ServerRaidCorp corp = new ServerRaidCorp();
+                corp.m_nHP = msg.GetInt(strSub + "MonsterHP");
+                corp.m_nSoldier = msg.GetInt(strSub + "SoldierNum");
+                raid.m_mCorp[nPos] = corp;
+            }
+        }
+        if (raid.PickPro && raid.m_listDrop.Count == 0)
+        {
+            raid.m_mCorp.Clear();
+            foreach (int nItemID in raid.m_info.Drop)
+            {
+                ServerRaidDrop drop = new ServerRaidDrop();
+                drop.m_nID = server.NewID();
+                drop.m_nItemID = nItemID;
+                raid.m_listDrop.Add(drop);
+                ToMembers(server, g, DropInfo(raid, drop));
+            }
+        }
+        ToMembers(server, g, RaidInfo(g, raid));
+        if (msg.GetInt("Res") == 1)
+        {
+            g.m_arryQuestVar[(int)CGuild.EM_GuildQuestType.EM_GuildQuestType_Instance01]++;
+            GuildHandlers.SendGuild(server, g);
+            QuestHandlers.Count(server, c, "Battles_won", 1);
+        }
     }
 }
