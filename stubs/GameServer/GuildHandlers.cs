@@ -191,7 +191,7 @@ public static class GuildHandlers
         RaidHandlers.SendRaidReset(s);
     }
 
-    [InitSync(90)]
+    [InitSync(85)]
     static void SyncGuild(ServerSession s)
     {
         ServerGuild g = GuildOf(s);
@@ -526,7 +526,7 @@ public static class GuildHandlers
         {
             int nMoney = c.m_nSupport * SUPPORT_MONEY;
             c.m_nSupport = 0;
-            ServerGive.Give(s.m_server, c, RewardProp.money, 0, nMoney);
+            ServerGive.Give(s, RewardProp.money, 0, nMoney);
         }
     }
 
@@ -546,9 +546,9 @@ public static class GuildHandlers
         int n1 = random.Next(info.dicReward01.Count);
         int n2 = random.Next(info.dicReward02.Count);
         int n3 = random.Next(info.dicReward03.Count);
-        ServerGive.Give(server, c, RewardProp.item, info.dicReward01[n1].nItemID, info.dicReward01[n1].nNum);
-        ServerGive.Give(server, c, RewardProp.item, info.dicReward02[n2].nItemID, info.dicReward02[n2].nNum);
-        ServerGive.Give(server, c, RewardProp.item, info.dicReward03[n3].nItemID, info.dicReward03[n3].nNum);
+        ServerGive.Give(s, RewardProp.item, info.dicReward01[n1].nItemID, info.dicReward01[n1].nNum);
+        ServerGive.Give(s, RewardProp.item, info.dicReward02[n2].nItemID, info.dicReward02[n2].nNum);
+        ServerGive.Give(s, RewardProp.item, info.dicReward03[n3].nItemID, info.dicReward03[n3].nNum);
         ServerGive.SetAttr(server, c, EM_ATTR_DEFINE.getguildreward, 1);
         s.Send(Ack(ITMsgProc.ENUM_CommonRetAck.ENUM_CommonRetAck_GetGuildReward, g.m_nLev, n1, n2, n3));
     }
@@ -572,7 +572,7 @@ public static class GuildHandlers
         }
         for (int i = 0; i < quest.nRewardCount; i++)
         {
-            ServerGive.Give(server, c, s_arryQuestReward[quest.arryReward[i, 0]], 0, quest.arryReward[i, 1]);
+            ServerGive.Give(s, s_arryQuestReward[quest.arryReward[i, 0]], 0, quest.arryReward[i, 1]);
         }
         ServerGive.SetAttr(server, c, emTaken, 1);
         s.Send(Ack(ITMsgProc.ENUM_CommonRetAck.ENUM_CommonRetAck_GetReward, nType));

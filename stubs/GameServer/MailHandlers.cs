@@ -129,7 +129,7 @@ public static class MailHandlers
                     }
                     foreach (string strReward in mail.m_listAttachment)
                     {
-                        ServerGive.Give(s.m_server, c, strReward);
+                        ServerGive.Give(s, strReward);
                     }
                     mail.m_listAttachment.Clear();
                     mail.m_emState = CMailBox.CMail.EM_State.EM_State_Read;

@@ -279,11 +279,11 @@ public static class QuestHandlers
             q.m_const.GetReward(i, out reward);
             if (reward.emType == EM_QuestRewardType.EM_QuestRewardType_Item)
             {
-                ServerGive.Give(s.m_server, c, RewardProp.item, (int)reward.fData, reward.nNum);
+                ServerGive.Give(s, RewardProp.item, (int)reward.fData, reward.nNum);
             }
             else
             {
-                ServerGive.Give(s.m_server, c, RewardOf((EM_ATTR_DEFINE)reward.nSecType), 0, (int)reward.fData);
+                ServerGive.Give(s, RewardOf((EM_ATTR_DEFINE)reward.nSecType), 0, (int)reward.fData);
             }
         }
         s.Send(GuildHandlers.Ack(ITMsgProc.ENUM_CommonRetAck.ENUM_CommonRetAck_QuestDone, idQuest));

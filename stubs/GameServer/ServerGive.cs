@@ -1,21 +1,21 @@
-// What the game server stand-in (see GameServer.cs) gives a character and how the client hears of it: money, gold,
-// exp, medals and souls through MsgSyncBaseInfo, items into the bag of their kind through MsgSynSAtomBuff, built-in
+// What the home jobs of the game server stand-in (see GameServer.cs) give a character and how the client hears of
+// it: money, gold, exp, medals and souls through MsgSyncBaseInfo, items through ServerReward.AddItem, built-in
 // attributes through MsgSynBuildInAttr, cooldowns through MsgCoolDown. The mail, guild and quest handlers share it.
 using System;
 
 public static class ServerGive
 {
     // A reward as mail attachments and the GM tool write it (CMailBox.Attachment): "money 0 500", "item 1001 2".
-    public static void Give(GameServer server, ServerCharacter c, string strReward)
+    public static void Give(ServerSession s, string strReward)
     {
         string[] parts = strReward.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        Give(server, c, (RewardProp)Enum.Parse(typeof(RewardProp), parts[0]), int.Parse(parts[1]), int.Parse(parts[2]));
+        Give(s, (RewardProp)Enum.Parse(typeof(RewardProp), parts[0]), int.Parse(parts[1]), int.Parse(parts[2]));
     }
 
-    // Adds the reward to the character; an item goes into its bag (a stack of the same item first), and the change is
-    // sent to the character when it is in the game.
-    public static void Give(GameServer server, ServerCharacter c, RewardProp emProp, int nID, int nNum)
+    // Adds the reward to the session's character; an item goes into its bag.
+    public static void Give(ServerSession s, RewardProp emProp, int nID, int nNum)
     {
+        ServerCharacter c = s.Char;
         switch (emProp)
         {
             case RewardProp.exp:
@@ -34,57 +34,11 @@ public static class ServerGive
                 c.m_nSoul += nNum;
                 break;
             case RewardProp.item:
-                AddItem(server, c, nID, nNum);
+                ServerReward.AddItem(s, nID, nNum);
                 return;
         }
-        ServerSession s = server.Online(c.m_nID);
-        if (s != null)
-        {
-            s.Send(LoginHandlers.BaseInfo(c));
-        }
-        QuestHandlers.SyncAttrs(server, c);
-    }
-
-    static void AddItem(GameServer server, ServerCharacter c, int nTBID, int nNum)
-    {
-        CTBLInfo.ST_BagObjInfo info = CTBLInfo.Inst.GetBagObjInfo(nTBID);
-        bool bEquip = info.m_nBagObjType == (int)CBag.EM_BAGOBJ.Equip;
-        ServerBag bag = bEquip ? c.m_bagEquip : info.m_nBagObjType == (int)CBag.EM_BAGOBJ.Mat ? c.m_bagMat : c.m_bagItem;
-        ServerSession s = server.Online(c.m_nID);
-        while (nNum > 0)
-        {
-            ServerItem item = null;
-            foreach (ServerItem other in bag.m_arrySlot)
-            {
-                if (!bEquip && other != null && other.m_nTBID == nTBID && other.m_nNum < info.m_nMaxNum)
-                {
-                    item = other;
-                    break;
-                }
-            }
-            if (item == null)
-            {
-                int nSlot = bag.FindEmpty();
-                if (nSlot < 0)
-                {
-                    return;
-                }
-                item = new ServerItem();
-                item.m_nID = server.NewID();
-                item.m_nTBID = nTBID;
-                item.m_nNum = 0;
-                item.m_nNew = 1;
-                item.m_bEquip = bEquip;
-                bag.m_arrySlot[nSlot] = item;
-            }
-            int nAdd = bEquip ? 1 : Math.Min(nNum, info.m_nMaxNum - item.m_nNum);
-            item.m_nNum += nAdd;
-            nNum -= nAdd;
-            if (s != null)
-            {
-                s.SendSAtom(ServerSync.PlayerNode(c).Add(ServerSync.BagNode(bag, false).Add(ServerSync.ItemNode(item, bag))));
-            }
-        }
+        ServerReward.SyncBase(s);
+        QuestHandlers.SyncAttrs(s.m_server, c);
     }
 
     public static void SetAttr(GameServer server, ServerCharacter c, EM_ATTR_DEFINE emAttr, int nValue)
