@@ -19,7 +19,7 @@ public static class ServerGive
         switch (emProp)
         {
             case RewardProp.exp:
-                c.m_nExp += nNum;
+                c.AddExp(nNum);
                 break;
             case RewardProp.money:
                 c.m_nMoney += nNum;
