@@ -226,13 +226,15 @@ public class HomeTests
         Assert.Equal(1, c.CountItem(1005));
         HomeGame.Run("click UIRewardList/Close");
 
+        // the chest's draw may have added scrolls to the three: all of them go, at 20 each
+        int nSale = c.CountItem(2001) * 20;
         HomeGame.Run("click UIPlayerBag/Materials", "click UIPlayerBag/Sell", "click UIPlayerBag/SellList/Grid/SellSlot");
         HomeGame.Run("click UIPlayerBag/SellInfo/DoSell");
-        ServerGame.Shows("Sold for money: 60");
-        strShow = ServerGame.Shows("UIPlayerBag/Money/Value: 11059");
+        ServerGame.Shows("Sold for money: " + nSale);
+        strShow = ServerGame.Shows("UIPlayerBag/Money/Value: " + (10999 + nSale));
         Assert.DoesNotContain("Skill Scroll", strShow);
         Assert.Equal(0, c.CountItem(2001));
-        Assert.Equal(11059, c.m_nMoney);
+        Assert.Equal(10999 + nSale, c.m_nMoney);
     }
 
     // One step raises the sword a level for its cost; the lord's level caps it with the code's message; ten steps
