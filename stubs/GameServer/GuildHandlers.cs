@@ -26,7 +26,7 @@ public partial class ServerGuild
     public string m_strRecruitInfo = string.Empty;
     public string m_strNotice = string.Empty;
     public int m_nIcon;
-    public string m_strCreateTime;
+    public string m_strCreateTime = string.Empty;
     // the guild quests' progress by CTBLInfo.ST_GuildQuest type
     public int[] m_arryQuestVar = new int[10];
     public List<ServerGuildMember> m_listMember = new List<ServerGuildMember>();

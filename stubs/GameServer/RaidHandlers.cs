@@ -225,13 +225,10 @@ public static class RaidHandlers
             return;
         }
         raid.m_nFighter = c.m_nID;
-        s.Send(BattleAsk(raid));
+        s.Send(BattleAsk(s.m_server, raid));
     }
 
-    // the id of the enemy at a place, apart from the player's generals
-    const int CORP_ID = 900000;
-
-    static CTMsg BattleAsk(ServerRaid raid)
+    static CTMsg BattleAsk(GameServer server, ServerRaid raid)
     {
         CTBLInfo.ST_MonsterTeam team = CTBLInfo.Inst.GetMonsterTeam(raid.m_info.ID);
         CTMsg msg = new CTMsg("MsgBattleAsk");
@@ -256,7 +253,7 @@ public static class RaidHandlers
                 corp.m_nSoldier = CTBLInfo.Inst.GetSoliderInfoByID(monster.nSoldierID).nNum;
             }
             string strSub = "Corps[" + i + "].";
-            msg.SetInt(strSub + "Char", CORP_ID + nPos);
+            msg.SetInt(strSub + "Char", server.NewID());
             msg.SetInt(strSub + "Pos", nPos);
             msg.SetInt(strSub + "GeneralID", monster.nGeneralID);
             msg.SetInt(strSub + "SoldierID", monster.nSoldierID);
@@ -281,7 +278,8 @@ public static class RaidHandlers
     // A raid fight's end (MsgFightWinReq of type GuildRaid, fId the Raid table id, blueDeads what each enemy has
     // left): the attempt counts, the killed enemies count toward Kill, the others are kept for the next fight; a
     // raid whose Kill is reached is cleared and drops its ShowDrop items for the members to roll for. The members
-    // hear of it (MsgSynRaid, MsgSynRaidDrop); a won fight counts as a battle won.
+    // hear of it (MsgSynRaid, MsgSynRaidDrop), the fighter of the result (MsgFightWinRes); a won fight counts as a
+    // battle won and for the guild's dungeon quest.
     public static void OnFightEnd(ServerSession s, CTMsg msg)
     {
         GameServer server = s.m_server;
@@ -326,6 +324,9 @@ public static class RaidHandlers
             }
         }
         ToMembers(server, g, RaidInfo(g, raid));
+        CTMsg res = new CTMsg("MsgFightWinRes");
+        res.SetInt("win", msg.GetInt("Res"));
+        s.Send(res);
         if (msg.GetInt("Res") == 1)
         {
             g.m_arryQuestVar[(int)CGuild.EM_GuildQuestType.EM_GuildQuestType_Instance01]++;

@@ -35,6 +35,7 @@ static class HomeJob
         CGuildRaid.Destroy();
         CGuildDropItem.Destroy();
         CMailBox.Release();
+        BattleTest.isLeave = false;
         ServerGame.Frames(2);
         return ServerGame.Home(strAccount);
     }
@@ -65,6 +66,19 @@ static class HomeJob
         }
         UIInput input = go.GetComponent<UIInput>();
         return input != null ? input.value : go.GetComponent<UILabel>().text;
+    }
+
+    // The row (an element named strItem) of the grid whose label strLabel reads strText, as a path.
+    public static string Row(string strGrid, string strItem, string strLabel, string strText)
+    {
+        for (int i = 0; HostInput.Find(strGrid + "/" + strItem + "#" + i) != null; i++)
+        {
+            if (Text(strGrid + "/" + strItem + "#" + i + "/" + strLabel) == strText)
+            {
+                return strGrid + "/" + strItem + "#" + i;
+            }
+        }
+        return null;
     }
 
     // Clicks once the object is there and takes a touch (a reply may bring it or enable it).
@@ -102,6 +116,9 @@ public class AllianceTests
         ServerCharacter b = HomeJob.Enter("wolfb1");
         HomeJob.Operate(b, delegate(ServerCharacter c) { c.m_nLev = 4; c.m_nGold = 2000; });
         HomeJob.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeJob.Text("UIAlliance/Join/Grid/JoinItem/Name");
+        ServerGame.Input("type UIAlliance/Join/Search " + a.m_nGuildID);
+        HomeJob.Click("UIAlliance/Join/SearchButton");
         Assert.Equal("Iron Wolves", HomeJob.Text("UIAlliance/Join/Grid/JoinItem/Name"));
         HomeJob.Click("UIAlliance/Join/Create");
         ServerGame.Input("type UIAlliance_Create/Name Iron Wolves");
@@ -212,19 +229,6 @@ public class AllianceTests
 [Collection("Engine")]
 public class MailTests
 {
-    // The row of the grid whose label Title reads strTitle, as a path.
-    static string Row(string strGrid, string strTitle)
-    {
-        for (int i = 0; HostInput.Find(strGrid + "/Item#" + i) != null; i++)
-        {
-            if (HomeJob.Text(strGrid + "/Item#" + i + "/Title") == strTitle)
-            {
-                return strGrid + "/Item#" + i;
-            }
-        }
-        return null;
-    }
-
     // Mail that the server sends raises the dot on the main menu; a mail is read, its attachment taken (the gold
     // shows), the others' taken together, the read ones cleared.
     [Fact]
@@ -237,18 +241,18 @@ public class MailTests
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIHome/Bookmarks/Top/Mail/New").GetComponent<UISprite>().enabled; }, 10));
         HomeJob.Click("UIHome/Bookmarks/Top/Mail");
         Assert.False(HostInput.Find("UIHome/Bookmarks/Top/Mail/New").GetComponent<UISprite>().enabled);
-        Assert.True(ServerGame.Until(delegate() { return Row("UIMail/Grid", "Welcome") != null; }, 10));
+        Assert.True(ServerGame.Until(delegate() { return HomeJob.Row("UIMail/Grid", "Item", "Title", "Welcome") != null; }, 10));
 
-        HomeJob.Click(Row("UIMail/Grid", "Court gift"));
+        HomeJob.Click(HomeJob.Row("UIMail/Grid", "Item", "Title", "Court gift"));
         Assert.Equal("The court sends you gold.", HomeJob.Text("UIMailTip/Content"));
         HomeJob.Click("UIMailTip/Close");
-        HomeJob.Click(Row("UIMail/Grid", "Court gift") + "/Function");
+        HomeJob.Click(HomeJob.Row("UIMail/Grid", "Item", "Title", "Court gift") + "/Function");
         ServerGame.Shows("UIHome/PlayerInfo/Gold: 173");
         Assert.True(ServerGame.Until(delegate() { return CPlayer.Instance.GetBagByType((int)CBag.EUM_BAGTYPE.PlayerItemBag).GetItemCountByTBID(1001) == 2; }, 10));
         HomeJob.Click("UIMail/Receive");
         ServerGame.Shows("UIHome/PlayerInfo/Money: 10299");
-        HomeJob.Click(Row("UIMail/Grid", "Welcome") + "/Function");
-        Assert.True(ServerGame.Until(delegate() { return HomeJob.Text(Row("UIMail/Grid", "Welcome") + "/State") == CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_Read); }, 10));
+        HomeJob.Click(HomeJob.Row("UIMail/Grid", "Item", "Title", "Welcome") + "/Function");
+        Assert.True(ServerGame.Until(delegate() { return HomeJob.Text(HomeJob.Row("UIMail/Grid", "Item", "Title", "Welcome") + "/State") == CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_Read); }, 10));
         HomeJob.Click("UIMail/ClearRead");
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIMail/Grid/Item") == null; }, 10));
         lock (ServerGame.Server.m_lock)
@@ -261,10 +265,31 @@ public class MailTests
 [Collection("Engine")]
 public class QuestTests
 {
-    // An achievement's progress moves as its job is done, the finished one is claimed, its rewards show and the
-    // achievement that waited on it takes its row.
+    // An achievement finished as its job is done (a recruit at the tavern) is claimed from the quest window and its
+    // reward shows.
     [Fact]
     public void FinishClaimAndReward()
+    {
+        HomeJob.Enter("questq2");
+        HomeJob.Click("UIHome/Bookmarks/Top/Mission");
+        HomeJob.Text("UIQuest/Ach/ItemAch/Name");
+        Assert.EndsWith("0/1", HomeJob.Text(HomeJob.Row("UIQuest/Ach", "ItemAch", "Name", "Recruiter") + "/Condition"));
+        HomeJob.Click("UIQuest/Close");
+        HomeJob.Click("UIHome/Bookmarks/Bottom/Tavern");
+        HomeJob.Click("UIRecruitMain/MoneyOnce");
+        Assert.True(ServerGame.Until(delegate() { return CRoleQuest.QuestSet.GetQuest(1003).GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Succ; }, 10));
+        HomeJob.Click("UIRecruitMain/Return");
+        HomeJob.Click("UIHome/Bookmarks/Top/Mission");
+        Assert.Equal("Recruiter", HomeJob.Text("UIQuest/Ach/ItemAch/Name"));
+        HomeJob.Click("UIQuest/Ach/ItemAch/Get");
+        Assert.Equal("1000", HomeJob.Text("UIQuestReward/Reward0/Num"));
+        ServerGame.Shows("UIHome/PlayerInfo/Money: 10999");
+        HomeJob.Click("UIQuestReward/OK");
+    }
+
+    // A claimed achievement shows the one that waited on it in its row; the job's count reaches the client.
+    [Fact]
+    public void ClaimShowsTheDependentQuest()
     {
         ServerCharacter c = HomeJob.Enter("questq1");
         HomeJob.Click("UIHome/Bookmarks/Top/Mission");
@@ -281,5 +306,115 @@ public class QuestTests
         HomeJob.Click("UIQuestReward/OK");
         ServerGame.Shows("UIQuest/Ach/ItemAch/Name: Rising Lord");
         Console.WriteLine(HostInput.Show());
+    }
+}
+
+[Collection("Engine")]
+public class RaidTests
+{
+    // A leader of a level 2 guild with strong generals, the raid Rebel Camp with nKill of its enemies already killed.
+    static ServerCharacter Leader(string strAccount, int nGeneralLev, int nKill)
+    {
+        ServerCharacter c = HomeJob.Enter(strAccount);
+        GameServer server = ServerGame.Server;
+        lock (server.m_lock)
+        {
+            c.m_nLev = Math.Max(4, nGeneralLev);
+            foreach (ServerGeneral g in c.m_listGeneral)
+            {
+                g.m_nLev = nGeneralLev;
+            }
+            ServerGuild guild = new ServerGuild();
+            guild.m_nID = server.NewID();
+            guild.m_strName = strAccount;
+            guild.m_nLev = 2;
+            ServerGuildMember m = new ServerGuildMember();
+            m.m_char = c;
+            m.m_nStep = (int)CGuild.EM_GuildStep.EM_GuildStep_President;
+            guild.m_listMember.Add(m);
+            server.m_mGuild.Add(guild.m_nID, guild);
+            c.m_nGuildID = guild.m_nID;
+            guild.Raids(server)[0].m_nKill = nKill;
+        }
+        HomeJob.Enter(strAccount);
+        return c;
+    }
+
+    // The fight from the ready-war window to its result and back home.
+    static void Fight()
+    {
+        HomeJob.Click("UIReadyWarGuildRaid/ReadyWar/Start");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "BattleTest"; }));
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIWinLose/Ok") != null; }, 120));
+        ServerGame.Input("click UIWinLose/Ok");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home" && HostInput.Find("UIHome/Bookmarks/Left/Alliance") != null; }));
+    }
+
+    // The raid fought from its ready-war window (the quest window was looked at first): its last enemy killed clears
+    // it; its drops are rolled for, one roll a drop.
+    [Fact]
+    public void FightClearAndRoll()
+    {
+        ServerCharacter c = Leader("raidr1", 90, 19);
+        ServerRaid raid = ServerGame.Server.m_mGuild[c.m_nGuildID].Raids(ServerGame.Server)[0];
+        HomeJob.Click("UIHome/Bookmarks/Top/Mission");
+        HomeJob.Click("UIQuest/Close");
+        Assert.True(ServerGame.Until(delegate() { return CGuildRaid.Instance.GetRaidCount() == 2; }, 10));
+        HomeJob.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeJob.Click("UIAlliance/Home/PVE");
+        Assert.Equal("Rebel Camp", HomeJob.Text("UIGuildHG/Raid/Name"));
+        Assert.Equal("3/3", HomeJob.Text("UIGuildHG/Raid/JoinCount"));
+        Assert.EndsWith("1[FFFFFF]/20", HomeJob.Text("UIGuildHG/Raid/Kill"));
+        HomeJob.Click("UIGuildHG/Raid/Battle");
+        Assert.Equal("The rebels gather their army.", HomeJob.Text("UIReadyWarGuildRaid/ReadyWar/Raid/Name"));
+        Fight();
+        HomeJob.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeJob.Click("UIAlliance/Home/PVE");
+        Assert.Equal("2/3", HomeJob.Text("UIGuildHG/Raid/JoinCount"));
+        Assert.StartsWith("[FF0000]", HomeJob.Text("UIGuildHG/Raid/Kill"));
+
+        HomeJob.Click("UIGuildHG/Raid/Booty");
+        Assert.Equal("Rolls left: 3/3", HomeJob.Text("UIGuildHG_Booty/Roll"));
+        HomeJob.Click("UIGuildHG_Booty/Panel/Grid/Drop#2/Roll");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.MessageBox != null && ServerGame.MessageBox.Contains("Dragon Blade"); }, 10));
+        HomeJob.Click("UIMessageBox/Button");
+        ServerGame.Shows("UIGuildHG_Booty/Panel/Grid/Drop#2/Rank: 1");
+        Assert.Equal(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_HasGet), HomeJob.Text("UIGuildHG_Booty/Panel/Grid/Drop#2/Des"));
+        ServerGame.Shows("UIGuildHG_Booty/Roll: Rolls left: 2/3");
+        Assert.Equal(c.m_nID, raid.m_listDrop[2].m_listRoll[0].Key);
+    }
+
+    // A lost fight leaves the raid's enemies with what they had left: the next fight asks them so.
+    [Fact]
+    public void LostFightCarriesEnemiesOver()
+    {
+        ServerCharacter c = Leader("raidr2", 1, 0);
+        ServerRaid raid = ServerGame.Server.m_mGuild[c.m_nGuildID].Raids(ServerGame.Server)[0];
+        Assert.True(ServerGame.Until(delegate() { return CGuildRaid.Instance.GetRaidCount() == 2; }, 10));
+        HomeJob.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeJob.Click("UIAlliance/Home/PVE");
+        HomeJob.Click("UIGuildHG/Raid/Battle");
+        Fight();
+        Assert.Equal(BattleTest.FightState.BLUE_WIN, BattleTest.Instance.State);
+        Assert.Equal(0, raid.m_nKill);
+        Assert.Contains(raid.m_mCorp.Values, delegate(ServerRaidCorp corp) { return corp.m_nHP < 4140; });
+
+        HomeJob.Click("UIHome/Bookmarks/Left/Alliance");
+        HomeJob.Click("UIAlliance/Home/PVE");
+        HomeJob.Click("UIGuildHG/Raid/Battle");
+        Assert.NotNull(HomeJob.Text("UIReadyWarGuildRaid/ReadyWar/Raid/Name"));
+        System.Collections.Generic.List<int> listHP = new System.Collections.Generic.List<int>();
+        CArmy enemy = CArmyMgr.Instance.GetArmy(CTMsgProc.ArmyID);
+        for (int i = 0; i < enemy.GetCollectCharCount(); i++)
+        {
+            CMultiData data = CCharactorMgr.Instance.GetChar(enemy.GetCollectCharID(i)).GetFightData();
+            listHP.Add((int)data.GetData(CMultiData.EM_DataType.EM_DataType_HPMax, CMultiData.EM_DataPart.EM_DataPart_Base));
+        }
+        foreach (ServerRaidCorp corp in raid.m_mCorp.Values)
+        {
+            Assert.Contains(corp.m_nHP, listHP);
+        }
+        HomeJob.Click("UIReadyWarGuildRaid/ReadyWar/Close");
+        Assert.True(ServerGame.Until(delegate() { return raid.m_nFighter == 0; }, 10));
     }
 }
