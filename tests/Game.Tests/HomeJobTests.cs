@@ -149,7 +149,7 @@ public class AllianceTests
         Console.WriteLine(HostInput.Show());
     }
     // Approval turned off lets an applicant in at once; an officer supports a lower member once (who collects it)
-    // and promotes and removes him; the daily guild reward is taken once; the guild quests are listed; the leader
+    // and promotes and removes him; the daily guild reward is taken once; a guild quest reached is claimed; the leader
     // dissolves the guild.
     [Fact]
     public void SettingsSupportStepsKickRewardDissolve()
@@ -202,12 +202,23 @@ public class AllianceTests
         HomeJob.Click("UIAlliance/Home/NoticeBar");
         Assert.Equal("Donate gold to the guild", HomeJob.Text("UIQuest/Guild/ItemGuild/Info"));
         Assert.EndsWith("0/100", HomeJob.Text("UIQuest/Guild/ItemGuild/Condition"));
+        lock (ServerGame.Server.m_lock)
+        {
+            ServerGame.Server.m_mGuild[nGuildID].m_arryQuestVar[(int)CGuild.EM_GuildQuestType.EM_GuildQuestType_Gold] = 100;
+            GuildHandlers.SendGuild(ServerGame.Server, ServerGame.Server.m_mGuild[nGuildID]);
+        }
+        HomeJob.Click("UIQuest/Close");
+        HomeJob.Click("UIAlliance/Home/NoticeBar");
+        HomeJob.Click("UIQuest/Guild/ItemGuild/Get");
+        Assert.Equal("2000", HomeJob.Text("UIQuestReward/Reward0/Num"));
+        ServerGame.Shows("UIHome/PlayerInfo/Money: 11999");
+        HomeJob.Click("UIQuestReward/OK");
         HomeJob.Click("UIQuest/Close");
         HomeJob.Click("UIAlliance/Home/Grand");
         Assert.Equal("Deputy", HomeJob.Text("UIAlliance/Members/Step/Text"));
         HomeJob.Click("UIAlliance/Members/GetSupport");
         HomeJob.Click("UIMessageBox/Button");
-        ServerGame.Shows("UIHome/PlayerInfo/Money: 14999");
+        ServerGame.Shows("UIHome/PlayerInfo/Money: 16999");
 
         HomeJob.Enter("beara1");
         HomeJob.Click("UIHome/Bookmarks/Left/Alliance");
