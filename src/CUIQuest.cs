@@ -106,12 +106,10 @@ public class CUIQuest : MonoBehaviour
 		NGUITools.SetActive(m_objGuildNum, false);
 		NGUITools.SetActive(m_UIGridAch.gameObject, true);
 		NGUITools.SetActive(m_UIGridTask.gameObject, true);
-		// Static callbacks are cleared before resubscribing, so calling Init again does not leave
-		// this window's handlers attached twice.
-		CRoleQuest.m_dlgtCdnValueChg = null;
-		CRoleQuest.m_dlgtQuestSuc = null;
-		CRoleQuest.m_dlgtQuestDone = null;
-		CRoleQuest.m_dlgQuestBroken = null;
+		// This window's own callbacks are taken off before they are added again, so calling Init again
+		// does not leave them attached twice; the other listeners (CLevelQuest, the rows) stay.
+		CRoleQuest.m_dlgtQuestSuc = (CRoleQuest.FDOnQuestOpr)Delegate.Remove(CRoleQuest.m_dlgtQuestSuc, new CRoleQuest.FDOnQuestOpr(OnQuestSucc));
+		CRoleQuest.m_dlgtQuestDone = (CRoleQuest.FDOnQuestOpr)Delegate.Remove(CRoleQuest.m_dlgtQuestDone, new CRoleQuest.FDOnQuestOpr(OnQuestDone));
 		m_UIGridAch.ClearUp();
 		m_UIGridTask.ClearUp();
 		m_listAch.Clear();

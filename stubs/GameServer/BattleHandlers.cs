@@ -111,16 +111,12 @@ static class BattleHandlers
     }
 
     // A level's unlock animation played (CUIChapterNew): the level is open.
-    [MsgHandler("MsgValue")]
-    static void OnValue(ServerSession s, CTMsg msg)
+    [MsgValueHandler(ITMsgProc.ENUM_ResultType.ENUM_ResultType_QuestLockAni)]
+    static void OnLockAni(ServerSession s, int nIdx)
     {
-        if (msg.GetInt("Type") == (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_QuestLockAni)
+        if (s.Char.GetQuestVar(QuestType.QuestStatus, nIdx) == STATUS_UNLOCKANI)
         {
-            int nIdx = msg.GetInt("Value");
-            if (s.Char.GetQuestVar(QuestType.QuestStatus, nIdx) == STATUS_UNLOCKANI)
-            {
-                SetQuestVar(s, QuestType.QuestStatus, nIdx, STATUS_UNLOCK);
-            }
+            SetQuestVar(s, QuestType.QuestStatus, nIdx, STATUS_UNLOCK);
         }
     }
 
@@ -270,7 +266,12 @@ static class BattleHandlers
     [MsgHandler("MsgFightWinReq")]
     static void OnFightWin(ServerSession s, CTMsg msg)
     {
-        // the other battle types' results are their jobs' (see GameServer.cs)
+        // the other battle types' results are their jobs' (see GameServer.cs); the guild raid's is handed on here
+        if (msg.GetInt("type") == (int)ITMsgProc.ENUM_BattleType.ENUM_BattleType_GuildRaid)
+        {
+            RaidHandlers.OnFightEnd(s, msg);
+            return;
+        }
         if (msg.GetInt("type") != (int)ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE)
         {
             return;
@@ -284,6 +285,7 @@ static class BattleHandlers
         {
             int nStar = Mathf.Clamp(msg.GetInt("star"), 1, 3);
             Win(s, level, nStar, 1);
+            QuestHandlers.Count(s.m_server, s.Char, "Battles_won", 1);
             res.SetInt("star", nStar);
             res.SetInt("exp", level.nExp);
             res.SetInt("coin", level.nGlod);

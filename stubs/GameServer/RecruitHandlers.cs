@@ -131,6 +131,7 @@ public static class RecruitHandlers
         {
             GeneralHandlers.SendGeneral(s, g);
         }
+        QuestHandlers.Count(s.m_server, c, "Recruits", 1);
         ack.SetInt("nRet", (int)EResult.ER_Success);
         ack.SetInt("nNum", nNum);
         for (int i = 0; i < nNum; i++)
