@@ -57,7 +57,7 @@ public class PvPTests
     {
         for (int i = 0; i < nCount; i++)
         {
-            ServerGame.Input("drag " + strWindow + "/Heroes/ReadyWarHero " + strWindow + "/War/Left/L" + i);
+            ServerGame.Input("drag " + strWindow + "/ReadyWar/Heroes/Grid/CorpsTipItem " + strWindow + "/ReadyWar/Mine/C" + i);
         }
     }
 
@@ -222,11 +222,11 @@ public class PvPTests
         int nMyRank = me.m_nRank;
         int nRivalRank = rival.m_nRank;
         ServerGame.Input("click " + strRival + "/Duel");
-        Shown("UIReadyWarPVP/Start");
-        Assert.Equal(rival.m_listGeneral[0].m_nTBID, HostInput.Find("UIReadyWarPVP/War/Right/R0").GetComponent<CorpsItem>().m_GeneralID);
+        Shown("UIReadyWarPVP/ReadyWar/Start");
+        Assert.Equal(rival.m_listGeneral[0].m_nTBID, HostInput.Find("UIReadyWarPVP/ReadyWar/Enemy/C0").GetComponent<CorpsItem>().m_GeneralID);
         Place("UIReadyWarPVP", me.m_listGeneral.Count);
-        Assert.Equal(me.m_listGeneral.Count + "/" + CPlayer.Instance.BattleMaxHeros, ServerGame.Label("UIReadyWarPVP/HeroCount"));
-        ServerGame.Input("click UIReadyWarPVP/Start");
+        Assert.Equal(me.m_listGeneral.Count + "/" + CPlayer.Instance.BattleMaxHeros, ServerGame.Label("UIReadyWarPVP/ReadyWar/BattleNum"));
+        ServerGame.Input("click UIReadyWarPVP/ReadyWar/Start");
         Fight();
         Assert.Equal(nRivalRank, me.m_nRank);
         Assert.Equal(nMyRank, rival.m_nRank);
@@ -282,9 +282,9 @@ public class PvPTests
         ServerGame.Input("click UIMenuTrials/Panel/Floor1");
         Wait(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIReadyWarTrials); });
         Assert.True(CPlayer.Instance.GetMirroringCount() > 0);
-        Assert.True(HostInput.Find("UIReadyWarTrials/War/Right/R" + CPlayer.Instance.GetMirroringByIndx(0).nPos).GetComponent<CorpsItem>().m_GeneralID > 0);
+        Assert.True(HostInput.Find("UIReadyWarTrials/ReadyWar/Enemy/C" + CPlayer.Instance.GetMirroringByIndx(0).nPos).GetComponent<CorpsItem>().m_GeneralID > 0);
         Place("UIReadyWarTrials", me.m_listGeneral.Count);
-        ServerGame.Input("click UIReadyWarTrials/Start");
+        ServerGame.Input("click UIReadyWarTrials/ReadyWar/Start");
         Fight();
         Shown("UIMenuTrials/Panel/Floor2");
         Wait(delegate() { return floors[1].mFloorStatus == CUIFloor.Status.Curr; });
@@ -327,13 +327,13 @@ public class PvPTests
         Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivLeftCount) + nFights + "/" + nFights, ServerGame.Label("UIActivity_Detail/Times"));
         ServerGame.Input("click UIActivity_Detail/Level0");
         Wait(delegate() { return CUIManager.Instance.IsUIVisible(CClientPreload_UI.UIIdentity.UIIdentity_UIReadyWarActiv); });
-        Assert.Equal(CTBLInfo.Inst.GetActivityInfo(1).strName, ServerGame.Label("UIReadyWarActiv/Title"));
+        Assert.Equal(CTBLInfo.Inst.GetActivityInfo(1).strName, ServerGame.Label("UIReadyWarActiv/ReadyWar/Title"));
         CTBLInfo.ST_MonsterTeam team = CTBLInfo.Inst.GetMonsterTeam(CTBLInfo.Inst.GetActivFightInfo(1).nMonsterTeam);
-        Assert.Equal(CTBLInfo.Inst.GetMonster(team.lstMonster[0]).nGeneralID, HostInput.Find("UIReadyWarActiv/War/Right/R" + team.lstMstPos[0]).GetComponent<CorpsItem>().m_GeneralID);
+        Assert.Equal(CTBLInfo.Inst.GetMonster(team.lstMonster[0]).nGeneralID, HostInput.Find("UIReadyWarActiv/ReadyWar/Enemy/C" + team.lstMstPos[0]).GetComponent<CorpsItem>().m_GeneralID);
         CTBLInfo.CActivFight fight = CTBLInfo.Inst.GetActivFightInfo(1);
         CBag bag = CPlayer.Instance.GetBagByType(CTBLInfo.Inst.GetBagObjInfo(fight.listReward[0]).m_nBagObjType);
         int nReward = bag.GetItemCountByTBID(fight.listReward[0]);
-        ServerGame.Input("click UIReadyWarActiv/Start");
+        ServerGame.Input("click UIReadyWarActiv/ReadyWar/Start");
         Fight();
         Shown(strExp);
         ServerGame.Input("click " + strExp);
