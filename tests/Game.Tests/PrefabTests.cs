@@ -34,4 +34,20 @@ public class PrefabTests
         Application.RegisterLogCallback(null);
         Assert.Empty(listError);
     }
+
+    // Every window that the UIPrefabList table names, by id, has its prefab resource for CUIManager to open.
+    [Fact]
+    public void EveryListedWindowHasItsPrefab()
+    {
+        CTBLLoader loader = new CTBLLoader();
+        loader.LoadFromFile("config/tbl/UIPrefabList");
+        Assert.True(loader.GetLineCount() > 0);
+        for (int i = 0; i < loader.GetLineCount(); i++)
+        {
+            string strPath;
+            loader.GoToLineByIndex(i);
+            loader.GetStringByName("Path", out strPath);
+            Assert.True(Resources.Load(strPath) != null, strPath);
+        }
+    }
 }
