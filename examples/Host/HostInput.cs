@@ -4,6 +4,7 @@
 //   type PATH TEXT    select the input, set its value, leave it
 //   drag PATH PATH    press the first object, drag it over the second and release it there
 //   key NAME          press a key (a KeyCode name, e.g. Return) for the next frame
+//   tap X Y           touch the screen at pixel X, Y (from the bottom left), not on an object, for the next frame
 //   frames N          run N frames before the next command
 //   show              the open windows: the text of each active label and input in them, and their buttons
 //   quit              stop
@@ -36,6 +37,9 @@ public static class HostInput
                     return Drag(parts[1], parts[2]);
                 case "key":
                     Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), parts[1]));
+                    return "";
+                case "tap":
+                    Input.Press(new Vector3(float.Parse(parts[1]), float.Parse(parts[2]), 0f));
                     return "";
                 case "frames":
                     nFrames = int.Parse(parts[1]);

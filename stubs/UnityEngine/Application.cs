@@ -163,11 +163,16 @@ namespace UnityEngine
     {
         static Dictionary<KeyCode, int> s_dicDown = new Dictionary<KeyCode, int>();
 
+        static int s_nMouseDown = -1;
+        static Vector3 s_vMouse;
+
         public static void Press(KeyCode key) { s_dicDown[key] = Time.s_nFrame + 1; }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        // the left mouse button pressed at a screen position for the next frame; the mouse stays there
+        public static void Press(Vector3 position) { s_vMouse = position; s_nMouseDown = Time.s_nFrame + 1; }
+        public static Vector3 mousePosition { get { return s_vMouse; } }
         public static bool GetKey(KeyCode key) { return GetKeyDown(key); }
         public static bool GetKeyDown(KeyCode key) { int n; return s_dicDown.TryGetValue(key, out n) && n == Time.s_nFrame; }
-        public static bool GetMouseButtonDown(int button) { return false; }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && s_nMouseDown == Time.s_nFrame; }
     }
 
     public static class Screen

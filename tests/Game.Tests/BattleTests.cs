@@ -161,6 +161,16 @@ public class BattleTests : System.IDisposable
         return list;
     }
 
+    // The lord's skill 1 of level 1 (Fire Arrows, on the enemy) in his first slot, as the server's skill sync gives it.
+    static CPlayerSkillManager.ST_PlayerSkillData LordSkill()
+    {
+        CPlayerSkillManager.ST_PlayerSkillData data = new CPlayerSkillManager.ST_PlayerSkillData();
+        data.m_pSkillInfo = CTBLInfo.Inst.GetPlayerSkill(1, 1);
+        data.IsActive = true;
+        CPlayerSkillManager.Instance.Init(new List<CPlayerSkillManager.ST_PlayerSkillData>(new CPlayerSkillManager.ST_PlayerSkillData[] { data }));
+        return data;
+    }
+
     // A chapter level fought to its result: the result window opens with the server's answer.
     static void Fight(int nLev, int[] arrRed, int[] arrBlue)
     {
@@ -283,12 +293,7 @@ public class BattleTests : System.IDisposable
     {
         StartGame();
         PlayerArmy(5, new int[] { 2 });
-        List<CPlayerSkillManager.ST_PlayerSkillData> listSkill = new List<CPlayerSkillManager.ST_PlayerSkillData>();
-        CPlayerSkillManager.ST_PlayerSkillData data = new CPlayerSkillManager.ST_PlayerSkillData();
-        data.m_pSkillInfo = CTBLInfo.Inst.GetPlayerSkill(1, 1);
-        data.IsActive = true;
-        listSkill.Add(data);
-        CPlayerSkillManager.Instance.Init(listSkill);
+        CPlayerSkillManager.ST_PlayerSkillData data = LordSkill();
         BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE, new int[] { 9, 10 }, 900, 20, 400, 5);
         int nWait = 0;
         Assert.Equal("", HostInput.Run("click UIFight/SpeedUp", ref nWait));
@@ -311,5 +316,41 @@ public class BattleTests : System.IDisposable
         Assert.Same(data.m_pSkillInfo, cast().m_pSkillData);
         AssertNoError();
         CPlayerSkillManager.Instance.Init(new List<CPlayerSkillManager.ST_PlayerSkillData>());
+    }
+
+    // A lord skill armed on its button, once cooled down, and cast where the battlefield is tapped (on the first enemy
+    // general): each enemy unit that its area covers loses the skill's damage, and its cooldown runs again.
+    [Fact]
+    public void LordSkillCastByTap()
+    {
+        StartGame();
+        PlayerArmy(5, new int[] { 2 });
+        CTBLInfo.ST_PlayerSkill skill = LordSkill().m_pSkillInfo;
+        BattleAsk(ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE, new int[] { 9, 10 }, 900, 20, 400, 5);
+        CUIFight fight = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIFight).GetObj().GetComponent<CUIFight>();
+        Frames((int)(skill.fCDTime / EngineHost.FrameTime) + 30, delegate() { return fight.IsSkillInCD(1); });
+        int nWait = 0;
+        Assert.Equal("", HostInput.Run("click UIFight/Skill1", ref nWait));
+        List<CRole> listRole = Formations(false).SelectMany(delegate(CFormation f) { return f.Roles; }).ToList();
+        List<Vector3> listPos = listRole.ConvertAll(delegate(CRole r) { return r.ObjRole.transform.localPosition; });
+        List<float> listHP = listRole.ConvertAll(delegate(CRole r) { return r.HP; });
+        Vector3 v = Camera.main.WorldToScreenPoint(CFight.getFormationCenter(Formations(false)[0]));
+        Assert.Equal("", HostInput.Run("tap " + (int)v.x + " " + (int)v.y, ref nWait));
+        Frames(20, null);
+        Assert.False(fight.IsSkillInCD(1));
+        CPlayerSkill cast = Array.Find(BattleTest.Instance.m_objParent.GetComponentsInChildren<CPlayerSkill>(), delegate(CPlayerSkill c) { return !c.m_bIsSelf; });
+        Assert.Same(skill, cast.m_pSkillData);
+        // the units inside its area when it was cast and still (it hits them as they stand at its attack point)
+        int nHit = 0;
+        for (int i = 0; i < listRole.Count; i++)
+        {
+            if (cast.IsInSkill(listPos[i]) && cast.IsInSkill(listRole[i].ObjRole.transform.localPosition))
+            {
+                Assert.True(listRole[i].HP <= Math.Max(0, listHP[i] - skill.nDamage), listHP[i] + " -> " + listRole[i].HP);
+                nHit++;
+            }
+        }
+        Assert.True(nHit > 3, "units hit: " + nHit);
+        AssertNoError();
     }
 }
