@@ -12,9 +12,8 @@ public class ChapterBattleTests : System.IDisposable
         CArmyMgr.Destroy();
     }
 
-    // The first chapter's first level, from the map to its ready-war window (a chapter left open goes back first; the
-    // map takes a touch once it stands still).
-    static void ToReadyWar()
+    // The first chapter, from the map (a chapter left open goes back first; the map takes a touch once it stands still).
+    static void ToChapter()
     {
         if (HostInput.Find("UIChapter/Back") != null)
         {
@@ -23,6 +22,12 @@ public class ChapterBattleTests : System.IDisposable
         }
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Input("click UIHome/Map/Panel/Chapter0") == ""; }));
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIChapter/Back") != null; }));
+    }
+
+    // The first chapter's first level, from the map to its ready-war window.
+    static void ToReadyWar()
+    {
+        ToChapter();
         ServerGame.Input("click UIChapter/Right/Levels/Level0");
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIReadyWarPve/ReadyWar/Start") != null; }));
     }
@@ -97,6 +102,42 @@ public class ChapterBattleTests : System.IDisposable
         ServerGame.Input("click UIReadyWarPve/ReadyWar/PVE/Sweep");
         Assert.True(ServerGame.Toast(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_StaminaInvalid)));
         Assert.Null(HostInput.Find("UISweepTip/Single"));
+    }
+
+    // A chapter's first star reward claimed from its window once the chapter's stars reach the reward's line: its items
+    // come into the bags and it shows received; the next reward, whose line the stars don't reach, is refused with the
+    // window's own message.
+    [Fact]
+    public void ChapterStarRewardClaimed()
+    {
+        ServerCharacter c = ServerGame.Home("chest1");
+        CTBLInfo.AwardPack pack = CTBLInfo.Inst.GetChapterAwards(0, 0, true);
+        lock (ServerGame.Server.m_lock)
+        {
+            c.m_mQuestVar[(int)QuestType.QuestChapterStar] = new System.Collections.Generic.Dictionary<int, int>();
+            c.m_mQuestVar[(int)QuestType.QuestChapterStar][0] = pack.m_Line;
+        }
+        ServerGame.Home("chest1");
+        ToChapter();
+        int[] arrBefore = pack.m_Awards.ConvertAll(delegate(CTBLInfo.Award a) { return Count(a.BagID); }).ToArray();
+        ServerGame.Input("click UIChapter/Left");
+        ServerGame.Input("click UIChapter/Reward/Pack0/Get");
+        Assert.True(ServerGame.Toast(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_ChapterAward)));
+        for (int i = 0; i < arrBefore.Length; i++)
+        {
+            Assert.Equal(arrBefore[i] + pack.m_Awards[i].BagNum, Count(pack.m_Awards[i].BagID));
+        }
+        Assert.Equal(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_HaveReceived), ServerGame.Label("UIChapter/Reward/Pack0/Get/Label"));
+
+        ServerGame.Input("click UIChapter/Reward/Pack1/Get");
+        Assert.True(ServerGame.Toast(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_ChapterStarLack)));
+        Assert.Equal(1, c.GetQuestVar(QuestType.QuestChapterReward, 0));
+        ServerGame.Input("click UIChapter/Reward/Close");
+    }
+
+    static int Count(int nTBID)
+    {
+        return CPlayer.Instance.GetBagByType(CTBLInfo.Inst.GetBagObjInfo(nTBID).m_nBagObjType).GetItemCountByTBID(nTBID);
     }
 
     // Offline (isNet 0, the game's own accounts; a run without armies): the login builds the local player and army; a
