@@ -130,6 +130,8 @@ public static class GuildHandlers
         r.SetString("Notice", g.m_strNotice);
         r.SetString("CreateTime", g.m_strCreateTime);
         r.SetInt("Icon", g.m_nIcon);
+        r.SetInt("CurPoint", g.m_nWeekWin);
+        r.SetInt("Rank", g.m_nRank);
         for (int i = 0; i < g.m_arryQuestVar.Length; i++)
         {
             r.SetInt("QuestVar[" + i + "]", g.m_arryQuestVar[i]);

@@ -238,6 +238,107 @@ public class PvPTests
         Assert.Equal(me.m_nID, CUIPVPRecord.m_listRecords.Find(delegate(CUIPVPRecord.ST_DuelRecord r) { return r.nEnemyID == rival.m_nID && r.nWin == 1; }).nPlayerID);
     }
 
+    // A level 3 guild on the server led by the character.
+    static ServerGuild Guild(ServerCharacter c)
+    {
+        ServerGuild g = new ServerGuild();
+        g.m_nID = ServerGame.Server.NewID();
+        g.m_strName = c.m_strName + " Guild";
+        g.m_nLev = 3;
+        ServerGuildMember m = new ServerGuildMember();
+        m.m_char = c;
+        m.m_nStep = (int)CGuild.EM_GuildStep.EM_GuildStep_President;
+        g.m_listMember.Add(m);
+        ServerGame.Server.m_mGuild.Add(g.m_nID, g);
+        c.m_nGuildID = g.m_nID;
+        return g;
+    }
+
+    // Guild duels from the alliance window: the enemy guild (the one ranked just above), the rank list and a record
+    // the server holds, the cooldown cleared from the message box, a duel through the PvP ready-war window won (the
+    // guild's win, point and rank, the new record, the last challenge used), the challenges bought back.
+    [Fact]
+    public void GuildDuel()
+    {
+        ServerCharacter rival = HomeJob.Enter("gduelrival");
+        ServerGuild enemy;
+        lock (ServerGame.Server.m_lock)
+        {
+            enemy = Guild(rival);
+            for (int i = 0; i < CArmy.MAXHEROCOUNT; i++)
+            {
+                rival.m_arryFormation[(int)CArmy.EM_FormationType.EM_FormationType_PVP, i] = i == 0 ? rival.m_listGeneral[0].m_nID : 0;
+            }
+        }
+        ServerGuild guild = null;
+        ServerCharacter me = Enter("gduelplayer", delegate(ServerCharacter c)
+        {
+            c.m_nLev = 10;
+            c.m_nGold = 500;
+            c.m_mAttr[(int)EM_ATTR_DEFINE.duelguildnum] = 2;
+            c.m_mAttr[(int)EM_ATTR_DEFINE.refreshduel] = 0;
+            c.m_mCoolDown[4].m_bActive = true;
+            c.m_mCoolDown[4].m_end = DateTime.Now.AddMinutes(10);
+            Veterans(c, CArmy.EM_FormationType.EM_FormationType_PVP);
+            guild = Guild(c);
+            ServerGuildDuel r = new ServerGuildDuel();
+            r.m_nID = 5;
+            r.m_enemy = enemy;
+            r.m_nEnemyWin = 2;
+            guild.m_listDuel.Add(r);
+        });
+        ServerGame.Input("click UIHome/Bookmarks/Left/Alliance");
+        HomeJob.Click("UIAlliance/Home/PVP");
+        Shown("UIPVPGuild/Enemy/Name");
+        Assert.Equal("<" + enemy.m_strName + ">", ServerGame.Label("UIPVPGuild/Enemy/Name"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPRecordRank) + enemy.m_nRank, ServerGame.Label("UIPVPGuild/Enemy/Rank"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildDuelCount) + "1/3", ServerGame.Label("UIPVPGuild/DuelNum"));
+
+        // the rank list and the record
+        ServerGame.Input("click UIPVPGuild/Rank");
+        Shown("UIPVPGuildInfo/RankTab/List/Grid/PVPGuildRankSlot");
+        Assert.Equal("" + guild.m_nRank, ServerGame.Label(Row("UIPVPGuildInfo/RankTab/List/Grid", "Name", "<" + guild.m_strName + ">") + "/Rank"));
+        ServerGame.Input("click UIPVPGuildInfo/Record");
+        Shown("UIPVPGuildInfo/RecordTab/List/Grid/PVPGuildRecordSlot");
+        Assert.Equal("0 : 2", ServerGame.Label("UIPVPGuildInfo/RecordTab/List/Grid/PVPGuildRecordSlot/Score"));
+        Assert.Equal(enemy.m_strName, ServerGame.Label("UIPVPGuildInfo/RecordTab/List/Grid/PVPGuildRecordSlot/BName"));
+        ServerGame.Input("click UIPVPGuildInfo/Close");
+
+        // the cooldown cleared
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildRefreshCDBtn), ServerGame.Label("UIPVPGuild/Duel/Text"));
+        ServerGame.Input("click UIPVPGuild/Duel");
+        Box(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildRefreshCD);
+        ServerGame.Input("click UIMessageBox/Cost");
+        Wait(delegate() { return ServerGame.Label("UIPVPGuild/Duel/Text") == Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildDuelStart); });
+        Assert.Equal(500 - GlobalParam.Instance.GetInt(58), me.m_nGold);
+
+        // the duel, won against the enemy guild's defender
+        ServerGame.Input("click UIPVPGuild/Duel");
+        Shown("UIReadyWarPVP/ReadyWar/Start");
+        Assert.Equal(rival.m_listGeneral[0].m_nTBID, HostInput.Find("UIReadyWarPVP/ReadyWar/Enemy/C0").GetComponent<CorpsItem>().m_GeneralID);
+        Place("UIReadyWarPVP", me.m_listGeneral.Count);
+        ServerGame.Input("click UIReadyWarPVP/ReadyWar/Start");
+        Fight();
+        Shown("UIPVPGuild/DuelNum");
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildDuelCount) + "0/3", ServerGame.Label("UIPVPGuild/DuelNum"));
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildCurAllWin) + "1", ServerGame.Label("UIPVPGuild/Self/Wins"));
+        ServerGame.Input("click UIPVPGuild/Record");
+        Wait(delegate() { return Row("UIPVPGuildInfo/RecordTab/List/Grid", "Score", "1 : 0") != null; });
+        Assert.True(HostInput.Find(Row("UIPVPGuildInfo/RecordTab/List/Grid", "Score", "1 : 0") + "/Win").activeSelf);
+        ServerGame.Input("click UIPVPGuildInfo/Rule");
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildCurRank) + "1", ServerGame.Label("UIPVPGuildInfo/RuleTab/Rank"));
+        ServerGame.Input("click UIPVPGuildInfo/Close");
+
+        // no challenges left: bought back
+        Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildRefreshNumBtn), ServerGame.Label("UIPVPGuild/Duel/Text"));
+        ServerGame.Input("click UIPVPGuild/Duel");
+        Box(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildRefreshNum);
+        ServerGame.Input("click UIMessageBox/Cost");
+        Wait(delegate() { return ServerGame.Label("UIPVPGuild/DuelNum").EndsWith("3/3"); });
+        Assert.Equal(500 - GlobalParam.Instance.GetInt(58) - GlobalParam.Instance.GetInt(59), me.m_nGold);
+        ServerGame.Input("click UIPVPGuild/Close");
+    }
+
     // The trials: the floors from the character's progress, a chest floor won at once (its soul given, the next floor
     // current), the reset from the message box (back to floor 1, the resets counted), a fight floor against another
     // character mirrored (MsgSynMirroring), fought from the ready-war window to a win: the next floor and its soul.
