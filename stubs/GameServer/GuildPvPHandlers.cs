@@ -224,6 +224,7 @@ public static class GuildPvPHandlers
         ServerGuild winner = nWin == 1 ? g : enemy;
         winner.m_nPoint++;
         winner.m_nWeekWin++;
+        winner.m_arryQuestVar[(int)CGuild.EM_GuildQuestType.EM_GuildQuestType_WinPoint]++;
         winner.m_nStreak++;
         winner.m_nBestStreak = Math.Max(winner.m_nBestStreak, winner.m_nStreak);
         (nWin == 1 ? enemy : g).m_nStreak = 0;

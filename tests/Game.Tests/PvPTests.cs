@@ -322,6 +322,7 @@ public class PvPTests
         Shown("UIPVPGuild/DuelNum");
         Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildDuelCount) + "0/3", ServerGame.Label("UIPVPGuild/DuelNum"));
         Assert.Equal(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildCurAllWin) + "1", ServerGame.Label("UIPVPGuild/Self/Wins"));
+        Assert.Equal(1, guild.m_arryQuestVar[(int)CGuild.EM_GuildQuestType.EM_GuildQuestType_WinPoint]);
         ServerGame.Input("click UIPVPGuild/Record");
         Wait(delegate() { return Row("UIPVPGuildInfo/RecordTab/List/Grid", "Score", "1 : 0") != null; });
         Assert.True(HostInput.Find(Row("UIPVPGuildInfo/RecordTab/List/Grid", "Score", "1 : 0") + "/Win").activeSelf);
