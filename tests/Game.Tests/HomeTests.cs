@@ -108,9 +108,9 @@ public class HomeTests
         ServerGame.Shows("UIScreenText/Line3: Not enough gold.");
         HomeGame.OnServer(c, delegate(ServerSession s) { c.m_nGold = 1000; HomeHandlers.SendBaseInfo(s); });
         HomeGame.Run("click UIRecruitMain/RiceTen");
+        // the free draw's hero window may still be open: wait for the server to take the gold and give the generals
+        Assert.True(ServerGame.Until(delegate() { lock (ServerGame.Server.m_lock) { return c.m_nGold == 100 && c.FindGeneralByTBID(1) != null; } }));
         ServerGame.Shows("UIRecruitHero/Mask [button]");
-        Assert.Equal(100, c.m_nGold);
-        Assert.NotNull(c.FindGeneralByTBID(1));
         for (int i = 0; i < 10 && HostInput.Find("UIRecruitHero/Mask") != null; i++)
         {
             HomeGame.Run("click UIRecruitHero/Mask");
