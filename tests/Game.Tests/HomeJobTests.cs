@@ -247,29 +247,15 @@ public class MailTests
     public void ReadTakeAndClear()
     {
         ServerCharacter c = HomeJob.Enter("postm1");
-        string strIni = System.IO.Path.GetTempFileName();
-        System.IO.File.WriteAllText(strIni, "[GMList]\ngmpost1\n");
-        ServerGame.Server.m_strGMList = strIni;
-        try
+        ServerGame.EnterGM("gmpost1", "gmpost1");
+        HomeJob.Click("UIGMTool/Reset");
+        foreach (string strLine in new string[] { "PlayerID " + c.m_nID, "Title Court gift", "Content The court sends you gold.",
+            "Reward1/ID 3", "Reward1/Num 50", "Reward2/ID 1001", "Reward2/Num 2" })
         {
-            ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
-            anysdk.AnySDKUser.s_strAccount = "gmpost1";
-            ServerGame.Input("click UIistar/Panel/PlatformLogin");
-            Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
-            LoginUtility.CreateChar("gmpost1", GameDef.EM_Sex.EM_Sex_Male);
-            HomeJob.Click("UIGMTool/Reset");
-            foreach (string strLine in new string[] { "PlayerID " + c.m_nID, "Title Court gift", "Content The court sends you gold.",
-                "Reward1/ID 3", "Reward1/Num 50", "Reward2/ID 1001", "Reward2/Num 2" })
-            {
-                ServerGame.Input("type UIGMTool/" + strLine);
-            }
-            HomeJob.Click("UIGMTool/OK");
-            Assert.True(ServerGame.Until(delegate() { return c.m_listMail.Count == 1; }, 10));
+            ServerGame.Input("type UIGMTool/" + strLine);
         }
-        finally
-        {
-            ServerGame.Server.m_strGMList = null;
-        }
+        HomeJob.Click("UIGMTool/OK");
+        Assert.True(ServerGame.Until(delegate() { return c.m_listMail.Count == 1; }, 10));
         c = HomeJob.Enter("postm1");
         MailHandlers.Send(ServerGame.Server, c, "Pay", "Your pay.", "money 0 300");
         MailHandlers.Send(ServerGame.Server, c, "Welcome", "Welcome, lord.");

@@ -150,6 +150,27 @@ static class ServerGame
         return Enter(strAccount, "1:" + strAccount);
     }
 
+    // An account of the served GM list signed in with a new character of the given name: it enters at the GM tool.
+    public static void EnterGM(string strAccount, string strName)
+    {
+        string strIni = Path.GetTempFileName();
+        File.WriteAllText(strIni, "[ServerList]\n[GMList]\n" + strAccount + "\n");
+        Server.m_strGMList = strIni;
+        try
+        {
+            ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+            anysdk.AnySDKUser.s_strAccount = strAccount;
+            Input("click UIistar/Panel/PlatformLogin");
+            Xunit.Assert.True(Until(delegate() { return Scene == "SG_CreateChar"; }));
+            LoginUtility.CreateChar(strName, GameDef.EM_Sex.EM_Sex_Male);
+            Xunit.Assert.True(Until(delegate() { return HostInput.Find("UIGMTool/OK") != null; }));
+        }
+        finally
+        {
+            Server.m_strGMList = null;
+        }
+    }
+
     // After the login: the character made when there is none, the advert closed, the home screen.
     public static ServerCharacter Enter(string strAccount, string strKey)
     {

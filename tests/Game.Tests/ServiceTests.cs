@@ -333,23 +333,8 @@ public class GMTests
         ServerGame.Input("key Return");
 
         // an account of the served GM list enters at the GM tool
-        string strIni = System.IO.Path.GetTempFileName();
-        System.IO.File.WriteAllText(strIni, "[ServerList]\n[GMList]\nadmin01\n");
-        ServerGame.Server.m_strGMList = strIni;
-        try
-        {
-            ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
-            anysdk.AnySDKUser.s_strAccount = "admin01";
-            ServerGame.Input("click UIistar/Panel/PlatformLogin");
-            Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_CreateChar"; }));
-            LoginUtility.CreateChar("Keeper01", GameDef.EM_Sex.EM_Sex_Male);
-            Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIGMTool/OK") != null; }));
-            Assert.True(CPlayer.Instance.m_info.bIsGM);
-        }
-        finally
-        {
-            ServerGame.Server.m_strGMList = null;
-        }
+        ServerGame.EnterGM("admin01", "Keeper01");
+        Assert.True(CPlayer.Instance.m_info.bIsGM);
         Console.WriteLine(HostInput.Show());
     }
 }
