@@ -69,7 +69,7 @@ public static class ActivityHandlers
         {
             CTBLInfo.CActivFight fight = CTBLInfo.Inst.GetActivFightInfo(nID);
             if (fight.nMonsterTeam == nTeam && c.m_nLev >= fight.nLimitLevel && c.m_nStamina >= fight.nCostStamina
-                && PvPServer.Attr(c, CountAttr(fight.nType)) < FightVip(c, fight.nType).nParam
+                && ServerGive.GetAttr(c, CountAttr(fight.nType)) < FightVip(c, fight.nType).nParam
                 && Open(c, CTBLInfo.Inst.GetActivityInfo(fight.nType)))
             {
                 CTMsg ask = PvPServer.BattleAsk(c, ITMsgProc.ENUM_BattleType.ENUM_BattleType_Activity, nTeam);
@@ -97,7 +97,7 @@ public static class ActivityHandlers
         {
             c.m_nStamina -= fight.nCostStamina;
             s.Send(LoginHandlers.BaseInfo(c));
-            PvPServer.SetAttr(s, CountAttr(fight.nType), PvPServer.Attr(c, CountAttr(fight.nType)) + 1);
+            ServerGive.SetAttr(s.m_server, s.Char, CountAttr(fight.nType), ServerGive.GetAttr(c, CountAttr(fight.nType)) + 1);
             foreach (int nItem in fight.listReward)
             {
                 ServerReward.AddItem(s, nItem, 1);
@@ -206,8 +206,8 @@ public static class ActivityHandlers
     {
         ServerCharacter c = s.Char;
         CTMsg ret = new CTMsg("MsgActivityTigerUseRes");
-        int nFree = PvPServer.Attr(c, EM_ATTR_DEFINE.activity_count_tiger);
-        int nCash = PvPServer.Attr(c, EM_ATTR_DEFINE.activity_count_tiger_cash);
+        int nFree = ServerGive.GetAttr(c, EM_ATTR_DEFINE.activity_count_tiger);
+        int nCash = ServerGive.GetAttr(c, EM_ATTR_DEFINE.activity_count_tiger_cash);
         int nCost = CTBLInfo.Inst.GetVipConfig(c.m_nVipLev, CTBLInfo.EM_VipModule.EM_VIP_TIGERDEFAULTRICE).nParam
             + CTBLInfo.Inst.GetVipConfig(c.m_nVipLev, CTBLInfo.EM_VipModule.EM_VIP_TIGERRICEADT).nParam * nCash;
         if (nPaid == 0 && nFree >= CTBLInfo.Inst.GetVipConfig(c.m_nVipLev, CTBLInfo.EM_VipModule.EM_VIP_TIGERCOUNT).nParam)
@@ -222,11 +222,11 @@ public static class ActivityHandlers
         {
             if (nPaid == 0)
             {
-                PvPServer.SetAttr(s, EM_ATTR_DEFINE.activity_count_tiger, nFree + 1);
+                ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.activity_count_tiger, nFree + 1);
             }
             else
             {
-                PvPServer.SetAttr(s, EM_ATTR_DEFINE.activity_count_tiger_cash, nCash + 1);
+                ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.activity_count_tiger_cash, nCash + 1);
             }
             int[] arryObj = { Draw(), Draw(), Draw() };
             Dictionary<int, int> mPrize = new Dictionary<int, int>();

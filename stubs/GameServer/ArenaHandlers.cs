@@ -143,13 +143,13 @@ public static class ArenaHandlers
                     ServerCharacter enemy;
                     // refused as the window refuses it: no duels left, or cooling down
                     if (!s.m_server.m_mChar.TryGetValue(msg.GetInt("ID_A"), out enemy) || enemy == c
-                        || PvPServer.Attr(c, EM_ATTR_DEFINE.duelnum) >= GlobalParam.Instance.GetInt(GlobalParam.GLOBAL.DUEL_NUM)
+                        || ServerGive.GetAttr(c, EM_ATTR_DEFINE.duelnum) >= GlobalParam.Instance.GetInt(GlobalParam.GLOBAL.DUEL_NUM)
                         || PvPServer.CoolingDown(c, (int)CCoolDown.EM_COOLDOWN_TYPE.DUEL_PVP))
                     {
                         return;
                     }
-                    SetDuelNum(s, PvPServer.Attr(c, EM_ATTR_DEFINE.duelnum) + 1);
-                    PvPServer.SetCoolDown(s, (int)CCoolDown.EM_COOLDOWN_TYPE.DUEL_PVP, true);
+                    SetDuelNum(s, ServerGive.GetAttr(c, EM_ATTR_DEFINE.duelnum) + 1);
+                    ServerGive.SetCoolDown(s.m_server, s.Char, (int)CCoolDown.EM_COOLDOWN_TYPE.DUEL_PVP, true);
                     CTMsg ask = PvPServer.BattleAsk(c, ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVP, enemy.m_nID);
                     PvPServer.AddArmy(ask, enemy, CArmy.EM_FormationType.EM_FormationType_PVP);
                     s.Send(ask);
@@ -170,17 +170,17 @@ public static class ArenaHandlers
             case ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_PVPCDRefresh:
                 if (PvPServer.CoolingDown(c, (int)CCoolDown.EM_COOLDOWN_TYPE.DUEL_PVP) && PvPServer.PayGold(s, GlobalParam.Instance.GetInt(48)))
                 {
-                    PvPServer.SetCoolDown(s, (int)CCoolDown.EM_COOLDOWN_TYPE.DUEL_PVP, false);
+                    ServerGive.SetCoolDown(s.m_server, s.Char, (int)CCoolDown.EM_COOLDOWN_TYPE.DUEL_PVP, false);
                 }
                 break;
             case ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_PVPDuelNumRefresh:
                 {
-                    int nRefresh = PvPServer.Attr(c, EM_ATTR_DEFINE.refreshduel);
+                    int nRefresh = ServerGive.GetAttr(c, EM_ATTR_DEFINE.refreshduel);
                     CTBLInfo.ST_VipConfig vip = CTBLInfo.Inst.GetVipConfig(c.m_nVipLev, CTBLInfo.EM_VipModule.EM_VIP_REFRESHPVP);
                     if (nRefresh < vip.nParam && PvPServer.PayGold(s, GlobalParam.Instance.GetInt(49) * (1 + nRefresh)))
                     {
                         c.m_nRefreshDuel = nRefresh + 1;
-                        PvPServer.SetAttr(s, EM_ATTR_DEFINE.refreshduel, nRefresh + 1);
+                        ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.refreshduel, nRefresh + 1);
                         SetDuelNum(s, 0);
                     }
                 }
@@ -200,7 +200,7 @@ public static class ArenaHandlers
     static void SetDuelNum(ServerSession s, int n)
     {
         s.Char.m_nDuelNum = n;
-        PvPServer.SetAttr(s, EM_ATTR_DEFINE.duelnum, n);
+        ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.duelnum, n);
         s.Send(LoginHandlers.BaseInfo(s.Char));
     }
 

@@ -408,7 +408,7 @@ public static class GuildHandlers
         {
             s.Send(Ack(ITMsgProc.ENUM_CommonRetAck.ENUM_CommonRetAck_QuitGuild));
         }
-        ServerGive.StartCoolDown(server, m.m_char, APPLY_COOLDOWN);
+        ServerGive.SetCoolDown(server, m.m_char, APPLY_COOLDOWN, true);
     }
 
     [MsgHandler("MsgKickMember")]

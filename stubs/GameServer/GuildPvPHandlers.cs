@@ -84,7 +84,7 @@ public static class GuildPvPHandlers
 
     static void SetDuelNum(ServerSession s, int n)
     {
-        PvPServer.SetAttr(s, EM_ATTR_DEFINE.duelguildnum, n);
+        ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.duelguildnum, n);
     }
 
     [MsgHandler("MsgDuelEventGuild")]
@@ -120,14 +120,14 @@ public static class GuildPvPHandlers
                 {
                     // refused as the window refuses it: no duels left, or cooling down
                     ServerGuild enemy = Enemy(s.m_server, g);
-                    if (enemy == null || PvPServer.Attr(c, EM_ATTR_DEFINE.duelguildnum) >= GlobalParam.Instance.GetInt(GlobalParam.GLOBAL.DUEL_GUILD_NUM)
+                    if (enemy == null || ServerGive.GetAttr(c, EM_ATTR_DEFINE.duelguildnum) >= GlobalParam.Instance.GetInt(GlobalParam.GLOBAL.DUEL_GUILD_NUM)
                         || PvPServer.CoolingDown(c, COOLDOWN))
                     {
                         return;
                     }
                     ServerCharacter defender = enemy.Members[enemy.m_listDuel.Count % enemy.Members.Count].m_char;
-                    SetDuelNum(s, PvPServer.Attr(c, EM_ATTR_DEFINE.duelguildnum) + 1);
-                    PvPServer.SetCoolDown(s, COOLDOWN, true);
+                    SetDuelNum(s, ServerGive.GetAttr(c, EM_ATTR_DEFINE.duelguildnum) + 1);
+                    ServerGive.SetCoolDown(s.m_server, s.Char, COOLDOWN, true);
                     CTMsg ask = PvPServer.BattleAsk(c, ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVPGuild, defender.m_nID);
                     PvPServer.AddArmy(ask, defender, CArmy.EM_FormationType.EM_FormationType_PVP);
                     s.Send(ask);
@@ -187,17 +187,17 @@ public static class GuildPvPHandlers
             case ITMsgProc.ENUM_DuelEventGuild.ENUM_DuelEventGuild_RefreshCD:
                 if (PvPServer.CoolingDown(c, COOLDOWN) && PvPServer.PayGold(s, GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emPVPGuildRefreshCDGold)))
                 {
-                    PvPServer.SetCoolDown(s, COOLDOWN, false);
+                    ServerGive.SetCoolDown(s.m_server, s.Char, COOLDOWN, false);
                 }
                 break;
             case ITMsgProc.ENUM_DuelEventGuild.ENUM_DuelEventGuild_RefreshNum:
                 {
-                    int nRefresh = PvPServer.Attr(c, EM_ATTR_DEFINE.refreshduel);
+                    int nRefresh = ServerGive.GetAttr(c, EM_ATTR_DEFINE.refreshduel);
                     CTBLInfo.ST_VipConfig vip = CTBLInfo.Inst.GetVipConfig(c.m_nVipLev, CTBLInfo.EM_VipModule.EM_VIP_REFRESHPVP);
                     if (nRefresh < vip.nParam && PvPServer.PayGold(s, GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emPVPGuildRefreshNumGold)))
                     {
                         c.m_nRefreshDuel = nRefresh + 1;
-                        PvPServer.SetAttr(s, EM_ATTR_DEFINE.refreshduel, nRefresh + 1);
+                        ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.refreshduel, nRefresh + 1);
                         SetDuelNum(s, 0);
                     }
                 }

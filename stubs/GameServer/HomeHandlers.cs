@@ -219,11 +219,9 @@ public static class HomeHandlers
 
     public static void SendAttr(ServerSession s, EM_ATTR_DEFINE emAttr)
     {
-        int nValue;
-        s.Char.m_mAttr.TryGetValue((int)emAttr, out nValue);
         CTMsg msg = new CTMsg("MsgSynBuildInAttr");
         msg.SetInt("Type", (int)emAttr);
-        msg.SetInt("Value", nValue);
+        msg.SetInt("Value", ServerGive.GetAttr(s.Char, emAttr));
         s.Send(msg);
     }
 

@@ -1,8 +1,6 @@
-// What the game server stand-in's arena, guild duel, trials and activity jobs share (see GameServer.cs): the
-// character's attributes (EM_ATTR_DEFINE, MsgSynBuildInAttr) and cooldowns (MsgCoolDown) sent as they change, the
-// battle it was last sent, and MsgBattleAsk built from a character's army or from a MonsterTeam row, as
+// What the game server stand-in's arena, guild duel, trials and activity jobs share (see GameServer.cs): the battle the
+// character was last sent, and MsgBattleAsk built from a character's army or from a MonsterTeam row, as
 // CTMsgProc.OnTMsgBattleAsk reads it.
-using System;
 using System.Collections.Generic;
 
 public partial class ServerCharacter
@@ -15,58 +13,9 @@ public partial class ServerCharacter
 
 public static class PvPServer
 {
-    static Dictionary<int, int> s_mInterval;
-
-    public static int Attr(ServerCharacter c, EM_ATTR_DEFINE emAttr)
-    {
-        int n;
-        c.m_mAttr.TryGetValue((int)emAttr, out n);
-        return n;
-    }
-
-    public static void SetAttr(ServerSession s, EM_ATTR_DEFINE emAttr, int nValue)
-    {
-        s.Char.m_mAttr[(int)emAttr] = nValue;
-        CTMsg msg = new CTMsg("MsgSynBuildInAttr");
-        msg.SetInt("Type", (int)emAttr);
-        msg.SetInt("Value", nValue);
-        s.Send(msg);
-    }
-
     public static bool CoolingDown(ServerCharacter c, int nID)
     {
         return c.m_mCoolDown[nID].LeftTime > 0;
-    }
-
-    // Starts the cooldown for its table interval, or stops it, and sends it.
-    public static void SetCoolDown(ServerSession s, int nID, bool bActive)
-    {
-        if (s_mInterval == null)
-        {
-            Dictionary<int, int> mInterval = new Dictionary<int, int>();
-            CTBLLoader tbl = new CTBLLoader();
-            tbl.LoadFromFile("config/tbl/CoolDown");
-            for (int i = 0; i < tbl.GetLineCount(); i++)
-            {
-                int nTBLID;
-                int nInterval;
-                tbl.GoToLineByIndex(i);
-                tbl.GetIntByName("ID", out nTBLID);
-                tbl.GetIntByName("Interval", out nInterval);
-                mInterval[nTBLID] = nInterval;
-            }
-            s_mInterval = mInterval;
-        }
-        ServerCoolDown cd = s.Char.m_mCoolDown[nID];
-        cd.m_bActive = bActive;
-        cd.m_end = DateTime.Now.AddSeconds(bActive ? s_mInterval[nID] : 0);
-        CTMsg msg = new CTMsg("MsgCoolDown");
-        msg.SetInt("Count", 1);
-        msg.SetInt("msgSub[0].TBLID", nID);
-        msg.SetInt("msgSub[0].Active", bActive ? 1 : 0);
-        msg.SetInt("msgSub[0].Count", cd.m_nCount);
-        msg.SetInt("msgSub[0].LeftTime", cd.LeftTime);
-        s.Send(msg);
     }
 
     // Pays from the character's gold; false (and nothing paid) when it has too little.

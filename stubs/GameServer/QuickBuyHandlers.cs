@@ -16,13 +16,6 @@ public static class QuickBuyHandlers
     const int MONEY = 2;
     const int SOUL = 3;
 
-    static int Count(ServerCharacter c, EM_ATTR_DEFINE emAttr)
-    {
-        int n;
-        c.m_mAttr.TryGetValue((int)emAttr, out n);
-        return n;
-    }
-
     static int Limit(ServerCharacter c, CTBLInfo.EM_VipModule emModule)
     {
         CTBLInfo.ST_VipConfig config = CTBLInfo.Inst.GetVipConfig(c.m_nVipLev, emModule);
@@ -42,7 +35,7 @@ public static class QuickBuyHandlers
         }
         int nType = msg.GetInt("nType");
         EM_ATTR_DEFINE emAttr = nType == STAMINA ? EM_ATTR_DEFINE.staminabuycount : nType == MONEY ? EM_ATTR_DEFINE.moneybuycount : EM_ATTR_DEFINE.soulbuycount;
-        int nCount = Count(c, emAttr);
+        int nCount = ServerGive.GetAttr(c, emAttr);
         int nSoul = GlobalParam.Instance.GetInt(78);
         int nCost = nType == STAMINA ? 50 * (nCount / 2 + 1) : nType == MONEY ? 20 + nCount * 5 : 20 + nCount * 10;
         bool bOk = (nType == STAMINA || nType == MONEY || nType == SOUL) && c.m_nGold >= nCost
@@ -54,13 +47,10 @@ public static class QuickBuyHandlers
             c.m_nMoney += nType == MONEY ? 15000 + 300 * nCount : 0;
             c.m_nSoul += nType == SOUL ? nSoul + (int)(nSoul * 0.02f * nCount) : 0;
             c.m_mAttr[(int)emAttr] = ++nCount;
-            c.m_nStaminaBuyCount = Count(c, EM_ATTR_DEFINE.staminabuycount);
-            c.m_nMoneyBuyCount = Count(c, EM_ATTR_DEFINE.moneybuycount);
-            c.m_nSoulBuyCount = Count(c, EM_ATTR_DEFINE.soulbuycount);
-            CTMsg attr = new CTMsg("MsgSynBuildInAttr");
-            attr.SetInt("Type", (int)emAttr);
-            attr.SetInt("Value", nCount);
-            s.Send(attr);
+            c.m_nStaminaBuyCount = ServerGive.GetAttr(c, EM_ATTR_DEFINE.staminabuycount);
+            c.m_nMoneyBuyCount = ServerGive.GetAttr(c, EM_ATTR_DEFINE.moneybuycount);
+            c.m_nSoulBuyCount = ServerGive.GetAttr(c, EM_ATTR_DEFINE.soulbuycount);
+            HomeHandlers.SendAttr(s, emAttr);
             ServerReward.SyncBase(s);
         }
         CTMsg ret = new CTMsg("MsgQuickBuyRes");

@@ -3,7 +3,6 @@
 // shows it: the single money draw is free while its cooldown (11) is over and fewer than five free draws were
 // used (attribute recruitcount), the single rice draw spends a recruit order (global 84) when there is one,
 // else is free while its cooldown (12) is over; the rest cost globals 80-83 in money or rice (gold).
-using System;
 using System.Collections.Generic;
 
 public static class RecruitHandlers
@@ -18,8 +17,7 @@ public static class RecruitHandlers
         ServerCharacter c = s.Char;
         CUIRecruitMain.EM_RecruitType emType = (CUIRecruitMain.EM_RecruitType)msg.GetInt("Type");
         int nOrder = GlobalParam.Instance.GetInt(84);
-        int nRecruitCount;
-        c.m_mAttr.TryGetValue((int)EM_ATTR_DEFINE.recruitcount, out nRecruitCount);
+        int nRecruitCount = ServerGive.GetAttr(c, EM_ATTR_DEFINE.recruitcount);
         ServerCoolDown cd = null;
         int nMoney = 0;
         int nGold = 0;
@@ -109,13 +107,10 @@ public static class RecruitHandlers
         }
         if (cd != null)
         {
-            cd.m_bActive = true;
-            cd.m_end = DateTime.Now.AddSeconds(CCoolDownMgr.Inst.Get(cd.m_nTBLID).m_nInterval);
-            HomeHandlers.SendCoolDown(s, cd);
+            ServerGive.SetCoolDown(s.m_server, c, cd.m_nTBLID, true);
             if (cd.m_nTBLID == MONEY_ONCE_CD)
             {
-                c.m_mAttr[(int)EM_ATTR_DEFINE.recruitcount] = nRecruitCount + 1;
-                HomeHandlers.SendAttr(s, EM_ATTR_DEFINE.recruitcount);
+                ServerGive.SetAttr(s.m_server, c, EM_ATTR_DEFINE.recruitcount, nRecruitCount + 1);
             }
         }
         HomeHandlers.SendBaseInfo(s);

@@ -47,10 +47,7 @@ public static class ServerGive
         ServerSession s = server.Online(c.m_nID);
         if (s != null)
         {
-            CTMsg msg = new CTMsg("MsgSynBuildInAttr");
-            msg.SetInt("Type", (int)emAttr);
-            msg.SetInt("Value", nValue);
-            s.Send(msg);
+            HomeHandlers.SendAttr(s, emAttr);
         }
     }
 
@@ -61,33 +58,16 @@ public static class ServerGive
         return nValue;
     }
 
-    // Starts a cooldown of the CoolDown table for its interval.
-    public static void StartCoolDown(GameServer server, ServerCharacter c, int nTBLID)
+    // Starts a cooldown of the CoolDown table for its interval, or stops it, and sends it.
+    public static void SetCoolDown(GameServer server, ServerCharacter c, int nTBLID, bool bActive)
     {
-        CTBLLoader tbl = new CTBLLoader();
-        tbl.LoadFromFile("config/tbl/CoolDown");
-        for (int i = 0; i < tbl.GetLineCount(); i++)
+        ServerCoolDown cd = c.m_mCoolDown[nTBLID];
+        cd.m_bActive = bActive;
+        cd.m_end = DateTime.Now.AddSeconds(bActive ? CCoolDownMgr.Inst.Get(nTBLID).m_nInterval : 0);
+        ServerSession s = server.Online(c.m_nID);
+        if (s != null)
         {
-            tbl.GoToLineByIndex(i);
-            int nID, nInterval;
-            tbl.GetIntByName("ID", out nID);
-            tbl.GetIntByName("Interval", out nInterval);
-            if (nID == nTBLID)
-            {
-                ServerCoolDown cd = c.m_mCoolDown[nID];
-                cd.m_bActive = true;
-                cd.m_end = DateTime.Now.AddSeconds(nInterval);
-                ServerSession s = server.Online(c.m_nID);
-                if (s != null)
-                {
-                    CTMsg msg = new CTMsg("MsgCoolDown");
-                    msg.SetInt("Count", 1);
-                    msg.SetInt("msgSub[0].TBLID", nID);
-                    msg.SetInt("msgSub[0].Active", 1);
-                    msg.SetInt("msgSub[0].LeftTime", cd.LeftTime);
-                    s.Send(msg);
-                }
-            }
+            HomeHandlers.SendCoolDown(s, cd);
         }
     }
 }

@@ -15,9 +15,9 @@ public static class TrialsHandlers
     [InitSync(1702)]
     static void SyncTrials(ServerSession s)
     {
-        if (PvPServer.Attr(s.Char, EM_ATTR_DEFINE.trialsFloor) == 0)
+        if (ServerGive.GetAttr(s.Char, EM_ATTR_DEFINE.trialsFloor) == 0)
         {
-            PvPServer.SetAttr(s, EM_ATTR_DEFINE.trialsFloor, 1);
+            ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.trialsFloor, 1);
         }
     }
 
@@ -41,7 +41,7 @@ public static class TrialsHandlers
     {
         ServerCharacter c = s.Char;
         CTBLInfo.Trials trials = CTBLInfo.Inst.GetTrials(nFloor);
-        if (trials == null || nFloor != PvPServer.Attr(c, EM_ATTR_DEFINE.trialsFloor))
+        if (trials == null || nFloor != ServerGive.GetAttr(c, EM_ATTR_DEFINE.trialsFloor))
         {
             return;
         }
@@ -110,7 +110,7 @@ public static class TrialsHandlers
         {
             nSoul = CTBLInfo.Inst.GetTrials(nFloor).Soul;
             c.m_nSoul += nSoul;
-            PvPServer.SetAttr(s, EM_ATTR_DEFINE.trialsFloor, nFloor + 1);
+            ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.trialsFloor, nFloor + 1);
             s.Send(LoginHandlers.BaseInfo(c));
         }
         PvPServer.ReturnCode(s, CReturnCode.Code.TrialsComplate);
@@ -131,13 +131,13 @@ public static class TrialsHandlers
     static void OnReset(ServerSession s, int nValue)
     {
         ServerCharacter c = s.Char;
-        int nReset = PvPServer.Attr(c, EM_ATTR_DEFINE.trialsReset);
+        int nReset = ServerGive.GetAttr(c, EM_ATTR_DEFINE.trialsReset);
         if (nReset >= CTBLInfo.Inst.GetVipConfig(c.m_nVipLev, CTBLInfo.EM_VipModule.EM_VIP_RESETTRIALS).nParam)
         {
             return;
         }
-        PvPServer.SetAttr(s, EM_ATTR_DEFINE.trialsReset, nReset + 1);
-        PvPServer.SetAttr(s, EM_ATTR_DEFINE.trialsFloor, 1);
+        ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.trialsReset, nReset + 1);
+        ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.trialsFloor, 1);
         foreach (ServerGeneral g in c.m_listGeneral)
         {
             if (g.m_arryDeath[TOWER])
@@ -153,13 +153,13 @@ public static class TrialsHandlers
     {
         ServerCharacter c = s.Char;
         ServerGeneral g = c.GetGeneral(nCharID);
-        int nRebirth = PvPServer.Attr(c, EM_ATTR_DEFINE.trialsRebirth);
+        int nRebirth = ServerGive.GetAttr(c, EM_ATTR_DEFINE.trialsRebirth);
         if (g == null || !g.m_arryDeath[TOWER]
             || nRebirth >= CTBLInfo.Inst.GetVipConfig(c.m_nVipLev, CTBLInfo.EM_VipModule.EM_VIP_TRIALSHERO).nParam)
         {
             return;
         }
-        PvPServer.SetAttr(s, EM_ATTR_DEFINE.trialsRebirth, nRebirth + 1);
+        ServerGive.SetAttr(s.m_server, s.Char, EM_ATTR_DEFINE.trialsRebirth, nRebirth + 1);
         SetDeath(s, g, false);
     }
 }

@@ -368,7 +368,7 @@ public class PvPTests
         Wait(delegate() { return floors[4].mFloorStatus == CUIFloor.Status.Curr; });
         Assert.Equal(CUIFloor.Status.Succ, floors[3].mFloorStatus);
         Assert.Equal(CTBLInfo.Inst.GetTrials(4).Soul, me.m_nSoul);
-        Assert.Equal(5, PvPServer.Attr(me, EM_ATTR_DEFINE.trialsFloor));
+        Assert.Equal(5, ServerGive.GetAttr(me, EM_ATTR_DEFINE.trialsFloor));
 
         // the reset
         ServerGame.Input("click UIMenuTrials/Reset");
@@ -376,7 +376,7 @@ public class PvPTests
         ServerGame.Input("click UIMessageBox/Button");
         Wait(delegate() { return floors[0].mFloorStatus == CUIFloor.Status.Curr; });
         Assert.Equal(string.Format(Str(CStringContainer.EMCONTENT.EMCONTENT_UI_DareCount), 0), ServerGame.Label("UIMenuTrials/DareCount"));
-        Assert.Equal(1, PvPServer.Attr(me, EM_ATTR_DEFINE.trialsReset));
+        Assert.Equal(1, ServerGive.GetAttr(me, EM_ATTR_DEFINE.trialsReset));
 
         // a fight floor (once the chest's click lock of 3 seconds is over): the opponent mirrored, its army against the
         // player's tower formation
@@ -391,7 +391,7 @@ public class PvPTests
         Shown("UIMenuTrials/Panel/Floor2");
         Wait(delegate() { return floors[1].mFloorStatus == CUIFloor.Status.Curr; });
         Assert.DoesNotContain("UIMenuTrials/Panel/Floor1 [button]", HostInput.Show());
-        Assert.Equal(2, PvPServer.Attr(me, EM_ATTR_DEFINE.trialsFloor));
+        Assert.Equal(2, ServerGive.GetAttr(me, EM_ATTR_DEFINE.trialsFloor));
         Assert.Equal(CTBLInfo.Inst.GetTrials(4).Soul + CTBLInfo.Inst.GetTrials(1).Soul, me.m_nSoul);
     }
 
