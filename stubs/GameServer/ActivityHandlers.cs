@@ -73,7 +73,7 @@ public static class ActivityHandlers
                 && Open(c, CTBLInfo.Inst.GetActivityInfo(fight.nType)))
             {
                 CTMsg ask = PvPServer.BattleAsk(c, ITMsgProc.ENUM_BattleType.ENUM_BattleType_Activity, nTeam);
-                PvPServer.AddTeam(ask, nTeam);
+                PvPServer.AddTeam(s.m_server, ask, nTeam);
                 s.Send(ask);
                 return;
             }

@@ -158,41 +158,11 @@ static class BattleHandlers
             return;
         }
         s.Char.m_nBattleLevel = level.nID;
-        CTBLInfo.ST_MonsterTeam team = CTBLInfo.Inst.GetMonsterTeam(level.nMonsterTeamID);
         CTMsg ask = new CTMsg("MsgBattleAsk");
         ask.SetInt("Type", (int)ITMsgProc.ENUM_BattleType.ENUM_BattleType_PVE);
         ask.SetInt("LevelID", level.nID);
         ask.SetInt("Combat", level.nCombat);
-        ask.SetInt("SkillCount", team.lstSkillID.Count);
-        for (int i = 0; i < team.lstSkillID.Count; i++)
-        {
-            ask.SetInt("SkillID[" + i + "]", team.lstSkillID[i]);
-            ask.SetInt("SkillLV[" + i + "]", team.lstSkillLV[i]);
-        }
-        ask.SetInt("nCount", team.lstMonster.Count);
-        for (int i = 0; i < team.lstMonster.Count; i++)
-        {
-            CTBLInfo.ST_Monster monster = CTBLInfo.Inst.GetMonster(team.lstMonster[i]);
-            string strCorp = "Corps[" + i + "].";
-            ask.SetInt(strCorp + "Char", s.m_server.NewID());
-            ask.SetInt(strCorp + "Pos", team.lstMstPos[i]);
-            ask.SetInt(strCorp + "GeneralID", monster.nGeneralID);
-            ask.SetInt(strCorp + "SoldierID", monster.nSoldierID);
-            ask.SetInt(strCorp + "GLv", monster.nGLv);
-            ask.SetInt(strCorp + "GHp", monster.nGHp);
-            ask.SetInt(strCorp + "GAtk", monster.nGAtk);
-            ask.SetInt(strCorp + "GDef", monster.nGDef);
-            ask.SetInt(strCorp + "SHp", monster.nSHp);
-            ask.SetInt(strCorp + "SAtk", monster.nSAtk);
-            ask.SetInt(strCorp + "SDef", monster.nSDef);
-            ask.SetInt(strCorp + "SNum", CTBLInfo.Inst.GetSoliderInfoByID(monster.nSoldierID).nNum);
-            ask.SetInt(strCorp + "SkillCount", monster.lstSkillID.Count);
-            for (int j = 0; j < monster.lstSkillID.Count; j++)
-            {
-                ask.SetInt(strCorp + "SkillID[" + j + "]", monster.lstSkillID[j]);
-                ask.SetInt(strCorp + "SkillLV[" + j + "]", monster.lstSkillLV[j]);
-            }
-        }
+        PvPServer.AddTeam(s.m_server, ask, level.nMonsterTeamID);
         s.Send(ask);
     }
 

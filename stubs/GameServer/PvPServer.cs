@@ -1,6 +1,6 @@
-// What the game server stand-in's arena, guild duel, trials and activity jobs share (see GameServer.cs): the battle the
-// character was last sent, and MsgBattleAsk built from a character's army or from a MonsterTeam row, as
-// CTMsgProc.OnTMsgBattleAsk reads it.
+// What the game server stand-in's arena, guild duel, trials and activity jobs share (see GameServer.cs; the chapter's
+// battles take their MonsterTeam from it too): the battle the character was last sent, and MsgBattleAsk built from a
+// character's army or from a MonsterTeam row, as CTMsgProc.OnTMsgBattleAsk reads it.
 using System.Collections.Generic;
 
 public partial class ServerCharacter
@@ -119,8 +119,8 @@ public static class PvPServer
         return n;
     }
 
-    // A MonsterTeam row: its monsters at their places and the team's lord skills.
-    public static void AddTeam(CTMsg msg, int nTeam)
+    // A MonsterTeam row: its monsters at their places (each a character of its own) and the team's lord skills.
+    public static void AddTeam(GameServer server, CTMsg msg, int nTeam)
     {
         CTBLInfo.ST_MonsterTeam team = CTBLInfo.Inst.GetMonsterTeam(nTeam);
         msg.SetInt("SkillCount", team.lstSkillID.Count);
@@ -133,7 +133,7 @@ public static class PvPServer
         {
             CTBLInfo.ST_Monster monster = CTBLInfo.Inst.GetMonster(team.lstMonster[i]);
             string strCorp = "Corps[" + i + "].";
-            msg.SetInt(strCorp + "Char", monster.nID);
+            msg.SetInt(strCorp + "Char", server.NewID());
             msg.SetInt(strCorp + "Pos", team.lstMstPos[i]);
             msg.SetInt(strCorp + "GeneralID", monster.nGeneralID);
             msg.SetInt(strCorp + "SoldierID", monster.nSoldierID);
