@@ -174,7 +174,8 @@ static class ServerGame
     // After the login: the character made when there is none, the advert closed, the home screen.
     public static ServerCharacter Enter(string strAccount, string strKey)
     {
-        Xunit.Assert.True(Until(delegate() { return Scene == "SG_CreateChar" || HostInput.Find("UIAd/Close") != null; }));
+        Xunit.Assert.True(Until(delegate() { return Scene == "SG_CreateChar" || HostInput.Find("UIAd/Close") != null; }),
+            "connection " + CTMsgProc.Instance.m_emConnState + " " + CTMsgProc.Instance.StrError + "\n" + HostInput.Show());
         if (Scene == "SG_CreateChar")
         {
             LoginUtility.CreateChar(strAccount, GameDef.EM_Sex.EM_Sex_Male);
