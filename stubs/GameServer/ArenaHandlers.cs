@@ -1,7 +1,8 @@
 // The arena on the game server stand-in (see GameServer.cs): every character holds an arena rank (one that has none
 // takes the rank after the last), challenges the ranks just above its own (MsgDuelEvent) with the defenders' stored
 // armies, takes the loser's rank when it wins, and keeps its duel records; five duels a day with a cooldown after
-// each, both bought back with gold through the message box; the arena shop sells the PvPShop table's goods for medals.
+// each, both bought back with gold through the message box; a duel, won or lost, counts toward the quests' "Duels";
+// the arena shop sells the PvPShop table's goods for medals.
 // Answers as CTMsgProc reads them: MsgSynRankList (Type 1 challengers, 2 the rank list), MsgBattleAsk (PVP, Review),
 // MsgDuelEvent BattleStart, MsgDuelRecord, MsgFightWinRes, MsgPvPShopInfoRes (nType 1 the list, 2 after a buy or a
 // refresh).
@@ -228,6 +229,7 @@ public static class ArenaHandlers
         int nTime = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
         AddRecord(s.m_server, c, enemy, nLerp, nWin, nTime);
         AddRecord(s.m_server, enemy, c, -nLerp, 1 - nWin, nTime);
+        QuestHandlers.Count(s.m_server, c, "Duels", 1);
         s.Send(LoginHandlers.BaseInfo(c));
         SendRecords(s, c.m_listDuelRecord.GetRange(c.m_listDuelRecord.Count - 1, 1));
         CTMsg ret = new CTMsg("MsgFightWinRes");

@@ -218,7 +218,7 @@ public class PvPTests
         ServerGame.Input("click UIPVPShop/Close");
 
         // a duel: the PvP ready-war window with the opponent's army, the player's generals placed, the battle, the
-        // result (a win over the better rank takes it), the record and the duels left
+        // result (a win over the better rank takes it), the daily duel quest finished, the record and the duels left
         int nMyRank = me.m_nRank;
         int nRivalRank = rival.m_nRank;
         ServerGame.Input("click " + strRival + "/Duel");
@@ -228,6 +228,7 @@ public class PvPTests
         Assert.Equal(me.m_listGeneral.Count + "/" + CPlayer.Instance.BattleMaxHeros, ServerGame.Label("UIReadyWarPVP/ReadyWar/BattleNum"));
         ServerGame.Input("click UIReadyWarPVP/ReadyWar/Start");
         Fight();
+        Wait(delegate() { return CRoleQuest.QuestSet.GetQuest(2002).GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Succ; });
         Assert.Equal(nRivalRank, me.m_nRank);
         Assert.Equal(nMyRank, rival.m_nRank);
         Shown("UIPVP/Challenger0");
