@@ -167,8 +167,9 @@ static class BattleHandlers
     }
 
     // A level won nCount times with the given stars: its money and experience (the lord's and, per
-    // general of the normal formation, the general's, not past the lord's level), its stamina and attempts; the stars, the
-    // level's status, the chapter's stars and the next level opened. Returns the player's level before.
+    // general of the normal formation, the general's, not past the lord's level; the quests that ask for the lord's
+    // attributes hear of them), its stamina and attempts; the stars, the level's status, the chapter's stars and the
+    // next level opened. Returns the player's level before.
     static int Win(ServerSession s, CTBLInfo.LevelInfo level, int nStar, int nCount)
     {
         ServerCharacter c = s.Char;
@@ -199,6 +200,7 @@ static class BattleHandlers
             army.Add(ServerSync.GeneralNode(g, false));
         }
         s.Send(LoginHandlers.BaseInfo(c));
+        QuestHandlers.SyncAttrs(s.m_server, c);
         s.SendSAtom(army);
 
         int nIdx = level.nQuestIdx;
