@@ -255,11 +255,21 @@ public static class HomeHandlers
         return true;
     }
 
-    // A bag with all its items (and the removal of the items that left it), under the player or, for a general's
-    // equipment, under the army and the general.
+    // A bag with the items whose record changed since it was synced (the client takes each item sent as changed) and
+    // the removal of the items that left it, under the player or, for a general's equipment, under the army and the
+    // general.
     public static SAtomNode BagTree(ServerCharacter c, ServerBag bag, List<int> listGone)
     {
-        SAtomNode node = ServerSync.BagNode(bag, true);
+        SAtomNode node = ServerSync.BagNode(bag, false);
+        foreach (ServerItem item in bag.m_arrySlot)
+        {
+            string strSynced = item == null ? null : item.m_strSynced;
+            SAtomNode child = item == null ? null : ServerSync.ItemNode(item, bag);
+            if (child != null && item.m_strSynced != strSynced)
+            {
+                node.Add(child);
+            }
+        }
         bool bEquip = bag.m_nType == (int)CBag.EUM_BAGTYPE.PlayerEquipBag || bag.m_nType == (int)CBag.EUM_BAGTYPE.HeroCharactorBag;
         if (listGone != null)
         {

@@ -178,6 +178,7 @@ public class ServerItem
     public int m_nTime;
     public bool m_bEquip;
     public int m_nEquipLev;
+    public string m_strSynced; // the record last synced (ServerSync.ItemNode)
 }
 
 public class ServerCoolDown

@@ -160,7 +160,9 @@ public static class ServerSync
         {
             r.SetInt("EquipLev", item.m_nEquipLev);
         }
-        return new SAtomNode((int)(item.m_bEquip ? EM_SAtomCompRTTI.EM_SACRTTI_EQUIP : EM_SAtomCompRTTI.EM_SACRTTI_ITEM), item.m_nID, r);
+        SAtomNode node = new SAtomNode((int)(item.m_bEquip ? EM_SAtomCompRTTI.EM_SACRTTI_EQUIP : EM_SAtomCompRTTI.EM_SACRTTI_ITEM), item.m_nID, r);
+        item.m_strSynced = Convert.ToBase64String(node.m_byData);
+        return node;
     }
 
     // the army (CArmy): its formations, and its generals (the army collects them for the barrack)

@@ -189,7 +189,7 @@ public class HomeTests
     }
 
     // The bag's pages list what the server gave; a looked-at item loses its new mark, a money pouch used gives its
-    // money, and a sale takes the scrolls and pays their price.
+    // money, and two sales take the banner, then the scrolls, each only what was chosen, and pay their prices.
     [Fact]
     public void BagListsUsesAndSells()
     {
@@ -198,6 +198,7 @@ public class HomeTests
         {
             c.AddItem(s.m_server, 1005, 1);
             c.AddItem(s.m_server, 2001, 3);
+            c.AddItem(s.m_server, 2003, 1);
             c.AddItem(s.m_server, 3001, 1);
             HomeHandlers.SendBag(s, c.m_bagItem, null);
             HomeHandlers.SendBag(s, c.m_bagEquip, null);
@@ -226,15 +227,19 @@ public class HomeTests
         Assert.Equal(1, c.CountItem(1005));
         HomeGame.Run("click UIRewardList/Close");
 
-        // the chest's draw may have added scrolls to the three: all of them go, at 20 each
-        int nSale = c.CountItem(2001) * 20;
+        // the banner goes alone, at 30, and the scrolls that stay are not chosen by its sync; then the chest's draw may
+        // have added scrolls to the three: all of them go, at 20 each
         HomeGame.Run("click UIPlayerBag/Materials", "click UIPlayerBag/Sell", "click UIPlayerBag/SellList/Grid/SellSlot");
         HomeGame.Run("click UIPlayerBag/SellInfo/DoSell");
+        ServerGame.Shows("Sold for money: 30");
+        Assert.Equal("0", HomeGame.Label("UIPlayerBag/SellInfo/Count"));
+        int nSale = c.CountItem(2001) * 20;
+        HomeGame.Run("click UIPlayerBag/SellList/Grid/SellSlot", "click UIPlayerBag/SellInfo/DoSell");
         ServerGame.Shows("Sold for money: " + nSale);
-        strShow = ServerGame.Shows("UIPlayerBag/Money/Value: " + (10999 + nSale));
+        strShow = ServerGame.Shows("UIPlayerBag/Money/Value: " + (11029 + nSale));
         Assert.DoesNotContain("Skill Scroll", strShow);
         Assert.Equal(0, c.CountItem(2001));
-        Assert.Equal(10999 + nSale, c.m_nMoney);
+        Assert.Equal(11029 + nSale, c.m_nMoney);
     }
 
     // One step raises the sword a level for its cost; the lord's level caps it with the code's message; ten steps
