@@ -23,7 +23,7 @@ public partial class GameServer
         return null;
     }
 
-    // Once a second: each connected character's stamina cooldown.
+    // Once a second: the stamina cooldown of each character that has entered the game.
     void OnStaminaTimer(object state)
     {
         lock (m_lock)
@@ -35,7 +35,7 @@ public partial class GameServer
             }
             foreach (ServerSession s in m_listSession.ToArray())
             {
-                if (s.Char != null && s.Char.RegainStamina())
+                if (s.m_bEntered && s.Char.RegainStamina())
                 {
                     s.Send(LoginHandlers.BaseInfo(s.Char));
                     HomeHandlers.SendCoolDown(s, s.Char.m_mCoolDown[HomeHandlers.STAMINA_CD]);

@@ -278,6 +278,7 @@ public static class LoginHandlers
     [MsgHandler("MsgClientInit")]
     static void OnClientInit(ServerSession s, CTMsg msg)
     {
+        s.m_bEntered = true;
         s.m_server.RunInitSync(s);
         s.Send(new CTMsg("MsgPostEnterGameEnd"));
     }

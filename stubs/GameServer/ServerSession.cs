@@ -15,6 +15,7 @@ public class ServerSession
 
     public GameServer m_server;
     public ServerAccount m_account;
+    public bool m_bEntered; // the character has entered the game (MsgClientInit): the client has built its player
     TcpClient m_client;
     NetworkStream m_stream;
     // a compressor of its own: CTEncrypt's dictionary is per instance and the client's is in use

@@ -31,6 +31,16 @@ public class LoginTests
         return null;
     }
 
+    // The gate has taken the session of the character's account, which has not entered the game yet.
+    static bool AtGate(ServerCharacter c)
+    {
+        lock (ServerGame.Server.m_lock)
+        {
+            ServerSession s = ServerGame.Server.FindSession(c);
+            return s != null && !s.m_bEntered;
+        }
+    }
+
     // The sign-in service's button signs in; the new account's character is named, the advert shown and closed, and
     // the home screen shows what the server gave it. Signing in again goes straight to the advert with the server's
     // bags and army in the client's managers.
@@ -69,10 +79,27 @@ public class LoginTests
             equip.m_nEquipLev = 2;
             c.m_bagEquip.m_arrySlot[0] = equip;
             c.m_nGold = 50;
+            c.m_mCoolDown[HomeHandlers.STAMINA_CD].m_end = System.DateTime.Now;
         }
+        // a stamina point comes back while the client, with no player yet (as at its first entry), waits at the gate:
+        // its sync waits for the entry
         ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        CPlayer.Destroy();
+        string strError = null;
+        Application.RegisterLogCallback(delegate(string condition, string stackTrace, LogType type)
+        {
+            strError = type == LogType.Exception ? condition + "\n" + stackTrace : strError;
+        });
         ServerGame.Input("click UIistar/Panel/PlatformLogin");
+        for (int i = 0; i < 2000 && !AtGate(c); i++)
+        {
+            ServerGame.Frames(1);
+            System.Threading.Thread.Sleep(5);
+        }
+        System.Threading.Thread.Sleep(1500);
         Assert.True(Advert());
+        Application.RegisterLogCallback(null);
+        Assert.Null(strError);
         Assert.Equal("SG_Login", ServerGame.Scene);
         Assert.Equal(50, CPlayer.Instance.m_info.nGold);
         Assert.Equal(item.m_nID, CPlayer.Instance.m_objItemBag.FindItem(1));
