@@ -350,8 +350,11 @@ public class BattleTest : CSceneBase
 
         m_redArmy.Run();
         m_blueArmy.Run();
-        // The enemy's lord skills, installed by OnTMsgBattleAsk, run beside the armies.
-        CEnemySkillMgr.Instance.Update();
+        // The enemy's lord skills, installed by OnTMsgBattleAsk, run beside the armies while the fight runs.
+        if (isBattleIng)
+        {
+            CEnemySkillMgr.Instance.Update();
+        }
 
         CSMMsgRoute.Inst().DeliverDelayedMessages();
         CMoveSimMgr.Inst().Update();

@@ -187,8 +187,8 @@ public class BattleTests : System.IDisposable
     }
 
     // The same level won by a strong army and lost by a weak one, each decided by the fight itself; the enemy lord's
-    // skills are installed and cooling, the monsters' skills are the last battle's no more, a formation that lost
-    // units counts as having dead (HasDie), one intact not.
+    // skills are installed and cooling, and cast no more at the result window; the monsters' skills are the last
+    // battle's no more, a formation that lost units counts as having dead (HasDie), one intact not.
     [Fact]
     public void StrongArmyWinsWeakArmyLoses()
     {
@@ -198,6 +198,9 @@ public class BattleTests : System.IDisposable
         Assert.Same(CTBLInfo.Inst.GetPlayerSkill(1, 1), CEnemySkillMgr.Instance.pSkills[0]);
         Assert.True(CEnemySkillMgr.Instance.fCurSkillCD[0] < CEnemySkillMgr.Instance.pSkills[0].fCDTime);
         Assert.Equal(500, CSkillMgr.Instance.GetSkill(-1).nTBID);
+        float fHP = BattleTest.GetArmyGroup(true).AllHp;
+        Frames((int)(CEnemySkillMgr.Instance.pSkills[0].fCDTime * 3 / EngineHost.FrameTime), null);
+        Assert.Equal(fHP, BattleTest.GetArmyGroup(true).AllHp);
 
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIWinLose, false);
         Fight(1, new int[] { 15 }, new int[] { 10, 9, 4 });
