@@ -301,8 +301,8 @@ public class CUIVip : MonoBehaviour
         if (level == 0)
         {
             // level is set only while it is still 0, so it keeps the page the arrows chose across
-            // refreshes.
-            level = ((lev | 2) == 0) ? lev : lev - 1;
+            // refreshes. Pages start at odd levels (1 and 2, 3 and 4, ...); VIP 0 opens the first.
+            level = ((lev % 2) == 1) ? lev : Mathf.Max(lev - 1, 1);
         }
         CTBLInfo.CVipReward _reward = CTBLInfo.Inst.GetVipReward(lev);
 

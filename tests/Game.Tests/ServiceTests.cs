@@ -122,10 +122,14 @@ public class VipTests
     public void GiftsFirstPayAndUnpaidOrders()
     {
         ServerCharacter c = Service.Home("vipper01");
+        // at VIP 0 the privileges open on their first page, VIP 1 and 2
+        Service.Click("UIHome/PlayerInfo/Button_Glod", delegate() { return ServerGame.Label("UIVip/Exp") == "0/100"; });
+        ServerGame.Input("click UIVip/TabWelfare");
+        Assert.Equal("VIP 1 privileges", ServerGame.Label("UIVip/Welfare/Left/Title"));
         // VIP 2 comes only from paying, which nothing completes: set on both sides for the gifts
         c.m_nVipLev = 2;
         CPlayer.Instance.m_info.nVipLevel = 2;
-        Service.Click("UIHome/PlayerInfo/Button_Glod", delegate() { return HostInput.Find("UIVip/Recharge/Grid/PayItem#4") != null; });
+        Service.Click("UIVip/TabRecharge", delegate() { return HostInput.Find("UIVip/Recharge/Grid/PayItem#4") != null; });
         Assert.Equal("VIP 2", ServerGame.Label("UIVip/Level"));
         Assert.Equal("Top up 600 more to reach VIP 3", ServerGame.Label("UIVip/LevUp"));
         // a recharge cell only says that there is no recharge
