@@ -3,10 +3,12 @@
 //   click PATH        press, release and click on the object (it needs an enabled collider, as a touch does)
 //   type PATH TEXT    select the input, set its value, leave it
 //   drag PATH PATH    press the first object, drag it over the second and release it there
+//   slide PATH VALUE  press the slider, drag it to VALUE (0 to 1) and release it
 //   key NAME          press a key (a KeyCode name, e.g. Return) for the next frame
 //   tap X Y           touch the screen at pixel X, Y (from the bottom left), not on an object, for the next frame
 //   frames N          run N frames before the next command
-//   show              the open windows: the text of each active label and input in them, and their buttons
+//   show              the open windows: the text of each active label and input in them, their sliders' values
+//                     and their buttons
 //   quit              stop
 // A PATH names an active root object and its children, "UIistar/Panel/Login"; "(Clone)" may be left out of a name,
 // and "Item#2" picks the third of the children named Item.
@@ -35,6 +37,8 @@ public static class HostInput
                     return Type(parts[1], parts.Length > 2 ? parts[2] : "");
                 case "drag":
                     return Drag(parts[1], parts[2]);
+                case "slide":
+                    return Slide(parts[1], float.Parse(parts[2]));
                 case "key":
                     Input.Press((KeyCode)Enum.Parse(typeof(KeyCode), parts[1]));
                     return "";
@@ -171,6 +175,23 @@ public static class HostInput
         return "";
     }
 
+    // NGUI's slider takes the value where its touch is pressed and dragged to.
+    static string Slide(string path, float fValue)
+    {
+        GameObject go = Find(path);
+        UISlider slider = go == null ? null : go.GetComponent<UISlider>();
+        if (!Touchable(go) || slider == null)
+        {
+            return "no slider at " + path + "\n";
+        }
+        Touch(go);
+        UICamera.Notify(go, "OnPress", true);
+        slider.value = fValue;
+        UICamera.Notify(go, "OnPress", false);
+        UICamera.currentTouch = null;
+        return "";
+    }
+
     // Paths are printed as Find takes them: without "(Clone)", and with "#n" after the first of a name.
     public static string Show()
     {
@@ -195,7 +216,12 @@ public static class HostInput
     {
         UIInput input = t.GetComponent<UIInput>();
         UILabel label = t.GetComponent<UILabel>();
-        if (input != null && (input.label == null || input.label.enabled))
+        UISlider slider = t.GetComponent<UISlider>();
+        if (slider != null)
+        {
+            sb.Append("  ").Append(path).Append(" [slider]: ").Append(slider.value).Append('\n');
+        }
+        else if (input != null && (input.label == null || input.label.enabled))
         {
             sb.Append("  ").Append(path).Append(" [input]: ").Append(input.value).Append('\n');
         }
@@ -203,7 +229,7 @@ public static class HostInput
         {
             sb.Append("  ").Append(path).Append(": ").Append(label.text).Append('\n');
         }
-        if (input == null && Touchable(t.gameObject))
+        if (input == null && slider == null && Touchable(t.gameObject))
         {
             sb.Append("  ").Append(path).Append(" [button]\n");
         }

@@ -254,7 +254,8 @@ public class HelpTests
 [Collection("Engine")]
 public class OptionTests
 {
-    // Binding names the device's saved guest login; the device's saved logins are put back after.
+    // The music slider mutes at 0 and sounds again at 1; binding names the device's saved guest login; the device's saved
+    // logins are put back after.
     [Fact]
     public void MusicAndBindingAGuest()
     {
@@ -293,10 +294,10 @@ public class OptionTests
         Assert.True(PlatformSdk.RegLogin("optacct1", "secret01", "secret01", LoginUtility.s_userAutoInfo.serverName, ITMsgProc.EM_RegType.EM_RegType_Auto));
         ServerCharacter c = ServerGame.Enter("optacct1", "0:optacct1");
         ServerGame.Input("click UIHome/BindAccount");
-        UISlider music = HostInput.Find("UIOption/Music").GetComponent<UISlider>();
-        music.value = 0;
+        Assert.Equal("", ServerGame.Input("slide UIOption/Music 0"));
         Assert.True(CAudio.isMute);
-        music.value = 1;
+        Assert.Contains("UIOption/Music [slider]: 0\n", HostInput.Show());
+        ServerGame.Input("slide UIOption/Music 1");
         Assert.False(CAudio.isMute);
         Assert.StartsWith("nothing to click", ServerGame.Input("click UIOption/CDKey"));
 
