@@ -69,8 +69,8 @@ public class CEnemySkillMgr {
     }
 
     /// <summary>
-    /// Called once per frame. It ticks cooldowns, then fires at most one ready skill, choosing a
-    /// target by the skill type.
+    /// Called once per frame while the fight runs. It ticks cooldowns, then fires at most one ready
+    /// skill, choosing a target by the skill type.
     /// </summary>
     public void Update()
     {
