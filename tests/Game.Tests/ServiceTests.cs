@@ -122,10 +122,14 @@ public class VipTests
     public void GiftsFirstPayAndUnpaidOrders()
     {
         ServerCharacter c = Service.Home("vipper01");
+        // at VIP 0 the privileges open on their first page, VIP 1 and 2
+        Service.Click("UIHome/PlayerInfo/Button_Glod", delegate() { return ServerGame.Label("UIVip/Exp") == "0/100"; });
+        ServerGame.Input("click UIVip/TabWelfare");
+        Assert.Equal("VIP 1 privileges", ServerGame.Label("UIVip/Welfare/Left/Title"));
         // VIP 2 comes only from paying, which nothing completes: set on both sides for the gifts
         c.m_nVipLev = 2;
         CPlayer.Instance.m_info.nVipLevel = 2;
-        Service.Click("UIHome/PlayerInfo/Button_Glod", delegate() { return HostInput.Find("UIVip/Recharge/Grid/PayItem#4") != null; });
+        Service.Click("UIVip/TabRecharge", delegate() { return HostInput.Find("UIVip/Recharge/Grid/PayItem#4") != null; });
         Assert.Equal("VIP 2", ServerGame.Label("UIVip/Level"));
         Assert.Equal("Top up 600 more to reach VIP 3", ServerGame.Label("UIVip/LevUp"));
         // a recharge cell only says that there is no recharge
@@ -250,7 +254,8 @@ public class HelpTests
 [Collection("Engine")]
 public class OptionTests
 {
-    // Binding names the device's saved guest login; the device's saved logins are put back after.
+    // The music slider mutes at 0 and sounds again at 1; binding names the device's saved guest login; the device's saved
+    // logins are put back after.
     [Fact]
     public void MusicAndBindingAGuest()
     {
@@ -289,10 +294,10 @@ public class OptionTests
         Assert.True(PlatformSdk.RegLogin("optacct1", "secret01", "secret01", LoginUtility.s_userAutoInfo.serverName, ITMsgProc.EM_RegType.EM_RegType_Auto));
         ServerCharacter c = ServerGame.Enter("optacct1", "0:optacct1");
         ServerGame.Input("click UIHome/BindAccount");
-        UISlider music = HostInput.Find("UIOption/Music").GetComponent<UISlider>();
-        music.value = 0;
+        Assert.Equal("", ServerGame.Input("slide UIOption/Music 0"));
         Assert.True(CAudio.isMute);
-        music.value = 1;
+        Assert.Contains("UIOption/Music [slider]: 0\n", HostInput.Show());
+        ServerGame.Input("slide UIOption/Music 1");
         Assert.False(CAudio.isMute);
         Assert.StartsWith("nothing to click", ServerGame.Input("click UIOption/CDKey"));
 
