@@ -71,6 +71,23 @@ public class ChapterBattleTests : System.IDisposable
         Assert.DoesNotContain("UIChapter/Right/Levels/Level2/Count: ", strHome);
     }
 
+    // A win that raises the lord to the level an achievement asks for ("Rising Lord", level 5) finishes it at once.
+    [Fact]
+    public void LevelReachedInBattleFinishesItsAchievement()
+    {
+        ServerCharacter c = ServerGame.Home("riser1");
+        lock (ServerGame.Server.m_lock)
+        {
+            c.m_nLev = 4;
+            c.m_nExp = CTBLInfo.Inst.GetTmpLevExp((int)CTBLInfo.EM_ExpType.EM_ExpType_Tmp1).nLevExp[4] - 1;
+        }
+        ServerGame.Home("riser1");
+        ToReadyWar();
+        ServerGame.Input("click UIReadyWarPve/ReadyWar/Start");
+        Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIWinLose/Ok") != null; }, 120));
+        Assert.True(ServerGame.Until(delegate() { return CRoleQuest.QuestSet.GetQuest(1002).GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Succ; }));
+    }
+
     // A cleared level swept once gives its rewards (the sweep's result window); with the stamina left below the level's
     // cost, the ready-war window refuses the next sweep.
     [Fact]
