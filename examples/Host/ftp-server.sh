@@ -20,7 +20,7 @@ Welcome to the local servers.
 Local 1<>127.0.0.1:${2:-10006}
 Local 2<>127.0.0.1:${3:-10007}
 [GMList]
-admin01
+gmadmin01
 INI
 chown -R nobody:nogroup "$dir/root"
 rm -f "$dir/passwd" "$dir/pdb"

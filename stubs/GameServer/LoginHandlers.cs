@@ -209,6 +209,8 @@ public static class LoginHandlers
             }
         }
         ServerCharacter c = NewCharacter(s.m_server, s.m_account, strName, msg.GetInt("Sex"), msg.GetBuff("Avatar"));
+        // the id that a GM's tool mails a character by: the client shows it nowhere
+        UnityEngine.Debug.Log("[GameServer] character " + strName + " of account " + s.m_account.m_strName + ": id " + c.m_nID);
         ret.SetInt("nResult", CREATE_OK);
         s.Send(ret);
         SendCharEntryWorld(s);

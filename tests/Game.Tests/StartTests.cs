@@ -67,7 +67,7 @@ public class StartTests
 
         Assert.Equal(2, CServerList.Instance.GetServerCount());
         Assert.Equal(10007, CServerList.Instance.GetServerInfoByName("Local 2").ServerPort);
-        Assert.True(CGMList.Instance.Exists("admin01"));
+        Assert.True(CGMList.Instance.Exists("gmadmin01"));
         Assert.Equal("Welcome to the local servers.", GameDef.gameAD);
         CMNGlobalUpdate update = GameObject.Find("Main").GetComponent<CMNGlobalUpdate>();
         Assert.Equal(5, CSceneMgr.Instance.m_dicSceneInfo.Count);
