@@ -188,7 +188,7 @@ public class AllianceTests
         HomeJob.Click("UIAlliance/Home/Grand");
         HomeJob.Click("UIAlliance/Members/Grid/MemberItem/Support");
         HomeJob.Click("UIAlliance_Support/Panel/Grid/SupportItem/Give");
-        Assert.True(ServerGame.Until(delegate() { return b.m_nSupport == 1 && ServerGame.Server.m_mGuild[a.m_nGuildID].m_nExp == 10; }, 10));
+        Assert.True(ServerGame.Until(delegate() { return b.m_nSupport == 1 && ServerGame.Server.m_mGuild[a.m_nGuildID].m_nLev == 2; }, 10));
         HomeJob.Click("UIAlliance_Support/Panel/Grid/SupportItem/Give");
         Assert.True(ServerGame.Toast("No support left today."));
         HomeJob.Click("UIAlliance_Support/Close");
@@ -201,10 +201,10 @@ public class AllianceTests
         HomeJob.Click("UIHome/Bookmarks/Left/Alliance");
         HomeJob.Click("UIAlliance/Home/NoticeBar");
         Assert.Equal("Donate gold to the guild", HomeJob.Text("UIQuest/Guild/ItemGuild/Info"));
-        Assert.EndsWith("0/100", HomeJob.Text("UIQuest/Guild/ItemGuild/Condition"));
+        Assert.EndsWith("0/20", HomeJob.Text("UIQuest/Guild/ItemGuild/Condition"));
         lock (ServerGame.Server.m_lock)
         {
-            ServerGame.Server.m_mGuild[nGuildID].m_arryQuestVar[(int)CGuild.EM_GuildQuestType.EM_GuildQuestType_Gold] = 100;
+            ServerGame.Server.m_mGuild[nGuildID].m_arryQuestVar[(int)CGuild.EM_GuildQuestType.EM_GuildQuestType_Gold] = 20;
             GuildHandlers.SendGuild(ServerGame.Server, ServerGame.Server.m_mGuild[nGuildID]);
         }
         HomeJob.Click("UIQuest/Close");
