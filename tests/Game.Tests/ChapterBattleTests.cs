@@ -86,6 +86,8 @@ public class ChapterBattleTests : System.IDisposable
         ServerGame.Input("click UIReadyWarPve/ReadyWar/Start");
         Assert.True(ServerGame.Until(delegate() { return HostInput.Find("UIWinLose/Ok") != null; }, 120));
         Assert.True(ServerGame.Until(delegate() { return CRoleQuest.QuestSet.GetQuest(1002).GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Succ; }));
+        ServerGame.Input("click UIWinLose/Ok");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home" && HostInput.Find("UIWinLose/Ok") == null; }));
     }
 
     // A cleared level swept once gives its rewards (the sweep's result window); with the stamina left below the level's
