@@ -263,11 +263,14 @@ public static class HomeHandlers
         SAtomNode node = ServerSync.BagNode(bag, false);
         foreach (ServerItem item in bag.m_arrySlot)
         {
-            string strSynced = item == null ? null : item.m_strSynced;
-            SAtomNode child = item == null ? null : ServerSync.ItemNode(item, bag);
-            if (child != null && item.m_strSynced != strSynced)
+            if (item != null)
             {
-                node.Add(child);
+                string strSynced = item.m_strSynced;
+                SAtomNode child = ServerSync.ItemNode(item, bag);
+                if (item.m_strSynced != strSynced)
+                {
+                    node.Add(child);
+                }
             }
         }
         bool bEquip = bag.m_nType == (int)CBag.EUM_BAGTYPE.PlayerEquipBag || bag.m_nType == (int)CBag.EUM_BAGTYPE.HeroCharactorBag;
