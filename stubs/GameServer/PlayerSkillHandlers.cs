@@ -3,6 +3,7 @@
 // up costs the current level's material and coins and needs the next level's unlock level. Each change is sent as
 // the whole list (MsgPlayerSkillListRes, what CPlayerSkillManager reads), since the toggle's reply carries nothing.
 using System;
+using System.Collections.Generic;
 
 public static class PlayerSkillHandlers
 {
@@ -83,11 +84,13 @@ public static class PlayerSkillHandlers
             return;
         }
         c.m_nMoney -= cur.nCoinCost;
-        HomeHandlers.SendBag(s, c.BagOf(cur.nMaterialID), c.TakeItem(cur.nMaterialID, cur.nMaterialNum));
+        List<int> listGone = c.TakeItem(cur.nMaterialID, cur.nMaterialNum);
         skill.m_nLev++;
         HomeHandlers.SendBaseInfo(s);
         SendList(s);
         ack.SetInt("nResult", (int)EResult.ER_Success);
         s.Send(ack);
+        // after the answer: the skill window takes the cost off the bag's count until the bag changes
+        HomeHandlers.SendBag(s, c.BagOf(cur.nMaterialID), listGone);
     }
 }

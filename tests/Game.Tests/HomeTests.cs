@@ -272,8 +272,8 @@ public class HomeTests
     }
 
     // The skill window puts the first unlocked skill of each quality in use; a level up past the lord's level is
-    // refused with the code's message, then raises the skill for its material and coins; moving the row uses the
-    // next skill.
+    // refused with the code's message, then the row's button raises the skill for its material and coins; moving the
+    // row uses the next skill.
     [Fact]
     public void LordSkillsToggleAndLevelUp()
     {
@@ -292,10 +292,12 @@ public class HomeTests
             HomeHandlers.SendBaseInfo(s);
             HomeHandlers.SendBag(s, c.m_bagMat, null);
         });
-        HomeGame.Run("click UIRoleLevUp/Close", "click UIPlayerSkillTip/LevUp");
+        HomeGame.Run("click UIRoleLevUp/Close", "click UIPlayerSkill/Row1/Skill1/LevUp");
         string strShow = ServerGame.Shows("UIPlayerSkillTip/Comment: Fire Arrows, level 2.");
         Assert.Contains("UIPlayerSkillTip/Money: 1000", strShow);
         Assert.Contains("UIPlayerSkill/Row1/Skill1/Des: Fire Arrows, level 2.", strShow);
+        // the row takes the spent book off the bag's count, which the server syncs after its answer
+        Assert.Contains("UIPlayerSkill/Row1/Skill1/Material: 0/2", strShow);
         Assert.Equal(2, c.m_listPlayerSkill[0].m_nLev);
         Assert.Equal(9999 - 500, c.m_nMoney);
 
