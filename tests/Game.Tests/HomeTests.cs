@@ -228,18 +228,25 @@ public class HomeTests
         HomeGame.Run("click UIRewardList/Close");
 
         // the banner goes alone, at 30, and the scrolls that stay are not chosen by its sync; then the chest's draw may
-        // have added scrolls to the three: all of them go, at 20 each
+        // have added scrolls to the three: the slider sells about half of them, then all the others go, at 20 each
         HomeGame.Run("click UIPlayerBag/Materials", "click UIPlayerBag/Sell", "click UIPlayerBag/SellList/Grid/SellSlot");
         HomeGame.Run("click UIPlayerBag/SellInfo/DoSell");
         ServerGame.Shows("Sold for money: 30");
         Assert.Equal("0", HomeGame.Label("UIPlayerBag/SellInfo/Count"));
-        int nSale = c.CountItem(2001) * 20;
+        int nHeld = c.CountItem(2001);
+        HomeGame.Run("click UIPlayerBag/SellList/Grid/SellSlot", "slide UIPlayerBag/SellInfo/Slider 0.5");
+        int nSold = int.Parse(HomeGame.Label("UIPlayerBag/SellInfo/Count"));
+        Assert.True(nSold > 0 && nSold < nHeld);
+        HomeGame.Run("click UIPlayerBag/SellInfo/DoSell");
+        ServerGame.Shows("Sold for money: " + nSold * 20);
+        Assert.True(ServerGame.Until(delegate() { lock (ServerGame.Server.m_lock) { return c.CountItem(2001) == nHeld - nSold; } }, 10));
+        int nSale = (nHeld - nSold) * 20;
         HomeGame.Run("click UIPlayerBag/SellList/Grid/SellSlot", "click UIPlayerBag/SellInfo/DoSell");
         ServerGame.Shows("Sold for money: " + nSale);
-        strShow = ServerGame.Shows("UIPlayerBag/Money/Value: " + (11029 + nSale));
+        strShow = ServerGame.Shows("UIPlayerBag/Money/Value: " + (11029 + nHeld * 20));
         Assert.DoesNotContain("Skill Scroll", strShow);
         Assert.Equal(0, c.CountItem(2001));
-        Assert.Equal(11029 + nSale, c.m_nMoney);
+        Assert.Equal(11029 + nHeld * 20, c.m_nMoney);
     }
 
     // One step raises the sword a level for its cost; the lord's level caps it with the code's message; ten steps
