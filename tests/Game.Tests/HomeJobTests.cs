@@ -333,8 +333,9 @@ public class QuestTests
 [Collection("Engine")]
 public class RaidTests
 {
-    // A leader of a level 2 guild with strong generals, the raid Rebel Camp with nKill of its enemies already killed.
-    static ServerCharacter Leader(string strAccount, int nGeneralLev, int nKill)
+    // A leader of a level 2 guild with its generals at nGeneralLev, nCorps of them in its formation, the raid Rebel
+    // Camp with nKill of its enemies already killed.
+    static ServerCharacter Leader(string strAccount, int nGeneralLev, int nKill, int nCorps = CArmy.MAXHEROCOUNT)
     {
         ServerCharacter c = HomeJob.Enter(strAccount);
         GameServer server = ServerGame.Server;
@@ -344,6 +345,13 @@ public class RaidTests
             foreach (ServerGeneral g in c.m_listGeneral)
             {
                 g.m_nLev = nGeneralLev;
+            }
+            for (int nPos = 0, nKept = 0; nPos < CArmy.MAXHEROCOUNT; nPos++)
+            {
+                if (c.m_arryFormation[0, nPos] != 0 && ++nKept > nCorps)
+                {
+                    c.m_arryFormation[0, nPos] = 0;
+                }
             }
             ServerGuild guild = new ServerGuild();
             guild.m_nID = server.NewID();
@@ -371,12 +379,12 @@ public class RaidTests
         Assert.True(ServerGame.Until(delegate() { return ServerGame.Scene == "SG_Home" && HostInput.Find("UIHome/Bookmarks/Left/Alliance") != null; }));
     }
 
-    // The raid fought from its ready-war window (the quest window was looked at first): its last enemy killed clears
-    // it; its drops are rolled for, one roll a drop.
+    // The raid fought from its ready-war window (the quest window was looked at first) by generals of a level 4
+    // character: its last six enemies killed clear it; its drops are rolled for, one roll a drop.
     [Fact]
     public void FightClearAndRoll()
     {
-        ServerCharacter c = Leader("raidr1", 90, 19);
+        ServerCharacter c = Leader("raidr1", 2, 14);
         ServerRaid raid = ServerGame.Server.m_mGuild[c.m_nGuildID].Raids(ServerGame.Server)[0];
         HomeJob.Click("UIHome/Bookmarks/Top/Mission");
         HomeJob.Click("UIQuest/Close");
@@ -385,7 +393,7 @@ public class RaidTests
         HomeJob.Click("UIAlliance/Home/PVE");
         Assert.Equal("Rebel Camp", HomeJob.Text("UIGuildHG/Raid/Name"));
         Assert.Equal("3/3", HomeJob.Text("UIGuildHG/Raid/JoinCount"));
-        Assert.EndsWith("1[FFFFFF]/20", HomeJob.Text("UIGuildHG/Raid/Kill"));
+        Assert.EndsWith("6[FFFFFF]/20", HomeJob.Text("UIGuildHG/Raid/Kill"));
         HomeJob.Click("UIGuildHG/Raid/Battle");
         Assert.Equal("The rebels gather their army.", HomeJob.Text("UIReadyWarGuildRaid/ReadyWar/Raid/Name"));
         Fight();
@@ -405,11 +413,11 @@ public class RaidTests
         Assert.Equal(c.m_nID, raid.m_listDrop[2].m_listRoll[0].Key);
     }
 
-    // A lost fight leaves the raid's enemies with what they had left: the next fight asks them so.
+    // A lost fight (one general alone) leaves the raid's enemies with what they had left: the next fight asks them so.
     [Fact]
     public void LostFightCarriesEnemiesOver()
     {
-        ServerCharacter c = Leader("raidr2", 1, 0);
+        ServerCharacter c = Leader("raidr2", 1, 0, 1);
         ServerRaid raid = ServerGame.Server.m_mGuild[c.m_nGuildID].Raids(ServerGame.Server)[0];
         Assert.True(ServerGame.Until(delegate() { return CGuildRaid.Instance.GetRaidCount() == 2; }, 10));
         HomeJob.Click("UIHome/Bookmarks/Left/Alliance");
@@ -418,7 +426,7 @@ public class RaidTests
         Fight();
         Assert.Equal(BattleTest.FightState.BLUE_WIN, BattleTest.Instance.State);
         Assert.Equal(0, raid.m_nKill);
-        Assert.Contains(raid.m_mCorp.Values, delegate(ServerRaidCorp corp) { return corp.m_nHP < 4140; });
+        Assert.Contains(raid.m_mCorp.Values, delegate(ServerRaidCorp corp) { return corp.m_nHP < 660; });
 
         HomeJob.Click("UIHome/Bookmarks/Left/Alliance");
         HomeJob.Click("UIAlliance/Home/PVE");
