@@ -218,9 +218,11 @@ public class HomeTests
 
         // a chest opens only with its key, then gives what its Drop row holds
         HomeGame.OnServer(c, delegate(ServerSession s) { c.AddItem(s.m_server, 1006, 1); HomeHandlers.SendBag(s, c.m_bagItem, null); });
+        Assert.True(ServerGame.Until(delegate() { return CPlayer.Instance.m_objItemBag.GetItemCountByTBID(1006) == 1; }, 10));
         HomeGame.Run("click UIPlayerBag/PackList/Grid/PackSlot", "click UIPlayerBag/ItemInfo/Use");
         ServerGame.Shows("UIScreenText/Line3: You do not have enough of the required item.");
         HomeGame.OnServer(c, delegate(ServerSession s) { c.AddItem(s.m_server, 1007, 1); HomeHandlers.SendBag(s, c.m_bagItem, null); });
+        Assert.True(ServerGame.Until(delegate() { return CPlayer.Instance.m_objItemBag.GetItemCountByTBID(1007) == 1; }, 10));
         HomeGame.Run("click UIPlayerBag/PackList/Grid/PackSlot", "click UIPlayerBag/ItemInfo/Use");
         strShow = ServerGame.Shows("UIRewardList/Scroll/Grid/Item/Name: Money Pouch");
         Assert.DoesNotContain("Bronze Chest", strShow);
