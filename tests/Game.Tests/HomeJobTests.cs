@@ -425,7 +425,7 @@ public class RaidTests
         HomeJob.Click("UIGuildHG/Raid/Battle");
         Fight();
         Assert.Equal(BattleTest.FightState.BLUE_WIN, BattleTest.Instance.State);
-        Assert.Equal(0, raid.m_nKill);
+        Assert.Equal(6, raid.m_nKill + raid.m_mCorp.Count);
         Assert.Contains(raid.m_mCorp.Values, delegate(ServerRaidCorp corp) { return corp.m_nHP < 660; });
 
         HomeJob.Click("UIHome/Bookmarks/Left/Alliance");

@@ -63,6 +63,11 @@ static class ServerGame
             CServerList.Destroy();
             CGMList.Destroy();
             GameDef.gameAD = string.Empty;
+            // an earlier boot's global updater (StartTests boot on their own) would run the game's managers once more a frame
+            foreach (CMNGlobalUpdate main in UnityEngine.Object.FindObjectsOfType<CMNGlobalUpdate>())
+            {
+                UnityEngine.Object.Destroy(main.gameObject);
+            }
             EngineHost.DataFolder = strData;
             HostScenes.Register();
             EngineHost.LoadScene(HostScenes.FirstScene);
