@@ -291,10 +291,11 @@ public class AndroidSdk
             s_dicEvent.Clear();
             s_dicEvent.Add(eType.ToString(), desc);
             s_dicEvent.Add(key2, val2);
+            dic.Add(eType.ToString(), desc);
+            dic.Add(key2, val2);
 
             string name = Enum.GetName(typeof(GameDef.emAnalyticsEvent), ae);
-            // The event id, description and time go into s_dicEvent, but dic is what is passed
-            // here, so the event is sent with empty parameters.
+            // The event id, description and time are sent as the event parameters.
             TalkingDataGA.OnEvent(name, dic);
         }
     }
