@@ -93,6 +93,7 @@ public class AnimationCtrl : MonoBehaviour {
         }
         isPlay = false;
         isLoop = loop;
+        speedRate = speed;
         Player_Start();
     }
 
@@ -156,6 +157,7 @@ public class AnimationCtrl : MonoBehaviour {
             // The frame steps at most once per call.
             if (currdisTime - startTime > speedRate)
             {
+                startTime = currdisTime;
                 currFram++;
             }
             if (currFram >= sprites.Length)
