@@ -65,6 +65,8 @@ public class CAudio
         }
         mTrack.Clear();
         mFreeTrack.Clear();
+        m_bInitialize = false;
+        Init();
     }
 
     public void Init()
@@ -435,14 +437,15 @@ public class CAudio
     }
 
     /// <summary>
-    /// Effect tracks not playing join the free list once; IndexOf keeps duplicates out.
+    /// Effect tracks neither playing nor paused join the free list once; IndexOf keeps duplicates
+    /// out.
     /// </summary>
     private void CheckFreeTrack()
     {
         foreach (var item in mTrack[(int)AudioType.Audio])
         {
             // Reading isPlaying here also moves finished Normal tracks to Stop.
-            if (!item.Value.isPlaying && mFreeTrack[(int)AudioType.Audio].IndexOf(item.Key) < 0)
+            if (!item.Value.pause && !item.Value.isPlaying && mFreeTrack[(int)AudioType.Audio].IndexOf(item.Key) < 0)
             {
                 mFreeTrack[(int)AudioType.Audio].Add(item.Key);
             }
@@ -450,22 +453,22 @@ public class CAudio
     }
 
     /// <summary>
-    /// Toggles; calling it twice resumes. Music is toggled by status, effects only if their source
-    /// is currently sounding.
+    /// Toggles; calling it twice resumes. Music is toggled unless stopped or finished, effects only
+    /// if their source is sounding or was paused here.
     /// </summary>
     public void Pause()
     {
         isPause = !isPause;
         foreach (var item in mTrack[(int)AudioType.Music])
         {
-            if (item.Value.Status != PlayStatus.Stop)
+            if (item.Value.Status != PlayStatus.Stop && (item.Value.pause || item.Value.Status != PlayStatus.Normal || item.Value.audioSource.isPlaying))
             {
                 item.Value.Pause();
             }
         }
         foreach (var item in mTrack[(int)AudioType.Audio])
         {
-            if (item.Value.audioSource.isPlaying)
+            if (item.Value.pause || item.Value.audioSource.isPlaying)
             {
                 item.Value.Pause();
             }
