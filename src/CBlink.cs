@@ -50,7 +50,14 @@ public class CBlink : MonoBehaviour {
     {
         renderer = this.GetComponent<Renderer>();
         // Stays idle until Blink enables it.
-        this.enabled = false;
+        if (Time.time >= endTime)
+        {
+            this.enabled = false;
+        }
+        else if (renderer != null)
+        {
+            renderer.enabled = !isHide;
+        }
 	}
 	
 	// Update is called once per frame
