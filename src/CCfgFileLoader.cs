@@ -64,7 +64,7 @@ public class CCfgFileLoader {
     if (m_mapNowSession != null) {
       string temp = string.Empty;
       if (m_mapNowSession.TryGetValue(paramName, out temp)) {
-        return float.Parse(temp);
+        return float.Parse(temp, System.Globalization.CultureInfo.InvariantCulture);
       }
     }
 
