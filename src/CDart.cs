@@ -24,6 +24,8 @@ public class CDart : MonoBehaviour
  
     public static Vector3 srcPos = new Vector3();
     public static Vector3 dstPos = new Vector3();
+    private Vector3 flightSrc;
+    private Vector3 flightDst;
     private float nowT = 0;
     public float fWaitSecond { get; set; }
 
@@ -42,29 +44,29 @@ public class CDart : MonoBehaviour
 	}
  
     /// <summary>
-    /// Start and end points go into static fields, so every CDart shares one srcPos and dstPos and
-    /// the last Init overwrites them for all darts in flight.
+    /// Start and end points go into static fields, so every CDart shares one srcPos and dstPos;
+    /// each dart also keeps its own copy, which its flight uses.
     /// </summary>
     public void Init(Vector3 srDst, Vector3 vtDst)
     {
-        // Distance is measured from the previous static srcPos, before it is overwritten below, so
-        // the delay and height come from the last dart's start point.
-        float dist = (srcPos - vtDst).magnitude;
+        // Distance is measured from this dart's start point, so the delay and height come from it.
+        float dist = (srDst - vtDst).magnitude;
         fWaitSecond = dist / 3;
 
         fHighLimit = dist * 2;
-        V0 = 0f;
         Sita = Mathf.PI/4;
+        V0 = Mathf.Sqrt(dist * G / (float)System.Math.Sin(2 * Sita));
         srcPos.x = srDst.x;
         srcPos.y = srDst.y;
         srcPos.z = srDst.z;
         dstPos.x = vtDst.x;
         dstPos.y = vtDst.y;
         dstPos.z = vtDst.z;
+        flightSrc = srcPos;
+        flightDst = dstPos;
         Debug.Log("x: " + srcPos.x + ", y: " + srcPos.y + " - x: " + dstPos.x + ", y: " + dstPos.y);
 
-        // With V0 at 0, T, H and Smax are all 0, which makes the divisions by Smax and H in
-        // UpdateObj divide by zero.
+        // V0 is chosen so that Smax equals the distance between the two points.
         T = 2 * V0 * (float)System.Math.Sin(Sita) / G;
 
         H = V0 * V0 * (float)System.Math.Sin(Sita) * (float)System.Math.Sin(Sita) / 19.6f;
@@ -92,10 +94,10 @@ public class CDart : MonoBehaviour
         
         // 根据速度分量计算位移
         Vector3 p = this.transform.localPosition;
-        p.x = (dstPos.x - srcPos.x) / Smax * V0X;
+        p.x = (flightDst.x - flightSrc.x) / Smax * V0X;
         p.y = ((fHighLimit / H - 1) * V0Y);
 
-        double t = (double)Vector3.Angle(srcPos, dstPos);
+        double t = (double)(Vector3.Angle(flightSrc, flightDst) * Mathf.Deg2Rad);
         p.z = (float)System.Math.Sin(t) * p.x;
         // 位移赋值
         this.transform.localPosition = p;
