@@ -198,16 +198,16 @@ public class CDataChunk
         // returned instead of an offset.
         if (m_bExternalMemory)	// 使用的是外部内存
         {
-            if (m_dwOffset + pbyBuffer.Length > m_pbyBuffer.Length)
+            if (m_dwOffset + pbyBuffer.Length > m_nStartIdx + m_BuffSize)
                 return 0;
         }
         else
         {
             int nExpLen = m_pbyBuffer.Length;
             // Doubles until the write fits. For a 16-byte buffer, offset 14 and a 10-byte write,
-            // it grows to 32. A zero-length owned buffer would never grow here.
+            // it grows to 32. A zero-length owned buffer grows straight to the needed size.
             while (m_dwOffset + pbyBuffer.Length > nExpLen)
-                nExpLen *= 2;
+                nExpLen = nExpLen > 0 ? nExpLen * 2 : m_dwOffset + pbyBuffer.Length;
             if (nExpLen > m_pbyBuffer.Length)
             {
                 byte[] temp = new byte[nExpLen];
