@@ -486,7 +486,7 @@ public class CEncoding
         byte[] dstByte = new byte[(srcByte.Length)];
 
         // 调用系统进行字符转码
-        dstByte = System.Text.Encoding.Convert(from, System.Text.Encoding.Default, srcByte);
+        dstByte = System.Text.Encoding.Convert(from, to, srcByte);
 
         // 返回目标编码
         return to.GetString(dstByte);
