@@ -197,13 +197,15 @@ public class CEnemySkillMgr {
                             CFormation target = null;
                             // Long-range formations are preferred. If there are none, any
                             // formation can be chosen. An empty list_2 makes array empty, and
-                            // indexing array[0] would then throw.
+                            // then no skill is fired this frame.
                             CArmyGroup.ST_FormationNode[] array = Array.FindAll<CArmyGroup.ST_FormationNode>(list_2.ToArray(), (CArmyGroup.ST_FormationNode formation) =>
                             {
                                 return CTBLInfo.IsLongRange(formation.formation.em_charType);
                             });
                             if (array.Length == 0)
                                 array = list_2.ToArray();
+                            if (array.Length == 0)
+                                break;
                             // The integer overload of Random.Range excludes the maximum, so the
                             // result is always a valid index.
                             int num = UnityEngine.Random.Range(0, array.Length);
