@@ -185,6 +185,10 @@ public class CEquiAvatarMgr
         {
             // A prefab is copied first, so rootobj always refers to a scene instance, while the
             // EM_RoleNake slot keeps whatever was passed in.
+            if (rootobj != null && rootobj != value)
+            {
+                GameObject.Destroy(rootobj);
+            }
             if (!value.name.EndsWith("(Clone)"))
             {
                 rootobj = (GameObject)GameObject.Instantiate(value);
@@ -196,6 +200,10 @@ public class CEquiAvatarMgr
             for (AvatarBindPart abp = AvatarBindPart.EM_BEGIN; abp < AvatarBindPart.EM_END; abp++)
             {
                 modelAssetNames[(int)abp] = string.Empty;
+                if (abp >= AvatarBindPart.EM_SkinAvatarBegin)
+                {
+                    m_cCurrentCCI.AvatarIDs[(int)abp] = 0;
+                }
                 if (IsTransformAbleAvatar(abp))
                 {
                     bonesTranformExtra[(int)abp - (int)AvatarBindPart.EM_TransAbleAvatarBegin] = null;
@@ -214,6 +222,10 @@ public class CEquiAvatarMgr
                 }
                 else
                 {
+                    if (abp >= AvatarBindPart.EM_SkinAvatarBegin && modelObjs[(int)abp] != null && modelObjs[(int)abp].name.EndsWith("(Clone)"))
+                    {
+                        GameObject.Destroy(modelObjs[(int)abp]);
+                    }
                     modelObjs[(int)abp] = null;
                 }
                 bonesTransform[(int)abp] = null;
@@ -805,6 +817,7 @@ public class CEquiAvatarMgr
         EnableTransformExtra(abpTgt, bonesTranformExtra[(int)abpNow - (int)AvatarBindPart.EM_TransAbleAvatarBegin]);
         m_cCurrentCCI.AvatarIDs[(int)abpTgt] = m_cCurrentCCI.AvatarIDs[(int)abpNow];
         m_cTargetCCI.AvatarIDs[(int)abpTgt] = m_cCurrentCCI.AvatarIDs[(int)abpTgt];
+        m_cCurrentCCI.AvatarIDs[(int)abpNow] = 0;
         m_cTargetCCI.AvatarIDs[(int)abpNow] = m_cCurrentCCI.AvatarIDs[(int)abpNow];
         modelAssetNames[(int)abpNow] = string.Empty;
         modelObjs[(int)abpNow] = null;
