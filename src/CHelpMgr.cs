@@ -61,6 +61,7 @@ public class CHelpMgr {
     /// against the current hint.
     /// </summary>
     bool m_bHold = false;
+    GameObject m_objClickTarget = null;      // 已挂点击的目标
     #endregion
 
     #region 核心流程
@@ -103,8 +104,16 @@ public class CHelpMgr {
     public void OnProcClick(CClientPreload_UI.UIIdentity uiidentity, GameObject go) {
         if (!m_bHold)
             return;
-        if (m_pCurHelpVar != null && m_pCurHelpVar.emProcUI == uiidentity && m_pCurHelpVar.strProcObjName == go.name)
+        if (m_pCurHelpVar != null && m_pCurHelpVar.emProcUI == uiidentity && m_pCurHelpVar.strProcObjName == go.name) {
+            UnhookClickTarget();
             DoBusiness();
+        }
+    }
+
+    private void UnhookClickTarget() {
+        if (m_objClickTarget != null)
+            UIEventListener.Get(m_objClickTarget).onClick -= OnClick;
+        m_objClickTarget = null;
     }
     /// <summary>
     /// 是否处于协助状态中
@@ -141,10 +150,11 @@ public class CHelpMgr {
                     m_fStartTime = Time.time;
                 }
             }
-            else
+            else {
                 Debug.LogError("CHelpMgr.DoShowUIBox TargetUI=null UI=" + helpvar.emTargetUI);
-            // If Base is null, m_bDelay keeps its previous value. When that value is false,
-            // Base.GetObj() would dereference null.
+                return;
+            }
+            // A null Base returns above, so Base is set below.
             if (!m_bDelay) {
                 GameObject objTarget = null;
                 Transform[] tArray = Base.GetObj().GetComponentsInChildren<Transform>(true);
@@ -181,6 +191,7 @@ public class CHelpMgr {
     /// </summary>
     public void DragComplete(bool bSucc) {
         if (m_pCurHelpVar != null) {
+            UnhookClickTarget();
             if (bSucc) {
                 CPlayer.Instance.SetHelpVar(m_pCurHelpVar.nID, 2);
                 CTBLInfo.ST_HelpVar helpvar = CTBLInfo.Inst.GetHelpVar_ID(m_pCurHelpVar.listNextID[0]);
@@ -341,8 +352,10 @@ public class CHelpMgr {
                 m_fStartTime = Time.time;
             }
         }
-        else
+        else {
             Debug.LogError("CHelpMgr.DoShowUIBox TargetUI=null UI=" + helpVar.emTargetUI);
+            return;
+        }
 
         if (!m_bDelay) {
             GameObject objTarget = null;
@@ -370,6 +383,7 @@ public class CHelpMgr {
                 // The click hook removes itself in OnClick, so each display hooks the target only
                 // once.
                 UIEventListener.Get(objTarget).onClick += OnClick;
+                m_objClickTarget = objTarget;
                 m_bHold = true;
             }
             else
@@ -414,6 +428,7 @@ public class CHelpMgr {
             Debug.Log("CHelpMgr.DoShowUIBox objTarget.localpos = " + objTarget.transform.localPosition);
             CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIHelpDialog, OnDelegateHelpDialog, data, false);
             UIEventListener.Get(objTarget).onClick += OnClick;
+            m_objClickTarget = objTarget;
             m_bHold = true;
         }
         else
