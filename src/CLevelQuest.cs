@@ -210,7 +210,7 @@ public class CLevelQuest
     // 获得本章节星级 章节ID == 关卡ID
     public static int GetLeveChapterStarByChapterID(int chapterId)
     {
-        return GetLevelStar(chapterId);
+        return GetLeveChapterStar(chapterId);
     }
     public static int GetLeveChapterStar(int questID)
     {
