@@ -82,7 +82,7 @@ public class CPairMoveSimulation : CMoveSimulation
         {
             approachStepA = -approachStepA;
         }
-        else if (curPos.x > intPos.x)
+        else
         {
             approachStepB = -approachStepB;
         }
