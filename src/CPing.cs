@@ -41,7 +41,7 @@ public class PingInfo
 	public void PingHost()
 	{
 		// Only successful replies count toward pingCount, so a lost packet leads to another send
-		// rather than ending the run.
+		// rather than ending the run, until pingCount packets have been lost.
 		if(RoundtripTime.Count >= pingCount)
 			return;
 		bDone = false;
@@ -93,7 +93,7 @@ public class PingInfo
 			Debug.Log("From " + e.Reply.Address + " Time=" + time + "ms");
 		}
 
-		if(RoundtripTime.Count < pingCount)
+		if(RoundtripTime.Count < pingCount && loss < pingCount)
 			PingHost();
 		else
 		{
