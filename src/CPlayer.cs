@@ -294,12 +294,16 @@ class CPlayer : ISynAtomComp, IAttrProvider
                 break;
             case EM_SAtomCompRTTI.EM_SACRTTI_SKILL:
                 {
-                    // Only a newly created skill goes into m_listSkill. A repeat ID only raises
-                    // the ref count, so the list holds each ID once.
+                    // A repeat ID only raises the ref count, and its ID goes into m_listSkill
+                    // only when missing, so the list holds each ID once.
                     CSkill skill = CSkillMgr.Instance.GetSkill(id);
                     if (skill != null)
                     {
                         skill.nRefCount++;
+                        if (!m_listSkill.Contains(id))
+                        {
+                            m_listSkill.Add(id);
+                        }
                     }
                     else
                     {
@@ -322,6 +326,7 @@ class CPlayer : ISynAtomComp, IAttrProvider
         switch ((EM_SAtomCompRTTI)nRTTI)
         {
             case EM_SAtomCompRTTI.EM_SACRTTI_CHARACTER:
+            case EM_SAtomCompRTTI.EM_SACRTTI_CHARACTERHERO:
                 // The character is removed from the local bag first, and then from the shared
                 // manager.
                 m_IdlCharBag.DelChar(id);
