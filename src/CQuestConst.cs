@@ -169,7 +169,7 @@ public class CQuestConst
             string szVar = string.Format("{0}{1}", "var", i);
             if (false == pr.HasKey(szVar))
             {
-                break;
+                continue;
             }
             QuestCdnConst pCdn = new QuestCdnConst();
 
