@@ -118,6 +118,8 @@ public class CQuestConstSet : IEnumerable
             return false;
 
         CQuestConst pQuestConst = CQuestConst.CreateFromFile(szQstFile, tblInfo.id, tblInfo.emType);
+        if (pQuestConst == null)
+            return false;
         pQuestConst.SetQuestSecondType(tblInfo.nQuestType);
         pQuestConst.SetQuestStars(tblInfo.nStars);
         m_mQuestConst.Add(tblInfo.id, pQuestConst);
