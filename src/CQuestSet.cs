@@ -142,6 +142,7 @@ public class CQuestSet : IEnumerable
 			if(null == q)
 			{
 				Debug.LogWarning("Null Quest "+idQuest.ToString());
+				new CQuest(null).LoadData(ref pData, ref nHead, nSize, emBuild);
 				continue;
 			}
 
