@@ -51,7 +51,7 @@ public class CSignInMgr
         }
         else
         {
-            signInData = signIn;
+            m_mSignIn[nDate] = signIn;
         }
     }
 
@@ -61,11 +61,13 @@ public class CSignInMgr
     public void UpdateSignInDetail(int nDate)
     {
         // Records are keyed by the day before, so the lookup uses nDate - 1. If no record exists,
-        // signInData is null and setting the field throws.
+        // nothing is updated.
         nDate = nDate - 1;         // 历史数据，Key的数据为时间的前一天
         CSignInData signInData = null;
-        m_mSignIn.TryGetValue(nDate , out signInData);
-        signInData.nSignState = 1;
+        if (m_mSignIn.TryGetValue(nDate , out signInData))
+        {
+            signInData.nSignState = 1;
+        }
     }
 
     /// <summary>
