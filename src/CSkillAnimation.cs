@@ -137,10 +137,11 @@ public class CSkillAnimation : MonoBehaviour
 			objSkill.transform.localScale = new Vector3(1f, 1f, 1f);
 		}
 		// An "Effect_cas" cast has no separate wind-up, so the hit stage is started straight away;
-		// the timeline still plays and will call FinishedNew again when it completes.
+		// the cast timeline is not played, since FinishedNew has already returned it.
 		if (pAni.m_cSkill.strCasAnime == "Effect_cas")
 		{
 			FinishedNew();
+			return;
 		}
 		objSkill.GetComponent<EffectTimeLine>().Play();
 		objSkill.GetComponent<EffectTimeLine>().CBEvent = objSkill.GetComponent<CSkillAnimation>().HitFrameNew;
