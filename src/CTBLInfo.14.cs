@@ -156,6 +156,7 @@ public partial class CTBLInfo
             int nID = 0;
             loader.GetIntByName("ID", out nID);
             ST_General general = new ST_General();
+            general.nID = nID;
             loader.GetStringByName("Name", out general.strName);
             loader.GetIntByName("Bust", out general.nBust);
             loader.GetIntByName("IconID", out general.nIconMID);
@@ -268,7 +269,7 @@ public partial class CTBLInfo
                 for (int i = 0; i < arrArmor.Length; i++)
                     general.listEquipArmor.Add(Convert.ToInt32(arrArmor[i]));
             }
-            // The ID goes only into the key; general.nID is never set here.
+            // The ID is the key and is also stored in general.nID.
             m_mGeneral.Add(nID, general);
         }
     }
