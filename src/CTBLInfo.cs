@@ -865,8 +865,8 @@ public partial class CTBLInfo {
 
             loader.GetStringByName("LevelList", out strValue);
             arrValue = strValue.Split(';');
-            // Any count other than ten leaves LevelList null, and GetChapter then throws when it
-            // reaches that chapter.
+            // Any count other than ten leaves LevelList null, and GetChapter then skips that
+            // chapter.
             if (arrValue == null || arrValue.Length != 10) {
                 Debug.LogWarning("[" + chapter.ID + "] " + chapter.ChapterDes + " List Error");
             } else {
@@ -930,6 +930,9 @@ public partial class CTBLInfo {
     /// </summary>
     public int GetChapter(int levelID) {
         foreach (KeyValuePair<int, ChapterInfo> pair in m_mapChapterList) {
+            if (pair.Value.LevelList == null) {
+                continue;
+            }
             foreach (int nLevel in pair.Value.LevelList) {
                 if (levelID == nLevel) {
                     return pair.Key;
