@@ -59,7 +59,8 @@ public class CTMsg
     {
         if (def == null)
         {
-            Debug.LogWarning("CTMsg.Init(CTMsgDef def,CTMsgDef defHeader) failed! :" + defHeader.strName);
+            Debug.LogWarning("CTMsg.Init(CTMsgDef def,CTMsgDef defHeader) failed! :" + (defHeader == null ? string.Empty : defHeader.strName));
+            return;
         }
         int nHeaderDefSize = def.nSize;
         m_def = def;
