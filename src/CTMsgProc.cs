@@ -2273,9 +2273,10 @@ public class CTMsgProc : ITMsgProc
             }
             else if(emType == (int)ENU_MIRROING_TYPE.ENU_MIRROING_TYPE_UPDATE)
             {
-                // UPDATE clears all mirrors before adding each entry, so only the last entry in
-                // the message remains. Any other type just clears.
-                CPlayer.Instance.ClearMirroing();
+                // UPDATE clears all mirrors before adding the first entry, so the message replaces
+                // the whole set. Any other type just clears.
+                if (i == 0)
+                    CPlayer.Instance.ClearMirroing();
                 CPlayer.ST_Mirroring stData = new CPlayer.ST_Mirroring();
                 stData.nCharID = objTMsg.GetInt("stMirroring[" + i + "].CharID");
                 stData.nCharLev = objTMsg.GetInt("stMirroring[" + i + "].CharLev");
