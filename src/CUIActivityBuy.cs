@@ -86,6 +86,15 @@ public class CUIActivityBuy : IMonoUIBase
             buyBtnTxt.text = item.bIsSold?CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivityBuySold):m_strDefaultBtnText;
             m_arrBuyBtns[i].isEnabled = !item.bIsSold;
         }
+
+        for (int i = m_listItems.Count; i < m_arrBuyBtns.Length; ++i)
+        {
+            m_arrIcons[i].spriteName = "";
+            m_arrNames[i].text = "";
+            m_arrTotalNums[i].text = m_strDefaultNumText;
+            m_arrPrices[i].text = "";
+            m_arrBuyBtns[i].isEnabled = false;
+        }
     }
 
     void BuyBtnHandler(GameObject obj)
@@ -96,6 +105,8 @@ public class CUIActivityBuy : IMonoUIBase
         {
             return btn.gameObject == obj;
         });
+        if (idx < 0 || idx >= m_listItems.Count)
+            return;
 
         CTMsg msg = new CTMsg("MsgValue");
         msg.SetInt("Type", 12);
