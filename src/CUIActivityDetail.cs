@@ -44,7 +44,7 @@ public class CUIActivityDetail : MonoBehaviour {
         nowTime_Lancer = CCoolDownMgr.Inst.Get(9).GetLeftTime();
         nowTime_Archar = CCoolDownMgr.Inst.Get(10).GetLeftTime();
         // The hidden attempts label is the "event closed" state set by Init, so nothing is
-        // refreshed while closed; ShowCoolDownAndLevel still runs every frame.
+        // refreshed while closed, and ShowCoolDownAndLevel leaves the panel as Init set it.
         if (activTimes.gameObject.activeSelf)
         {
             switch (activ)
@@ -352,6 +352,10 @@ public class CUIActivityDetail : MonoBehaviour {
     /// </summary>
     private void ShowCoolDownAndLevel()
     {
+        if (!activTimes.gameObject.activeSelf)
+        {
+            return;
+        }
         if (activCoolDown.text == null || activCoolDown.text == string.Empty)
         {
             NGUITools.SetActiveSelf(activCoolDown.gameObject, false);
