@@ -36,9 +36,9 @@ public class CUIBarrackItem : MonoBehaviour
             m_UILabelGeneralName.text = pGeneralInfo.strName;
             CIconData pIconData = new CIconData();
             pIconData.sprite = m_UISpriteGeneralIcon;
-            // The same icon data object is reused for the quality load, so a callback that runs
-            // later reads the quality sprite for both loads.
+            // Each load gets its own icon data object, so each callback sets its own sprite.
             FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(pGeneralInfo.nIconMID), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, pIconData);
+            pIconData = new CIconData();
             pIconData.sprite = m_UIspriteQual;
             // The quality picture ID is a global parameter keyed by 330 plus the star count.
             FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt(330 + pGeneralInfo.nStars)), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, pIconData);
