@@ -91,6 +91,7 @@ public class CUIBaseItemSlot : MonoBehaviour
         if (info != null)
         {
             m_nItemID = nTBID;
+            m_pInfo = info;
             FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(info.m_nIconID), FactoryManager.FactoryType.Type_FactoryLocalRes, OnLoadIconComplete, null);
             if (m_uiLabelNum != null)
             {
