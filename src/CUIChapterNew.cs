@@ -277,6 +277,7 @@ public class CUIChapterNew : MonoBehaviour {
 	public void OpenChapter(CUIChapterItem cChapter) {
 		isShow = true;
 		TweenPosition _position = TweenPosition.Begin(go_Right, 0.3f, vec3_RightShow);
+		_position.onFinished.Clear();
 		_position.onFinished.Add(new EventDelegate(TweenFinished));
 		TweenPosition.Begin(go_Left, 0.3f, vec3_LeftShow);
 		foreach(var each in arry_Level)
