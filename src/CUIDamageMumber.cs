@@ -14,6 +14,7 @@ public class CUIDamageMumber : MonoBehaviour {
 
 	float m_fCurForce;
 	float m_fStartTime;
+	Vector3? m_vParentStart;
 	public float m_fActiveTime = 1f;
 	public float m_fDissipate = 0.8f;
 	public float m_fGravity = 0.098f;
@@ -90,6 +91,9 @@ public class CUIDamageMumber : MonoBehaviour {
 			}
 		}
 		m_fCurForce = m_fStartForce;
+		if(m_vParentStart == null)
+			m_vParentStart = transfParent.localPosition;
+		transfParent.localPosition = m_vParentStart.Value;
 		this.transform.parent = objRole.ObjRole.transform;
 		// Flips back when the role is mirrored, so digits never read reversed.
 		this.transform.localScale = new Vector3(objRole.ObjRole.transform.localScale.x > 0 ? 1 : -1, 1, 1);
