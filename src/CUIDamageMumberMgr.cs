@@ -74,6 +74,11 @@ public class CUIDamageMumberMgr
 		
 		for( int i = 0; i < m_listDamageObj.Count; i++ )
 		{
+			if( m_listDamageObj[i] == null )
+			{
+				m_listDamageObj.RemoveAt( i-- );
+				continue;
+			}
 			if( !m_listDamageObj[i].activeSelf )
 				return i;
 		}
