@@ -18,6 +18,7 @@ public class CUIEdit : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		UIEventListener.Get(submit.gameObject).onClick = OnSubmit;
+		UIEventListener.Get(close.gameObject).onClick = OnClose;
 	}
 
 	/// <summary>
