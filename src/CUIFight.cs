@@ -187,9 +187,11 @@ public class CUIFight : MonoBehaviour
         }
 
         Debug.Log("SkillReady:" + SkillReady);
+        if (t == null)
+        {
+            return;
+        }
 
-        // SkillReady can stay above zero from an earlier click while t is null, so the marker
-        // position depends on the current click reaching a branch.
         if (SkillReady > 0)
         {
             NGUITools.SetActive(m_uiSpriteSkillSelect.gameObject, true);
@@ -469,9 +471,9 @@ public class CUIFight : MonoBehaviour
 
                             SkillReady = n;
                             var scrip = BattleTest.Instance.m_objParent.AddComponent<CPlayerSkill>();
-                            // This branch passes a world position, not a screen point; the other
-                            // branches convert with WorldToScreenPoint.
-                            scrip.Initialization(BattleTest.Instance.m_objParent, BattleTest.Instance.OnCall, BattleTest.Instance.OnDebuff, Used(), vPos);
+                            // Like the other branches, the world position is converted with
+                            // WorldToScreenPoint.
+                            scrip.Initialization(BattleTest.Instance.m_objParent, BattleTest.Instance.OnCall, BattleTest.Instance.OnDebuff, Used(), Camera.main.WorldToScreenPoint(vPos));
                         }
                         break;
                     default:
