@@ -520,6 +520,7 @@ public class CUIGeneralInfo : MonoBehaviour
         m_UILabelSoldierName.text = pSoliderInfo.strName;
         m_UILabelSoldierLev.text = "部队阶级：" + pSoliderInfo.nStepLev;
 
+        icondt = new CIconData();
         icondt.sprite = m_UISpriteQual;
         FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt(303 + pSoliderInfo.nStepLev))
                             , FactoryManager.FactoryType.Type_FactoryLocalRes
