@@ -227,9 +227,8 @@ public class CUIGeneralInfo_Discharge : MonoBehaviour
 			m_nCount++;
 		}
 
-		// The small count is taken from iNum % middle value and not from the remainder after the
-		// middle step. This is correct only when the big value is a multiple of the middle value.
-		int iNumSmall = (iNum % iExpValue[1]) / iExpValue[0];
+		// The small count is taken from the remainder after both the big and the middle step.
+		int iNumSmall = ((iNum % iExpValue[2]) % iExpValue[1]) / iExpValue[0];
 		if (iNumSmall > 0)
 		{
 			CIconData data = new CIconData();
