@@ -42,12 +42,16 @@ public class CUIGuildHunder :MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Unity only calls a method named OnDestroy, so as spelled this unregistration runs only if
-	/// called explicitly.
+	/// Unregisters the raid change callback; OnDestroy calls it.
 	/// </summary>
 	private void Destory()
 	{
 		CGuildRaid.Instance.UnRegChangeDlg(UpdateRaid);
+	}
+
+	private void OnDestroy()
+	{
+		Destory();
 	}
 	
 	private void OnUIClose(GameObject go)
@@ -83,6 +87,7 @@ public class CUIGuildHunder :MonoBehaviour {
 				aryRaidID = null;
 				CRaid[] raids = CGuildRaid.Instance.GetAllRaid();
 				aryRaidID = new int[raids.Length];
+				lastIdex = 0;
 				for(int i=0;i<raids.Length;i++)
 				{
 					aryRaidID[i] = raids[i].ID;
@@ -94,7 +99,6 @@ public class CUIGuildHunder :MonoBehaviour {
 				lastRaidCount = raids.Length;
 			}
 		
-			// Relies on lastIdex still being within the rebuilt array.
 			raid.SetRaid(aryRaidID[lastIdex]);
 			raid.gameObject.SetActive(true);
 
@@ -103,7 +107,8 @@ public class CUIGuildHunder :MonoBehaviour {
 		go_TouchLeft.SetActive(CGuildRaid.Instance.GetRaidCount()>1);
 		go_TouchRight.SetActive(CGuildRaid.Instance.GetRaidCount()>1);
 
-		UpdateArrow ();
+		if (aryRaidID != null)
+			UpdateArrow ();
 	}
 
 	/// <summary>
@@ -142,6 +147,7 @@ public class CUIGuildHunder :MonoBehaviour {
 			aryRaidID = null;
 			CRaid[] raids = CGuildRaid.Instance.GetAllRaid();
 			aryRaidID = new int[raids.Length];
+			lastIdex = 0;
 			for(int i=0;i<raids.Length;i++)
 			{
 				aryRaidID[i] = raids[i].ID;
