@@ -32,6 +32,13 @@ public class CUIGuildHunderBooty : IMonoUIBase
 	private void Destroy()
 	{
 		CGuildDropItem.Instance.UnregChangeDropItem(ChangeDropItem);
+		CGuildRaid.Instance.UnRegChangeDlg(UpdateRaid);
+		CLevelQuest.Instance.UnregUesrDlg(UseRollCount);
+	}
+
+	private void OnDestroy()
+	{
+		Destroy();
 	}
 	
 	private void OnUIClose(GameObject go)
@@ -110,8 +117,10 @@ public class CUIGuildHunderBooty : IMonoUIBase
 			}
 		}
 
+		CGuildRaid.Instance.UnRegChangeDlg (UpdateRaid);
 		CGuildRaid.Instance.RegChangeDlg (UpdateRaid);
 
+		CLevelQuest.Instance.UnregUesrDlg(UseRollCount);
 		CLevelQuest.Instance.RegUesrDlg(UseRollCount);
 
 		CRaid raidData = CGuildRaid.Instance.GetRaid (m_RaidID);
@@ -149,6 +158,10 @@ public class CUIGuildHunderBooty : IMonoUIBase
 
 	private void UpdateRaid(int raidID)
 	{
+		if(raidID!=m_RaidID)
+		{
+			return;
+		}
 		CRaid raidData = CGuildRaid.Instance.GetRaid(raidID);
 		
 		m_RollCount = raidData.RollCount;
