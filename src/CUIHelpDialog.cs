@@ -138,7 +138,7 @@ public class CUIHelpDialog : MonoBehaviour
 			
 			if (objTo != null)
 			{
-				obj.to = objTo.transform.localPosition;
+				obj.to = m_GameObject_Arrow.transform.parent.InverseTransformPoint(objTo.transform.position);
 			}
 			else
 			{
