@@ -439,7 +439,14 @@ public class CUILayout : MonoBehaviour
 
         CUForwardDragDropItem drag = null;
 
-        GameObject addObj = Instantiate(barrackRoot.target) as GameObject;
+        GameObject addObj = null;
+        while (addObj == null && freeGameObj.Count > 0)
+        {
+            addObj = freeGameObj[freeGameObj.Count - 1];
+            freeGameObj.RemoveAt(freeGameObj.Count - 1);
+        }
+        if (addObj == null)
+            addObj = Instantiate(barrackRoot.target) as GameObject;
         CUICorpsTip corpscarray = addObj.GetComponent<CUICorpsTip>();
         corpscarray.CharID = charID;
         CCharactorBaseData data = CCharactorMgr.Instance.GetChar(charID);
@@ -484,6 +491,7 @@ public class CUILayout : MonoBehaviour
         UIGrid.ST_GridItem item = grid_HeroList.GetEle(charId);
         item.objEle.gameObject.transform.parent = tranf_FreeGameObj;
         item.objEle.gameObject.transform.localPosition = hidePos;
+        freeGameObj.Add(item.objEle.gameObject);
         UIEventListener lister = UIEventListener.Get(item.objEle);
         lister.onPress = null;
         CUForwardDragDropItem drag = null;
@@ -579,6 +587,7 @@ public class CUILayout : MonoBehaviour
 
 
         // Reloading from the stored army throws away the unsaved moves.
+        m_fightingForce = 0;
         UIManagerOpenRefresh();
     }
 
