@@ -417,9 +417,9 @@ public class CUIManager
                         }
                         else
                         {
-                            UIRoot objRoot = objDestCUIBase.GetObj().GetComponent<UIRoot>();
+                            UIRoot objRoot = m_listUIDepthData_LayerMove[i].objCUIBase.GetObj().GetComponent<UIRoot>();
                             UILayerContral objUILayerContral = objRoot.GetComponent<UILayerContral>();
-                            objUILayerContral.Depth = -(int)m_fUIDepthAspectOffset;
+                            objUILayerContral.Depth -= (int)m_fUIDepthAspectOffset;
                         }
                     }
                     
@@ -542,6 +542,7 @@ public class CUIManager
             return;
         }
 
+        DelFromDepthAspect(objCUIBase);
         XTLoadMgr.Inst.Destroy(objCUIBase.GetObj());
         Dictionary<CClientPreload_UI.UIIdentity, CUIBase> objLayer = GetLayer(objCUIBase.GetUILayer());
         if (objLayer != null)
