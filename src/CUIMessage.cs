@@ -247,7 +247,7 @@ public class CUIMessage : MonoBehaviour
             case EM_MessageType.EquipStrengthNoVipLev:
                 message.text = string.Format("VIP{0}级开启该功能", GlobalParam.Instance.GetInt(50)) + "\r\n" + "是否跳转到充值界面？";
 
-                UIEventListener.Get(button.gameObject).onClick = OnClickNoRice;
+                UIEventListener.Get(button.gameObject).onClick = OnGotoRecharge;
                 break;
             case EM_MessageType.NoRice:
                 message.text = "元宝不足，是否跳转到充值界面";
@@ -683,7 +683,7 @@ public class CUIMessage : MonoBehaviour
         if(vipConfig.nParam == 0)
         {   
             OnClose(null);
-            Init(EM_MessageType.NoRice, "", "", EM_MessageIncomeType.Default, EM_MessageCostType.Default);
+            CUIMessageBoxMgr.Instance.ShowMsgBox(EM_MessageType.NoRice, "", "", EM_MessageIncomeType.Default, EM_MessageCostType.Default);
         }
     }
 
@@ -693,7 +693,7 @@ public class CUIMessage : MonoBehaviour
         if (vipConfig.nParam == 0)
         {   
             OnClose(null);
-            Init(EM_MessageType.NoRice, "", "", EM_MessageIncomeType.Default, EM_MessageCostType.Default);
+            CUIMessageBoxMgr.Instance.ShowMsgBox(EM_MessageType.NoRice, "", "", EM_MessageIncomeType.Default, EM_MessageCostType.Default);
         }
     }
 
@@ -703,7 +703,7 @@ public class CUIMessage : MonoBehaviour
         if(vipConfig.nParam == 0)
         {
             OnClose(null);
-            Init(EM_MessageType.NoRice, "", "", EM_MessageIncomeType.Default, EM_MessageCostType.Default);
+            CUIMessageBoxMgr.Instance.ShowMsgBox(EM_MessageType.NoRice, "", "", EM_MessageIncomeType.Default, EM_MessageCostType.Default);
         }
     }
 
