@@ -181,10 +181,10 @@ public class CUIPVPGuildInfo : IMonoUIBase {
         /// 显示排名奖励
         /// 拿到当前公会等级
         CGuild guild = CGuildMgr.Instance.GetGuild(CPlayer.Instance.m_info.nGuildID);
-        // Execution continues past this check, so a missing guild still reaches guild.Rank below.
+        // Execution continues past this check, so a missing guild is shown as unranked below.
         CTCheck.CHECK(guild != null);
 
-        if (guild.Rank > 0)
+        if (guild != null && guild.Rank > 0)
         {
             // The reward table is looked up only for ranked guilds.
             CTBLInfo.ST_PVPGuildRankReward stRankReward = CTBLInfo.Inst.GetPVPGuildRankRewardInfoByRank(guild.Rank);
