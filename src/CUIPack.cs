@@ -525,7 +525,7 @@ public class CUIPack : IMonoUIBase
         }
         else
         {
-            if (CUIPackSell.nSelectGridIdx < m_uiGridSellList.GetEleCount())
+            if (CUIPackSell.nSelectGridIdx >= 0 && CUIPackSell.nSelectGridIdx < m_uiGridSellList.GetEleCount())
             {
                 GameObject go = m_uiGridSellList.GetEleByIdx(CUIPackSell.nSelectGridIdx).objEle;
                 CUIPackSlot packSlot = go.GetComponent<CUIPackSlot>();
