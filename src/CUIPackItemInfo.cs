@@ -233,7 +233,7 @@ public class CUIPackItemInfo : MonoBehaviour
             }
             else
             {
-                this.SetItemInfo(m_nCurItemID, m_nCurItemIdx, nSubID, BagType);
+                this.SetItemInfo(nId, m_nCurItemIdx, nSubID, BagType);
             }
         }
         else if (m_nCurItemID > 0)
