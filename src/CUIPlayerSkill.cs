@@ -330,15 +330,15 @@ public class CUIPlayerSkill : IMonoUIBase
     private void OnSkillHandler(GameObject obj)
     {
         CSGMediaPlayer.Click();
-        if (obj == this.m_pRow1Items[this.nSelectSlotIdx1].gameObject)
+        if (obj == this.m_pRow1Items[this.nSelectSlotIdx1].gameObject && this.nCurRow1Index >= 0)
         {
             CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIPlayerSkillTip, new XTLoadTask.OnComplate(this.OnPlayerSkillLoadComplete), this.m_listRow1[this.nCurRow1Index], false);
         }
-        if (obj == this.m_pRow2Items[this.nSelectSlotIdx2].gameObject)
+        if (obj == this.m_pRow2Items[this.nSelectSlotIdx2].gameObject && this.nCurRow2Index >= 0)
         {
             CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIPlayerSkillTip, new XTLoadTask.OnComplate(this.OnPlayerSkillLoadComplete), this.m_listRow2[this.nCurRow2Index], false);
         }
-        if (obj == this.m_pRow3Items[this.nSelectSlotIdx3].gameObject)
+        if (obj == this.m_pRow3Items[this.nSelectSlotIdx3].gameObject && this.nCurRow3Index >= 0)
         {
             CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIPlayerSkillTip, new XTLoadTask.OnComplate(this.OnPlayerSkillLoadComplete), this.m_listRow3[this.nCurRow3Index], false);
         }
