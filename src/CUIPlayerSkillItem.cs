@@ -46,9 +46,9 @@ public class CUIPlayerSkillItem : MonoBehaviour
 			}
 			if (m_uiName != null)
 			{
-				m_uiName.text = playerSkill.strName;
+				m_uiName.text = (playerSkill != null) ? playerSkill.strName : string.Empty;
 			}
-			m_bIsLock = (CPlayer.Instance.m_info.nLev < playerSkill.nUnlockLevel);
+			m_bIsLock = (playerSkill != null && CPlayer.Instance.m_info.nLev < playerSkill.nUnlockLevel);
 			if (m_uiLock != null)
 			{
 				m_uiLock.gameObject.SetActive(m_bIsLock);
