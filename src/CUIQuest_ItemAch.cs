@@ -58,8 +58,8 @@ public class CUIQuest_ItemAch : MonoBehaviour
     }
 
     /// <summary>
-    /// Can run more than once (OnQuestBroken calls it again), and every call adds the four
-    /// CRoleQuest handlers once more without removing the earlier ones.
+    /// Can run more than once (OnQuestBroken calls it again); every call removes the four
+    /// CRoleQuest handlers before adding them, so each stays subscribed once.
     /// </summary>
     public void Init(int nQuestID)
     {
@@ -126,6 +126,10 @@ public class CUIQuest_ItemAch : MonoBehaviour
         }
 
         // OnDestroy removes these handlers, so a destroyed row stops getting quest events.
+        CRoleQuest.m_dlgtCdnValueChg -= this.OnCdnValueChg;
+        CRoleQuest.m_dlgtQuestSuc -= this.OnQuestSucc;
+        CRoleQuest.m_dlgtQuestDone -= this.OnQuestDone;
+        CRoleQuest.m_dlgQuestBroken -= this.OnQuestBroken;
         CRoleQuest.m_dlgtCdnValueChg += this.OnCdnValueChg;
         CRoleQuest.m_dlgtQuestSuc += this.OnQuestSucc;
         CRoleQuest.m_dlgtQuestDone += this.OnQuestDone;
