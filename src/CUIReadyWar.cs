@@ -626,8 +626,8 @@ public class CUIReadyWar : MonoBehaviour
 		imgBtn_Sweep_one.isEnabled = !isInvalid;		
 		imgBtn_Sweep_All.isEnabled = !isInvalid;
 
-		// Integer division rounds down. If info.nStamina is 0, this throws DivideByZeroException.
-		int nSweepByStamin = CPlayer.Instance.m_info.nStamina / info.nStamina;
+		// Integer division rounds down. If info.nStamina is 0, stamina does not limit the count.
+		int nSweepByStamin = info.nStamina > 0 ? CPlayer.Instance.m_info.nStamina / info.nStamina : int.MaxValue;
 
 
 		// The nested Mathf.Min calls give min(stamina runs, tries left, 20). For example, 200
