@@ -198,9 +198,9 @@ public class CUIRoleModel_StepUp : MonoBehaviour
             if (Input.mousePosition.x != fPressX)
             {
                 float offsetX = Input.mousePosition.x;
-                // A drag to the left of under 10 px, including any leftward drag, moves to the
-                // next hero; a drag of exactly 10 px to the right does nothing.
-                if (offsetX - fPressX < 10.0f)
+                // A drag of more than 10 px to the left moves to the next hero; a drag of 10 px
+                // or less either way does nothing.
+                if (offsetX - fPressX < -10.0f)
                 {
                     CUIBase uibase = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIBarrack);
                     if (uibase != null)
@@ -385,6 +385,10 @@ public class CUIRoleModel_StepUp : MonoBehaviour
 
     void OnSoulChg()
     {
+        if(m_bMax)
+        {
+            return;
+        }
         CTBLInfo.ST_Soldier curInfo = CTBLInfo.Inst.GetSoliderInfoByID(m_nCurSoldierID);
         CTCheck.CHECK(curInfo != null);
         CTBLInfo.ST_StepUpCost stepUpCost = CTBLInfo.Inst.GetStepUpCost(curInfo.nStepLev);
