@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,6 +10,8 @@ public class CUIScreenTextMgr
     private static CUIScreenTextMgr m_Instance;
 
     protected bool m_bCreate = false;
+
+    protected CLoadReq_UIScreenText m_LoadReq = null;
 
     public CUIScreenTextMgr()
     {
@@ -42,17 +45,27 @@ public class CUIScreenTextMgr
             objCLoadReq_UIScreenText.strText = strText;
             objCLoadReq_UIScreenText.bVisiable = true;
             CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIScreenText, objCLoadReq_UIScreenText.OnLoadComplete, objCLoadReq_UIScreenText);
+            m_LoadReq = objCLoadReq_UIScreenText;
             m_bCreate = true;
         }
         else
         {
             CUIScreenText obj = CUIManager.Instance.GetUIScript<CUIScreenText>(CClientPreload_UI.UIIdentity.UIIdentity_UIScreenText);
-            // Null when the window has been deleted, for example on a level change; the line is
-            // then dropped and m_bCreate stays true.
+            // Null while the window is loading, or when it has been deleted, for example on a
+            // level change; the line is then queued or the window is opened again.
             if (obj != null)
             {
                 obj.AddLog(strText);
                 CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIScreenText, true, true);
+            }
+            else if (m_LoadReq != null && !m_LoadReq.bLoaded)
+            {
+                m_LoadReq.lstPending.Add(strText);
+            }
+            else
+            {
+                m_bCreate = false;
+                AddLog(strText);
             }
         }
     }
@@ -61,13 +74,21 @@ public class CUIScreenTextMgr
 	{
         public bool bVisiable;
         public string strText;
+        public bool bLoaded = false;
+        public List<string> lstPending = new List<string>();
 
 		public void OnLoadComplete( UnityEngine.Object obj, object data )
 		{
+            this.bLoaded = true;
 			GameObject objGameObject       = obj as GameObject;
             CLoadReq_UIScreenText cLoadReq = data as CLoadReq_UIScreenText;
             CUIScreenText objUIMemberHeadInfo = objGameObject.GetComponent<CUIScreenText>();
             objUIMemberHeadInfo.AddLog(cLoadReq.strText);
+            foreach (string strPending in this.lstPending)
+            {
+                objUIMemberHeadInfo.AddLog(strPending);
+            }
+            this.lstPending.Clear();
 
             CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIScreenText, this.bVisiable, true);
 		}
