@@ -385,10 +385,19 @@ public class CUIShop : MonoBehaviour {
         int nEndSlotIdx = nStartSlotIdx + (nSlotPageNum - 1);
 
         int nInPageIdx = 0;
-        // The loop runs over the whole page even past shopDicIndex.Count, so a partly filled last
-        // page indexes past the end of the list.
+        // The loop runs over the whole page, and positions past shopDicIndex.Count on a partly
+        // filled last page are hidden instead of filled.
         for (int i = nStartSlotIdx; i <= nEndSlotIdx; ++i)
         {
+            if (i >= shopDicIndex.Count)
+            {
+                if (nInPageIdx < pageSlot.m_listSlots.Count)
+                {
+                    NGUITools.SetActive(pageSlot.m_listSlots[nInPageIdx].objSlot, false);
+                }
+                nInPageIdx++;
+                continue;
+            }
             if (nInPageIdx < pageSlot.m_listSlots.Count)
             {
                 UIPageSlot.ST_SlotInfo itemInfo = pageSlot.m_listSlots[nInPageIdx];
