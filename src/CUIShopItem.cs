@@ -214,6 +214,11 @@ public class CUIShopItem : SelectItem {
     {
         GameObject ui = (GameObject)obj;
         CUIShop_Detail csd = ui.GetComponent<CUIShop_Detail>();
+        if (emType == ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_Normal)
+        {
+            csd.Init(this.shopItemInfo);
+            return;
+        }
 
         CTBLInfo.CShopInfo tmpShopInfo = new CTBLInfo.CShopInfo();
         tmpShopInfo.nId=this.shopPvPItemInfo.nID;
