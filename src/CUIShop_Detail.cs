@@ -43,9 +43,11 @@ public class CUIShop_Detail : MonoBehaviour {
         this.num.text = "拥有" + bag.GetItemCountByTBID(shopInfo.nItemId);
         this.detail.text = bagInfo.m_strDesc;
         this.buyNum.text = "购买" + shopInfo.nNum;
-        // The base nPrice is shown here without the discount, while OnBuy checks the balance
-        // against the discounted, rounded-up price.
-        this.price.text = shopInfo.nPrice.ToString();
+        // The price shown here is the one OnBuy checks the balance against: the discounted,
+        // rounded-up price for normal entries and the base nPrice for PvP entries.
+        this.price.text = emType == ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_Normal
+            ? Mathf.Ceil(shopInfo.nPrice * shopInfo.fDiscount).ToString()
+            : shopInfo.nPrice.ToString();
 
         if (shopInfo.nBuyType == 1)
         {
