@@ -207,7 +207,7 @@ public class CUISignIn : MonoBehaviour {
     private void OnResignIn(GameObject go) {
         // Making up a day is allowed only for the first day or when the day before the selection
         // is signed. Each request spends one make-up count locally before the server replies.
-        if(lastSelected <= 0 || (lastSelected > 0 && seleteItems[lastSelected - 1].Signed)){
+        if(lastSelected == 0 || (lastSelected > 0 && seleteItems[lastSelected - 1].Signed)){
             if(nResignCount > 0){
 
                 CSGMediaPlayer.Click();
