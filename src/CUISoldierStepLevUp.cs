@@ -227,6 +227,7 @@ public class CUISoldierStepLevUp : IMonoUIBase
         if (soldierData.nStepLev == 1)
         {
             isEnabled = false;
+            m_bCanUp = false;
             NGUITools.SetActive(m_UILabelCostSouls.gameObject, false);
             NGUITools.SetActive(m_UILabelCostItem.gameObject, false);
             NGUITools.SetActive(m_UILabelNeedLev.gameObject, false);
