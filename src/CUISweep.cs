@@ -150,7 +150,7 @@ public class CUISweep : MonoBehaviour
             }
         }
 
-        int listCount = Mathf.Max(grid_Hero.m_listElement.Count, tempShow.Length);
+        int listCount = Mathf.Max(grid_Hero.m_listElement.Count, tempIndx);
         for (int i = 0; i < listCount; ++i)
         {
             if (i >= grid_Hero.m_listElement.Count)
@@ -160,7 +160,7 @@ public class CUISweep : MonoBehaviour
                 grid_Hero.AddEle(i, obj);
             }
 
-            if (i >= tempShow.Length)
+            if (i >= tempIndx)
             {
                 NGUITools.SetActiveSelf(grid_Hero.GetEle(i).objEle, false);
             }
