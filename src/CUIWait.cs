@@ -115,6 +115,10 @@ public class CUIWait : MonoBehaviour {
         deltaTime = 0f;
         waitTime = 0f;
         delayTime = 0f;
+        if (currUICamera != null)
+        {
+            currUICamera.enabled = true;
+        }
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIWait, false);
     }
 	
