@@ -193,10 +193,14 @@ public class CUIWar :  MonoBehaviour
     void RefreshChapter(int chapter)
     {
         currChapterInfo = CTBLInfo.Inst.GetChapterInfo(chapter);
+        if (currChapterInfo == null)
+            return;
 
 
         // Elite mode is offered only if at least one elite stage is not locked.
         btn_Elite.isEnabled = GetChapterStatus(currChapterInfo.LevelElite) != CLevelQuest.EM_QuestStatus.Lock;
+        if (!btn_Elite.isEnabled)
+            currMode = LevelMode.Normal;
 
         if (currChapterInfo != null)
         {
@@ -295,7 +299,7 @@ public class CUIWar :  MonoBehaviour
 
     public void OnChaterStarChg(int nIdx, int nValue)
     {
-        if (nIdx == currChapterInfo.ID)
+        if (currChapterInfo != null && nIdx == currChapterInfo.ID)
         {
             txt_ChaptetStar.text = "X" + nValue;
         }
@@ -328,7 +332,8 @@ public class CUIWar :  MonoBehaviour
                 }
             }
         }
-        
+        if (currChapterInfo == null)
+            return;
 
         CTBLInfo.AwardPack awards = CTBLInfo.Inst.GetChapterAwards(currChapterInfo.ID, CLevelQuest.GetLeveChapterReward(currChapterInfo.ID), currMode == LevelMode.Normal);
         for (int i = 0; i < img_ChapterAward.Length; ++i)
