@@ -137,6 +137,13 @@ public class CXYPlayer
         {
             case SoundType.BGM:
                 {
+                    // A crossfade already running is finished at once so only two tracks ever
+                    // play.
+                    if (m_ChangeSound && info.m_chgTime > 0.02f)
+                    {
+                        CloseCrrSoundAndChange();
+                    }
+
                     asPlayer[m_ChgTrack].enabled = true;
                     asPlayer[m_ChgTrack].clip = obj as AudioClip;
                     asPlayer[m_ChgTrack].loop = true;
@@ -144,13 +151,6 @@ public class CXYPlayer
                     //有渐变
                     if (info.m_chgTime > 0.02f)
                     {
-                        // A crossfade already running is finished at once so only two tracks ever
-                        // play.
-                        if (m_ChangeSound)
-                        {
-                            CloseCrrSoundAndChange();
-                        }
-
                         m_ChangeSound = true;
                         m_ChangeTime = info.m_chgTime;
                         m_ChgStartTime = Time.time;
