@@ -238,12 +238,12 @@ public class ChatChannel
 	}
 
 	/// <summary>
-	/// Colours come from the current channel's context, not the message's, so a message on another
-	/// channel takes the current channel's colours.
+	/// Colours come from the message's channel context; channels without a context take the global
+	/// colours.
 	/// </summary>
 	private void AssemChatMsg(ref ChatMsg msg)
 	{
-		ChatContext pContext = GetChatContext(Channel);
+		ChatContext pContext = GetChatContext(msg.emChannel) ?? GetChatContext(emChatChannel.emChatChannel_Global);
 		if (pContext == null)
 		{
 			return;
@@ -334,10 +334,10 @@ public class ChatChannel
 		msg.SetString("chatString", strMsg);
 		CTMsgProc.Instance.SendTMsg(msg);
 
-		// Null when the current channel has no context, and the next line then throws after the
-		// message has already gone out.
+		// Null when the current channel has no context; such channels have no cooldown to record.
 		ChatContext pContext = GetChatContext(Channel);
-		pContext.m_fLastSendingTime = Time.time;
+		if (pContext != null)
+			pContext.m_fLastSendingTime = Time.time;
 
 		return true;
 	}
