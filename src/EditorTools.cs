@@ -53,7 +53,7 @@ public class EditorTools
             return null;
         }
         string path2 = GetVirtualPath(path);
-        if (Directory.Exists(path2))
+        if (Directory.Exists(path))
         {
             return path2;
         }
