@@ -79,10 +79,13 @@ public class EffectTimeLine : MonoBehaviour
         if (currStatus == Status.Play)
             return;
 
-        // Play from Pause restarts timing and events at zero rather than resuming.
-        deltaTime = 0.0f;
+        // Play from Pause resumes timing and events where they stopped.
+        if (currStatus != Status.Pause)
+        {
+            deltaTime = 0.0f;
 
-        marker = 0;
+            marker = 0;
+        }
 
         this.gameObject.SetActive(true);
 
@@ -92,7 +95,8 @@ public class EffectTimeLine : MonoBehaviour
             {
                 if (currStatus == Status.Pause)
                 {
-                    // The pause branch skips the null-clip check that the other branch makes.
+                    // The pause branch makes the same null-clip check as the other branch.
+                    if (anim.clip == null) continue;
                     anim[anim.clip.name].speed = 1;
                 }
                 else
@@ -131,7 +135,8 @@ public class EffectTimeLine : MonoBehaviour
         {
             foreach (Animation anim in this.animation)
             {
-                // Throws for an Animation with no clip, unlike Stop.
+                // Animations with no clip are skipped, as in Stop.
+                if (anim.clip == null) continue;
                 anim[anim.clip.name].speed = 0;
             }
         }
