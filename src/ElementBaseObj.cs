@@ -35,7 +35,7 @@ public class ElementBaseObj : Element
 
     public override void Free()
     {
-        if (!Validity())
+        if (!Validity() || m_Base == null)
         {
             return;
         }
