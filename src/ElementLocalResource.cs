@@ -28,7 +28,8 @@ public class ElementLocalResource : Element
         {
             return;
         }
-        m_Base.m_PerfabObj = null;
+        if (m_Base != null)
+            m_Base.m_PerfabObj = null;
         m_Base = null;
         m_Validity = false;
     }
