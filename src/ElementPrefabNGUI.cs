@@ -49,7 +49,7 @@ public class ElementPrefabNGUI : Element
 
     public override void Free()
     {
-        if (!Validity())
+        if (!Validity() || m_Base == null)
         {
             return;
         }
@@ -331,6 +331,23 @@ public class ElementPrefabNGUI : Element
             {
                 UIFont font = (UIFont)x.m_PerfabObj;
                 label.font = font;
+                XTResouceLoad.Inst.AddRefTObj(x.strResName.GetHashCode());
+                lResList.Add(x.strResName.GetHashCode());
+            }
+        }
+        UITexture[] pTextureArr = retObj.GetComponentsInChildren<UITexture>(true);
+        foreach (UITexture texture in pTextureArr)
+        {
+            string strPerfabOnlyName = GetPerfabOnlyName(texture.gameObject);
+            GameObjectHolder pHolder = GetUITextureHolder(strPerfabOnlyName, texture.GetType().ToString());
+            if (null == pHolder)
+            {
+                continue;
+            }
+            foreach (XTGameObject x in pHolder.ObjContent)
+            {
+                Material mat = (Material)x.m_PerfabObj;
+                texture.material = mat;
                 XTResouceLoad.Inst.AddRefTObj(x.strResName.GetHashCode());
                 lResList.Add(x.strResName.GetHashCode());
             }
