@@ -49,7 +49,7 @@ public class ElementPrefabRenderer : Element
 
     public override void Free()
     {
-        if (!Validity())
+        if (!Validity() || null == m_Base)
         {
             return;
         }
