@@ -347,9 +347,9 @@ public class FtpCilent : IDisposable
             if (fsDownLoadFile.Length > m_nSize)
             {
                 fsDownLoadFile.Close();
-                File.Delete(m_ftp.dataPath + m_ftp.m_FileName);
+                File.Delete(m_ftp.dataPath + m_ftp.m_FileName + ".bin");
                 fsDownLoadFile = File.Open(m_ftp.dataPath + m_ftp.m_FileName + ".bin", FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete);
-                m_nTheadCount = 0;
+                Restet();
             }
             if (m_nTheadCount == 0)//第一次下载
             {
@@ -363,13 +363,13 @@ public class FtpCilent : IDisposable
                 {
                     int minPageSize = 1024 * 1024 * 10;
                     int nSize = m_nSize / minPageSize + (m_nSize % minPageSize > 0 ? 1 : 0);
-                    m_nTheadCount = Math.Min(nSize, 5);
+                    m_nTheadCount = Math.Max(1, Math.Min(nSize, 5));
                 }
                 int nStartIdx = 0;
                 int nSizeAvg = m_nSize / m_nTheadCount + (m_nSize % m_nTheadCount > 0 ? 1 : 0);
                 for (int i = 0; i < m_nTheadCount; i++)
                 {
-                    if (nStartIdx == m_nSize)
+                    if (nStartIdx == m_nSize && i > 0)
                     {
                         m_nTheadCount = i;
                         break;
