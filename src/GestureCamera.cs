@@ -133,7 +133,7 @@ public class GestureCamera : MonoBehaviour {
     // 获得Camra世界位置
     private Vector3 GetBattleCameraV2W(Vector3 viewPos)
     {
-        return camera.ViewportToWorldPoint(new Vector3(viewPos.x, viewPos.y, transform.position.z));
+        return camera.ViewportToWorldPoint(new Vector3(viewPos.x, viewPos.y, 0));
 
     }
 
