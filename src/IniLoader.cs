@@ -100,10 +100,14 @@ public class IniLoader
             {
                 if (m_bNewSession)
                 {
-                    // A section name seen twice makes Add throw ArgumentException, which the
-                    // IOException handler does not catch.
-                    m_mapSession.Add(m_TheSession.GetName(), m_TheSession);
-                    m_CurSession = m_TheSession;
+                    // A section name seen twice continues the section already loaded.
+                    IniSessionComponent existing;
+                    if (!m_mapSession.TryGetValue(m_TheSession.GetName(), out existing))
+                    {
+                        m_mapSession.Add(m_TheSession.GetName(), m_TheSession);
+                        existing = m_TheSession;
+                    }
+                    m_CurSession = existing;
                     m_TheSession = null;
                 }
                 else
@@ -239,7 +243,7 @@ public class IniLoader
             return false;
         }
 
-        val = System.Convert.ToDouble(strVal);
+        val = System.Convert.ToDouble(strVal, System.Globalization.CultureInfo.InvariantCulture);
         return true;
     }
 
