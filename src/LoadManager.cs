@@ -90,6 +90,10 @@ public class LoadManager
             {
                 if (PartsWarehouse.Instance.InquireParts(packKey, assetName.GetHashCode()))
                 {
+                    if (complate != null)
+                    {
+                        complate(packKey);
+                    }
                     return;
                 }
 
@@ -122,9 +126,18 @@ public class LoadManager
                 task.assetBundleReq = null;
             }
             task.complate = complate;
-            // Keyed by the hash of path plus name. Queuing the same pair again while pending makes
-            // Add throw.
-            m_TaskDic.Add((path + assetName).GetHashCode(), task);
+            // Keyed by the hash of path plus name. Queuing the same pair again while pending adds
+            // its callback to the pending task.
+            int taskKey = (path + assetName).GetHashCode();
+            LoadTask pending;
+            if (m_TaskDic.TryGetValue(taskKey, out pending))
+            {
+                pending.complate += complate;
+            }
+            else
+            {
+                m_TaskDic.Add(taskKey, task);
+            }
         }
     }
 
@@ -156,6 +169,7 @@ public class LoadManager
     /// </summary>
     public void Update()
     {
+        List<int> failList = new List<int>();
         foreach (var www in m_WWWDic)
         {
             if (!www.Value.loading)
@@ -181,11 +195,18 @@ public class LoadManager
                 }
                 else
                 {
-                    // A failed bundle keeps its entry with loadMainAsset false, so this warning
-                    // repeats every frame.
+                    // A failed bundle is dropped, and the assets waiting for it are completed
+                    // without it.
                     Debug.LogWarning("Package Load Fail");
+                    www.Value.www.Dispose();
+                    www.Value.www = null;
+                    failList.Add(www.Key);
                 }
             }
+        }
+        foreach (var key in failList)
+        {
+            m_WWWDic.Remove(key);
         }
 
         List<int> abpList = new List<int>();
@@ -252,6 +273,14 @@ public class LoadManager
 
                 // 移除控制参数
                 m_WWWDic.Remove(tsk.Value.packKey);
+            }
+            else if (failList.Contains(tsk.Value.packKey))
+            {
+                if (tsk.Value.complate != null)
+                {
+                    tsk.Value.complate(tsk.Value.packKey);
+                }
+                tskList.Add(tsk.Key);
             }
         }
 
