@@ -32,7 +32,7 @@ public partial class CTBLInfo
             string strValue = string.Empty;
             loader.GetStringByName("PlayerSkill", out strValue);
             // Splitting an empty cell gives one empty string, so the list is always made and
-            // int.Parse then throws on the empty part. Cell format "id;lv|id;lv"; the level
+            // empty parts are skipped. Cell format "id;lv|id;lv"; the level
             // defaults to 1.
             string[] arrSkills = strValue.Split('|');
             if (arrSkills != null && arrSkills.Length > 0)
@@ -42,7 +42,7 @@ public partial class CTBLInfo
                 foreach (string strSkill in arrSkills)
                 {
                     string[] arrSkill = strSkill.Split(';');
-                    if (arrSkill != null)
+                    if (arrSkill != null && arrSkill[0].Length > 0)
                     {
                         team.lstSkillID.Add(int.Parse(arrSkill[0]));
                         team.lstSkillLV.Add(arrSkill.Length >= 2 ? int.Parse(arrSkill[1]) : 1);
