@@ -159,7 +159,8 @@ public class SpriteAtlas : MonoBehaviour
     /// <summary>
     /// 速度
     /// </summary>
-    public float Speed { set; get; }
+    public float Speed { set { mSpeed = value; } get { return mSpeed; } }
+    float mSpeed = 1.0f;
 
     /// <summary>
     /// 当前动画名称
@@ -248,7 +249,6 @@ public class SpriteAtlas : MonoBehaviour
     void Start()
     {
         Initialize();
-        Speed = 1.0f;
     }
 
 
