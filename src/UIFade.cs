@@ -90,6 +90,10 @@ public class UIFade : MonoBehaviour
     {
         CheckComponent();
 
+        // An inactive object gets no Update, so there is nothing to fade out.
+        if (!gameObject.activeInHierarchy)
+            return;
+
         if (mode != RunMode.Nothing)
             return;
 
