@@ -303,16 +303,18 @@ public class UIHelpVars
 
         if (Bagobj1.m_nQuality == Bagobj2.m_nQuality)
         {
-            // If either side is one of these three ids, it returns positive whichever side it is,
-            // so the result is not antisymmetric.
-            if (item1.nTBID == 33001 || item1.nTBID == 33002 || item1.nTBID == 33003)
+            // These three ids sort after other items of the same quality; two of them compare as
+            // ordinary items.
+            bool bSpecial1 = item1.nTBID == 33001 || item1.nTBID == 33002 || item1.nTBID == 33003;
+            bool bSpecial2 = item2.nTBID == 33001 || item2.nTBID == 33002 || item2.nTBID == 33003;
+            if (bSpecial1 && !bSpecial2)
             {
                 return 10000;
             }
 
-            if (item2.nTBID == 33001 || item2.nTBID == 33002 || item2.nTBID == 33003)
+            if (bSpecial2 && !bSpecial1)
             {
-                return 10000;
+                return -10000;
             }
 
             if (item1.nTBID == item2.nTBID)
