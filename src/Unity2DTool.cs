@@ -267,11 +267,11 @@ public class Unity2DTool  {
 		CheckComonent(gameObj) ;
 		
 		MeshFilter meshFilter = gameObj.GetComponent<MeshFilter>() ;
-		// Clears the filter's current mesh before the swap. Because CreateSpriteMesh returns a
-		// cached mesh, this can empty a mesh that is shared with other objects.
-		if(meshFilter.mesh != null)
+		// Detaches the filter's current mesh before the swap. Because CreateSpriteMesh returns a
+		// cached mesh that may be shared with other objects, it is not cleared.
+		if(meshFilter.sharedMesh != null)
 		{
-			meshFilter.mesh.Clear() ;
+			meshFilter.sharedMesh = null ;
 		}
 		
 		meshFilter.mesh = CreateSpriteMesh(sprite,unitSize);
