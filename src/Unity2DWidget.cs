@@ -17,8 +17,8 @@ public class Unity2DWidget : MonoBehaviour {
 
     public Sprite sprite;
     /// <summary>
-    /// Setting this refreshes Width and Height from the sprite rect. Cached vertex and uv are not
-    /// rebuilt.
+    /// Setting this refreshes Width and Height from the sprite rect. Cached vertex and uv are
+    /// cleared when the sprite changes.
     /// </summary>
     public Sprite useSprite 
     {
@@ -34,6 +34,8 @@ public class Unity2DWidget : MonoBehaviour {
             if (value != sprite)
             {
                 sprite = value;
+                uv = null;
+                vertex = null;
             }
                 
         }
@@ -94,8 +96,7 @@ public class Unity2DWidget : MonoBehaviour {
     private Vector3[] vertex;
 
     /// <summary>
-    /// Every read multiplies the cached array by localToWorld again, so the transform compounds on
-    /// each call.
+    /// Every read returns a new array holding the cached local vertices multiplied by localToWorld.
     /// </summary>
     public Vector3[] Vertex
     {
@@ -113,12 +114,13 @@ public class Unity2DWidget : MonoBehaviour {
             }
 
             Matrix4x4 localToWorld = this.transform.localToWorldMatrix;
+            Vector3[] world = new Vector3[vertex.Length];
             for (int i = 0; i < vertex.Length; i++)
             {
-                vertex[i] = localToWorld.MultiplyPoint3x4(vertex[i]);
+                world[i] = localToWorld.MultiplyPoint3x4(vertex[i]);
             }
 
-            return vertex;
+            return world;
         }
     }
 
