@@ -493,7 +493,7 @@ public class XTResouceLoad
             return 1.0f;
 		
 		WWWReq req = GetWWWReq(strName.GetHashCode());
-		if(req != null)
+		if(req != null && req.m_LoadObj != null)
 		{
 			return req.m_LoadObj.progress;
 		}
@@ -654,11 +654,25 @@ public class XTResouceLoad
             }
             else if (req.IsLoaded && req.m_TaskDone == false)
             {
-                // A finished download without a bundle is skipped each frame and stays in
-                // m_WWWDic.
+                // A finished download without a bundle hands its tasks a null object and is
+                // removed from m_WWWDic.
                 if (req.m_LoadObj.assetBundle == null)
                 {
                     Debug.LogWarning("www.m_LoadObj.assetBundle == null");
+                    if (req.m_TaskList.Count > 0)
+                    {
+                        ObjectT tFail = new ObjectT();
+                        tFail.m_obj = null;
+                        tFail.m_bNormal = false;
+                        tFail.m_ResName = req.m_ResName;
+                        tFail.m_TaskList = new List<XTGameObject>(req.m_TaskList.ToArray());
+                        m_Objs.Add(tFail.m_ResName.GetHashCode(), tFail);
+                    }
+                    req.m_LoadObj.Dispose();
+                    req.m_LoadObj = null;
+                    req.m_TaskDone = true;
+                    req.m_TaskList.Clear();
+                    temp.Add(req.m_ResName.GetHashCode());
                     continue;
                 }
 
@@ -753,8 +767,10 @@ public class XTResouceLoad
         //消息处理对加载资源
         foreach (ObjectT t in m_Objs.Values)
         {
-            foreach (XTGameObject task in t.m_TaskList)
+            while (t.m_TaskList.Count > 0)
             {
+                XTGameObject task = t.m_TaskList[0];
+                t.m_TaskList.RemoveAt(0);
                 task.m_PerfabObj = t.m_obj;
 				task.ReplaceIns();
                 task.isDone = true;
