@@ -165,7 +165,10 @@ public class XTResLoad<T> : IXTResLoad where T : Element
         {
             foreach (CallBackInfo info in m_PrefabObj[new CInfoIdx(nKey)].m_CallBack)
             {
-                info.m_CallBack(null, info.m_data);
+                if (info.m_CallBack != null)
+                {
+                    info.m_CallBack(null, info.m_data);
+                }
                 info.m_CallBack = null;
             }
             
@@ -181,7 +184,7 @@ public class XTResLoad<T> : IXTResLoad where T : Element
     /// </summary>
     public void PrefabDone(int nKey, XTGameObject obj, bool DonDestryOnChgLev)
     {
-        if(!m_PrefabObj.ContainsKey(new CInfoIdx(nKey)) || m_PrefabObj[new CInfoIdx(nKey)].m_Done == false)
+        if(m_PrefabObj.ContainsKey(new CInfoIdx(nKey)) && m_PrefabObj[new CInfoIdx(nKey)].m_Done == false)
         {
             m_UseObj.Add(new CInfoIdx(nKey), new UseObjInfo());
             m_UseObj[new CInfoIdx(nKey)].m_donDestroyOnChgLv = DonDestryOnChgLev;
@@ -865,7 +868,7 @@ public class XTResLoad<T> : IXTResLoad where T : Element
             T prefab = (obj.m_PerfabObj as T);
             if (prefab == null)
             {
-                Debug.LogError("OnXTLoad 类型转换错误 obj:" + obj.m_PerfabObj.name + " Type:" + obj.m_PerfabObj.GetType().Name);
+                Debug.LogError("OnXTLoad 类型转换错误 obj:" + (obj.m_PerfabObj != null ? obj.m_PerfabObj.name + " Type:" + obj.m_PerfabObj.GetType().Name : "null"));
             }
             if (prefab != null)
             {
@@ -896,7 +899,10 @@ public class XTResLoad<T> : IXTResLoad where T : Element
             else
             {
                 // Without an instance, the caller gets T.GetObjFromMem, which is not tracked.
-                m_task.m_pdg((m_Elmobj.m_PerfabObj as T).GetObjFromMem(), m_task.m_data);
+                if (m_task.m_pdg != null)
+                {
+                    m_task.m_pdg((m_Elmobj.m_PerfabObj as T).GetObjFromMem(), m_task.m_data);
+                }
             }
             
             m_pdg(this);
