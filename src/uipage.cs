@@ -360,6 +360,7 @@ public class UIPage : UIWidgetContainer
                 m_objPageNumPoint[i] = null as GameObject;
             }
             m_objPageNumPoint = null;
+            m_bHasPageNumBoard = false;
         }
 
         nCurPageNum = 0;
@@ -555,7 +556,7 @@ public class UIPage : UIWidgetContainer
     /// </summary>
     public void GotoPageNum(int nPageNum)
     {
-        nCurPageNum = nPageNum;
+        nCurPageNum = Mathf.Clamp(nPageNum, 1, nMaxPageNum);
         if (nPageNum <= 1)
         {
             nPageNum = 1;
@@ -593,13 +594,13 @@ public class UIPage : UIWidgetContainer
 
     /// <summary>
     /// Clones one dot per page from the template, spaced by the width of the first dot's target and
-    /// centred on the board. With width 20 and 5 pages x runs -40, -20, 0, 20, 40. Needs at least
-    /// one page, since the first dot supplies the spacing.
+    /// centred on the board. With width 20 and 5 pages x runs -40, -20, 0, 20, 40. With no pages no
+    /// dots are made, since the first dot supplies the spacing.
     /// </summary>
     public void InitPageNumBoard(int MaxPageNum)
     {
         Debug.Log(MaxPageNum);
-        if (m_tranPageCountBoard != null && m_objPageNumPointRoot != null)
+        if (m_tranPageCountBoard != null && m_objPageNumPointRoot != null && MaxPageNum > 0)
         {
             m_objPageNumPoint = new GameObject[MaxPageNum];
             for (int i = 0; i < MaxPageNum; i++)
