@@ -47,12 +47,12 @@ public class SpriteManager
                         info._Texrure = propertyArr[1];
                         info._SpriteName = propertyArr[2];
                         // float.Parse throws on malformed text, which ends the whole load.
-                        float x = float.Parse(propertyArr[3]);
-                        float y = float.Parse(propertyArr[4]);
-                        float xMin = float.Parse(propertyArr[5]);
-                        float yMin = float.Parse(propertyArr[6]);
-                        float xMax = float.Parse(propertyArr[7]);
-                        float yMax = float.Parse(propertyArr[8]);
+                        float x = float.Parse(propertyArr[3], System.Globalization.CultureInfo.InvariantCulture);
+                        float y = float.Parse(propertyArr[4], System.Globalization.CultureInfo.InvariantCulture);
+                        float xMin = float.Parse(propertyArr[5], System.Globalization.CultureInfo.InvariantCulture);
+                        float yMin = float.Parse(propertyArr[6], System.Globalization.CultureInfo.InvariantCulture);
+                        float xMax = float.Parse(propertyArr[7], System.Globalization.CultureInfo.InvariantCulture);
+                        float yMax = float.Parse(propertyArr[8], System.Globalization.CultureInfo.InvariantCulture);
                         info._Pivot = new Vector2(x, y);
                         info._Rect = new Rect();
                         info._Rect.xMin = xMin;
