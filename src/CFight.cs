@@ -434,7 +434,7 @@ public class CFight
                     string[] kv = str.Split(';');
                     int key = 0;
                     float value = 0.0f;
-                    if (int.TryParse(kv[0], out key) && float.TryParse(kv[1], out value))
+                    if (int.TryParse(kv[0], out key) && float.TryParse(kv[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
                     {
                         counterMap.Add(key, value);
                     }
