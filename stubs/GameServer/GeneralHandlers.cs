@@ -385,7 +385,7 @@ public static class GeneralHandlers
             int nMiddle = GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_MIDDLECHAREXP);
             mBack[GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_BIGCHARITEMID)] = nExp / nBig;
             mBack[GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_MIDDLECHARITEMID)] = nExp % nBig / nMiddle;
-            mBack[GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_SMALLCHARITEMID)] = nExp % nMiddle / GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_SMALLCHAREXP);
+            mBack[GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_SMALLCHARITEMID)] = nExp % nBig % nMiddle / GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_SMALLCHAREXP);
             g.m_nLev = 1;
             g.m_nExp = 0;
         }
