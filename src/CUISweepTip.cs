@@ -100,7 +100,7 @@ public class CUISweepTip : MonoBehaviour {
 
         // Multi count is capped by affordable runs, remaining entries and 20. Example: 50 stamina
         // at 6 each, 5 entries left gives min(8,5,20) = 5. It is 0 when multi is disabled.
-        int maxCount = CPlayer.Instance.m_info.nStamina / levelInfo.nStamina;
+        int maxCount = levelInfo.nStamina > 0 ? CPlayer.Instance.m_info.nStamina / levelInfo.nStamina : int.MaxValue;
         realCount = go_MultiSweep.isEnabled ? Mathf.Min(new int[] { maxCount, levelCount, 20 }) : 0;
         txt_multiSweep.text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_SweepCount), realCount);
     }
