@@ -63,9 +63,9 @@ public class CUIRecruitList : MonoBehaviour
                 {
                     float fRelease = Input.mousePosition.x;
 
-                    // A leftward drag, or a rightward drag shorter than 10 px, advances the page;
-                    // a drag of exactly +10 px changes nothing.
-                    if ((fRelease - fPressX) < 10f)
+                    // A drag of more than 10 px to the left advances the page; a drag of 10 px
+                    // or less either way changes nothing.
+                    if ((fRelease - fPressX) < -10f)
                     {
                         m_nCurPage++;
                         // Clamped at the last page without redrawing, so the shown heroes stay
