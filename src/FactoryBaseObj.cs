@@ -11,7 +11,6 @@ public class FactoryBaseObj : Factory
         if (!m_Prefab.ContainsKey(nKey))
         {
             m_Prefab.Add(nKey, new WorkerBaseObj());
-            m_Prefab[nKey].StartLoad(strFilePath, name, type, Complate);
             if (null != callBack && !mCallBack.ContainsKey(nKey))
             {
                 mCallBack.Add(nKey, new MultiCallBack());
@@ -20,6 +19,7 @@ public class FactoryBaseObj : Factory
                 mCallBack[nKey].callBack.Add(callBack);
                 mCallBack[nKey].datas.Add(data);
             }
+            m_Prefab[nKey].StartLoad(strFilePath, name, type, Complate);
         }
         else if (!m_Prefab[nKey].Done)
         {
