@@ -41,8 +41,8 @@ public partial class CTBLInfo
 
             string strSkills = string.Empty;
             loader.GetStringByName("Skill", out strSkills);
-            // Splitting an empty cell gives one empty string, so a monster with no Skill cell
-            // throws in int.Parse. Format "id;lv|id", where the level defaults to 1.
+            // Splitting an empty cell gives one empty string, which is skipped, so a monster with
+            // no Skill cell gets empty lists. Format "id;lv|id", where the level defaults to 1.
             string[] arrSkills = strSkills.Split('|');
             if (arrSkills != null && arrSkills.Length > 0)
             {
@@ -51,8 +51,11 @@ public partial class CTBLInfo
                 foreach (string strSkill in arrSkills)
                 {
                     string[] arrSkill = strSkill.Split(';');
-                    monster.lstSkillID.Add(int.Parse(arrSkill[0]));
-                    monster.lstSkillLV.Add(arrSkill.Length >= 2 ? int.Parse(arrSkill[1]) : 1);
+                    if (arrSkill[0].Length > 0)
+                    {
+                        monster.lstSkillID.Add(int.Parse(arrSkill[0]));
+                        monster.lstSkillLV.Add(arrSkill.Length >= 2 ? int.Parse(arrSkill[1]) : 1);
+                    }
                 }
             }
             m_dicMonster.Add(monster.nID, monster);
