@@ -355,7 +355,7 @@ public partial class CTBLInfo {
                 string[] parts = strEvent.Split(':');
                 if (parts.Length >= 1) {
                     // A time that does not parse leaves fV at 0 and the event is still added.
-                    float.TryParse(parts[0], out animEvent.fV);
+                    float.TryParse(parts[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out animEvent.fV);
                 }
                 if (parts.Length >= 2) {
                     switch (parts[1]) {
@@ -1004,8 +1004,8 @@ public partial class CTBLInfo {
                     CTCheck.CHECK(arrRot.Length == 3, strKey);
                     // float.Parse uses the current culture, so a comma-decimal locale breaks these
                     // values.
-                    info.vBUnitElPos[nSide, nElement] = new Vector3(float.Parse(arrPos[0]), float.Parse(arrPos[1]), float.Parse(arrPos[2]));
-                    info.vBUnitElQua[nSide, nElement] = Quaternion.Euler(float.Parse(arrRot[0]), float.Parse(arrRot[1]), float.Parse(arrRot[2]));
+                    info.vBUnitElPos[nSide, nElement] = new Vector3(float.Parse(arrPos[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(arrPos[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(arrPos[2], System.Globalization.CultureInfo.InvariantCulture));
+                    info.vBUnitElQua[nSide, nElement] = Quaternion.Euler(float.Parse(arrRot[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(arrRot[1], System.Globalization.CultureInfo.InvariantCulture), float.Parse(arrRot[2], System.Globalization.CultureInfo.InvariantCulture));
                 }
             }
 
