@@ -240,9 +240,8 @@ public class CEnemySkillMgr {
                             zero.y += num2;
                             this.SkillReady = nSelect;
                             CPlayerSkill player = BattleTest.Instance.m_objParent.AddComponent<CPlayerSkill>();
-                            // This case passes the raw world-space point, while the other cases
-                            // convert theirs to screen space first.
-                            player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnCall), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff), this.Used(), zero);
+                            // Like the other cases, the world-space point is converted to screen space.
+                            player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnCall), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff), this.Used(), Camera.main.WorldToScreenPoint(zero));
                         }
                         break;
                     default:
