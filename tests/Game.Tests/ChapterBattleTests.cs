@@ -97,6 +97,15 @@ public class ChapterBattleTests : System.IDisposable
     {
         ServerCharacter c = ServerGame.Home("sweeper1");
         CTBLInfo.LevelInfo level = CTBLInfo.Inst.GetLevelInfo(1);
+        // at VIP 0 the sweep is locked, and the lock box's button leads on to the top-up prompt
+        ToReadyWar();
+        ServerGame.Input("click UIReadyWarPve/ReadyWar/PVE/Sweep");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.MessageBox != null; }));
+        ServerGame.Input("click UIMessageBox/Button");
+        Assert.True(ServerGame.Until(delegate() { return ServerGame.MessageBox == "元宝不足，是否跳转到充值界面"; }));
+        ServerGame.Input("click UIMessageBox/Close");
+        ServerGame.Input("click UIReadyWarPve/ReadyWar/Close");
+        ServerGame.Input("click UIChapter/Back");
         lock (ServerGame.Server.m_lock)
         {
             c.m_nVipLev = 1;

@@ -328,6 +328,11 @@ public class HomeTests
         Assert.Contains("UIMenuLayout/Rest/Grid/LayoutHero/Name: Mira Vale", ServerGame.Shows("UIMenuLayout/BattleNum: 6/6"));
         HomeGame.Run("drag UIMenuLayout/Rest/Grid/LayoutHero UIMenuLayout/Corps/Corp8");
         ServerGame.Shows("UIScreenText/Line3: No more generals can join this battle.");
+        string strCombat = ServerGame.Label("UIMenuLayout/Combat");
+        HomeGame.Run("drag UIMenuLayout/Corps/Corp0 UIMenuLayout/Rest/Grid/LayoutHero");
+        Assert.NotEqual(strCombat, ServerGame.Label("UIMenuLayout/Combat"));
+        HomeGame.Run("click UIMenuLayout/Reset");
+        Assert.Equal(strCombat, ServerGame.Label("UIMenuLayout/Combat"));
 
         HomeGame.Run("drag UIMenuLayout/Corps/Corp0 UIMenuLayout/Corps/Corp7", "click UIMenuLayout/Close");
         ServerGame.Until(delegate() { return HostInput.Find("UIMenuLayout") == null; }, 10);

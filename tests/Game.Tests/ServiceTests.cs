@@ -41,6 +41,9 @@ public class SignInTests
         Service.Click("UIHome/Bookmarks/Top/Signin", delegate() { return HostInput.Find("UISignIn/Grid/DayItem#30") != null; });
         Assert.Equal("Month 5 sign-in", ServerGame.Label("UISignIn/Month"));
         Assert.Null(HostInput.Find("UISignIn/Grid/DayItem#31"));
+        ServerGame.Input("click UISignIn/Resign");
+        Assert.True(ServerGame.Toast("Make up the earlier days first."));
+        Assert.Equal(0, c.m_nResignUsed);
 
         // today, the 8th: 10 gold
         Service.Click("UISignIn/SignIn", delegate() { return HostInput.Find("UIRewardList/Scroll/Grid/Item") != null; });
@@ -85,7 +88,10 @@ public class ShopTests
         Service.Click("UIHome/Bookmarks/Top/Shop", delegate() { return HostInput.Find("UIShop/Scroll/Page/PageSlot1/ShopItem7") != null; });
         Assert.EndsWith(" until the shop refreshes", ServerGame.Label("UIShop/Time"));
 
-        // a War Standard for 50 gold at 0.8: 40 gold
+        // a War Standard for 50 gold at 0.8: 40 gold, as the detail shows
+        ServerGame.Input("click UIShop/Scroll/Page/PageSlot1/ShopItem6");
+        Assert.Equal("40", ServerGame.Label("UIShop_Detail/Price"));
+        ServerGame.Input("click UIShop_Detail/Close");
         Buy("ShopItem6");
         Assert.Equal(83, c.m_nGold);
         Assert.Contains(7, c.m_listShopBought);
