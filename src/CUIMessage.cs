@@ -310,10 +310,10 @@ public class CUIMessage : MonoBehaviour
 
                 // This pauses the step-up model's animation while the soul prompt is shown.
                 // OnClose and OnBuySoul resume it.
-                CUIBase ui1 = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UISoldierStepLevUp);
-                if (ui1 != null && ui1.GetVisiable())
+                CUIBase uiStepUp = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UISoldierStepLevUp);
+                if (uiStepUp != null && uiStepUp.GetVisiable())
                 {
-                    CUIRoleModel_StepUp scUIRoleModel_StepUp = ui1.GetObj().GetComponent<CUIRoleModel_StepUp>();
+                    CUIRoleModel_StepUp scUIRoleModel_StepUp = uiStepUp.GetObj().GetComponent<CUIRoleModel_StepUp>();
                     scUIRoleModel_StepUp.HideAnimation(false);
                 }
                 break;
