@@ -269,7 +269,7 @@ public class CUIMessage : MonoBehaviour
                 // change together. Cost rises by 5 per earlier purchase and gold gained by 300.
                 // For example, with 4 earlier buys: cost 20+4*5=40, gain 15000+300*4=16200.
                 int nBuyMoneyDiamond = 20 + nMoneyCount * 5;    //购买金币要耗费的元宝数量
-                int nBuyMoney = 15000 + (int)((float)300 * nMoneyCount); //购买金币得到的金币数量
+                int nBuyMoney = 15000 + (int)(300f * nMoneyCount); //购买金币得到的金币数量
 
                 message.text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_QuickBuyNoMoney) + "\r\n"
                     + string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_QuickBuyCount), nMoneyCount);
@@ -300,7 +300,7 @@ public class CUIMessage : MonoBehaviour
                 // different amount than the one the purchase handler reports. Example at 3 buys:
                 // cost 20+30=50, shown gain 850+51=901.
                 int nBuySoulDiamond = 20 + nSoulCount * 10; //购买魂玉要耗费的元宝数
-                int nBuySoul = 850 + (int)((float)17 * nSoulCount);//购买魂玉得到的魂玉
+                int nBuySoul = 850 + (int)(17f * nSoulCount);//购买魂玉得到的魂玉
                 message.text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_QuickBuyNoSoul) + "\r\n"
                     + string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_QuickBuyCount), nSoulCount);
                 incomeLabel.text = nBuySoul.ToString();
@@ -320,7 +320,7 @@ public class CUIMessage : MonoBehaviour
             case EM_MessageType.BuyMoney:
                 int nMoneyCount1 = (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.moneybuycount);
                 int nBuyMoneyDiamond1 = 20 + nMoneyCount1 * 5;    //购买金币要耗费的元宝数量
-                int nBuyMoney1 = 15000 + (int)((float)300 * nMoneyCount1); //购买金币得到的金币数量
+                int nBuyMoney1 = 15000 + (int)(300f * nMoneyCount1); //购买金币得到的金币数量
 
                 message.text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_QuickBuyMoney) + "\r\n"
                     + string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_QuickBuyCount), nMoneyCount1);
@@ -717,7 +717,7 @@ public class CUIMessage : MonoBehaviour
         // prompt through the manager without sending anything.
         if (CPlayer.Instance.m_info.nGold >= nBuyMoneyDiamond)
         {
-            int nBuyMoney = 15000 + (int)((float)300 * nMoneyCount); //购买金币得到的金币数量
+            int nBuyMoney = 15000 + (int)(300f * nMoneyCount); //购买金币得到的金币数量
 
             ProjectAnalytics.GoldPurchase(nBuyMoneyDiamond, nBuyMoney, CurrencyType.Money);
             CTMsg msg = new CTMsg("MsgQuickBuyReq");
