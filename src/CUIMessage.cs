@@ -221,7 +221,7 @@ public class CUIMessage : MonoBehaviour
                 // 75.
                 costType = EM_MessageCostType.Medal;
                 message.text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_PvPShopRefresh);
-                costLabel.text = GlobalParam.Instance.GetInt(75).ToString();
+                costLabel.text = GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_Discharge.emPararmDef_PVPShopRefreshMedal).ToString();
                 UIEventListener.Get(costButton.gameObject).onClick = OnClickPvPShopRefresh;
                 break;
 
@@ -245,7 +245,7 @@ public class CUIMessage : MonoBehaviour
                 UIEventListener.Get(button.gameObject).onClick = OnClickEquipStrengthNoMoney;
                 break;
             case EM_MessageType.EquipStrengthNoVipLev:
-                message.text = string.Format("VIP{0}级开启该功能", GlobalParam.Instance.GetInt(50)) + "\r\n" + "是否跳转到充值界面？";
+                message.text = string.Format("VIP{0}级开启该功能", GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emEquipStrengthTenVipLev)) + "\r\n" + "是否跳转到充值界面？";
 
                 UIEventListener.Get(button.gameObject).onClick = OnGotoRecharge;
                 break;
@@ -377,7 +377,7 @@ public class CUIMessage : MonoBehaviour
                 // global parameter 101 the step, e.g. base 10, step 5, 2 bought gives 20.
                 // OnBuyJionCount recomputes the same value from m_ArryAddi, so the two formulas
                 // must stay in step.
-                costLabel.text = (nAddi[1] + nJionCountNow * GlobalParam.Instance.GetInt(101)).ToString();
+                costLabel.text = (nAddi[1] + nJionCountNow * GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.ResetLvelIncr)).ToString();
                 UIEventListener.Get(costButton.gameObject).onClick = OnBuyJionCount;
                 break;
             case EM_MessageType.Discharge:
@@ -388,11 +388,11 @@ public class CUIMessage : MonoBehaviour
                 int nType = m_ArryAddi[1];
                 if (nType == 0)
                 {
-                    nNeedRice = GlobalParam.Instance.GetInt(70);
+                    nNeedRice = GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_Discharge.emPararmDef_DischargeCost);
                 }
                 else
                 {
-                    nNeedRice = GlobalParam.Instance.GetInt(71);
+                    nNeedRice = GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_Discharge.emPararmDef_SoldierResetCost);
                 }
                  message.text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_Discharge));
                  costLabel.text = nNeedRice.ToString();
@@ -483,8 +483,8 @@ public class CUIMessage : MonoBehaviour
                 UIEventListener.Get(button.gameObject).onClick = OnGetSupport;
                 break;
             case EM_MessageType.RefreshGuildPVPCD:
-                message.text = String.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildRefreshCD), GlobalParam.Instance.GetInt(58));
-                costLabel.text = String.Empty + GlobalParam.Instance.GetInt(58);
+                message.text = String.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildRefreshCD), GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emPVPGuildRefreshCDGold));
+                costLabel.text = String.Empty + GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emPVPGuildRefreshCDGold);
                 UIEventListener.Get(costButton.gameObject).onClick = OnRefreshGuildPVPCD;
                 break;
             case EM_MessageType.RefreshGuildPVPNum:
@@ -493,7 +493,7 @@ public class CUIMessage : MonoBehaviour
                 // refreshduel counter with arena duel refreshes.
                 int nGuildRefreshNum = vipGuildDuelConfig.nParam - (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.refreshduel);
                 message.text = String.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_PVPGuildRefreshNum), nGuildRefreshNum);
-                costLabel.text = String.Empty + GlobalParam.Instance.GetInt(59);
+                costLabel.text = String.Empty + GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emPVPGuildRefreshNumGold);
                 UIEventListener.Get(costButton.gameObject).onClick = OnRefreshGuildPVPNum;
                 break;
             case EM_MessageType.CloseGuildPVPReady:
@@ -749,7 +749,7 @@ public class CUIMessage : MonoBehaviour
         if (nStaminaCount >= buyStaminaCount)
         {
             Debug.Log("Buy Count is Over!!");
-            if (CPlayer.Instance.m_info.nVipLevel == GlobalParam.Instance.GetInt(161))
+            if (CPlayer.Instance.m_info.nVipLevel == GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.VipLvMax))
             {
                 Init(EM_MessageType.UseCountMax);
             }
