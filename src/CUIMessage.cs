@@ -654,7 +654,7 @@ public class CUIMessage : MonoBehaviour
     void OnRebirthHero( GameObject go )
     {
         CTMsg msg = new CTMsg("MsgValue");
-        msg.SetInt("Type", 5);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_RebirthHero);
         msg.SetInt("Value", m_ArryAddi[0]);
         CTMsgProc.Instance.SendTMsg(msg);
         OnClose(null);
@@ -663,7 +663,7 @@ public class CUIMessage : MonoBehaviour
     void OnTrialsReset( GameObject go )
     {
         CTMsg msg = new CTMsg("MsgValue");
-        msg.SetInt("Type", 4);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_TrialsReset);
         CTMsgProc.Instance.SendTMsg(msg);
         OnClose(null);
     }
@@ -821,7 +821,7 @@ public class CUIMessage : MonoBehaviour
             ProjectAnalytics.GoldPurchase(nCost, m_ArryAddi[0], CurrencyType.PveJionCount);
             Debug.LogWarning(m_ArryAddi[0]);
             CTMsg msg = new CTMsg("MsgValue");
-            msg.SetInt("Type", 2);
+            msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ResetQuestJion);
             msg.SetInt("Value", m_ArryAddi[0]);
             CTMsgProc.Instance.SendTMsg(msg);
             // The null callback with a 20-second limit blocks input while the reply is pending.
@@ -837,7 +837,7 @@ public class CUIMessage : MonoBehaviour
     {
         CTMsg msg = new CTMsg("MsgShopBuyReq");
         msg.SetInt("id", itemIndex);
-        msg.SetInt("Type", 0);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_Normal);
         CTMsgProc.Instance.SendTMsg(msg);
         //关闭提示框 UIMessageBox
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIMessageBox, false, true);
@@ -847,7 +847,7 @@ public class CUIMessage : MonoBehaviour
     {
         CTMsg msg = new CTMsg("MsgShopBuyReq");
         msg.SetInt("id", itemIndex);
-        msg.SetInt("Type", 1);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_PVP);
         CTMsgProc.Instance.SendTMsg(msg);
         //关闭提示框 UIMessageBox
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIMessageBox, false, true);
@@ -856,7 +856,7 @@ public class CUIMessage : MonoBehaviour
     void OnClickShopRefresh(GameObject go)
     {
         CTMsg msg = new CTMsg("MsgShopRefreshReq");
-        msg.SetInt("Type", 0);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_Normal);
         CTMsgProc.Instance.SendTMsg(msg);
 
         //关闭提示框 UIMessageBox
@@ -866,7 +866,7 @@ public class CUIMessage : MonoBehaviour
     void OnClickPvPShopRefresh(GameObject go)
     {
         CTMsg msg = new CTMsg("MsgShopRefreshReq");
-        msg.SetInt("Type", 1);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_PVP);
         CTMsgProc.Instance.SendTMsg(msg);
         //关闭提示框 UIMessageBox
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIMessageBox, false, true);
@@ -988,7 +988,7 @@ public class CUIMessage : MonoBehaviour
         if (cooldown.m_bActive)
         {
             CTMsg msg = new CTMsg("MsgDuelEvent");
-            msg.SetInt("Type",8);
+            msg.SetInt("Type",(int)ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_PVPCDRefresh);
             CTMsgProc.Instance.SendTMsg(msg);
         }
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIMessageBox, false, true);
@@ -1013,7 +1013,7 @@ public class CUIMessage : MonoBehaviour
         }
 
         CTMsg msg = new CTMsg("MsgDuelEvent");
-        msg.SetInt("Type", 9);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_PVPDuelNumRefresh);
         CTMsgProc.Instance.SendTMsg(msg);
        
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIMessageBox, false, true);
@@ -1041,7 +1041,7 @@ public class CUIMessage : MonoBehaviour
         if (cooldown.m_bActive)
         {
             CTMsg msg = new CTMsg("MsgDuelEventGuild");
-            msg.SetInt("Type", 5);
+            msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEventGuild.ENUM_DuelEventGuild_RefreshCD);
             CTMsgProc.Instance.SendTMsg(msg);
         }
 
@@ -1069,7 +1069,7 @@ public class CUIMessage : MonoBehaviour
         }
 
         CTMsg msg = new CTMsg("MsgDuelEventGuild");
-        msg.SetInt("Type", 6);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEventGuild.ENUM_DuelEventGuild_RefreshNum);
         CTMsgProc.Instance.SendTMsg(msg);
 
         if (go != null)
