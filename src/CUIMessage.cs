@@ -982,7 +982,7 @@ public class CUIMessage : MonoBehaviour
             return;
         }
 
-        CCoolDown cooldown = CCoolDownMgr.Inst.Get(3);
+        CCoolDown cooldown = CCoolDownMgr.Inst.Get((int)CCoolDown.EM_COOLDOWN_TYPE.DUEL_PVP);
         // The refresh request is sent only while cooldown 3 is running, but the dialog closes
         // either way after the rice check passes.
         if (cooldown.m_bActive)
@@ -1037,7 +1037,7 @@ public class CUIMessage : MonoBehaviour
         }
 
         // Cooldown 4 gates the guild refresh in the same way cooldown 3 gates the arena refresh.
-        CCoolDown cooldown = CCoolDownMgr.Inst.Get(4);
+        CCoolDown cooldown = CCoolDownMgr.Inst.Get((int)CCoolDown.EM_COOLDOWN_TYPE.DUEL_PVPGUILD);
         if (cooldown.m_bActive)
         {
             CTMsg msg = new CTMsg("MsgDuelEventGuild");
