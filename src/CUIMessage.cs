@@ -282,7 +282,7 @@ public class CUIMessage : MonoBehaviour
                 int nStaminaCount = (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.staminabuycount);
                 // Integer division raises the price every second purchase. Counts 0 and 1 cost 50,
                 // counts 2 and 3 cost 100, count 5 costs 50*(2+1)=150. The same formula appears in
-                // BuyStamina and OnBugStamina.
+                // BuyStamina and OnBuyStamina.
                 int nBuyStaminaDiamond = 50 * (nStaminaCount / 2 + 1);  //购买耐力要耗费的元宝数量
                 int nBuyStamina = 120;  //购买耐力得到的耐力数量
 
@@ -291,7 +291,7 @@ public class CUIMessage : MonoBehaviour
                 incomeLabel.text = nBuyStamina.ToString();
                 costLabel.text = nBuyStaminaDiamond.ToString();
 
-                UIEventListener.Get(costButton.gameObject).onClick = OnBugStamina;
+                UIEventListener.Get(costButton.gameObject).onClick = OnBuyStamina;
                 break;
             case EM_MessageType.NoSoul:
                 int nSoulCount = (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.soulbuycount);
@@ -339,7 +339,7 @@ public class CUIMessage : MonoBehaviour
                 incomeLabel.text = nBuyStamina1.ToString();
                 costLabel.text = nBuyStaminaDiamond1.ToString();
 
-                UIEventListener.Get(costButton.gameObject).onClick = OnBugStamina;
+                UIEventListener.Get(costButton.gameObject).onClick = OnBuyStamina;
                 break;
             case EM_MessageType.BuySoul:
                 int nSoulCount1 = (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.soulbuycount);
@@ -738,7 +738,7 @@ public class CUIMessage : MonoBehaviour
         }
     }
 
-    void OnBugStamina(GameObject go)
+    void OnBuyStamina(GameObject go)
     {
         int nStaminaCount = (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.staminabuycount);
         int buyStaminaCount = CTBLInfo.Inst.GetVipConfig(CPlayer.Instance.m_info.nVipLevel, CTBLInfo.EM_VipModule.EM_VIP_BUYSTAMINA).nParam;
