@@ -98,13 +98,13 @@ public class CUIRecruitMain : MonoBehaviour
     /// </summary>
     public void Init()
     {
-        m_UILabel_MoneyTen.text = GlobalParam.Instance.GetInt(81).ToString();
-        m_UILabel_RiceTen.text = GlobalParam.Instance.GetInt(83).ToString();
+        m_UILabel_MoneyTen.text = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitMoneyTen).ToString();
+        m_UILabel_RiceTen.text = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitRiceTen).ToString();
 
         m_nMoneyOnceTime = CCoolDownMgr.Inst.Get(11).m_nInterval;
         m_nRiceOnceTime = CCoolDownMgr.Inst.Get(12).m_nInterval;
 
-        int nTBID = GlobalParam.Instance.GetInt(84);
+        int nTBID = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitCostItem);
 
         CTBLInfo.ST_BagObjInfo itemData = CTBLInfo.Inst.GetBagObjInfo(nTBID);
         CBag curBag = CPlayer.Instance.GetBagByType(itemData.m_nBagObjType);
@@ -118,14 +118,14 @@ public class CUIRecruitMain : MonoBehaviour
         // instead of the cooldown.
         if (m_nNum > 0)
         {
-            FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt(320)), FactoryManager.FactoryType.Type_FactoryLocalRes, new Factory.BaseCallBack(SetIcon), null);
+            FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_HelpHero)), FactoryManager.FactoryType.Type_FactoryLocalRes, new Factory.BaseCallBack(SetIcon), null);
             m_bShowTime = false;
             m_UILabel_RiceOnce.text = "x" + m_nNum;
             m_UILabelRiceOnceTime.text = "援军令必得武将";
         }
         else
         {
-            FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt(301)), FactoryManager.FactoryType.Type_FactoryLocalRes, new Factory.BaseCallBack(SetIcon), null);
+            FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_RiceIcon)), FactoryManager.FactoryType.Type_FactoryLocalRes, new Factory.BaseCallBack(SetIcon), null);
             m_bShowTime = true;
         }
     }
@@ -199,13 +199,13 @@ public class CUIRecruitMain : MonoBehaviour
                     }
                     else
                     {
-                        ProjectAnalytics.Barrack(GlobalParam.Instance.GetInt(80), CurrencyType.Money);
+                        ProjectAnalytics.Barrack(GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitMoneyOnce), CurrencyType.Money);
                     }
                 }
                 break;
             case EM_RecruitType.EM_RecruitType_MoneyTen:
                 {
-                    ProjectAnalytics.Barrack(GlobalParam.Instance.GetInt(81), CurrencyType.Money, true);
+                    ProjectAnalytics.Barrack(GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitMoneyTen), CurrencyType.Money, true);
                 }
                 break;
             case EM_RecruitType.EM_RecruitType_RiceOnce:
@@ -218,7 +218,7 @@ public class CUIRecruitMain : MonoBehaviour
                     {
                         if (CCoolDownMgr.Inst.Get(12).m_bActive)
                         {
-                            ProjectAnalytics.Barrack(GlobalParam.Instance.GetInt(82), CurrencyType.Gold);
+                            ProjectAnalytics.Barrack(GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitRiceOnce), CurrencyType.Gold);
                         }
                         else
                         {
@@ -229,7 +229,7 @@ public class CUIRecruitMain : MonoBehaviour
                 break;
             case EM_RecruitType.EM_RecruitType_RiceTen:
                 {
-                    ProjectAnalytics.Barrack(GlobalParam.Instance.GetInt(83), CurrencyType.Gold, true);
+                    ProjectAnalytics.Barrack(GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitRiceTen), CurrencyType.Gold, true);
                 }
                 break;
         }
@@ -387,7 +387,7 @@ public class CUIRecruitMain : MonoBehaviour
         if (CCoolDownMgr.Inst.Get(11).m_bActive)
         {
             m_UILabelMoneyOnceTime.text = CTTime.Instance.GetHHMMSSTime(CCoolDownMgr.Inst.Get(11).GetLeftTime());
-            m_UILabel_MoneyOnce.text = GlobalParam.Instance.GetInt(80).ToString();
+            m_UILabel_MoneyOnce.text = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitMoneyOnce).ToString();
         }
         else
         {
@@ -396,7 +396,7 @@ public class CUIRecruitMain : MonoBehaviour
             if (nCanRecruitCount <= 0)
             {
                 m_UILabelMoneyOnceTime.text = string.Empty;
-                m_UILabel_MoneyOnce.text = GlobalParam.Instance.GetInt(80).ToString();
+                m_UILabel_MoneyOnce.text = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitMoneyOnce).ToString();
             }
             else
             {
@@ -411,7 +411,7 @@ public class CUIRecruitMain : MonoBehaviour
             if (CCoolDownMgr.Inst.Get(12).m_bActive)
             {
                 m_UILabelRiceOnceTime.text = CTTime.Instance.GetHHMMSSTime(CCoolDownMgr.Inst.Get(12).GetLeftTime());
-                m_UILabel_RiceOnce.text = GlobalParam.Instance.GetInt(82).ToString();
+                m_UILabel_RiceOnce.text = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitRiceOnce).ToString();
             }
             else
             {
