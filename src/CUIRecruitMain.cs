@@ -101,8 +101,8 @@ public class CUIRecruitMain : MonoBehaviour
         m_UILabel_MoneyTen.text = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitMoneyTen).ToString();
         m_UILabel_RiceTen.text = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitRiceTen).ToString();
 
-        m_nMoneyOnceTime = CCoolDownMgr.Inst.Get(11).m_nInterval;
-        m_nRiceOnceTime = CCoolDownMgr.Inst.Get(12).m_nInterval;
+        m_nMoneyOnceTime = CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_FINITE_CD).m_nInterval;
+        m_nRiceOnceTime = CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_INFINITE_CD).m_nInterval;
 
         int nTBID = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitCostItem);
 
@@ -182,7 +182,7 @@ public class CUIRecruitMain : MonoBehaviour
             case EM_RecruitType.EM_RecruitType_MoneyOnce:
                 {
                     bool bFreeTime = false;
-                    if (!(CCoolDownMgr.Inst.Get(11).m_bActive))
+                    if (!(CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_FINITE_CD).m_bActive))
                     {
                         int nRecruitCount = ((int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.recruitcount));
                         // Five free single money draws in all. A free draw needs the cooldown to
@@ -216,7 +216,7 @@ public class CUIRecruitMain : MonoBehaviour
                     }
                     else
                     {
-                        if (CCoolDownMgr.Inst.Get(12).m_bActive)
+                        if (CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_INFINITE_CD).m_bActive)
                         {
                             ProjectAnalytics.Barrack(GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitRiceOnce), CurrencyType.Gold);
                         }
@@ -384,9 +384,9 @@ public class CUIRecruitMain : MonoBehaviour
 	/// </summary>
 	void Update()
     {
-        if (CCoolDownMgr.Inst.Get(11).m_bActive)
+        if (CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_FINITE_CD).m_bActive)
         {
-            m_UILabelMoneyOnceTime.text = CTTime.Instance.GetHHMMSSTime(CCoolDownMgr.Inst.Get(11).GetLeftTime());
+            m_UILabelMoneyOnceTime.text = CTTime.Instance.GetHHMMSSTime(CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_FINITE_CD).GetLeftTime());
             m_UILabel_MoneyOnce.text = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitMoneyOnce).ToString();
         }
         else
@@ -408,9 +408,9 @@ public class CUIRecruitMain : MonoBehaviour
         // Skipped while tokens are held, so RrfreshItem's token labels survive.
         if (m_bShowTime)
         {
-            if (CCoolDownMgr.Inst.Get(12).m_bActive)
+            if (CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_INFINITE_CD).m_bActive)
             {
-                m_UILabelRiceOnceTime.text = CTTime.Instance.GetHHMMSSTime(CCoolDownMgr.Inst.Get(12).GetLeftTime());
+                m_UILabelRiceOnceTime.text = CTTime.Instance.GetHHMMSSTime(CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_INFINITE_CD).GetLeftTime());
                 m_UILabel_RiceOnce.text = GlobalParam.Instance.GetInt((int)GlobalParam.emParamDef_RecruitCost.emParamDef_RecruitRiceOnce).ToString();
             }
             else
