@@ -49,7 +49,7 @@ public class CUIRecruitMain : MonoBehaviour
     /// Count of the token item (parameter 84). While above zero the single "Rice" draw uses tokens
     /// instead of showing its cooldown.
     /// </summary>
-    int m_nNum = 0;
+    int m_nTokenNum = 0;
 
     /// <summary>
     /// Remembered so the result handler knows a token was spent.
@@ -108,19 +108,19 @@ public class CUIRecruitMain : MonoBehaviour
 
         CTBLInfo.ST_BagObjInfo itemData = CTBLInfo.Inst.GetBagObjInfo(nTBID);
         CBag curBag = CPlayer.Instance.GetBagByType(itemData.m_nBagObjType);
-        m_nNum = curBag.GetItemCountByTBID(nTBID);
-        RrfreshItem();
+        m_nTokenNum = curBag.GetItemCountByTBID(nTBID);
+        RefreshItem();
     }
 
-    void RrfreshItem()
+    void RefreshItem()
     {
         // With tokens held, Update leaves the Rice labels alone and they show the token count
         // instead of the cooldown.
-        if (m_nNum > 0)
+        if (m_nTokenNum > 0)
         {
             FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_HelpHero)), FactoryManager.FactoryType.Type_FactoryLocalRes, new Factory.BaseCallBack(SetIcon), null);
             m_bShowTime = false;
-            m_UILabel_RiceOnce.text = "x" + m_nNum;
+            m_UILabel_RiceOnce.text = "x" + m_nTokenNum;
             m_UILabelRiceOnceTime.text = "援军令必得武将";
         }
         else
@@ -210,7 +210,7 @@ public class CUIRecruitMain : MonoBehaviour
                 break;
             case EM_RecruitType.EM_RecruitType_RiceOnce:
                 {
-                    if (m_nNum > 0)
+                    if (m_nTokenNum > 0)
                     {
                         ProjectAnalytics.Barrack(1, CurrencyType.Item);
                     }
@@ -320,10 +320,10 @@ public class CUIRecruitMain : MonoBehaviour
         // Updates the local token count before the refresh, rather than waiting for a bag update.
         if (m_emLastDoType == EM_RecruitType.EM_RecruitType_RiceOnce)
         {
-            m_nNum--;
+            m_nTokenNum--;
         }
 
-        RrfreshItem();
+        RefreshItem();
 
         // A single draw uses only arry[0], whatever the array length.
         if (nNum == 1)
@@ -405,7 +405,7 @@ public class CUIRecruitMain : MonoBehaviour
             }
         }
 
-        // Skipped while tokens are held, so RrfreshItem's token labels survive.
+        // Skipped while tokens are held, so RefreshItem's token labels survive.
         if (m_bShowTime)
         {
             if (CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_INFINITE_CD).m_bActive)
