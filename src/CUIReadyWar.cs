@@ -138,7 +138,7 @@ public class CUIReadyWar : MonoBehaviour
 			{
 				CSGMediaPlayer.Invalid();	
 
-				string strDes = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweep), GlobalParam.Instance.GetInt(163));
+				string strDes = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweep), GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.OpenSweep));
 				string strOK = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_GVCharge);
 
 
@@ -201,7 +201,7 @@ public class CUIReadyWar : MonoBehaviour
 
 				// The unlock message is formatted with global parameter 164, while the
 				// single-sweep message uses 163.
-				string strDes = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweepAll), GlobalParam.Instance.GetInt(164));
+				string strDes = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweepAll), GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.OpenSweepAll));
 		
 				string strOK = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_GVCharge);
 
@@ -283,7 +283,7 @@ public class CUIReadyWar : MonoBehaviour
 						if (vipcfq.nParam == 0)
 						{
 							// 没有解锁权限
-							string strDes = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox), GlobalParam.Instance.GetInt(162));
+							string strDes = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox), GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.OpenResetLvel));
 
 							string strOK = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_GVCharge);
 
