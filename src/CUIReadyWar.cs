@@ -111,7 +111,7 @@ public class CUIReadyWar : MonoBehaviour
 		luiel.onClick = OnSweepOnce;
 
 		luiel = UIEventListener.Get(imgBtn_Sweep_All.gameObject);
-		luiel.onClick = OnSeepAll;
+		luiel.onClick = OnSweepAll;
 
 	}
 
@@ -133,8 +133,8 @@ public class CUIReadyWar : MonoBehaviour
 		{
 			CTBLInfo.ST_VipConfig cfq = CTBLInfo.Inst.GetVipConfig(CPlayer.Instance.m_info.nVipLevel, CTBLInfo.EM_VipModule.EM_VIP_SWEEPOPEN);
 
-			bool isOpne = (cfq.nParam == 1);
-			if (!isOpne)
+			bool isOpen = (cfq.nParam == 1);
+			if (!isOpen)
 			{
 				CSGMediaPlayer.Invalid();	
 
@@ -184,7 +184,7 @@ public class CUIReadyWar : MonoBehaviour
 		}
 	}
 
-	void OnSeepAll(GameObject go)
+	void OnSweepAll(GameObject go)
 	{
 		CheckEndter();
 
@@ -194,8 +194,8 @@ public class CUIReadyWar : MonoBehaviour
 		{
 			CTBLInfo.ST_VipConfig cfq = CTBLInfo.Inst.GetVipConfig(CPlayer.Instance.m_info.nVipLevel, CTBLInfo.EM_VipModule.EM_VIP_SWEEPMULTIOPEN);
 
-			bool isOpne = (cfq.nParam == 1);
-			if (!isOpne)
+			bool isOpen = (cfq.nParam == 1);
+			if (!isOpen)
 			{
 				CSGMediaPlayer.Instance.PlaySoundMulti(CSGMediaPlayer.AudioID.Invalid);
 
