@@ -116,7 +116,7 @@ public class CUIReadyWarPve : CUIReadyWarBase
             if (Mainconf.nParam != 1)
             {
                 CSGMediaPlayer.Invalid();
-                string strMessage = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweep), GlobalParam.Instance.GetInt(163));
+                string strMessage = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweep), GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.OpenSweep));
                 string strBtnMessage = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_GVCharge);
                 CUIMessageBoxMgr.Instance.ShowMsgBox(CUIMessage.EM_MessageType.UnLockSweep,strMessage, strBtnMessage);
                 return;
@@ -142,7 +142,7 @@ public class CUIReadyWarPve : CUIReadyWarBase
         if (Mainconf.nParam != 1)
         {
             CSGMediaPlayer.Invalid();
-            string strMessage = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweep), GlobalParam.Instance.GetInt(163));
+            string strMessage = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweep), GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.OpenSweep));
             string strBtnMessage = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_GVCharge);
             CUIMessageBoxMgr.Instance.ShowMsgBox(CUIMessage.EM_MessageType.UnLockSweep,  strMessage, strBtnMessage);
         }
@@ -232,7 +232,7 @@ public class CUIReadyWarPve : CUIReadyWarBase
                     // is the cap on resets, compared with the rlc attribute below.
                     if (Mainconf.nParam == 0)
                     {
-                        string strMessageEx = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox), GlobalParam.Instance.GetInt(162));
+                        string strMessageEx = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox), GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.OpenResetLvel));
                         string strBtnMessageEx = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_GVCharge);
                         CUIMessageBoxMgr.Instance.ShowMsgBox(CUIMessage.EM_MessageType.UnlockReset, strMessageEx, strBtnMessageEx);
                         return;
