@@ -152,15 +152,15 @@ public class CUIReadyWarPve : CUIReadyWarBase
         int leftNumber = level.nJoinCount - CLevelQuest.GetLevelCount(level.nQuestIdx);
         if (CPlayer.Instance.m_info.nStamina < level.nStamina)
         {
-            CReturnCode.Instance.AnalyseCode(65541);
+            CReturnCode.Instance.AnalyseCode((int)CReturnCode.ExceptionCode.StaminaInvalid);
         }
         else if(leftNumber<=0)
         {
-            CReturnCode.Instance.AnalyseCode(65543);
+            CReturnCode.Instance.AnalyseCode((int)CReturnCode.ExceptionCode.JionCountInvalid);
         }
         else if (CLevelQuest.GetLevelStatus(level.nQuestIdx) != CLevelQuest.EM_QuestStatus.MaxStar)
         {
-            CReturnCode.Instance.AnalyseCode(65545);
+            CReturnCode.Instance.AnalyseCode((int)CReturnCode.ExceptionCode.StarInvalid);
         }
     }
 
@@ -181,7 +181,7 @@ public class CUIReadyWarPve : CUIReadyWarBase
     private bool CheckData()
     {
         CArmy currArmy = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID);
-        int[] array = currArmy.GetHeroIDArryByType(0);
+        int[] array = currArmy.GetHeroIDArryByType((int)CArmy.EM_FormationType.EM_FormationType_Normal);
         int nCount = 0;
         for (int i = 0; i < 20; i++)
         {
@@ -251,7 +251,7 @@ public class CUIReadyWarPve : CUIReadyWarBase
         }
         else
         {
-            CReturnCode.Instance.AnalyseCode(65540);
+            CReturnCode.Instance.AnalyseCode((int)CReturnCode.ExceptionCode.BettleHeros);
         }
     }
 
