@@ -181,11 +181,11 @@ public class CUIReadyWarPve : CUIReadyWarBase
     private bool CheckData()
     {
         CArmy currArmy = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID);
-        int[] array = currArmy.GetHeroIDArryByType((int)CArmy.EM_FormationType.EM_FormationType_Normal);
+        int[] heroIds = currArmy.GetHeroIDArryByType((int)CArmy.EM_FormationType.EM_FormationType_Normal);
         int nCount = 0;
         for (int i = 0; i < 20; i++)
         {
-            if (array[i] != 0) nCount++;
+            if (heroIds[i] != 0) nCount++;
         }
         return nCount <= CPlayer.Instance.BattleMaxHeros;
     }    
