@@ -30,7 +30,7 @@ public class CUISweepTip : MonoBehaviour {
         if (config.nParam != 1)
         {
             CSGMediaPlayer.Invalid();
-            string strTitle = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweep), GlobalParam.Instance.GetInt(163));
+            string strTitle = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweep), GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.OpenSweep));
             string strBtn = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_GVCharge);
             CUIMessageBoxMgr.Instance.ShowMsgBox(CUIMessage.EM_MessageType.UnLockSweep, strTitle, strBtn);
         }
@@ -47,7 +47,7 @@ public class CUISweepTip : MonoBehaviour {
         if (config.nParam != 1)
         {
             CSGMediaPlayer.Instance.PlaySoundMulti(CSGMediaPlayer.AudioID.Invalid);
-            string strTitle = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweepAll), GlobalParam.Instance.GetInt(164));
+            string strTitle = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_MsgBox_UnlockSweepAll), GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.OpenSweepAll));
             string strBtn = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_GVCharge);
             CUIMessageBoxMgr.Instance.ShowMsgBox(CUIMessage.EM_MessageType.UnlockSweepAll, strTitle, strBtn);
         }
