@@ -18,13 +18,13 @@ public class CUISweepTip : MonoBehaviour {
         listener.onClick = Close;
 
         listener = UIEventListener.Get(go_SingleSweep.gameObject);
-        listener.onClick = SingleSeeep;
+        listener.onClick = SingleSweep;
 
         listener = UIEventListener.Get(go_MultiSweep.gameObject);
         listener.onClick = MultiSweep;
     }
 
-    private void SingleSeeep(GameObject go)
+    private void SingleSweep(GameObject go)
     {
         CTBLInfo.ST_VipConfig config = CTBLInfo.Inst.GetVipConfig(CPlayer.Instance.m_info.nVipLevel, CTBLInfo.EM_VipModule.EM_VIP_SWEEPOPEN);
         if (config.nParam != 1)
