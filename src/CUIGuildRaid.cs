@@ -73,7 +73,7 @@ public class CUIGuildRaid : MonoBehaviour
 		CTBLInfo.Raid temp = CTBLInfo.Inst.GetRaidInfo(nRaidDesID);
 		
 		// Quest var group 6 counts attempts already used in this dungeon.
-		CRoleQuest.QuestSet.GetQuestVar(6/*帮会副本*/, temp.QstIdx, out val);
+		CRoleQuest.QuestSet.GetQuestVar((int)QuestType.RaidJionCount/*帮会副本*/, temp.QstIdx, out val);
 		
 		// Attempts left start the fight with message type 8; otherwise a VIP player at the level
 		// from param 161 only sees the max-count box, and everyone else is offered a VIP purchase.
@@ -82,13 +82,13 @@ public class CUIGuildRaid : MonoBehaviour
 			UIWaitMgr.WaitTime(null, 0.6f);
 
 			CTMsg tmsg   = new CTMsg(CTMsg.EMMsg.MsgValue.ToString());
-			tmsg.SetInt("Type", 8);
+			tmsg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_GuildRaid);
 			tmsg.SetInt("Value", nRaidID);
 			CTMsgProc.Instance.SendTMsg(tmsg);		
 		}
 		else
 		{
-			if(CPlayer.Instance.m_info.nVipLevel == GlobalParam.Instance.GetInt(161))
+			if(CPlayer.Instance.m_info.nVipLevel == GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef.VipLvMax))
 			{
 				CUIMessageBoxMgr.Instance.ShowMsgBox(CUIMessage.EM_MessageType.UseCountMax);
 			}
@@ -106,7 +106,7 @@ public class CUIGuildRaid : MonoBehaviour
 		m_txtRaidName.text = info.RaidName;
 		
 		double val = 0;
-		CRoleQuest.QuestSet.GetQuestVar(6, info.QstIdx, out val);
+		CRoleQuest.QuestSet.GetQuestVar((int)QuestType.RaidJionCount, info.QstIdx, out val);
 		
 		if(raid.PickPro)
 		{
@@ -129,21 +129,21 @@ public class CUIGuildRaid : MonoBehaviour
 			switch(info.Difficulty)
 			{
 			case CTBLInfo.RaidDiff.First:
-				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(530));
-				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(540));
+				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt((int)GlobalParam.emRaidDifficulty.First));
+				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt((int)GlobalParam.emRaidDifficulty.FirstIcon));
 				break;
 			case CTBLInfo.RaidDiff.Second:
-				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(531)); 
-				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(541));
+				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt((int)GlobalParam.emRaidDifficulty.Second)); 
+				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt((int)GlobalParam.emRaidDifficulty.SecondIcon));
 				
 				break;
 			case CTBLInfo.RaidDiff.Third:
-				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(532)); 
-				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(542));
+				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt((int)GlobalParam.emRaidDifficulty.Third)); 
+				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt((int)GlobalParam.emRaidDifficulty.ThirdIcon));
 				break;
 			case CTBLInfo.RaidDiff.Last:
-				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(533)); 
-				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt(543));
+				m_txtStatus.text = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt((int)GlobalParam.emRaidDifficulty.Last)); 
+				m_imgStatus.spriteName = CStringContainer.Instance.GetStringContent((CStringContainer.EMCONTENT)GlobalParam.Instance.GetInt((int)GlobalParam.emRaidDifficulty.LastIcon));
 				break;
 			}
 		}
