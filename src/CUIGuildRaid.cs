@@ -26,13 +26,13 @@ public class CUIGuildRaid : MonoBehaviour
 	
 	void Start()
 	{
-		UIEventListener Inst = null;
+		UIEventListener listener = null;
 		
-		Inst = UIEventListener.Get(m_GuildHG_Booty.gameObject);
-		Inst.onClick = new UIEventListener.VoidDelegate(Booty);
+		listener = UIEventListener.Get(m_GuildHG_Booty.gameObject);
+		listener.onClick = new UIEventListener.VoidDelegate(Booty);
 		
-		Inst = UIEventListener.Get(m_BattleRaid.gameObject);
-		Inst.onClick = new UIEventListener.VoidDelegate(BattleRaid);
+		listener = UIEventListener.Get(m_BattleRaid.gameObject);
+		listener.onClick = new UIEventListener.VoidDelegate(BattleRaid);
 		
 		CGuildDropItem.Instance.RegChangeDropItem(ChangeDropItem);
 	}
@@ -61,23 +61,23 @@ public class CUIGuildRaid : MonoBehaviour
 	}
 	private void OpenBooty(Object obj, object data)
 	{
-		GameObject obj2 = (GameObject)obj;
-        CUIGuildHunderBooty ui = obj2.GetComponent<CUIGuildHunderBooty>();
+		GameObject objBooty = (GameObject)obj;
+        CUIGuildHunderBooty ui = objBooty.GetComponent<CUIGuildHunderBooty>();
         ui.OtherOpen(nRaidID);
 	}
 	
 	private void BattleRaid(GameObject go)
 	{
 		// 检查次数是否已到上线
-		double val = 0;
-		CTBLInfo.Raid temp = CTBLInfo.Inst.GetRaidInfo(nRaidDesID);
+		double usedCount = 0;
+		CTBLInfo.Raid raidInfo = CTBLInfo.Inst.GetRaidInfo(nRaidDesID);
 		
 		// Quest var group 6 counts attempts already used in this dungeon.
-		CRoleQuest.QuestSet.GetQuestVar((int)QuestType.RaidJionCount/*帮会副本*/, temp.QstIdx, out val);
+		CRoleQuest.QuestSet.GetQuestVar((int)QuestType.RaidJionCount/*帮会副本*/, raidInfo.QstIdx, out usedCount);
 		
 		// Attempts left start the fight with message type 8; otherwise a VIP player at the level
 		// from param 161 only sees the max-count box, and everyone else is offered a VIP purchase.
-		if( (int)val < temp.Dare )
+		if( (int)usedCount < raidInfo.Dare )
 		{
 			UIWaitMgr.WaitTime(null, 0.6f);
 
@@ -105,8 +105,8 @@ public class CUIGuildRaid : MonoBehaviour
 		CTBLInfo.Raid info = CTBLInfo.Inst.GetRaidInfo(raid.RaidDesID);
 		m_txtRaidName.text = info.RaidName;
 		
-		double val = 0;
-		CRoleQuest.QuestSet.GetQuestVar((int)QuestType.RaidJionCount, info.QstIdx, out val);
+		double usedCount = 0;
+		CRoleQuest.QuestSet.GetQuestVar((int)QuestType.RaidJionCount, info.QstIdx, out usedCount);
 		
 		if(raid.PickPro)
 		{
@@ -116,7 +116,7 @@ public class CUIGuildRaid : MonoBehaviour
 			m_GuildHG_Booty.isEnabled = false;		
 		
 		// Shows remaining and total attempts, so 1 used of 3 gives "2/3".
-		m_txtJoinCount.text = (info.Dare - (int)val) + "/" + info.Dare;
+		m_txtJoinCount.text = (info.Dare - (int)usedCount) + "/" + info.Dare;
 		
 		// 初始掉落列表
 		if(nRaidDesID != raid.RaidDesID)
@@ -148,16 +148,16 @@ public class CUIGuildRaid : MonoBehaviour
 			}
 		}
 
-		string str = "";
+		string strColor = "";
 		// The remaining kill count turns red once it reaches zero or less.
 		if(info.Kill - raid.Kill <= 0)
 		{
-			str = UIHelpVars.Color2Encoding(Color.red);
+			strColor = UIHelpVars.Color2Encoding(Color.red);
 		}
 		else
-            str = UIHelpVars.Color2Encoding(Color.white);
+            strColor = UIHelpVars.Color2Encoding(Color.white);
 
-        m_Kill.text = str + (info.Kill - raid.Kill) + "[FFFFFF]/" + info.Kill;
+        m_Kill.text = strColor + (info.Kill - raid.Kill) + "[FFFFFF]/" + info.Kill;
 		// This is stored last so the template check above compares against the previous raid.
 		nRaidDesID = raid.RaidDesID;
 	}
