@@ -351,7 +351,7 @@ public class CUIFloor : MonoBehaviour
         UIWaitMgr.WaitTime(null, 1f);
 
         CTMsg tmsg = new CTMsg(CTMsg.EMMsg.MsgValue.ToString());
-        tmsg.SetInt("Type", 3);
+        tmsg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_TrialsReq);
         tmsg.SetInt("Value", Floor);
         CTMsgProc.Instance.SendTMsg(tmsg);
     }
