@@ -161,7 +161,7 @@ public class CUIPVP : IMonoUIBase
             if (m_listCurChallenger.Count <= 0)
             {
                 CTMsg msg = new CTMsg("MsgDuelEvent");
-                msg.SetInt("Type", 3);
+                msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_ChallengerList);
                 CTMsgProc.Instance.SendTMsg(msg);
             }
         }
@@ -221,7 +221,7 @@ public class CUIPVP : IMonoUIBase
             else
             {
                 CTMsg msg = new CTMsg("MsgDuelEvent");
-                msg.SetInt("Type", 3);
+                msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_ChallengerList);
                 CTMsgProc.Instance.SendTMsg(msg);
             }
         }
