@@ -55,7 +55,7 @@ public class CUIPVPChallenger : MonoBehaviour
         if (CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.pcount)==0)
             ProjectAnalytics.TheFirstDone(ProjectAnalytics.TheFirstType.PVP);
         CTMsg msg = new CTMsg("MsgDuelEvent");
-        msg.SetInt("Type", 2);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_Duel);
 		msg.SetInt("ID_A", m_info.nId);
         msg.SetInt("ID_B", m_info.nArmyID);
         CTMsgProc.Instance.SendTMsg(msg);
@@ -67,7 +67,7 @@ public class CUIPVPChallenger : MonoBehaviour
         // answered.
         UIWaitMgr.WaitTime(null, 0, 20f);
         CTMsg msg = new CTMsg("MsgDuelEvent");
-        msg.SetInt("Type", 7);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_EnemyArmy);
         msg.SetInt("ID_A", m_info.nId);
         msg.SetInt("ID_B", m_info.nArmyID);
         CTMsgProc.Instance.SendTMsg(msg);

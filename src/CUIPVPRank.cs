@@ -54,7 +54,7 @@ public class CUIPVPRank : IMonoUIBase {
             UIWaitMgr.WaitTime(null, 0.0f, 20.0f);
             m_uiPanelList.ResetPosition();
             CTMsg msg = new CTMsg("MsgDuelEvent");
-            msg.SetInt("Type", 4);
+            msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_RankList);
             CTMsgProc.Instance.SendTMsg(msg);
         }
     }
