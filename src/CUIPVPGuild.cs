@@ -116,7 +116,7 @@ public class CUIPVPGuild : IMonoUIBase
         }
 
         CTMsg msg = new CTMsg("MsgDuelEventGuild");
-        msg.SetInt("Type", 1);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEventGuild.ENUM_DuelEventGuild_Duel);
         CTMsgProc.Instance.SendTMsg(msg);
     }
 

@@ -93,7 +93,7 @@ public class CUIPVPGuildInfo : IMonoUIBase {
                 m_uiBtnRecord.isEnabled = true;
                 /// Fetch Rank List
                 CTMsg msgRank = new CTMsg("MsgDuelEventGuild");
-                msgRank.SetInt("Type", 3);
+                msgRank.SetInt("Type", (int)ITMsgProc.ENUM_DuelEventGuild.ENUM_DuelEventGuild_RankList);
                 // The rank list arrives asynchronously; InitRankList is expected to fill the grid
                 // when the reply comes back.
                 CTMsgProc.Instance.SendTMsg(msgRank);
@@ -125,7 +125,7 @@ public class CUIPVPGuildInfo : IMonoUIBase {
                 // Type 4 asks for guild battle records; the list is filled later through
                 // SetRecordInfo and RefreshRecords.
                 CTMsg msgRecord = new CTMsg("MsgDuelEventGuild");
-                msgRecord.SetInt("Type", 4);
+                msgRecord.SetInt("Type", (int)ITMsgProc.ENUM_DuelEventGuild.ENUM_DuelEventGuild_RecordList);
                 CTMsgProc.Instance.SendTMsg(msgRecord);
                 UIWaitMgr.WaitTime(null, 0.0f, 20.0f);
                 break;
@@ -242,7 +242,7 @@ public class CUIPVPGuildInfo : IMonoUIBase {
     {
         /// Fetch Records Data.
         CTMsg msg = new CTMsg("MsgDuelEventGuild");
-        msg.SetInt("Type", 4);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEventGuild.ENUM_DuelEventGuild_RecordList);
         CTMsgProc.Instance.SendTMsg(msg);
 
         SwitchType(EM_INFOTYPE.EM_TYPE_Record);
