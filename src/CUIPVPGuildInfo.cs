@@ -303,8 +303,7 @@ public class CUIPVPGuildInfo : IMonoUIBase {
         m_listRecords.Sort(UIHelpVars.CompareDuelGuildRecord);
         foreach (var record in m_listRecords)
         {
-            GameObject targetGO = null;
-            targetGO = Instantiate(m_objRecordRoot.objTarget) as GameObject;
+            GameObject targetGO = Instantiate(m_objRecordRoot.objTarget) as GameObject;
 
             CUIPVPGuildRecordSlot slot = targetGO.GetComponent<CUIPVPGuildRecordSlot>();
             slot.SetRecordInfo(record);
