@@ -60,7 +60,7 @@ public class CUIGMBox : MonoBehaviour
                 int Char_ID = int.Parse(vStr[1]);
                 int Target_ID = int.Parse(vStr[2]);
                 CTMsg tmsg = new CTMsg("MsgDuelEvent");
-                tmsg.SetInt("Type", 2);
+                tmsg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEvent.ENUM_DuelEvent_Duel);
                 tmsg.SetInt("ID_A", Char_ID);
                 tmsg.SetInt("ID_B", Target_ID);
                 CTMsgProc.Instance.SendTMsg(tmsg);
