@@ -109,7 +109,7 @@ public class CUIActivityBuy : IMonoUIBase
             return;
 
         CTMsg msg = new CTMsg("MsgValue");
-        msg.SetInt("Type", 12);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ActivBuyItem);
         msg.SetInt("Value", m_listItems[idx].nID);
         CTMsgProc.Instance.SendTMsg(msg);
 
@@ -121,7 +121,7 @@ public class CUIActivityBuy : IMonoUIBase
     void Refresh()
     {
         CTMsg msg = new CTMsg("MsgValue");
-        msg.SetInt("Type", 11);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ActivBuyInfo);
         msg.SetInt("Value", 0);
         CTMsgProc.Instance.SendTMsg(msg);
     }
@@ -154,7 +154,7 @@ public class CUIActivityBuy : IMonoUIBase
         m_strDefaultBtnText = m_arrBuyBtns[0].GetComponentInChildren<UILabel>().text;
 
         CTMsg msg = new CTMsg("MsgValue");
-        msg.SetInt("Type", 11);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ActivBuyInfo);
         msg.SetInt("Value", 0);
         CTMsgProc.Instance.SendTMsg(msg);
     }
@@ -175,7 +175,7 @@ public class CUIActivityBuy : IMonoUIBase
         if (visible)
         {
             CTMsg msg = new CTMsg("MsgValue");
-            msg.SetInt("Type", 11);
+            msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ActivBuyInfo);
             msg.SetInt("Value", 0);
             CTMsgProc.Instance.SendTMsg(msg);
         }
