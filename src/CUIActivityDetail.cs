@@ -276,7 +276,7 @@ public class CUIActivityDetail : MonoBehaviour {
                     CTMsg msg = new CTMsg("MsgValue");
                     // Message type 13 carries the monster team id of the chosen difficulty row as
                     // its value.
-                    msg.SetInt("Type", 13);
+                    msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ActivFight);
                     msg.SetInt("Value", monsterID);
 
                     CTMsgProc.Instance.SendTMsg(msg);
