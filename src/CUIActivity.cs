@@ -224,23 +224,23 @@ public class CUIActivity : MonoBehaviour
                 NGUITools.SetActiveSelf(activGo_One, false);
                 NGUITools.SetActiveSelf(activGo_Two, true);
                 NGUITools.SetActiveSelf(activGo_Four, false);
-                UILabel[] labels1 = activGo_Two.GetComponentsInChildren<UILabel>();
-                UIImageButton[] iBtns1 = activGo_Two.GetComponentsInChildren<UIImageButton>();
+                UILabel[] labelsTwo = activGo_Two.GetComponentsInChildren<UILabel>();
+                UIImageButton[] iBtnsTwo = activGo_Two.GetComponentsInChildren<UIImageButton>();
                 for (int i = 0; i < activInfo.listChildren.Count; ++i)
                 {
-                    labels1[i * 2 + 1].text = CTBLInfo.Inst.GetActivityInfo(activInfo.listChildren[i]).strName;
-                    labels1[i * 2].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivOpenDays), CTBLInfo.Inst.GetActivityInfo(activInfo.listChildren[i]).strOpenDays);
-                    iBtns1[i].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
-                    iBtns1[i].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
-                    UIEventListener.Get(iBtns1[i].gameObject).onClick = OnSwitch;
+                    labelsTwo[i * 2 + 1].text = CTBLInfo.Inst.GetActivityInfo(activInfo.listChildren[i]).strName;
+                    labelsTwo[i * 2].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivOpenDays), CTBLInfo.Inst.GetActivityInfo(activInfo.listChildren[i]).strOpenDays);
+                    iBtnsTwo[i].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
+                    iBtnsTwo[i].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
+                    UIEventListener.Get(iBtnsTwo[i].gameObject).onClick = OnSwitch;
 
                     if (dic[activInfo.listChildren[i]].nIsOpen == 0)
                     {
-                        iBtns1[i].isEnabled = false;
+                        iBtnsTwo[i].isEnabled = false;
                     }
                     else
                     {
-                        iBtns1[i].isEnabled = true;
+                        iBtnsTwo[i].isEnabled = true;
                     }
 
                     FactoryManager.PictrueBaseData data = new FactoryManager.PictrueBaseData();
@@ -252,8 +252,8 @@ public class CUIActivity : MonoBehaviour
                 NGUITools.SetActiveSelf(activGo_One, false);
                 NGUITools.SetActiveSelf(activGo_Two, false);
                 NGUITools.SetActiveSelf(activGo_Four, true);
-                UILabel[] labels4 = activGo_Four.GetComponentsInChildren<UILabel>();
-                UIImageButton[] iBtns4 = activGo_Four.GetComponentsInChildren<UIImageButton>();
+                UILabel[] labelsFour = activGo_Four.GetComponentsInChildren<UILabel>();
+                UIImageButton[] iBtnsFour = activGo_Four.GetComponentsInChildren<UIImageButton>();
                 for (int i = 0; i < activInfo.listChildren.Count; ++i)
                 {
                     // The Four layout's slots are not in child order: children 0,1,2,3 go to slots
@@ -274,19 +274,19 @@ public class CUIActivity : MonoBehaviour
                             index = 0;
                             break;
                     }
-                    labels4[index * 2 + 1].text = CTBLInfo.Inst.GetActivityInfo(activInfo.listChildren[i]).strName;
-                    labels4[index * 2].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivOpenDays), CTBLInfo.Inst.GetActivityInfo(activInfo.listChildren[i]).strOpenDays);
-                    iBtns4[index].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
-                    iBtns4[index].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
-                    UIEventListener.Get(iBtns4[index].gameObject).onClick = OnSwitch;
+                    labelsFour[index * 2 + 1].text = CTBLInfo.Inst.GetActivityInfo(activInfo.listChildren[i]).strName;
+                    labelsFour[index * 2].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_ActivOpenDays), CTBLInfo.Inst.GetActivityInfo(activInfo.listChildren[i]).strOpenDays);
+                    iBtnsFour[index].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
+                    iBtnsFour[index].GetComponent<SelectItem>().Index = activInfo.listChildren[i];
+                    UIEventListener.Get(iBtnsFour[index].gameObject).onClick = OnSwitch;
 
                     if (dic[activInfo.listChildren[i]].nIsOpen == 0)
                     {
-                        iBtns4[index].isEnabled = false;
+                        iBtnsFour[index].isEnabled = false;
                     }
                     else
                     {
-                        iBtns4[index].isEnabled = true;
+                        iBtnsFour[index].isEnabled = true;
                     }
                     FactoryManager.PictrueBaseData data = new FactoryManager.PictrueBaseData();
                     // The picture index is i, not the mapped slot, so in Four mode textures are
@@ -313,12 +313,12 @@ public class CUIActivity : MonoBehaviour
                 textures[pic.nAddi].mainTexture = (Texture2D)obj;
                 break;
             case ActivMode.ActivMode_Two:
-                UITexture[] textures1 = activGo_Two.GetComponentsInChildren<UITexture>();
-                textures1[pic.nAddi].mainTexture = (Texture2D)obj;
+                UITexture[] texturesTwo = activGo_Two.GetComponentsInChildren<UITexture>();
+                texturesTwo[pic.nAddi].mainTexture = (Texture2D)obj;
                 break;
             case ActivMode.ActivMode_Four:
-                UITexture[] textures4 = activGo_Four.GetComponentsInChildren<UITexture>();
-                textures4[pic.nAddi].mainTexture = (Texture2D)obj;
+                UITexture[] texturesFour = activGo_Four.GetComponentsInChildren<UITexture>();
+                texturesFour[pic.nAddi].mainTexture = (Texture2D)obj;
                 break;
         }
     }
