@@ -304,14 +304,14 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
     {
         CTMsg msg = new CTMsg("MsgValue");
         // Type 10 is the spin request; value 0 is the free spin and value 1 the paid spin below.
-        msg.SetInt("Type", 10);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ActivTigerUse);
         msg.SetInt("Value", 0);
         CTMsgProc.Instance.SendTMsg(msg);
     }
     void OnSubmitRice(GameObject go)
     {
         CTMsg msg = new CTMsg("MsgValue");
-        msg.SetInt("Type", 10);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_ResultType.ENUM_ResultType_ActivTigerUse);
         msg.SetInt("Value", 1);
         CTMsgProc.Instance.SendTMsg(msg);
     }
