@@ -12,12 +12,12 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
     public UIImageButton imgbtn_submitRice;
     public UIButton close;
     UISprite[] itemList;
-    private int[] indexList1;
-    private int[] indexList2;
-    private int[] indexList3;
-    private int[] list1;
-    private int[] list2;
-    private int[] list3;
+    private int[] reelItemIDs1;
+    private int[] reelItemIDs2;
+    private int[] reelItemIDs3;
+    private int[] reelOrder1;
+    private int[] reelOrder2;
+    private int[] reelOrder3;
     public UILabel lb_leftCount;
     public UILabel lb_riceCost;
     public GameObject showItem;
@@ -30,54 +30,54 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
     void Start()
     {
         // One reel item per table entry. Reel order lists hold item positions 0..count-1;
-        // indexList1/2/3 map each reel position to an item id so the server's ids can be found on
+        // reelItemIDs1/2/3 map each reel position to an item id so the server's ids can be found on
         // each reel.
         scroll.changeScrollBar = ChangeScrollBar;
         int count = CTBLInfo.Inst.GetActivTigerCount();
         itemList = new UISprite[count];
         grid_showItem.ClearUp();
-        // Uses the field j as the loop counter on purpose: OnLoadIconComplete writes into
-        // itemList[j]. If the load finishes later, j is already count and the write goes out of
-        // range.
-        for (j = 0; j < count; j++)
+        // Uses the field nLoadIdx as the loop counter on purpose: OnLoadIconComplete writes into
+        // itemList[nLoadIdx]. If the load finishes later, nLoadIdx is already count and the write
+        // goes out of range.
+        for (nLoadIdx = 0; nLoadIdx < count; nLoadIdx++)
         {
-            itemList[j] = (UISprite)Instantiate(item1[0]);
-            NGUITools.SetActiveSelf(itemList[j].gameObject, false);
-            CTBLInfo.CActivTiger tiger = CTBLInfo.Inst.getAcitvTiger(j + 1);
-            itemList[j].GetComponent<SelectItem>().Index = tiger.nObjID;
+            itemList[nLoadIdx] = (UISprite)Instantiate(item1[0]);
+            NGUITools.SetActiveSelf(itemList[nLoadIdx].gameObject, false);
+            CTBLInfo.CActivTiger tiger = CTBLInfo.Inst.getAcitvTiger(nLoadIdx + 1);
+            itemList[nLoadIdx].GetComponent<SelectItem>().Index = tiger.nObjID;
             CTBLInfo.ST_BagObjInfo st = CTBLInfo.Inst.GetBagObjInfo(tiger.nObjID);
             Debug.Log(tiger.nObjID);
             FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(st.m_nIconID), FactoryManager.FactoryType.Type_FactoryLocalRes, OnLoadIconComplete);
             GameObject eleLeft = (GameObject)Instantiate(showItem);
             NGUITools.SetActiveSelf(eleLeft, true);
             eleLeft.GetComponent<CUIBaseItemSlot>().SetBaseTBInfo(tiger.nObjID, 0);
-            grid_showItem.AddEle(j, eleLeft);
+            grid_showItem.AddEle(nLoadIdx, eleLeft);
         }
         grid_showItem.Reposition();
-        list1 = new int[itemList.Length];
+        reelOrder1 = new int[itemList.Length];
         for (int i = 0; i < itemList.Length; i++)
         {
-            list1[i] = i;
+            reelOrder1[i] = i;
         }
         // Reel 2 is a shuffle of reel 1's order and reel 3 a shuffle of reel 2's, so the reels
         // show the items in different orders.
-        list2 = RandListIndex(list1);
-        list3 = RandListIndex(list2);
-        indexList1 = new int[itemList.Length];
+        reelOrder2 = RandListIndex(reelOrder1);
+        reelOrder3 = RandListIndex(reelOrder2);
+        reelItemIDs1 = new int[itemList.Length];
         for (int index = 0; index < itemList.Length; index++)
         {
-            indexList1[index] = itemList[list1[index]].GetComponent<SelectItem>().Index;
+            reelItemIDs1[index] = itemList[reelOrder1[index]].GetComponent<SelectItem>().Index;
         }
 
-        indexList2 = new int[itemList.Length];
+        reelItemIDs2 = new int[itemList.Length];
         for (int index = 0; index < itemList.Length; index++)
         {
-            indexList2[index] = itemList[list2[index]].GetComponent<SelectItem>().Index;
+            reelItemIDs2[index] = itemList[reelOrder2[index]].GetComponent<SelectItem>().Index;
         }
-        indexList3 = new int[itemList.Length];
+        reelItemIDs3 = new int[itemList.Length];
         for (int index = 0; index < itemList.Length; index++)
         {
-            indexList3[index] = itemList[list3[index]].GetComponent<SelectItem>().Index;
+            reelItemIDs3[index] = itemList[reelOrder3[index]].GetComponent<SelectItem>().Index;
         }
         UIEventListener.Get(imgbtn_submit.gameObject).onClick = OnSubmit;
         UIEventListener.Get(close.gameObject).onClick = OnClose;
@@ -133,14 +133,14 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
         Init();
         // searchList returns 0 for an id not on the reel, so an unknown id stops that reel at
         // position 0.
-        index1 = searchList(indexList1, objID1);
-        index2 = searchList(indexList2, objID2);
-        index3 = searchList(indexList3, objID3);
+        index1 = searchList(reelItemIDs1, objID1);
+        index2 = searchList(reelItemIDs2, objID2);
+        index3 = searchList(reelItemIDs3, objID3);
         bLoop1 = true;
         bLoop2 = true;
         bLoop3 = true;
         bShowReward = true;
-        i = 0;
+        nFrame = 0;
         itemID1 = objID1;
         itemID2 = objID2;
         itemID3 = objID3;
@@ -149,9 +149,9 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
     bool bLoop2 = false;
     bool bLoop3 = false;
     bool bShowReward = false;
-    int i = 0;
-    int n = 0;
-    int j = 0;
+    int nFrame = 0;
+    int nStep = 0;
+    int nLoadIdx = 0;
     int index1 = 0;
     int index2 = 0;
     int index3 = 0;
@@ -160,41 +160,41 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
     int itemID3;
     void Update()
     {
-        // i counts frames and n is the reel step. Steps advance every 5 frames, then every 3, then
-        // every 5 again; a reel moves only on frames where n changes.
+        // nFrame counts frames and nStep is the reel step. Steps advance every 5 frames, then every
+        // 3, then every 5 again; a reel moves only on frames where nStep changes.
         if (bLoop1 || bLoop2 || bLoop3)
         {
-            i++;
-            int temp = n;
-            if (i < 10)
+            nFrame++;
+            int nPrevStep = nStep;
+            if (nFrame < 10)
             {
-                n = i / 5;
+                nStep = nFrame / 5;
             }
-            else if(i < 30)
+            else if(nFrame < 30)
             {
-                n = i / 3;
+                nStep = nFrame / 3;
             }
-            else if (i < 40)
+            else if (nFrame < 40)
             {
-                n = i / 5;
+                nStep = nFrame / 5;
             }
             else
             {
-                n = i / 5;
+                nStep = nFrame / 5;
                 // The reel stops once the step is two past its target. Because Loop shifts the top
                 // image down two slots, the target then sits in the bottom sprite. Reel 1 stops on
-                // the first match; reel 2 needs (n - 8) / length == 1 and reel 3 == 2, so they
+                // the first match; reel 2 needs (nStep - 8) / length == 1 and reel 3 == 2, so they
                 // turn one and two more rounds.
-                if (n % itemList.Length == (index1 + 2) % itemList.Length)
+                if (nStep % itemList.Length == (index1 + 2) % itemList.Length)
                 {
                     bLoop1 = false;
                 }
-                if (n % itemList.Length == (index2 + 2) % itemList.Length && (n - 8) / itemList.Length == 1)
+                if (nStep % itemList.Length == (index2 + 2) % itemList.Length && (nStep - 8) / itemList.Length == 1)
                 {
                     bLoop2 = false;
                 }
 
-                if (n % itemList.Length == (index3 + 2) % itemList.Length && (n - 8) / itemList.Length == 2)
+                if (nStep % itemList.Length == (index3 + 2) % itemList.Length && (nStep - 8) / itemList.Length == 2)
                 {
                     bLoop3 = false;
                 }
@@ -205,23 +205,23 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
                     ShowReward();
                 }
             }
-            if (n >= itemList.Length)
+            if (nStep >= itemList.Length)
             {
-                n = n % itemList.Length;
+                nStep = nStep % itemList.Length;
             }
-            if (temp != n)
+            if (nPrevStep != nStep)
             {
                 if (bLoop1)
                 {
-                    Loop(n, item1);
+                    Loop(nStep, item1);
                 }
                 if (bLoop2)
                 {
-                    Loop(n, item2);
+                    Loop(nStep, item2);
                 }
                 if (bLoop3)
                 {
-                    Loop(n, item3);
+                    Loop(nStep, item3);
                 }
             }
         }
@@ -280,18 +280,18 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
         string tempName02 = items[1].spriteName;
         if (items == item1)
         {
-            items[0].atlas = itemList[list1[i]].atlas;
-            items[0].spriteName = itemList[list1[i]].spriteName;
+            items[0].atlas = itemList[reelOrder1[i]].atlas;
+            items[0].spriteName = itemList[reelOrder1[i]].spriteName;
         }
         else if (items == item2)
         {
-            items[0].atlas = itemList[list2[i]].atlas;
-            items[0].spriteName = itemList[list2[i]].spriteName;
+            items[0].atlas = itemList[reelOrder2[i]].atlas;
+            items[0].spriteName = itemList[reelOrder2[i]].spriteName;
         }
         else if (items == item3)
         {
-            items[0].atlas = itemList[list3[i]].atlas;
-            items[0].spriteName = itemList[list3[i]].spriteName;
+            items[0].atlas = itemList[reelOrder3[i]].atlas;
+            items[0].spriteName = itemList[reelOrder3[i]].spriteName;
         }
 
         items[1].atlas = temp01;
@@ -324,8 +324,8 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
     private void OnLoadIconComplete(UnityEngine.Object obj, object data)
     {
         FactoryManager.PictrueBaseData info = (FactoryManager.PictrueBaseData)data;
-        itemList[j].atlas = ((GameObject)obj).GetComponent<UIAtlas>();
-        itemList[j].spriteName = info.name;
+        itemList[nLoadIdx].atlas = ((GameObject)obj).GetComponent<UIAtlas>();
+        itemList[nLoadIdx].spriteName = info.name;
     }
 
 
