@@ -100,12 +100,12 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
             imgbtn_submit.isEnabled = false;
         }
 
-        CTBLInfo.ST_VipConfig vip111 = CTBLInfo.Inst.GetVipConfig(CPlayer.Instance.m_info.nVipLevel, CTBLInfo.EM_VipModule.EM_VIP_TIGERDEFAULTRICE);
-        CTBLInfo.ST_VipConfig vip112 = CTBLInfo.Inst.GetVipConfig(CPlayer.Instance.m_info.nVipLevel, CTBLInfo.EM_VipModule.EM_VIP_TIGERRICEADT);
-        int count1 = (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.activity_count_tiger_cash);
+        CTBLInfo.ST_VipConfig vipBaseCost = CTBLInfo.Inst.GetVipConfig(CPlayer.Instance.m_info.nVipLevel, CTBLInfo.EM_VipModule.EM_VIP_TIGERDEFAULTRICE);
+        CTBLInfo.ST_VipConfig vipCostStep = CTBLInfo.Inst.GetVipConfig(CPlayer.Instance.m_info.nVipLevel, CTBLInfo.EM_VipModule.EM_VIP_TIGERRICEADT);
+        int paidCount = (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.activity_count_tiger_cash);
         // Paid spin cost = base plus step times paid spins used, e.g. base 20, step 10, 3 used
         // gives 50.
-        lb_riceCost.text = (vip111.nParam + vip112.nParam * count1).ToString();
+        lb_riceCost.text = (vipBaseCost.nParam + vipCostStep.nParam * paidCount).ToString();
     }
 
     void ChangeScrollBar(float horizontalVal, float verticalVal)
@@ -274,10 +274,10 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
     /// </summary>
     void Loop(int i, UISprite[] items)
     {
-        UIAtlas temp01 = items[0].atlas;
-        string tempName01 = items[0].spriteName;
-        UIAtlas temp02 = items[1].atlas;
-        string tempName02 = items[1].spriteName;
+        UIAtlas topAtlas = items[0].atlas;
+        string topName = items[0].spriteName;
+        UIAtlas midAtlas = items[1].atlas;
+        string midName = items[1].spriteName;
         if (items == item1)
         {
             items[0].atlas = itemList[reelOrder1[i]].atlas;
@@ -294,10 +294,10 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
             items[0].spriteName = itemList[reelOrder3[i]].spriteName;
         }
 
-        items[1].atlas = temp01;
-        items[1].spriteName = tempName01;
-        items[2].atlas = temp02;
-        items[2].spriteName = tempName02;
+        items[1].atlas = topAtlas;
+        items[1].spriteName = topName;
+        items[2].atlas = midAtlas;
+        items[2].spriteName = midName;
     }
 
     void OnSubmit(GameObject go)
@@ -367,20 +367,20 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
         return index;
     }
     /// <summary>
-    /// Random swaps of mirrored positions n and length - 1 - n, repeated length times. The result
-    /// is a permutation of the input, so every item still appears once per reel.
+    /// Random swaps of mirrored positions nSwap and length - 1 - nSwap, repeated length times. The
+    /// result is a permutation of the input, so every item still appears once per reel.
     /// </summary>
     int[] RandListIndex(int[] list)
     {
         int[] cpList = (int[])list.Clone();
-        int n = 0;
-        int temp;
+        int nSwap = 0;
+        int nHeld;
         for (int i = 0; i < cpList.Length; i++)
         {
-            n = Random.Range(0, cpList.Length - 1);
-            temp = cpList[n];
-            cpList[n] = cpList[cpList.Length - 1 - n];
-            cpList[cpList.Length - 1 - n] = temp;
+            nSwap = Random.Range(0, cpList.Length - 1);
+            nHeld = cpList[nSwap];
+            cpList[nSwap] = cpList[cpList.Length - 1 - nSwap];
+            cpList[cpList.Length - 1 - nSwap] = nHeld;
         }
         return cpList;
     }
