@@ -356,7 +356,6 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
     /// </summary>
     int searchList(int[] list, int value)
     {
-        int index = 0;
         for (int i = 0; i < list.Length; i++)
         {
             if (list[i] == value)
@@ -364,7 +363,7 @@ public class CUIActivity_TigerMachine : MonoBehaviour {
                 return i;
             }
         }
-        return index;
+        return 0;
     }
     /// <summary>
     /// Random swaps of mirrored positions nSwap and length - 1 - nSwap, repeated length times. The
