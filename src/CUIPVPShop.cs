@@ -103,7 +103,7 @@ public class CUIPVPShop : MonoBehaviour {
 		Debug.Log("Req Shop List");
 		// Type 1 asks for this shop's list. The reply is expected to arrive through RefreshInit.
 		CTMsg msg = new CTMsg("MsgShopInfoReq");
-		msg.SetInt("Type", 1);
+		msg.SetInt("Type", (int)ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_PVP);
 		CTMsgProc.Instance.SendTMsg(msg);
 	}
 }

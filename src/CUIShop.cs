@@ -182,7 +182,7 @@ public class CUIShop : MonoBehaviour {
     private void InitData(Object obj) {
         CTMsg msg = new CTMsg("MsgShopInfoReq");
         // Type 0 asks for the normal shop. The detail view sends Type 1 for PvP purchases.
-        msg.SetInt("Type", 0);
+        msg.SetInt("Type", (int)ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_Normal);
         CTMsgProc.Instance.SendTMsg(msg);
     }
 

@@ -96,7 +96,7 @@ public class CUIShop_Detail : MonoBehaviour {
                     msg.SetInt("id", this.shopItemInfo.nId);
                     // Type 0 is the normal shop and Type 1 is the PvP shop, matching the Type in
                     // the shop info request.
-                    msg.SetInt("Type", 0);
+                    msg.SetInt("Type", (int)ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_Normal);
                     CTMsgProc.Instance.SendTMsg(msg);
                     // The popup is hidden right after sending. The result comes back through
                     // CUIShop.BuyInit or BuyFail.
@@ -117,7 +117,7 @@ public class CUIShop_Detail : MonoBehaviour {
                     ui.GetObj().GetComponent<CUIShop>().buyItemId = this.shopItemInfo.nId;
                     CTMsg msg = new CTMsg("MsgShopBuyReq");
                     msg.SetInt("id", this.shopItemInfo.nId);
-                    msg.SetInt("Type", 0);
+                    msg.SetInt("Type", (int)ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_Normal);
                     CTMsgProc.Instance.SendTMsg(msg);
                     CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIShop_Detail, false, true);
                 }
@@ -137,7 +137,7 @@ public class CUIShop_Detail : MonoBehaviour {
                 CSGMediaPlayer.Click();
                 CTMsg msg = new CTMsg("MsgShopBuyReq");
                 msg.SetInt("id", this.shopItemInfo.nId);
-                msg.SetInt("Type", 1);
+                msg.SetInt("Type", (int)ITMsgProc.ENUM_SHOPTYPE.ENUM_SHOPTYPE_PVP);
                 CTMsgProc.Instance.SendTMsg(msg);
                 CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIShop_Detail, false, true);
             }
