@@ -312,8 +312,7 @@ public class CUIShop : MonoBehaviour {
         UIEventListener goListener=null;
         for (int i = 0; i < GetPageSlotNum(null); ++i)
         {
-            GameObject shopItem = null;
-            shopItem = Instantiate(this.go_Item) as GameObject;
+            GameObject shopItem = Instantiate(this.go_Item) as GameObject;
             NGUITools.SetActive(shopItem, true);
             shopItem.transform.localScale = Vector3.one;
 
@@ -440,10 +439,9 @@ public class CUIShop : MonoBehaviour {
             }
             else
             {
-                GameObject shopItem = null;
                 UIEventListener goListener = null;
 
-                shopItem = Instantiate(this.go_Item) as GameObject;
+                GameObject shopItem = Instantiate(this.go_Item) as GameObject;
                 NGUITools.SetActive(shopItem, true);
                 shopItem.transform.localScale = Vector3.one;
 
