@@ -210,18 +210,18 @@ public class CUIVip : MonoBehaviour
         nowPanel = VipPanel.Vip_Welfare;
 
         Init_VipDetail();
-        CTBLInfo.CVipReward a = CTBLInfo.Inst.GetVipReward(level);
-        CTBLInfo.CVipReward b = CTBLInfo.Inst.GetVipReward(level + 1);
+        CTBLInfo.CVipReward leftReward = CTBLInfo.Inst.GetVipReward(level);
+        CTBLInfo.CVipReward rightReward = CTBLInfo.Inst.GetVipReward(level + 1);
 
         // 左侧数据
-        UILabel[] labels1 = obj_VipWelfareLeft.GetComponentsInChildren<UILabel>();
-        labels1[0].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPWelfare), level);
-        labels1[1].text = CStringContainer.Replace(ref a.strComment);
+        UILabel[] leftLabels = obj_VipWelfareLeft.GetComponentsInChildren<UILabel>();
+        leftLabels[0].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPWelfare), level);
+        leftLabels[1].text = CStringContainer.Replace(ref leftReward.strComment);
 
         // 右侧数据
-        UILabel[] labels2 = obj_VipWelfareRight.GetComponentsInChildren<UILabel>();
-        labels2[0].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPWelfare), level + 1);
-        labels2[1].text = CStringContainer.Replace(ref b.strComment);
+        UILabel[] rightLabels = obj_VipWelfareRight.GetComponentsInChildren<UILabel>();
+        rightLabels[0].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPWelfare), level + 1);
+        rightLabels[1].text = CStringContainer.Replace(ref rightReward.strComment);
                
     }
 
@@ -245,39 +245,39 @@ public class CUIVip : MonoBehaviour
             GameObject goBuyReward = (GameObject)Instantiate(obj_VipReward);
             NGUITools.SetActiveSelf(goBuyReward, true);
 
-            UILabel[] labels1 = goFreeReward.GetComponentsInChildren<UILabel>();
+            UILabel[] freeLabels = goFreeReward.GetComponentsInChildren<UILabel>();
 
             // The free gift state is read from the ones digit and the paid gift state from the
             // tens digit; 0 means not yet taken. A value of 10 means the free gift is still open
             // and the paid one is taken.
             if(vipData.nCurState[i] % 10 == 0)
-                labels1[0].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPPick);
+                freeLabels[0].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPPick);
             else
-                labels1[0].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPGetOut);
+                freeLabels[0].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPGetOut);
 
-            NGUITools.SetActiveSelf(labels1[1].gameObject, false);
-            labels1[2].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPGift), reward.nVipLevel);
+            NGUITools.SetActiveSelf(freeLabels[1].gameObject, false);
+            freeLabels[2].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPGift), reward.nVipLevel);
 
-            CUIBaseItemSlot[] slots1 = goFreeReward.GetComponentsInChildren<CUIBaseItemSlot>();
+            CUIBaseItemSlot[] freeSlots = goFreeReward.GetComponentsInChildren<CUIBaseItemSlot>();
             
             // Each slot reads the matching entry of the content and count lists, so those lists
             // need at least as many entries as the template has slots.
-            for(int j = 0; j < slots1.Length; j++)
-                slots1[j].SetBaseTBInfo(reward.listFreeContent[j], reward.listFreeNum[j]);
+            for(int j = 0; j < freeSlots.Length; j++)
+                freeSlots[j].SetBaseTBInfo(reward.listFreeContent[j], reward.listFreeNum[j]);
 
-            UILabel[] labels2 = goBuyReward.GetComponentsInChildren<UILabel>();
+            UILabel[] buyLabels = goBuyReward.GetComponentsInChildren<UILabel>();
             if (vipData.nCurState[i] / 10 == 0)
-                labels2[0].text = "￥" + reward.nBuyPrice.ToString();
+                buyLabels[0].text = "￥" + reward.nBuyPrice.ToString();
             else
-                labels2[0].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPSoldOut);
+                buyLabels[0].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPSoldOut);
             // fBuyDiscount is the fraction paid; 0.8 shows as 20 off.
-            labels2[1].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPBuyRate), (1f - reward.fBuyDiscount) * 100f);
-            labels2[2].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPGift), reward.nVipLevel);
+            buyLabels[1].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPBuyRate), (1f - reward.fBuyDiscount) * 100f);
+            buyLabels[2].text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_VIPGift), reward.nVipLevel);
 
-            CUIBaseItemSlot[] slots2 = goBuyReward.GetComponentsInChildren<CUIBaseItemSlot>();
+            CUIBaseItemSlot[] buySlots = goBuyReward.GetComponentsInChildren<CUIBaseItemSlot>();
 
-            for (int j = 0; j < slots2.Length; j++)
-                slots2[j].SetBaseTBInfo(reward.listBuyContent[j], reward.listBuyNum[j]);
+            for (int j = 0; j < buySlots.Length; j++)
+                buySlots[j].SetBaseTBInfo(reward.listBuyContent[j], reward.listBuyNum[j]);
 
             grid_VipReward.AddEle(2 * i, goFreeReward);
             grid_VipReward.AddEle(2 * i + 1, goBuyReward);
