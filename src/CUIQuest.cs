@@ -52,15 +52,15 @@ public class CUIQuest : MonoBehaviour
 
 	private void Awake()
 	{
-		UIEventListener uIEventListener = null;
-		uIEventListener = UIEventListener.Get(m_UIButtonClose.gameObject);
+		UIEventListener listener = null;
+		listener = UIEventListener.Get(m_UIButtonClose.gameObject);
 		// Delegate.Combine appends to any handlers already on the button, so this wiring relies on
 		// Awake running once per instance.
-		uIEventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uIEventListener.onClick, new UIEventListener.VoidDelegate(OnClickClose));
-		uIEventListener = UIEventListener.Get(m_UIButtonAch.gameObject);
-		uIEventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uIEventListener.onClick, new UIEventListener.VoidDelegate(OnClickAch));
-		uIEventListener = UIEventListener.Get(m_UIButtonTask.gameObject);
-		uIEventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uIEventListener.onClick, new UIEventListener.VoidDelegate(OnClickTask));
+		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickClose));
+		listener = UIEventListener.Get(m_UIButtonAch.gameObject);
+		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickAch));
+		listener = UIEventListener.Get(m_UIButtonTask.gameObject);
+		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickTask));
 	}
 
 	private void OnClickClose(GameObject go)
@@ -120,25 +120,25 @@ public class CUIQuest : MonoBehaviour
 		{
 			while (enumerator.MoveNext())
 			{
-				CQuest value = enumerator.Current.Value;
-				if (value.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_NewFish)
+				CQuest quest = enumerator.Current.Value;
+				if (quest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_NewFish)
 				{
 					// The achievement list skips quests hidden by a dependency and finished ones.
-					if (!value.m_isHideByDepend && value.GetState() != CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Done)
+					if (!quest.m_isHideByDepend && quest.GetState() != CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Done)
 					{
-						m_listAch.Add(value);
+						m_listAch.Add(quest);
 					}
 					// The achievement badge counts every common quest in Succ, hidden ones
 					// included.
-					if (value.GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Succ)
+					if (quest.GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Succ)
 					{
 						nAchNum++;
 					}
 				}
-				else if (value.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_HighEnd && value.GetState() != CQuest.EM_QUESTSTATE.EM_QUESTSTATE_NoActive)
+				else if (quest.GetQuestConst().GetQuestType() == EM_QUESTTYPE.EM_QUESTTYPE_HighEnd && quest.GetState() != CQuest.EM_QUESTSTATE.EM_QUESTSTATE_NoActive)
 				{
-					m_listTask.Add(value);
-					if (value.GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Succ)
+					m_listTask.Add(quest);
+					if (quest.GetState() == CQuest.EM_QUESTSTATE.EM_QUESTSTATE_Succ)
 					{
 						nTaskNum++;
 					}
@@ -149,20 +149,20 @@ public class CUIQuest : MonoBehaviour
 		m_listTask.Sort(CompareQuestList);
 		for (int i = 0; i < m_listAch.Count; i++)
 		{
-			GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_objItemAch);
-			NGUITools.SetActive(gameObject, true);
-			CUIQuest_ItemAch component = gameObject.GetComponent<CUIQuest_ItemAch>();
-			component.Init(m_listAch[i].GetID());
-			m_UIGridAch.AddEle(m_listAch[i].GetID(), gameObject);
+			GameObject objAch = (GameObject)UnityEngine.Object.Instantiate(m_objItemAch);
+			NGUITools.SetActive(objAch, true);
+			CUIQuest_ItemAch achItem = objAch.GetComponent<CUIQuest_ItemAch>();
+			achItem.Init(m_listAch[i].GetID());
+			m_UIGridAch.AddEle(m_listAch[i].GetID(), objAch);
 			m_UIGridAch.repositionNow = true;
 		}
 		for (int i = 0; i < m_listTask.Count; i++)
 		{
-			GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(m_objItemTask);
-			NGUITools.SetActive(gameObject2, true);
-			CUIQuest_ItemTask component2 = gameObject2.GetComponent<CUIQuest_ItemTask>();
-			component2.Init(m_listTask[i].GetID());
-			m_UIGridTask.AddEle(m_listTask[i].GetID(), gameObject2);
+			GameObject objTask = (GameObject)UnityEngine.Object.Instantiate(m_objItemTask);
+			NGUITools.SetActive(objTask, true);
+			CUIQuest_ItemTask taskItem = objTask.GetComponent<CUIQuest_ItemTask>();
+			taskItem.Init(m_listTask[i].GetID());
+			m_UIGridTask.AddEle(m_listTask[i].GetID(), objTask);
 			m_UIGridTask.repositionNow = true;
 		}
 		m_UIGridAch.repositionNow = true;
@@ -304,17 +304,17 @@ public class CUIQuest : MonoBehaviour
 			NGUITools.SetActiveByEnable(m_UILabelTask.gameObject, false, false);
 			NGUITools.SetActiveByEnable(m_objTaskNum.gameObject, false, false);
 		}
-		CUIBase uI = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIHome);
-		if (uI != null)
+		CUIBase uiHome = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIHome);
+		if (uiHome != null)
 		{
-			CUIMainMenu component = uI.GetObj().GetComponent<CUIMainMenu>();
+			CUIMainMenu mainMenu = uiHome.GetObj().GetComponent<CUIMainMenu>();
 			if (nAchNum > 0 || nTaskNum > 0)
 			{
-				NGUITools.SetActiveByEnable(component.m_objQuestPrompt, true, false);
+				NGUITools.SetActiveByEnable(mainMenu.m_objQuestPrompt, true, false);
             }
             else
             {
-                NGUITools.SetActiveByEnable(component.m_objQuestPrompt, false, false);
+                NGUITools.SetActiveByEnable(mainMenu.m_objQuestPrompt, false, false);
             }
         }
 	}
@@ -347,11 +347,11 @@ public class CUIQuest : MonoBehaviour
 			CTBLInfo.ST_GuildQuest guildQuest = CTBLInfo.Inst.GetGuildQuest(i);
 			if (guildQuest != null && guild.Lev >= guildQuest.nNeedLev)
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(m_objItemGuild);
-				NGUITools.SetActive(gameObject, true);
-				CUIQuest_ItemGuild component = gameObject.GetComponent<CUIQuest_ItemGuild>();
-				component.Init(i);
-				m_UIGridGuild.AddEle(i, gameObject);
+				GameObject objGuild = (GameObject)UnityEngine.Object.Instantiate(m_objItemGuild);
+				NGUITools.SetActive(objGuild, true);
+				CUIQuest_ItemGuild guildItem = objGuild.GetComponent<CUIQuest_ItemGuild>();
+				guildItem.Init(i);
+				m_UIGridGuild.AddEle(i, objGuild);
 				m_UIGridGuild.repositionNow = true;
 			}
 		}
