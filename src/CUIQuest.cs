@@ -52,15 +52,14 @@ public class CUIQuest : MonoBehaviour
 
 	private void Awake()
 	{
-		UIEventListener listener = null;
-		listener = UIEventListener.Get(m_UIButtonClose.gameObject);
-		// Delegate.Combine appends to any handlers already on the button, so this wiring relies on
+		UIEventListener listener = UIEventListener.Get(m_UIButtonClose.gameObject);
+		// += appends to any handlers already on the button, so this wiring relies on
 		// Awake running once per instance.
-		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickClose));
+		listener.onClick += OnClickClose;
 		listener = UIEventListener.Get(m_UIButtonAch.gameObject);
-		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickAch));
+		listener.onClick += OnClickAch;
 		listener = UIEventListener.Get(m_UIButtonTask.gameObject);
-		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickTask));
+		listener.onClick += OnClickTask;
 	}
 
 	private void OnClickClose(GameObject go)
@@ -108,8 +107,8 @@ public class CUIQuest : MonoBehaviour
 		NGUITools.SetActive(m_UIGridTask.gameObject, true);
 		// This window's own callbacks are taken off before they are added again, so calling Init again
 		// does not leave them attached twice; the other listeners (CLevelQuest, the rows) stay.
-		CRoleQuest.m_dlgtQuestSuc = (CRoleQuest.FDOnQuestOpr)Delegate.Remove(CRoleQuest.m_dlgtQuestSuc, new CRoleQuest.FDOnQuestOpr(OnQuestSucc));
-		CRoleQuest.m_dlgtQuestDone = (CRoleQuest.FDOnQuestOpr)Delegate.Remove(CRoleQuest.m_dlgtQuestDone, new CRoleQuest.FDOnQuestOpr(OnQuestDone));
+		CRoleQuest.m_dlgtQuestSuc -= OnQuestSucc;
+		CRoleQuest.m_dlgtQuestDone -= OnQuestDone;
 		m_UIGridAch.ClearUp();
 		m_UIGridTask.ClearUp();
 		m_listAch.Clear();
@@ -185,8 +184,8 @@ public class CUIQuest : MonoBehaviour
 		}
 		SetShowNum();
 		// Subscribed only after the counts are rebuilt, so later events adjust fresh totals.
-		CRoleQuest.m_dlgtQuestSuc = (CRoleQuest.FDOnQuestOpr)Delegate.Combine(CRoleQuest.m_dlgtQuestSuc, new CRoleQuest.FDOnQuestOpr(OnQuestSucc));
-		CRoleQuest.m_dlgtQuestDone = (CRoleQuest.FDOnQuestOpr)Delegate.Combine(CRoleQuest.m_dlgtQuestDone, new CRoleQuest.FDOnQuestOpr(OnQuestDone));
+		CRoleQuest.m_dlgtQuestSuc += OnQuestSucc;
+		CRoleQuest.m_dlgtQuestDone += OnQuestDone;
 		NGUITools.SetActive(m_UIButtonGuild.gameObject, false);
 		NGUITools.SetActive(m_UIGridGuild.gameObject, false);
 	}
