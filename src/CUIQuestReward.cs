@@ -24,11 +24,11 @@ public class CUIQuestReward : MonoBehaviour
 
 	private void Awake()
 	{
-		UIEventListener uIEventListener = null;
-		uIEventListener = UIEventListener.Get(m_UIButtonClose.gameObject);
-		uIEventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uIEventListener.onClick, new UIEventListener.VoidDelegate(OnClickClose));
-		uIEventListener = UIEventListener.Get(m_UIButtonOK.gameObject);
-		uIEventListener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(uIEventListener.onClick, new UIEventListener.VoidDelegate(OnClickOK));
+		UIEventListener listener = null;
+		listener = UIEventListener.Get(m_UIButtonClose.gameObject);
+		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickClose));
+		listener = UIEventListener.Get(m_UIButtonOK.gameObject);
+		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickOK));
 	}
 
 	private void OnClickClose(GameObject go)
@@ -54,55 +54,55 @@ public class CUIQuestReward : MonoBehaviour
 			return;
 		}
 		CSGMediaPlayer.Instance.PlaySoundMulti(CSGMediaPlayer.AudioID.ReceiveAwards);
-		// num advances only for rewards that were read, so the filled slots stay packed, e.g.
+		// nSlot advances only for rewards that were read, so the filled slots stay packed, e.g.
 		// valid rewards 0 and 2 fill slots 0 and 1.
-		int num = 0;
+		int nSlot = 0;
 		for (int i = 0; i < quest.GetQuestConst().GetRewardSize(); i++)
 		{
 			CQuestConst.ST_Reward outReward = null;
 			if (quest.GetQuestConst().GetReward(i, out outReward))
 			{
-				int num2 = 0;
-				int num3 = 0;
-				string text = string.Empty;
+				int nIconID = 0;
+				int nCount = 0;
+				string strName = string.Empty;
 				if (outReward.emType == EM_QuestRewardType.EM_QuestRewardType_Attr)
 				{
 					// Attribute rewards take their icon id from a global parameter and their
 					// amount from fData, truncated to int.
 					if (outReward.nSecType == 1)
 					{
-						num2 = GlobalParam.Instance.GetInt(326);
-						text = "元宝";
+						nIconID = GlobalParam.Instance.GetInt(326);
+						strName = "元宝";
 					}
 					else if (outReward.nSecType == 0)
 					{
-						num2 = GlobalParam.Instance.GetInt(325);
-						text = "金钱";
+						nIconID = GlobalParam.Instance.GetInt(325);
+						strName = "金钱";
 					}
 					else if (outReward.nSecType == 3)
 					{
-						num2 = GlobalParam.Instance.GetInt(329);
-						text = "经验";
+						nIconID = GlobalParam.Instance.GetInt(329);
+						strName = "经验";
 					}
 					else if (outReward.nSecType == 9)
 					{
-						num2 = GlobalParam.Instance.GetInt(327);
-						text = "将魂";
+						nIconID = GlobalParam.Instance.GetInt(327);
+						strName = "将魂";
 					}
 					else if (outReward.nSecType == 10)
 					{
-						num2 = GlobalParam.Instance.GetInt(328);
-						text = "功勋";
+						nIconID = GlobalParam.Instance.GetInt(328);
+						strName = "功勋";
 					}
-					num3 = (int)outReward.fData;
+					nCount = (int)outReward.fData;
 				}
 				else if (outReward.emType == EM_QuestRewardType.EM_QuestRewardType_Item)
 				{
 					// Item rewards keep the item table id in fData and the amount in nNum.
 					CTBLInfo.ST_BagObjInfo bagObjInfo = CTBLInfo.Inst.GetBagObjInfo((int)outReward.fData);
-					num2 = bagObjInfo.m_nIconID;
-					num3 = outReward.nNum;
-					text = bagObjInfo.m_strName;
+					nIconID = bagObjInfo.m_nIconID;
+					nCount = outReward.nNum;
+					strName = bagObjInfo.m_strName;
 				}
 				else
 				{
@@ -111,19 +111,19 @@ public class CUIQuestReward : MonoBehaviour
 					Debug.LogError("CUIQuestReward error reward!");
 				}
 				CIconData cIconData = new CIconData();
-				cIconData.nIndx = num;
-				FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(num2), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, cIconData);
+				cIconData.nIndx = nSlot;
+				FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(nIconID), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, cIconData);
 				// Index access assumes the quest has no more rewards than there are slots in the
 				// lists.
-				NGUITools.SetActiveByEnable(m_listSprite[num].gameObject, true, false);
-				m_listLabelNum[num].text = num3.ToString();
-				m_listLabelName[num].text = text;
-				num++;
+				NGUITools.SetActiveByEnable(m_listSprite[nSlot].gameObject, true, false);
+				m_listLabelNum[nSlot].text = nCount.ToString();
+				m_listLabelName[nSlot].text = strName;
+				nSlot++;
 			}
 		}
 		// Slots past the last filled one are hidden, so leftovers from an earlier quest never
 		// show.
-		for (int j = num; j < m_listSprite.Count; j++)
+		for (int j = nSlot; j < m_listSprite.Count; j++)
 		{
 			NGUITools.SetActiveByEnable(m_listSprite[j].gameObject, false, false);
 		}
@@ -133,48 +133,48 @@ public class CUIQuestReward : MonoBehaviour
 	{
 		CTBLInfo.ST_GuildQuest guildQuest = CTBLInfo.Inst.GetGuildQuest(nType);
 		CTCheck.CHECK(guildQuest != null);
-		int num = 0;
+		int nSlot = 0;
 		// Column 0 of arryReward is the reward type code and column 1 the amount. These type codes
 		// are not the same as the nSecType codes used in Init.
 		for (int i = 0; i < guildQuest.nRewardCount; i++)
 		{
-			int num2 = guildQuest.arryReward[i, 1];
-			int num3 = 0;
-			string text = string.Empty;
+			int nCount = guildQuest.arryReward[i, 1];
+			int nIconID = 0;
+			string strName = string.Empty;
 			if (guildQuest.arryReward[i, 0] == 1)
 			{
-				num3 = GlobalParam.Instance.GetInt(325);
-				text = "金钱";
+				nIconID = GlobalParam.Instance.GetInt(325);
+				strName = "金钱";
 			}
 			else if (guildQuest.arryReward[i, 0] == 2)
 			{
-				num3 = GlobalParam.Instance.GetInt(326);
-				text = "元宝";
+				nIconID = GlobalParam.Instance.GetInt(326);
+				strName = "元宝";
 			}
 			else if (guildQuest.arryReward[i, 0] == 3)
 			{
-				num3 = GlobalParam.Instance.GetInt(327);
-				text = "将魂";
+				nIconID = GlobalParam.Instance.GetInt(327);
+				strName = "将魂";
 			}
 			else if (guildQuest.arryReward[i, 0] == 4)
 			{
-				num3 = GlobalParam.Instance.GetInt(329);
-				text = "经验";
+				nIconID = GlobalParam.Instance.GetInt(329);
+				strName = "经验";
 			}
 			else if (guildQuest.arryReward[i, 0] == 5)
 			{
-				num3 = GlobalParam.Instance.GetInt(328);
-				text = "功勋";
+				nIconID = GlobalParam.Instance.GetInt(328);
+				strName = "功勋";
 			}
 			CIconData cIconData = new CIconData();
-			cIconData.nIndx = num;
-			FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(num3), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, cIconData);
-			m_listLabelNum[num].text = num2.ToString();
-			m_listLabelName[num].text = text;
-			NGUITools.SetActiveByEnable(m_listSprite[num].gameObject, true, false);
-			num++;
+			cIconData.nIndx = nSlot;
+			FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(nIconID), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, cIconData);
+			m_listLabelNum[nSlot].text = nCount.ToString();
+			m_listLabelName[nSlot].text = strName;
+			NGUITools.SetActiveByEnable(m_listSprite[nSlot].gameObject, true, false);
+			nSlot++;
 		}
-		for (int j = num; j < m_listSprite.Count; j++)
+		for (int j = nSlot; j < m_listSprite.Count; j++)
 		{
 			NGUITools.SetActiveByEnable(m_listSprite[j].gameObject, false, false);
 		}
