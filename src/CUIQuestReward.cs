@@ -24,11 +24,10 @@ public class CUIQuestReward : MonoBehaviour
 
 	private void Awake()
 	{
-		UIEventListener listener = null;
-		listener = UIEventListener.Get(m_UIButtonClose.gameObject);
-		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickClose));
+		UIEventListener listener = UIEventListener.Get(m_UIButtonClose.gameObject);
+		listener.onClick += OnClickClose;
 		listener = UIEventListener.Get(m_UIButtonOK.gameObject);
-		listener.onClick = (UIEventListener.VoidDelegate)Delegate.Combine(listener.onClick, new UIEventListener.VoidDelegate(OnClickOK));
+		listener.onClick += OnClickOK;
 	}
 
 	private void OnClickClose(GameObject go)
