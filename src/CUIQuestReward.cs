@@ -70,27 +70,27 @@ public class CUIQuestReward : MonoBehaviour
 					// amount from fData, truncated to int.
 					if (outReward.nSecType == 1)
 					{
-						nIconID = GlobalParam.Instance.GetInt(326);
+						nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Gold);
 						strName = "元宝";
 					}
 					else if (outReward.nSecType == 0)
 					{
-						nIconID = GlobalParam.Instance.GetInt(325);
+						nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Money);
 						strName = "金钱";
 					}
 					else if (outReward.nSecType == 3)
 					{
-						nIconID = GlobalParam.Instance.GetInt(329);
+						nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Experience);
 						strName = "经验";
 					}
 					else if (outReward.nSecType == 9)
 					{
-						nIconID = GlobalParam.Instance.GetInt(327);
+						nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Soul);
 						strName = "将魂";
 					}
 					else if (outReward.nSecType == 10)
 					{
-						nIconID = GlobalParam.Instance.GetInt(328);
+						nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Medal);
 						strName = "功勋";
 					}
 					nCount = (int)outReward.fData;
@@ -142,27 +142,27 @@ public class CUIQuestReward : MonoBehaviour
 			string strName = string.Empty;
 			if (guildQuest.arryReward[i, 0] == 1)
 			{
-				nIconID = GlobalParam.Instance.GetInt(325);
+				nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Money);
 				strName = "金钱";
 			}
 			else if (guildQuest.arryReward[i, 0] == 2)
 			{
-				nIconID = GlobalParam.Instance.GetInt(326);
+				nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Gold);
 				strName = "元宝";
 			}
 			else if (guildQuest.arryReward[i, 0] == 3)
 			{
-				nIconID = GlobalParam.Instance.GetInt(327);
+				nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Soul);
 				strName = "将魂";
 			}
 			else if (guildQuest.arryReward[i, 0] == 4)
 			{
-				nIconID = GlobalParam.Instance.GetInt(329);
+				nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Experience);
 				strName = "经验";
 			}
 			else if (guildQuest.arryReward[i, 0] == 5)
 			{
-				nIconID = GlobalParam.Instance.GetInt(328);
+				nIconID = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Medal);
 				strName = "功勋";
 			}
 			CIconData cIconData = new CIconData();

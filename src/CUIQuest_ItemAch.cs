@@ -87,23 +87,23 @@ public class CUIQuest_ItemAch : MonoBehaviour
                 nNum = (int)reward.fData;
                 if (reward.nSecType == 1)
                 {
-                    nRes = GlobalParam.Instance.GetInt(326);
+                    nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Gold);
                 }
                 else if (reward.nSecType == 0)
                 {
-                    nRes = GlobalParam.Instance.GetInt(325);
+                    nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Money);
                 }
                 else if (reward.nSecType == 3)
                 {
-                    nRes = GlobalParam.Instance.GetInt(329);
+                    nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Experience);
                 }
                 else if (reward.nSecType == 9)
                 {
-                    nRes = GlobalParam.Instance.GetInt(327);
+                    nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Soul);
                 }
                 else if (reward.nSecType == 10)
                 {
-                    nRes = GlobalParam.Instance.GetInt(328);
+                    nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Medal);
                 }
 
                 // Reset on every Init so an earlier item reward cannot stay clickable after this

@@ -65,23 +65,23 @@ public class CUIQuest_ItemGuild : MonoBehaviour
             int nRes = 0;
             if (guildconst.arryReward[i, 0] == 1)
             {
-                nRes = GlobalParam.Instance.GetInt(325);
+                nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Money);
             }
             else if (guildconst.arryReward[i, 0] == 2)
             {
-                nRes = GlobalParam.Instance.GetInt(326);
+                nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Gold);
             }
             else if (guildconst.arryReward[i, 0] == 3)
             {
-                nRes = GlobalParam.Instance.GetInt(327);
+                nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Soul);
             }
             else if (guildconst.arryReward[i, 0] == 4)
             {
-                nRes = GlobalParam.Instance.GetInt(329);
+                nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Experience);
             }
             else if (guildconst.arryReward[i, 0] == 5)
             {
-                nRes = GlobalParam.Instance.GetInt(328);
+                nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Medal);
             }
 
             CIconData data = new CIconData();

@@ -103,15 +103,15 @@ public class CUIQuest_ItemTask : MonoBehaviour
                     nNum = (int)reward.fData;
                     if (reward.nSecType == 1)
                     {
-                        nRes = GlobalParam.Instance.GetInt(326);
+                        nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Gold);
                     }
                     else if (reward.nSecType == 0)
                     {
-                        nRes = GlobalParam.Instance.GetInt(325);
+                        nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Money);
                     }
                     else if (reward.nSecType == 3)
                     {
-                        nRes = GlobalParam.Instance.GetInt(329);
+                        nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Experience);
 
                         // At VIP level 9 or higher this reward is raised by the GlobalParam rate
                         // and truncated. For example, 100 at rate 0.5 shows 150.
@@ -129,11 +129,11 @@ public class CUIQuest_ItemTask : MonoBehaviour
                     }
                     else if (reward.nSecType == 9)
                     {
-                        nRes = GlobalParam.Instance.GetInt(327);
+                        nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Soul);
                     }
                     else if (reward.nSecType == 10)
                     {
-                        nRes = GlobalParam.Instance.GetInt(328);
+                        nRes = GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Medal);
                     }
 
                     // Cleared so a reused row does not keep an item id from an earlier quest in
