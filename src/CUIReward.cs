@@ -121,7 +121,7 @@ public class CUIReward : MonoBehaviour
             case RewardType.RewardType_Money:
                {
                   newIcon.GetComponent<CUIRewardItem>().SetMoneyOrGold(
-                     GlobalParam.Instance.GetInt(300), 
+                     GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_MoneyIcon), 
                      dicIds[i],
                      CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_CommonMoney));
                }
@@ -130,7 +130,7 @@ public class CUIReward : MonoBehaviour
             case RewardType.RewardType_Gold:
                {
                   newIcon.GetComponent<CUIRewardItem>().SetMoneyOrGold(
-                     GlobalParam.Instance.GetInt(301),
+                     GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_RiceIcon),
                      dicIds[i],
                      CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_CommonGold));
                }
@@ -139,7 +139,7 @@ public class CUIReward : MonoBehaviour
             case RewardType.RewardType_Soul:
                {
                   newIcon.GetComponent<CUIRewardItem>().SetMoneyOrGold(
-                     GlobalParam.Instance.GetInt(327),
+                     GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Soul),
                      dicIds[i],
                      CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_CommonSoul));
                }
@@ -184,7 +184,7 @@ public class CUIReward : MonoBehaviour
           // The icon ids here differ from the ones InitAll uses for money and gold, so the same
           // currency can show different pictures depending on the entry point.
           newIcon.GetComponent<CUIRewardItem>().SetMoneyOrGold(
-                     GlobalParam.Instance.GetInt(325), 
+                     GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Money), 
                      info.nMoney,
                      CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_CommonMoney));
           nIndex++;
@@ -201,7 +201,7 @@ public class CUIReward : MonoBehaviour
           newIcon.transform.localScale = Vector3.one;
 
           newIcon.GetComponent<CUIRewardItem>().SetMoneyOrGold(
-                     GlobalParam.Instance.GetInt(326),
+                     GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Gold),
                      info.nGold,
                      CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_CommonGold));
           nIndex++;
@@ -218,7 +218,7 @@ public class CUIReward : MonoBehaviour
            newIcon.transform.localScale = Vector3.one;
 
            newIcon.GetComponent<CUIRewardItem>().SetMoneyOrGold(
-                      GlobalParam.Instance.GetInt(327),
+                      GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Soul),
                       info.nSoul,
                       CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_CommonSoul));
            nIndex++;
@@ -235,7 +235,7 @@ public class CUIReward : MonoBehaviour
            newIcon.transform.localScale = Vector3.one;
 
            newIcon.GetComponent<CUIRewardItem>().SetMoneyOrGold(
-                      GlobalParam.Instance.GetInt(328),
+                      GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Medal),
                       info.nMedal,
                       CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_CommonMedal));
            nIndex++;
@@ -253,7 +253,7 @@ public class CUIReward : MonoBehaviour
            newIcon.transform.localScale = Vector3.one;
 
            newIcon.GetComponent<CUIRewardItem>().SetMoneyOrGold(
-                      GlobalParam.Instance.GetInt(329),
+                      GlobalParam.Instance.GetInt(GlobalParam.IconIndex.IconIndex_Experience),
                       info.nExp,
                       CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_CommonExp));
            nIndex++;
