@@ -87,9 +87,9 @@ public class CUISignIn : MonoBehaviour {
             // popup.
             seleteItems[i].Type = data.nType;
             if(seleteItems[i].Type == 1){
-                seleteItems[i].ItemID = GlobalParam.Instance.GetInt(300);
+                seleteItems[i].ItemID = GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_MoneyIcon);
             }else if(seleteItems[i].Type == 2){
-                seleteItems[i].ItemID = GlobalParam.Instance.GetInt(301);
+                seleteItems[i].ItemID = GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_RiceIcon);
             }else{
                 seleteItems[i].ItemID = data.nItem;
                 seleteItems[i].GetComponent<CUIBaseItemSlot>().SetBaseTBInfo(data.nItem, 0);
