@@ -93,7 +93,7 @@ public class CUIEquipStrength : IMonoUIBase
 				
 				// The upgrade bonus is shown only below the level cap from GlobalParam 46 and when
 				// a bonus exists.
-				if( equipInfo.nEquipLev < GlobalParam.Instance.GetInt(46) && i < pEquipAttr.nStrengthPro.Length && pEquipAttr.nStrengthPro[i] > 0 )
+				if( equipInfo.nEquipLev < GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emEquipStrengthMaxLev) && i < pEquipAttr.nStrengthPro.Length && pEquipAttr.nStrengthPro[i] > 0 )
 				{
 					NGUITools.SetActive( m_uiLabelAddPro[index].gameObject, true );
 					m_uiLabelAddPro[index].text = "[50ff00]+" + pEquipAttr.nStrengthPro[i];
@@ -103,7 +103,7 @@ public class CUIEquipStrength : IMonoUIBase
 				// Carries the slot index so the async icon callback fills the right sprite.
 				data.nAddi = index;
 				// Attribute icon IDs come from consecutive GlobalParam keys starting at 30.
-				FactoryManager.Instance.LoadPictrue( CTBLInfo.Inst.GetPictureInfo( GlobalParam.Instance.GetInt(30+i) ), FactoryManager.FactoryType.Type_FactoryLocalRes, OnLoadProIconComplete, data );
+				FactoryManager.Instance.LoadPictrue( CTBLInfo.Inst.GetPictureInfo( GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emEquipAttribute_Icon_Atk + i) ), FactoryManager.FactoryType.Type_FactoryLocalRes, OnLoadProIconComplete, data );
 				index++;
 			}
 		}
@@ -138,7 +138,7 @@ public class CUIEquipStrength : IMonoUIBase
 	/// </summary>
 	public void OnClickStrengthTen( GameObject go )
 	{
-		if( CPlayer.Instance.m_info.nVipLevel < GlobalParam.Instance.GetInt(50) )
+		if( CPlayer.Instance.m_info.nVipLevel < GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emEquipStrengthTenVipLev) )
 		{
 			CSGMediaPlayer.Invalid();
 			CUIMessageBoxMgr.Instance.ShowMsgBox( CUIMessage.EM_MessageType.EquipStrengthNoVipLev, string.Empty, string.Empty,	CUIMessage.EM_MessageIncomeType.Default, 
@@ -182,7 +182,7 @@ public class CUIEquipStrength : IMonoUIBase
 			return false;
 		}
 		
-		if( pEquip.nEquipLev >= GlobalParam.Instance.GetInt(46) )		//如果等级大于等级上限
+		if( pEquip.nEquipLev >= GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emEquipStrengthMaxLev) )		//如果等级大于等级上限
 		{
 			CUIScreenTextMgr.Instance.AddLog( CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_EquipLvOver) );
 			return false;

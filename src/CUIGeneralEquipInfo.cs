@@ -93,7 +93,7 @@ public class CUIGeneralEquipInfo : MonoBehaviour
                 // right sprite even if loads finish out of order.
                 proIconData.nAddi = nCount;
                 FactoryManager.Instance.LoadPictrue(
-                    CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt(30 + i)),
+                    CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emEquipAttribute_Icon_Atk + i)),
                     FactoryManager.FactoryType.Type_FactoryLocalRes,
                     OnLoadProIconComplete,
                     proIconData

@@ -59,7 +59,7 @@ public class CUIGeneralEquipListSlot : CUIBaseItemSlot
                 FactoryManager.PictrueBaseData proIconData = new FactoryManager.PictrueBaseData();
                 proIconData.nAddi = nCount;
                 FactoryManager.Instance.LoadPictrue(
-                    CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt(30 + i)),
+                    CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emEquipAttribute_Icon_Atk + i)),
                     FactoryManager.FactoryType.Type_FactoryLocalRes,
                     OnLoadProIconComplete,
                     proIconData

@@ -106,7 +106,7 @@ public class CUIPackEquipInfo : MonoBehaviour
                 // nAddi carries the row index so the asynchronous icon load updates the right
                 // sprite.
                 data.nAddi = nShowNum;
-                FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt(30 + i)), FactoryManager.FactoryType.Type_FactoryLocalRes, OnLoadProIconComplete, data);
+                FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt((int)GlobalParam.emEquipAttribute_Icon.emEquipAttribute_Icon_Atk + i)), FactoryManager.FactoryType.Type_FactoryLocalRes, OnLoadProIconComplete, data);
                 nShowNum++;
             }
         }
