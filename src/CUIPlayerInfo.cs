@@ -70,7 +70,7 @@ public class CUIPlayerInfo : MonoBehaviour
         {
             nStamina = value;
             // Shown as current over the limit read from global parameter 74.
-            txt_Stamina.text = string.Concat(nStamina, "/", GlobalParam.Instance.GetInt(74));
+            txt_Stamina.text = string.Concat(nStamina, "/", GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_Discharge.emPararmDef_PlayerStaminaMax));
         }
     }
 
