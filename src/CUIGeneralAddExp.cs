@@ -160,12 +160,12 @@ public class CUIGeneralAddExp : MonoBehaviour
         m_UILabelStars.text = soldierInfo.nStepLev.ToString();
 
         // Item IDs and exp per item come from paired global params, 150/151, 152/153, 154/155.
-        m_arryTBID[0] = GlobalParam.Instance.GetInt(150);
-        m_arryTBID[1] = GlobalParam.Instance.GetInt(152);
-        m_arryTBID[2] = GlobalParam.Instance.GetInt(154);
-        m_arryExp[0] = GlobalParam.Instance.GetInt(151);
-        m_arryExp[1] = GlobalParam.Instance.GetInt(153);
-        m_arryExp[2] = GlobalParam.Instance.GetInt(155);
+        m_arryTBID[0] = GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_SMALLCHARITEMID);
+        m_arryTBID[1] = GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_MIDDLECHARITEMID);
+        m_arryTBID[2] = GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_BIGCHARITEMID);
+        m_arryExp[0] = GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_SMALLCHAREXP);
+        m_arryExp[1] = GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_MIDDLECHAREXP);
+        m_arryExp[2] = GlobalParam.Instance.GetInt(GlobalParam.EMDATA.EMDATA_BIGCHAREXP);
         SetItemInfo(0);
         SetItemInfo(1);
         SetItemInfo(2);
