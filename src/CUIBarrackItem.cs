@@ -41,7 +41,7 @@ public class CUIBarrackItem : MonoBehaviour
             pIconData = new CIconData();
             pIconData.sprite = m_UIspriteQual;
             // The quality picture ID is a global parameter keyed by 330 plus the star count.
-            FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt(330 + pGeneralInfo.nStars)), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, pIconData);
+            FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_HeroQualIcon + pGeneralInfo.nStars)), FactoryManager.FactoryType.Type_FactoryLocalRes, SetIcon, pIconData);
 
             if (m_UILabelFight != null)
             {

@@ -59,11 +59,11 @@ public class CUICardItem : MonoBehaviour
         pictrue.nAddi = (int)SetImage.Rank;
         // The frame picture ID comes from global parameter 330+stars, and the background from
         // 340+stars.
-        int nPictureID = GlobalParam.Instance.GetInt(330 + stars);
+        int nPictureID = GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_HeroQualIcon + stars);
         CTBLInfo.PictureInfo pictruePath = CTBLInfo.Inst.GetPictureInfo(nPictureID);
         FactoryManager.Instance.LoadPictrue(pictruePath, FactoryManager.FactoryType.Type_FactoryLocalRes, new Factory.BaseCallBack(SetUnitIcon), pictrue);
         //显示背景
-        nPictureID = GlobalParam.Instance.GetInt(340 + stars);
+        nPictureID = GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_HeroQualIconBG + stars);
         pictruePath = CTBLInfo.Inst.GetPictureInfo(nPictureID);
         // Changes the shared data object after the first load started. A deferred callback for the
         // frame would read BackGroup.

@@ -522,7 +522,7 @@ public class CUIGeneralInfo : MonoBehaviour
 
         icondt = new CIconData();
         icondt.sprite = m_UISpriteQual;
-        FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt(303 + pSoliderInfo.nStepLev))
+        FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(GlobalParam.Instance.GetInt((int)GlobalParam.emPararmDef_CommonIcon.emPararmDef_Stars00 + pSoliderInfo.nStepLev))
                             , FactoryManager.FactoryType.Type_FactoryLocalRes
                             , new Factory.BaseCallBack(SetIcon)
                             , icondt);
