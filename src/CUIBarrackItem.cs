@@ -47,7 +47,7 @@ public class CUIBarrackItem : MonoBehaviour
             {
                 m_UILabelFight.gameObject.SetActive(true);
                 // A hero is marked as deployed only if its ID is in the army's type 0 hero list.
-                int[] nHeroList = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID).GetHeroIDArryByType(0);
+                int[] nHeroList = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID).GetHeroIDArryByType((int)CArmy.EM_FormationType.EM_FormationType_Normal);
                 bool bIsFight = false;
                 for (int i = 0; i < nHeroList.Length; i++)
                 {

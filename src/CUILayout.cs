@@ -413,7 +413,7 @@ public class CUILayout : MonoBehaviour
         // Load troops
         CArmy curarmy = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID);
         // Type 0 is read here, the same index SaveAndClose saves as EM_FormationType_Normal.
-        int[] corpData = curarmy.GetHeroIDArryByType(0);
+        int[] corpData = curarmy.GetHeroIDArryByType((int)CArmy.EM_FormationType.EM_FormationType_Normal);
         for (int i = 0; i < corpData.Length; ++i)
         {
             if (corpData[i] != 0)
@@ -540,7 +540,7 @@ public class CUILayout : MonoBehaviour
 		// each hero that moves. Example: 5000, minus a 1200 hero going to the list, gives 3800.
 		if (m_fightingForce == 0)
 		{
-			int[] herosIds = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID).GetHeroIDArryByType(0);			
+			int[] herosIds = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID).GetHeroIDArryByType((int)CArmy.EM_FormationType.EM_FormationType_Normal);			
 			m_fightingForce = (int)CFightingForce.GetInstance().CalcFightingForce(herosIds);
 		}
 
