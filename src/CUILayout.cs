@@ -673,8 +673,8 @@ public class CUILayout : MonoBehaviour
         // order, and an empty array when all of them are placed.
         CArmy curarmy = CArmyMgr.Instance.GetArmy(CPlayer.Instance.m_info.nArmyID);
         int[] src = curarmy.GetHeroIDArryByType((int)type);
-        // flag is reset after each hero so a match on one hero does not carry over to the next.
-        bool flag = true;
+        // bNotPlaced is reset after each hero so a match on one hero does not carry over to the next.
+        bool bNotPlaced = true;
         List<int> rest = new List<int>();
 
         for (int i = 0; i < curarmy.GetCollectCharCount(); ++i)
@@ -684,15 +684,15 @@ public class CUILayout : MonoBehaviour
             {
                 if (curarmy.GetCollectCharID(i) == src[j])
                 {
-                    flag = false;
+                    bNotPlaced = false;
                     break;
                 }
             }
 
-            if (flag)
+            if (bNotPlaced)
                 rest.Add(curarmy.GetCollectCharID(i));
 
-            flag = true;
+            bNotPlaced = true;
         }
 
         return rest.ToArray();
