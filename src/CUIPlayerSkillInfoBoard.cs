@@ -50,36 +50,36 @@ public class CUIPlayerSkillInfoBoard : MonoBehaviour
 		if (nSkillID > 0)
 		{
 			this.m_nCurID = nSkillID;
-			CPlayerSkillManager.ST_PlayerSkillData sT_PlayerSkillData = CPlayerSkillManager.Instance.m_listSelfSkills.Find((CPlayerSkillManager.ST_PlayerSkillData item) => item.m_pSkillInfo.nSkillID == this.m_nCurID);
+			CPlayerSkillManager.ST_PlayerSkillData skillData = CPlayerSkillManager.Instance.m_listSelfSkills.Find((CPlayerSkillManager.ST_PlayerSkillData item) => item.m_pSkillInfo.nSkillID == this.m_nCurID);
 			// A skill the player does not own yet is shown at level 1.
-			this.m_nCurLevel = ((sT_PlayerSkillData != null) ? sT_PlayerSkillData.m_pSkillInfo.nLevel : 1);
+			this.m_nCurLevel = ((skillData != null) ? skillData.m_pSkillInfo.nLevel : 1);
 			CTBLInfo.ST_PlayerSkill playerSkill = CTBLInfo.Inst.GetPlayerSkill(this.m_nCurID, this.m_nCurLevel);
-			string text = string.Empty;
+			string strCost = string.Empty;
 			int dwMoney = CPlayer.Instance.m_info.dwMoney;
 			// When money is short the cost gets a red color prefix, e.g. money 50 and cost 80 give
 			// "[ff0000]80".
 			if (dwMoney < playerSkill.nCoinCost)
 			{
-				text = "[ff0000]";
+				strCost = "[ff0000]";
 			}
-			text += playerSkill.nCoinCost;
-			this.m_uiLabelMoney.text = text;
+			strCost += playerSkill.nCoinCost;
+			this.m_uiLabelMoney.text = strCost;
 			this.m_uiLabelDes.text = playerSkill.strComment;
 			CTBLInfo.ST_BagObjInfo bagObjInfo = CTBLInfo.Inst.GetBagObjInfo(playerSkill.nMaterialID);
 			FactoryManager.Instance.LoadPictrue(CTBLInfo.Inst.GetPictureInfo(bagObjInfo.m_nIconID), FactoryManager.FactoryType.Type_FactoryLocalRes, SetPropIcon, null);
-			int itemCountByTBID = CPlayer.Instance.m_objMatBag.GetItemCountByTBID(playerSkill.nMaterialID);
+			int nMaterialCount = CPlayer.Instance.m_objMatBag.GetItemCountByTBID(playerSkill.nMaterialID);
 			// For the same skill and material as the last upgrade request, the amount recorded at
 			// that request is taken off the bag count, e.g. bag 10 and last cost 3 show "7/need".
 			// Any other skill resets that amount.
 			if (this.m_nLastItem == playerSkill.nMaterialID && nSkillID == this.m_nLastSkillID)
 			{
-				itemCountByTBID -= this.m_nLastCost;
+				nMaterialCount -= this.m_nLastCost;
 			}
 			else
 			{
 				this.m_nLastCost = 0;
 			}
-			this.m_uiLabelProCost.text = itemCountByTBID + "/" + playerSkill.nMaterialNum;
+			this.m_uiLabelProCost.text = nMaterialCount + "/" + playerSkill.nMaterialNum;
 			this.m_uiSpritePro.GetComponent<SelectItem>().Index = playerSkill.nMaterialID;
 			// Assignment rather than += keeps repeated SetInfo calls from stacking click handlers.
 			UIEventListener.Get(this.m_uiSpritePro.gameObject).onClick = ShowSrc;
@@ -107,10 +107,10 @@ public class CUIPlayerSkillInfoBoard : MonoBehaviour
 	private void ShowSrc(GameObject go)
 	{
 		CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIItemSrc, null, null, false);
-		CUIBase uI = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIItemSrc);
-		if (uI != null)
+		CUIBase uiItemSrc = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIItemSrc);
+		if (uiItemSrc != null)
 		{
-			uI.GetObj().GetComponent<CUIItemSrc>().Init(go.GetComponent<SelectItem>().Index);
+			uiItemSrc.GetObj().GetComponent<CUIItemSrc>().Init(go.GetComponent<SelectItem>().Index);
 		}
 	}
 
@@ -123,20 +123,20 @@ public class CUIPlayerSkillInfoBoard : MonoBehaviour
 		CTBLInfo.ST_PlayerSkill playerSkill = CTBLInfo.Inst.GetPlayerSkill(this.m_nCurID, this.m_nCurLevel);
 		// Level requirements come from the next level's row, while costs come from the current
 		// level's row.
-		CTBLInfo.ST_PlayerSkill playerSkill2 = CTBLInfo.Inst.GetPlayerSkill(this.m_nCurID, this.m_nCurLevel + 1);
-		int itemCountByTBID = CPlayer.Instance.m_objMatBag.GetItemCountByTBID(playerSkill.nMaterialID);
+		CTBLInfo.ST_PlayerSkill nextSkill = CTBLInfo.Inst.GetPlayerSkill(this.m_nCurID, this.m_nCurLevel + 1);
+		int nMaterialCount = CPlayer.Instance.m_objMatBag.GetItemCountByTBID(playerSkill.nMaterialID);
 		if (playerSkill.nMaterialNum == 0 && playerSkill.nCoinCost == 0)
 		{
 			CSGMediaPlayer.Click();
 			CUIScreenTextMgr.Instance.AddLog(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_PlayerSkillMax));
 		}
-		else if (CPlayer.Instance.m_info.nLev < playerSkill2.nUnlockLevel)
+		else if (CPlayer.Instance.m_info.nLev < nextSkill.nUnlockLevel)
 		{
 			CSGMediaPlayer.Click();
-			string text = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_PlayerSkillNextLock), playerSkill2.nUnlockLevel);
-			CUIScreenTextMgr.Instance.AddLog(text);
+			string strLog = string.Format(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_PlayerSkillNextLock), nextSkill.nUnlockLevel);
+			CUIScreenTextMgr.Instance.AddLog(strLog);
 		}
-		else if (playerSkill.nMaterialNum > itemCountByTBID)
+		else if (playerSkill.nMaterialNum > nMaterialCount)
 		{
 			CSGMediaPlayer.Click();
 			CUIScreenTextMgr.Instance.AddLog(UIHelpVars.Color2Encoding(Color.red) + CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_NoMaterial));
