@@ -31,10 +31,10 @@ public class CUIPlayerSkillItem : MonoBehaviour
 		m_bHasItem = nID != -1;
 		if (nID != -1)
 		{
-			CPlayerSkillManager.ST_PlayerSkillData sT_PlayerSkillData = CPlayerSkillManager.Instance.m_listSelfSkills.Find((CPlayerSkillManager.ST_PlayerSkillData item) => item.m_pSkillInfo.nSkillID == m_nID);
+			CPlayerSkillManager.ST_PlayerSkillData skillData = CPlayerSkillManager.Instance.m_listSelfSkills.Find((CPlayerSkillManager.ST_PlayerSkillData item) => item.m_pSkillInfo.nSkillID == m_nID);
 			// A skill the player does not own is treated as level 1.
-			int num = (sT_PlayerSkillData != null) ? sT_PlayerSkillData.m_pSkillInfo.nLevel : 1;
-			CTBLInfo.ST_PlayerSkill playerSkill = CTBLInfo.Inst.GetPlayerSkill(nID, num);
+			int nLevel = (skillData != null) ? skillData.m_pSkillInfo.nLevel : 1;
+			CTBLInfo.ST_PlayerSkill playerSkill = CTBLInfo.Inst.GetPlayerSkill(nID, nLevel);
 			if (playerSkill != null)
 			{
 				m_uiIcon.spriteName = playerSkill.strIcon;
