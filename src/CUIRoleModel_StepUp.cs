@@ -181,8 +181,8 @@ public class CUIRoleModel_StepUp : MonoBehaviour
 
     private void OnDelegateAddexp(Object obj, object data)
     {
-		GameObject o = (GameObject)obj;
-		CUIGeneralAddExp ui = o.GetComponent<CUIGeneralAddExp>();
+		GameObject objAddExp = (GameObject)obj;
+		CUIGeneralAddExp ui = objAddExp.GetComponent<CUIGeneralAddExp>();
 		ui.Init(m_nCharID);
     }
 
@@ -332,8 +332,8 @@ public class CUIRoleModel_StepUp : MonoBehaviour
         CIconData oData = data as CIconData;
         UISprite oSprite = oData.sprite;
         oSprite.enabled = true;
-        GameObject pObj = (GameObject)obj;
-        oSprite.atlas = pObj.GetComponent<UIAtlas>();
+        GameObject objAtlas = (GameObject)obj;
+        oSprite.atlas = objAtlas.GetComponent<UIAtlas>();
         oSprite.spriteName = oData.name;
     }
 
@@ -359,20 +359,20 @@ public class CUIRoleModel_StepUp : MonoBehaviour
         {
             CTBLInfo.ST_Soldier curInfo = CTBLInfo.Inst.GetSoliderInfoByID(m_nCurSoldierID);
             CTCheck.CHECK(curInfo != null);
-            CTBLInfo.ST_StepUpCost stepUpCost1 = CTBLInfo.Inst.GetStepUpCost(curInfo.nStepLev);
-            string text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_NeedGeneralLev);
+            CTBLInfo.ST_StepUpCost stepUpCost = CTBLInfo.Inst.GetStepUpCost(curInfo.nStepLev);
+            string strNeedLev = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_NeedGeneralLev);
             // OK is re-enabled here whatever the item count is; only the hero's level can disable
             // it.
             m_UIButtonOk.isEnabled = true;
-            if(oChar.nLev < stepUpCost1.nNeedLev)
+            if(oChar.nLev < stepUpCost.nNeedLev)
             {
                 // The NGUI colour tag turns the level text red when the hero is below the required
                 // level.
-                text += @"[ff0000]";
+                strNeedLev += @"[ff0000]";
                 m_UIButtonOk.isEnabled = false;
             }
-            text += @"Lv " + stepUpCost1.nNeedLev;
-            m_UILabelNeedLev.text = text;
+            strNeedLev += @"Lv " + stepUpCost.nNeedLev;
+            m_UILabelNeedLev.text = strNeedLev;
         }
 
         int nHp = (int)oChar.GetFightData().GetData(CMultiData.EM_DataType.EM_DataType_HPMax, CMultiData.EM_DataPart.EM_DataPart_Final);
@@ -393,21 +393,21 @@ public class CUIRoleModel_StepUp : MonoBehaviour
         CTCheck.CHECK(curInfo != null);
         CTBLInfo.ST_StepUpCost stepUpCost = CTBLInfo.Inst.GetStepUpCost(curInfo.nStepLev);
 
-        string text = string.Empty;
+        string strSouls = string.Empty;
         // Costs are looked up from the step level of the shown soldier, matching OnSoldierChg.
         if(CPlayer.Instance.m_info.nSouls < stepUpCost.nSouls)
         {
-            text += @"[ff0000]" ;//red
+            strSouls += @"[ff0000]" ;//red
         }
-        text += CPlayer.Instance.m_info.nSouls;
-        text += @"[ffffff]/" + stepUpCost.nSouls;
+        strSouls += CPlayer.Instance.m_info.nSouls;
+        strSouls += @"[ffffff]/" + stepUpCost.nSouls;
 
-        m_UILabelCostSouls.text = text;
+        m_UILabelCostSouls.text = strSouls;
 
         CCharactorBaseData pChar = CCharactorMgr.Instance.GetChar(m_nCharID);
         CTBLInfo.ST_Soldier curSoldier = CTBLInfo.Inst.GetSoliderInfoByID(pChar.nCurSoldier);
-        CTBLInfo.ST_StepUpCost stepUpCost1 = CTBLInfo.Inst.GetStepUpCost(curSoldier.nStepLev);
-        CTBLInfo.ST_BagObjInfo baseInfo = CTBLInfo.Inst.GetBagObjInfo(stepUpCost1.nMaterial);
+        CTBLInfo.ST_StepUpCost heroStepUpCost = CTBLInfo.Inst.GetStepUpCost(curSoldier.nStepLev);
+        CTBLInfo.ST_BagObjInfo baseInfo = CTBLInfo.Inst.GetBagObjInfo(heroStepUpCost.nMaterial);
         CBag bag = CPlayer.Instance.GetBagByType(baseInfo.m_nBagObjType);
     }
 
@@ -529,15 +529,15 @@ public class CUIRoleModel_StepUp : MonoBehaviour
         strSouls += @"[ffffff]/" + nNeedSoul;
         m_UILabelCostSouls.text = strSouls;
 
-        string text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_NeedGeneralLev);
+        string strNeedLev = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_NeedGeneralLev);
         if(pChar.nLev < stepUpCost.nNeedLev)
         {
-            text += @"[ff0000]";
+            strNeedLev += @"[ff0000]";
             // Only a low hero level disables OK; short materials or souls just show red.
             m_UIButtonOk.isEnabled = false;
         }
-        text += @"Lv " + stepUpCost.nNeedLev;
-        m_UILabelNeedLev.text = text;
+        strNeedLev += @"Lv " + stepUpCost.nNeedLev;
+        m_UILabelNeedLev.text = strNeedLev;
 
         m_slotItem.SetBaseTBInfo(stepUpCost.nMaterial, 0);
 
