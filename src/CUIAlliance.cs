@@ -289,11 +289,11 @@ public class CUIAlliance : MonoBehaviour {
         foreach(int key in allianceList.Keys) {            
             GameObject newItem = (GameObject)Instantiate(joinItem);
             NGUITools.SetActiveSelf(newItem, true);
-            UILabel[] str = newItem.GetComponentsInChildren<UILabel>();
-            str[1].text = allianceList[key].strName;
-            str[2].text = "ID: " + allianceList[key].nGuildID.ToString();
-            str[3].text = allianceList[key].strApplyInfo;
-            str[4].text = "LV " + allianceList[key].nLev.ToString();
+            UILabel[] labels = newItem.GetComponentsInChildren<UILabel>();
+            labels[1].text = allianceList[key].strName;
+            labels[2].text = "ID: " + allianceList[key].nGuildID.ToString();
+            labels[3].text = allianceList[key].strApplyInfo;
+            labels[4].text = "LV " + allianceList[key].nLev.ToString();
             int index = allianceList[key].nIconID;
             UISprite[] img = newItem.GetComponentsInChildren<UISprite>();
             img[2].spriteName = IconList[index];
@@ -429,26 +429,26 @@ public class CUIAlliance : MonoBehaviour {
             {
                 GameObject newItem = (GameObject)Instantiate(memberItem);
                 NGUITools.SetActiveSelf(newItem, true);
-                UILabel[] str2 = newItem.GetComponentsInChildren<UILabel>();
-                str2[1].text = info.strName;
-                str2[2].text = "LV " + info.nLev;
+                UILabel[] labels = newItem.GetComponentsInChildren<UILabel>();
+                labels[1].text = info.strName;
+                labels[2].text = "LV " + info.nLev;
                 switch ((CGuild.EM_GuildStep)info.nStep)
                 {
                     case CGuild.EM_GuildStep.EM_GuildStep_President:
-                        str2[3].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_AllianceLeader);
+                        labels[3].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_AllianceLeader);
                         break;
                     case CGuild.EM_GuildStep.EM_GuildStep_Vicechairman:
-                        str2[3].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_AllianceAssistant);
+                        labels[3].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_AllianceAssistant);
                         break;
                     case CGuild.EM_GuildStep.EM_GuildStep_Normal:
-                        str2[3].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_AllianceMember);
+                        labels[3].text = CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_AllianceMember);
                         break;
                 }
-                UIImageButton button2 = newItem.GetComponentInChildren<UIImageButton>();
+                UIImageButton button = newItem.GetComponentInChildren<UIImageButton>();
                 // The row button stores the member's player ID, which Init_Support uses to check
                 // that member's level.
-                button2.gameObject.GetComponent<SelectItem>().Index = info.nPlayerID;
-                UIEventListener.Get(button2.gameObject).onClick = Init_Support;
+                button.gameObject.GetComponent<SelectItem>().Index = info.nPlayerID;
+                UIEventListener.Get(button.gameObject).onClick = Init_Support;
                 // The grid key is the sorted index, so skipped entries leave gaps in the keys.
                 memberGrid.AddEle(i, newItem);
             }
@@ -605,12 +605,12 @@ public class CUIAlliance : MonoBehaviour {
         // 03:00 or 05:00 is allowed.
         if (guildUpInfo.nPve > 0)
         {
-            DateTime todayMidNight1, todayMidNight2;
+            DateTime raidSleepStart, raidSleepEnd;
 
-            DateTime now1 = DateTime.Now;
-            todayMidNight1 = new DateTime(now1.Year, now1.Month, now1.Day, 3, 0, 0);
-            todayMidNight2 = new DateTime(now1.Year, now1.Month, now1.Day, 5, 0, 0);
-            if (todayMidNight1 < now1 && now1 < todayMidNight2)
+            DateTime now = DateTime.Now;
+            raidSleepStart = new DateTime(now.Year, now.Month, now.Day, 3, 0, 0);
+            raidSleepEnd = new DateTime(now.Year, now.Month, now.Day, 5, 0, 0);
+            if (raidSleepStart < now && now < raidSleepEnd)
             {
                 CUIScreenTextMgr.Instance.AddLog(CStringContainer.Instance.GetStringContent(CStringContainer.EMCONTENT.EMCONTENT_UI_RaidSleep));
             }
