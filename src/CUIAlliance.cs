@@ -645,7 +645,7 @@ public class CUIAlliance : MonoBehaviour {
         if (guildUpInfo.nPvp > 0)
         {
             CTMsg tmsg = new CTMsg("MsgDuelEventGuild");
-            tmsg.SetInt("Type", 2);
+            tmsg.SetInt("Type", (int)ITMsgProc.ENUM_DuelEventGuild.ENUM_DuelEventGuild_Enemy);
             CTMsgProc.Instance.SendTMsg(tmsg);
             UIWaitMgr.WaitTime(null, 0, 20);
         }
