@@ -356,10 +356,10 @@ public class CUIAlliance_Manager : MonoBehaviour
             {
                 if (Input.mousePosition.y != fPressY)
                 {
-                    float temp = Input.mousePosition.y;
+                    float fReleaseY = Input.mousePosition.y;
                     // Drags within 10 pixels are ignored; dragging down goes back one icon and
                     // dragging up goes forward, wrapping at both ends.
-                    if (temp - fPressY < -10)
+                    if (fReleaseY - fPressY < -10)
                     {
                         icon--;
 
@@ -368,7 +368,7 @@ public class CUIAlliance_Manager : MonoBehaviour
                             icon = IconList.Length - 1;
                         }
                     }
-                    else if (temp - fPressY > 10)
+                    else if (fReleaseY - fPressY > 10)
                     {
                         icon++;
 
