@@ -12,30 +12,30 @@ public class CUIHome : MonoBehaviour
 
 	private void Awake()
 	{
-		UIEventListener temp = null;
+		UIEventListener listener = null;
 
 		if (btn_PlayerBag != null)
 		{
-			temp = UIEventListener.Get(btn_PlayerBag.gameObject);
-			temp.onClick = ClickPlayerBag;
+			listener = UIEventListener.Get(btn_PlayerBag.gameObject);
+			listener.onClick = ClickPlayerBag;
 		}
 
 		if (btn_PlayerHero != null)
 		{
-			temp = UIEventListener.Get(btn_PlayerHero.gameObject);
-			temp.onClick = ClickPlayerHero;
+			listener = UIEventListener.Get(btn_PlayerHero.gameObject);
+			listener.onClick = ClickPlayerHero;
 		}
 		
 		if (btn_Reward != null)
 		{
-			temp = UIEventListener.Get(btn_Reward.gameObject);
-			temp.onClick = ClickReward;
+			listener = UIEventListener.Get(btn_Reward.gameObject);
+			listener.onClick = ClickReward;
 		}
 
 		if (btn_Signin != null)
 		{
-			temp = UIEventListener.Get(btn_Signin.gameObject);
-			temp.onClick = ClickSignin;
+			listener = UIEventListener.Get(btn_Signin.gameObject);
+			listener.onClick = ClickSignin;
 		}
 	}
 
