@@ -22,11 +22,11 @@ public static class UIWaitMgr
         ReqWait Req = (ReqWait)data;
         if (null == script)
         {
-            GameObject obj1 = obj as GameObject;
+            GameObject objWait = obj as GameObject;
 
-            if (obj1 != null)
+            if (objWait != null)
             {
-                script = obj1.GetComponent<CUIWait>();
+                script = objWait.GetComponent<CUIWait>();
                 script.WaitTime(Req.onTimeOut, Req.fDelay, Req.fTimeOut);
             }
         }
