@@ -143,17 +143,17 @@ public class CUIScreenText : MonoBehaviour
         {
             if (time - m_ShowTime[3] < 1.0f)
             {
-                float in3 = time - m_ShowTime[3];
+                float fElapsed = time - m_ShowTime[3];
                 // Fades in over 0.5 s; alpha goes above 1 during 0.5 to 1 s.
-                float show = in3 / 0.5f;
+                float show = fElapsed / 0.5f;
                 m_UILabel[3].color = new Color(0xF9 / 255.0f, 0xCA / 255.0f, 0x27 / 255.0f, show);
             }
             else if (time - m_ShowTime[3] <= 3)
             {
-                float in3 = time - m_ShowTime[3];
+                float fElapsed = time - m_ShowTime[3];
                 // After 1 s alpha is (3 - 2t)/3, which reaches 0 at 1.5 s; the text is cleared
                 // after 3 s.
-                float show = Mathf.Max((3 - in3 * 2.0f) / 3.0f, 0);
+                float show = Mathf.Max((3 - fElapsed * 2.0f) / 3.0f, 0);
                 m_UILabel[3].color = new Color(0xF9 / 255.0f, 0xCA / 255.0f, 0x27 / 255.0f, show);
             }
             else if (time - m_ShowTime[3] > 3)
@@ -170,8 +170,8 @@ public class CUIScreenText : MonoBehaviour
             }
             else
             {
-                float in3 = time - m_ShowTime[2];
-                float show = Mathf.Max((3 - in3 * 2.0f) / 3.0f, 0);
+                float fElapsed = time - m_ShowTime[2];
+                float show = Mathf.Max((3 - fElapsed * 2.0f) / 3.0f, 0);
                 m_UILabel[2].color = new Color(0xF9 / 255.0f, 0xCA / 255.0f, 0x27 / 255.0f, show);
             }
         }
@@ -185,8 +185,8 @@ public class CUIScreenText : MonoBehaviour
             }
             else
             {
-                float in3 = time - m_ShowTime[1];
-                float show = Mathf.Max((3 - in3 * 2.0f) / 3.0f, 0);
+                float fElapsed = time - m_ShowTime[1];
+                float show = Mathf.Max((3 - fElapsed * 2.0f) / 3.0f, 0);
                 m_LastAlphaRatio = show;
    
                 m_UILabel[1].color = new Color(0xF9 / 255.0f, 0xCA / 255.0f, 0x27 / 255.0f, show);
@@ -202,8 +202,8 @@ public class CUIScreenText : MonoBehaviour
                 m_OverStepTime = time;
             if (time - m_OverStepTime < 2.0f)
             {
-                float in3 = time - m_OverStepTime;
-                float show = (2 - in3) / 2.0f;
+                float fElapsed = time - m_OverStepTime;
+                float show = (2 - fElapsed) / 2.0f;
               
                 m_UILabel[0].color = new Color(0xF9 / 255.0f, 0xCA / 255.0f, 0x27 / 255.0f, show * m_TureAlphaRatio);
             }
