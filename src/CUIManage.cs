@@ -283,33 +283,33 @@ public class CUIDamageTextMgr
                             typeof(GameObject));
             // part.data is used straight after Load, so this path relies on the local-resource
             // factory returning the object synchronously.
-            GameObject gameObject = (GameObject)part.data;
+            GameObject objText = (GameObject)part.data;
 
-            gameObject.transform.parent = objRole.ObjRole.transform;
+            objText.transform.parent = objRole.ObjRole.transform;
 
-            gameObject.transform.localPosition = new Vector3(0f, 0f, 0f);
+            objText.transform.localPosition = new Vector3(0f, 0f, 0f);
             // Crits are scaled 1 for heroes and 0.8 otherwise, normal hits 0.5 and 0.4. X takes
             // the sign of the role's x scale, so a flipped role does not mirror the text.
             if (mode == CUIDamageText.DamageMode.Crit)
             {
                 if(objRole.RoleType == CRoleManager.EM_RoleType.EM_RoleType_Hero)
                 {
-                    gameObject.transform.localScale = new Vector3((1f) * (objRole.ObjRole.transform.localScale.x > 0 ? 1 : -1), 1f, 1f);
+                    objText.transform.localScale = new Vector3((1f) * (objRole.ObjRole.transform.localScale.x > 0 ? 1 : -1), 1f, 1f);
                 }
                 else
                 {
-                    gameObject.transform.localScale = new Vector3((0.8f) * (objRole.ObjRole.transform.localScale.x > 0 ? 1 : -1), 0.8f, 1f);
+                    objText.transform.localScale = new Vector3((0.8f) * (objRole.ObjRole.transform.localScale.x > 0 ? 1 : -1), 0.8f, 1f);
                 }                
             }
             else
             {
                 if (objRole.RoleType == CRoleManager.EM_RoleType.EM_RoleType_Hero)
                 {
-                    gameObject.transform.localScale = new Vector3((0.5f) * (objRole.ObjRole.transform.localScale.x > 0 ? 1 : -1), 0.5f, 1f);
+                    objText.transform.localScale = new Vector3((0.5f) * (objRole.ObjRole.transform.localScale.x > 0 ? 1 : -1), 0.5f, 1f);
                 }
                 else
                 {
-                    gameObject.transform.localScale = new Vector3((0.4f) * (objRole.ObjRole.transform.localScale.x > 0 ? 1 : -1), 0.4f, 1f);
+                    objText.transform.localScale = new Vector3((0.4f) * (objRole.ObjRole.transform.localScale.x > 0 ? 1 : -1), 0.4f, 1f);
                 }
             }
             textDic.Add(objRole, true);    
@@ -353,10 +353,10 @@ public class CUIDamageTextMgr
     }
     public void AddSkillShout(string szText, CRole objRole)
     {
-        GameObject gameObject = null;
+        GameObject objShout = null;
         // The role is registered only in the load callback, so another call made before that
         // callback runs starts a second load.
-        if (!m_dicRoleSkillShout.TryGetValue(objRole, out gameObject))
+        if (!m_dicRoleSkillShout.TryGetValue(objRole, out objShout))
         {
             CLoadReq_UISkillText req = new CLoadReq_UISkillText();
             req.szText = szText;
@@ -369,9 +369,9 @@ public class CUIDamageTextMgr
         }
         else
         {
-            NGUITools.SetActive(gameObject, true);
+            NGUITools.SetActive(objShout, true);
 
-            CUIHeroDialog scriptUIHeroDialog = gameObject.GetComponent<CUIHeroDialog>();
+            CUIHeroDialog scriptUIHeroDialog = objShout.GetComponent<CUIHeroDialog>();
             if (scriptUIHeroDialog != null)
             {
                 scriptUIHeroDialog.SetInfo(szText, objRole);
@@ -386,12 +386,12 @@ public class CUIDamageTextMgr
     {
         public void OnLoadComplete(UnityEngine.Object obj, object data)
         {
-            GameObject gameObject = (GameObject)obj;
+            GameObject objText = (GameObject)obj;
             CLoadReq_UIDamageText req = (CLoadReq_UIDamageText)data;
-            CUIDamageText objCUIDamageText = gameObject.GetComponent<CUIDamageText>();
+            CUIDamageText objCUIDamageText = objText.GetComponent<CUIDamageText>();
             objCUIDamageText.AddLog(req.strText, req.role, req.mode);
 
-            NGUITools.SetActiveSelf(gameObject, bVisiable);
+            NGUITools.SetActiveSelf(objText, bVisiable);
         }
         public bool bVisiable;
         public string strText;
@@ -402,13 +402,13 @@ public class CUIDamageTextMgr
     {
         public void OnLoadComplete(UnityEngine.Object obj, object data)
         {
-            GameObject gameObject = (GameObject)obj;
+            GameObject objShout = (GameObject)obj;
             CLoadReq_UISkillText req = (CLoadReq_UISkillText)data;
-            NGUITools.SetActiveSelf(gameObject, bVisiable);
-            CUIHeroDialog scriptUIHeroDialog = gameObject.GetComponent<CUIHeroDialog>();
+            NGUITools.SetActiveSelf(objShout, bVisiable);
+            CUIHeroDialog scriptUIHeroDialog = objShout.GetComponent<CUIHeroDialog>();
             scriptUIHeroDialog.SetInfo(szText, req.role);
             // Dictionary.Add throws if this role already has an entry.
-            CUIDamageTextMgr.Instance.m_dicRoleSkillShout.Add(req.role, gameObject);
+            CUIDamageTextMgr.Instance.m_dicRoleSkillShout.Add(req.role, objShout);
         }
         public bool bVisiable;
         public string szText;
