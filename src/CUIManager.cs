@@ -235,8 +235,7 @@ public class CUIManager
         CUIBase objCUIBase = GetUI(emUIIdentity);
         if (objCUIBase != null)
         {
-            T objT = objCUIBase.GetObj().GetComponent<T>();
-            return objT;
+            return objCUIBase.GetObj().GetComponent<T>();
         }
         return null;
     }
@@ -679,8 +678,7 @@ public class CUIManager
 
     private GameObject LoadUI(string strPath)
     {
-        GameObject objResult = Resources.Load(strPath) as GameObject;
-        return objResult;
+        return Resources.Load(strPath) as GameObject;
     }
 
     private void OnLoadComplete( UnityEngine.Object obj, object data)
