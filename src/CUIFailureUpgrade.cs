@@ -19,23 +19,17 @@ public class CUIFailureUpgrade : MonoBehaviour
 
     void Start()
     {
-        UIEventListener luieventlistener = UIEventListener.Get(btnEnter);
-        luieventlistener.onClick = OnEnter;
+        UIEventListener.Get(btnEnter).onClick = OnEnter;
 
-        UIEventListener luieventlistener1 = UIEventListener.Get(btn_Recruit);
-        luieventlistener1.onClick = OnRecruit;
+        UIEventListener.Get(btn_Recruit).onClick = OnRecruit;
 
-        UIEventListener luieventlistener2 = UIEventListener.Get(btn_EquipStrength);
-        luieventlistener2.onClick = OnEquipStrength;
+        UIEventListener.Get(btn_EquipStrength).onClick = OnEquipStrength;
 
-        UIEventListener luieventlistener3 = UIEventListener.Get(btn_BarrackUp);
-        luieventlistener3.onClick = OnBarrackUp;
+        UIEventListener.Get(btn_BarrackUp).onClick = OnBarrackUp;
 
-        UIEventListener luieventlistener4 = UIEventListener.Get(btn_PlayerSkill);
-        luieventlistener4.onClick = OnPlayerSkill;
+        UIEventListener.Get(btn_PlayerSkill).onClick = OnPlayerSkill;
         
-        UIEventListener luieventlistener5 = UIEventListener.Get(btn_HeroLevelUp);
-        luieventlistener5.onClick = OnHeroLevelUp;
+        UIEventListener.Get(btn_HeroLevelUp).onClick = OnHeroLevelUp;
 
         // The direction markers start hidden; nothing in this class shows them again.
         LeftDir.SetActive(false);
