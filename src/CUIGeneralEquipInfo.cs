@@ -136,7 +136,7 @@ public class CUIGeneralEquipInfo : MonoBehaviour
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIGeneralEquipInfo, false, true);
         // The slot index is passed as the callback data, and the list callback casts it back to an
         // equipment position.
-        CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIGeneralEquipList, OnLoadEquipListComplete, (int)m_nEquipIdx, false);
+        CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIGeneralEquipList, OnLoadEquipListComplete, m_nEquipIdx, false);
     }
 
     // 橦舶鍪偡
@@ -146,7 +146,7 @@ public class CUIGeneralEquipInfo : MonoBehaviour
         CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UIGeneralEquipInfo, false, true);
         // The upgrade screen gets the item id as data, but its callback reads the stored fields
         // instead.
-        CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIEquipStrength, OnLoadEquipStrengthUIComplete, (int)m_nEquipID, false);
+        CUIManager.Instance.EnforceOpenUI(CClientPreload_UI.UIIdentity.UIIdentity_UIEquipStrength, OnLoadEquipStrengthUIComplete, m_nEquipID, false);
     }
 
     // 梓祥訧妏鍪偡
