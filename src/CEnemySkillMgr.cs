@@ -100,10 +100,10 @@ public class CEnemySkillMgr {
 
             if (skillUse != null)
             {
-                // list_1 is taken from GetArmyGroup(false) and is used for self skills. list_2 is
+                // ownNodes is taken from GetArmyGroup(false) and is used for self skills. enemyNodes is
                 // taken from GetArmyGroup(true) and is used for offensive skills.
-                List<CArmyGroup.ST_FormationNode> list_1 = BattleTest.GetArmyGroup(false).GetAllFormation();
-                List<CArmyGroup.ST_FormationNode> list_2 = BattleTest.GetArmyGroup(true).GetAllFormation();
+                List<CArmyGroup.ST_FormationNode> ownNodes = BattleTest.GetArmyGroup(false).GetAllFormation();
+                List<CArmyGroup.ST_FormationNode> enemyNodes = BattleTest.GetArmyGroup(true).GetAllFormation();
                 switch (skillUse.nType)
                 {
                     case CTBLInfo.EM_PlayerSkillType.EM_TYPE_DAMAGE:
@@ -113,27 +113,27 @@ public class CEnemySkillMgr {
                             //如遇兵力形同，则取血量最低者 
 
                             CFormation formation = null;
-                            int num = 0;
+                            int nMaxAlive = 0;
                             // The target is the formation with the most living units. A tie goes
-                            // to the lower HP rate. Because num starts at 0, formations with no
+                            // to the lower HP rate. Because nMaxAlive starts at 0, formations with no
                             // one alive are never picked.
                             float hp = 1.0f;
-                            for (int i = 0; i < list_2.Count; i++)
+                            for (int i = 0; i < enemyNodes.Count; i++)
                             {
-                                int num2 = list_2[i].formation.GetAliveCount();
-                                if (num2 > num)
+                                int nAlive = enemyNodes[i].formation.GetAliveCount();
+                                if (nAlive > nMaxAlive)
                                 {
-                                    num = num2;
-                                    hp = list_2[i].formation.GetHPRate();
-                                    formation = list_2[i].formation;
+                                    nMaxAlive = nAlive;
+                                    hp = enemyNodes[i].formation.GetHPRate();
+                                    formation = enemyNodes[i].formation;
                                 }
-                                else if (num2 == num)
+                                else if (nAlive == nMaxAlive)
                                 {
-                                    float hpRate = list_2[i].formation.GetHPRate();
+                                    float hpRate = enemyNodes[i].formation.GetHPRate();
                                     if (hpRate < hp)
                                     {
                                         hp = hpRate;
-                                        formation = list_2[i].formation;
+                                        formation = enemyNodes[i].formation;
                                     }
                                 }
                             }
@@ -144,8 +144,8 @@ public class CEnemySkillMgr {
                                 // SkillReady to 0.
                                 this.SkillReady = nSelect;
                                 CPlayerSkill player = BattleTest.Instance.m_objParent.AddComponent<CPlayerSkill>();
-                                Vector3 vector = Camera.main.WorldToScreenPoint(CFight.getFormationCenter(formation));
-                                player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnRangeSkill), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff),this.Used(), vector);
+                                Vector3 vScreenPos = Camera.main.WorldToScreenPoint(CFight.getFormationCenter(formation));
+                                player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnRangeSkill), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff),this.Used(), vScreenPos);
                             }
                         }
                         break;
@@ -154,29 +154,29 @@ public class CEnemySkillMgr {
                             //搜寻血量最少，且当前队伍应有人员已战死者 
 
                             CFormation formation = null;
-                            int num = 0;
+                            int nMaxAlive = 0;
                             // Only formations that have already lost members are considered. Among
                             // those, the one with the most survivors is picked, and a tie goes to
                             // the lower HP rate.
                             float hp = 1.0f;
-                            for (int i = 0; i < list_1.Count; i++)
+                            for (int i = 0; i < ownNodes.Count; i++)
                             {
-                                int num2 = list_1[i].formation.GetAliveCount();
-                                if (list_1[i].formation.HasDie())
+                                int nAlive = ownNodes[i].formation.GetAliveCount();
+                                if (ownNodes[i].formation.HasDie())
                                 {
-                                    if (num2 > num)
+                                    if (nAlive > nMaxAlive)
                                     {
-                                        num = num2;
-                                        hp = list_1[i].formation.GetHPRate();
-                                        formation = list_1[i].formation;
+                                        nMaxAlive = nAlive;
+                                        hp = ownNodes[i].formation.GetHPRate();
+                                        formation = ownNodes[i].formation;
                                     }
-                                    else if (num2 == num)
+                                    else if (nAlive == nMaxAlive)
                                     {
-                                        float hpRate = list_1[i].formation.GetHPRate();
+                                        float hpRate = ownNodes[i].formation.GetHPRate();
                                         if (hpRate < hp)
                                         {
                                             hp = hpRate;
-                                            formation = list_1[i].formation;
+                                            formation = ownNodes[i].formation;
                                         }
                                     }
                                 }
@@ -185,8 +185,8 @@ public class CEnemySkillMgr {
                             {
                                 this.SkillReady = nSelect;
                                 CPlayerSkill player = BattleTest.Instance.m_objParent.AddComponent<CPlayerSkill>();
-                                Vector3 vector = Camera.main.WorldToScreenPoint(CFight.getFormationCenter(formation));
-                                player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnRangeSkill), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff),this.Used(), vector);
+                                Vector3 vScreenPos = Camera.main.WorldToScreenPoint(CFight.getFormationCenter(formation));
+                                player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnRangeSkill), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff),this.Used(), vScreenPos);
                             }
                         }
                         break;
@@ -196,24 +196,24 @@ public class CEnemySkillMgr {
                             //如没剩余其他远程者则随机找寻阵型攻击 
                             CFormation target = null;
                             // Long-range formations are preferred. If there are none, any
-                            // formation can be chosen. An empty list_2 makes array empty, and
+                            // formation can be chosen. An empty enemyNodes makes targets empty, and
                             // then no skill is fired this frame.
-                            CArmyGroup.ST_FormationNode[] array = Array.FindAll<CArmyGroup.ST_FormationNode>(list_2.ToArray(), (CArmyGroup.ST_FormationNode formation) =>
+                            CArmyGroup.ST_FormationNode[] targets = Array.FindAll<CArmyGroup.ST_FormationNode>(enemyNodes.ToArray(), (CArmyGroup.ST_FormationNode formation) =>
                             {
                                 return CTBLInfo.IsLongRange(formation.formation.em_charType);
                             });
-                            if (array.Length == 0)
-                                array = list_2.ToArray();
-                            if (array.Length == 0)
+                            if (targets.Length == 0)
+                                targets = enemyNodes.ToArray();
+                            if (targets.Length == 0)
                                 break;
                             // The integer overload of Random.Range excludes the maximum, so the
                             // result is always a valid index.
-                            int num = UnityEngine.Random.Range(0, array.Length);
-                            target = array[num].formation;
+                            int nPick = UnityEngine.Random.Range(0, targets.Length);
+                            target = targets[nPick].formation;
                             this.SkillReady = nSelect;
                             CPlayerSkill player = BattleTest.Instance.m_objParent.AddComponent<CPlayerSkill>();
-                            Vector3 vector = Camera.main.WorldToScreenPoint(CFight.getFormationCenter(target));
-                            player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnCall), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff),this.Used(), vector);
+                            Vector3 vScreenPos = Camera.main.WorldToScreenPoint(CFight.getFormationCenter(target));
+                            player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnCall), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff),this.Used(), vScreenPos);
                         }
                         break;
                     case CTBLInfo.EM_PlayerSkillType.EM_TYPE_REMOTE:
@@ -222,26 +222,26 @@ public class CEnemySkillMgr {
                             //后退一个技能距离，上下浮动0-5%像素
                             //通知战斗场景，产生怪物
 
-                            Vector3 zero = Vector3.right * 3.40282347E+38f;
-                            foreach (CArmyGroup.ST_FormationNode current in list_2)
+                            Vector3 vLeftmost = Vector3.right * 3.40282347E+38f;
+                            foreach (CArmyGroup.ST_FormationNode node in enemyNodes)
                             {
-                                Vector3 vector2 = current.formation.CalcCentroidPos(false);
-                                if (vector2.x < zero.x)
+                                Vector3 vCentroid = node.formation.CalcCentroidPos(false);
+                                if (vCentroid.x < vLeftmost.x)
                                 {
-                                    zero = vector2;
+                                    vLeftmost = vCentroid;
                                 }
                             }
                             // The point moves back 86% of the use distance on x and is jittered by
                             // ±5% of that distance on y. For example, with a distance of 100 the
                             // shift is x -86 and a y offset between -5 and +5.
-                            float num = (float)skillUse.nUseDistance * 0.86f;
-                            float num2 = (float)skillUse.nUseDistance * UnityEngine.Random.Range(-0.05f, 0.05f);
-                            zero.x -= num;
-                            zero.y += num2;
+                            float fBack = (float)skillUse.nUseDistance * 0.86f;
+                            float fJitterY = (float)skillUse.nUseDistance * UnityEngine.Random.Range(-0.05f, 0.05f);
+                            vLeftmost.x -= fBack;
+                            vLeftmost.y += fJitterY;
                             this.SkillReady = nSelect;
                             CPlayerSkill player = BattleTest.Instance.m_objParent.AddComponent<CPlayerSkill>();
                             // Like the other cases, the world-space point is converted to screen space.
-                            player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnCall), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff), this.Used(), Camera.main.WorldToScreenPoint(zero));
+                            player.InitializationEnemy(BattleTest.Instance.m_objParent, new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnCall), new CPlayerSkill.OnAtkHandler(BattleTest.Instance.OnDebuff), this.Used(), Camera.main.WorldToScreenPoint(vLeftmost));
                         }
                         break;
                     default:
