@@ -222,7 +222,7 @@ public class CEnemySkillMgr {
                             //后退一个技能距离，上下浮动0-5%像素
                             //通知战斗场景，产生怪物
 
-                            Vector3 vLeftmost = Vector3.right * 3.40282347E+38f;
+                            Vector3 vLeftmost = Vector3.right * float.MaxValue;
                             foreach (CArmyGroup.ST_FormationNode node in enemyNodes)
                             {
                                 Vector3 vCentroid = node.formation.CalcCentroidPos(false);
@@ -234,8 +234,8 @@ public class CEnemySkillMgr {
                             // The point moves back 86% of the use distance on x and is jittered by
                             // ±5% of that distance on y. For example, with a distance of 100 the
                             // shift is x -86 and a y offset between -5 and +5.
-                            float fBack = (float)skillUse.nUseDistance * 0.86f;
-                            float fJitterY = (float)skillUse.nUseDistance * UnityEngine.Random.Range(-0.05f, 0.05f);
+                            float fBack = skillUse.nUseDistance * 0.86f;
+                            float fJitterY = skillUse.nUseDistance * UnityEngine.Random.Range(-0.05f, 0.05f);
                             vLeftmost.x -= fBack;
                             vLeftmost.y += fJitterY;
                             this.SkillReady = nSelect;
