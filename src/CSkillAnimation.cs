@@ -23,10 +23,10 @@ public class CSkillAnimation : MonoBehaviour
 	/// </summary>
 	public void InitWord(CRole pAtker, GameObject objWord)
 	{
-		int num = (!(pAtker.ObjRole.transform.localScale.x > 0f)) ? (-1) : 1;
+		int nFacing = (!(pAtker.ObjRole.transform.localScale.x > 0f)) ? (-1) : 1;
 		objWord.transform.parent = pAtker.ObjRole.transform;
 		objWord.transform.position = new Vector3(pAtker.ObjRole.transform.position.x, pAtker.ObjRole.transform.position.y + 0.5f, pAtker.ObjRole.transform.position.z);
-		objWord.transform.localScale = new Vector3(1f * (float)num, 1f, 1f);
+		objWord.transform.localScale = new Vector3(1f * (float)nFacing, 1f, 1f);
 		if (pAtker.RoleType == CRoleManager.EM_RoleType.EM_RoleType_Hero)
 		{
 			objWord.GetComponent<SpriteAtlas>().Play = "chongfeng";
@@ -79,8 +79,8 @@ public class CSkillAnimation : MonoBehaviour
 	/// </summary>
 	public void DestroyEffect()
 	{
-		SpriteAtlas component = GetComponent<SpriteAtlas>();
-		component.ClearInfo();
+		SpriteAtlas spriteAtlas = GetComponent<SpriteAtlas>();
+		spriteAtlas.ClearInfo();
 		CEffectManager.Instance.Desotry(base.gameObject);
 		BattleTest.listAllRoles.Remove(base.gameObject);
 	}
@@ -192,16 +192,16 @@ public class CSkillAnimation : MonoBehaviour
 			{
 				if (item.RoleType == CRoleManager.EM_RoleType.EM_RoleType_Hero)
 				{
-					GameObject gameObject = null;
-					gameObject = CEffectManager.Instance.GetEffect(cSkill.strCasAnime, cSkill.strPath);
-					gameObject.GetComponent<CSkillAnimation>().InitNew(ani, gameObject);
+					GameObject objCast = null;
+					objCast = CEffectManager.Instance.GetEffect(cSkill.strCasAnime, cSkill.strPath);
+					objCast.GetComponent<CSkillAnimation>().InitNew(ani, objCast);
 				}
 			}
 			else
 			{
-				GameObject gameObject2 = null;
-				gameObject2 = CEffectManager.Instance.GetEffect(cSkill.strCasAnime, cSkill.strPath);
-				gameObject2.GetComponent<CSkillAnimation>().InitNew(ani, gameObject2);
+				GameObject objCast = null;
+				objCast = CEffectManager.Instance.GetEffect(cSkill.strCasAnime, cSkill.strPath);
+				objCast.GetComponent<CSkillAnimation>().InitNew(ani, objCast);
 			}
 		}
 		DestroyEffectNew();
@@ -213,20 +213,20 @@ public class CSkillAnimation : MonoBehaviour
 		{
 			CFight.ZoomHero(pAni.m_atker, 0.667f);
 		}
-		GameObject gameObject = null;
+		GameObject objHit = null;
 		// Hit effects follow heroes only, except skill 509, which also spawns one for non-heroes.
 		if (pAni.m_cSkill.strHitAnime != string.Empty && pAni.m_atker.RoleType == CRoleManager.EM_RoleType.EM_RoleType_Hero)
 		{
 			if (pAni.m_target != null)
 			{
-				gameObject = CEffectManager.Instance.GetEffect(pAni.m_cSkill.strHitAnime, pAni.m_cSkill.strPath);
-				gameObject.GetComponent<CSkillAnimation>().InitHitNew(pAni, gameObject);
+				objHit = CEffectManager.Instance.GetEffect(pAni.m_cSkill.strHitAnime, pAni.m_cSkill.strPath);
+				objHit.GetComponent<CSkillAnimation>().InitHitNew(pAni, objHit);
 			}
 		}
 		else if (pAni.m_cSkill.idSkill == 509 && pAni.m_target != null)
 		{
-			gameObject = CEffectManager.Instance.GetEffect(pAni.m_cSkill.strHitAnime, pAni.m_cSkill.strPath);
-			gameObject.GetComponent<CSkillAnimation>().InitHitNew(pAni, gameObject);
+			objHit = CEffectManager.Instance.GetEffect(pAni.m_cSkill.strHitAnime, pAni.m_cSkill.strPath);
+			objHit.GetComponent<CSkillAnimation>().InitHitNew(pAni, objHit);
 		}
 		DestroyEffectNew();
 	}
@@ -251,7 +251,7 @@ public class CSkillAnimation : MonoBehaviour
 			else if (pAni.m_cSkill.nChooseType == 64)
 			{
 				CFormation myFormation = pAni.m_target.GetMyFormation();
-				int num = CFight.CalcFinalDamage(pAni);
+				int nDamage = CFight.CalcFinalDamage(pAni);
 				foreach (CRole item in myFormation)
 				{
 					// The shared CSkillAni is retargeted per member, so after the loop m_target
