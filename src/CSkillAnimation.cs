@@ -26,7 +26,7 @@ public class CSkillAnimation : MonoBehaviour
 		int nFacing = (!(pAtker.ObjRole.transform.localScale.x > 0f)) ? (-1) : 1;
 		objWord.transform.parent = pAtker.ObjRole.transform;
 		objWord.transform.position = new Vector3(pAtker.ObjRole.transform.position.x, pAtker.ObjRole.transform.position.y + 0.5f, pAtker.ObjRole.transform.position.z);
-		objWord.transform.localScale = new Vector3(1f * (float)nFacing, 1f, 1f);
+		objWord.transform.localScale = new Vector3(nFacing, 1f, 1f);
 		if (pAtker.RoleType == CRoleManager.EM_RoleType.EM_RoleType_Hero)
 		{
 			objWord.GetComponent<SpriteAtlas>().Play = "chongfeng";
@@ -192,15 +192,13 @@ public class CSkillAnimation : MonoBehaviour
 			{
 				if (item.RoleType == CRoleManager.EM_RoleType.EM_RoleType_Hero)
 				{
-					GameObject objCast = null;
-					objCast = CEffectManager.Instance.GetEffect(cSkill.strCasAnime, cSkill.strPath);
+					GameObject objCast = CEffectManager.Instance.GetEffect(cSkill.strCasAnime, cSkill.strPath);
 					objCast.GetComponent<CSkillAnimation>().InitNew(ani, objCast);
 				}
 			}
 			else
 			{
-				GameObject objCast = null;
-				objCast = CEffectManager.Instance.GetEffect(cSkill.strCasAnime, cSkill.strPath);
+				GameObject objCast = CEffectManager.Instance.GetEffect(cSkill.strCasAnime, cSkill.strPath);
 				objCast.GetComponent<CSkillAnimation>().InitNew(ani, objCast);
 			}
 		}
