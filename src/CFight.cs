@@ -167,27 +167,27 @@ public class CFight
        }
        else if (pSkill.nType == (int)EM_SkillType.EM_SkillType_NormalDistance)
        {//远程普通攻击
-           GameObject gameObject = null;
+           GameObject objEffect = null;
 
            if (pAtker.RoleSecondType == CTBLInfo.EM_CharType.EM_CharType_Catapult && pAtker.bHero == false)
            {
                ani = new CSkillAni() { m_atker = pAtker, m_target = pTarget, m_fDamage = fDamage, m_cSkill = pSkill };
      
                //投石机目标方向
-               gameObject = CEffectManager.Instance.GetEffect(pSkill.strRes, pSkill.strPath);
-               gameObject.GetComponent<CStone>().ani = ani;
-               gameObject.GetComponent<CStone>().Init();
+               objEffect = CEffectManager.Instance.GetEffect(pSkill.strRes, pSkill.strPath);
+               objEffect.GetComponent<CStone>().ani = ani;
+               objEffect.GetComponent<CStone>().Init();
                if (!pTarget.m_isRed)
                {
                    // Flipping the x scale points the projectile at targets on the other side; the
                    // stone and the arrow use different base scales.
-                   gameObject.transform.localScale = new Vector3(0.016f, 0.016f, 1);
+                   objEffect.transform.localScale = new Vector3(0.016f, 0.016f, 1);
                }
                else
                {
-                   gameObject.transform.localScale = new Vector3(-0.016f, 0.016f, 1);
+                   objEffect.transform.localScale = new Vector3(-0.016f, 0.016f, 1);
                }
-               gameObject.GetComponent<SpriteAtlas>().PlayIndexInAniList(0, 0);
+               objEffect.GetComponent<SpriteAtlas>().PlayIndexInAniList(0, 0);
                bUseSkill = true;
            }
            else
@@ -195,20 +195,20 @@ public class CFight
                ani = new CSkillAni() { m_atker = pAtker, m_target = pTarget, m_fDamage = fDamage, m_cSkill = pSkill };
               
                //弓箭手
-               gameObject = CEffectManager.Instance.GetEffect(pSkill.strRes, pSkill.strPath);
-               gameObject.GetComponent<CArchery>().ani = ani;
-               gameObject.GetComponent<CArchery>().Init();
+               objEffect = CEffectManager.Instance.GetEffect(pSkill.strRes, pSkill.strPath);
+               objEffect.GetComponent<CArchery>().ani = ani;
+               objEffect.GetComponent<CArchery>().Init();
 
-               SpriteAtlas pSprite = gameObject.GetComponent<SpriteAtlas>();
+               SpriteAtlas pSprite = objEffect.GetComponent<SpriteAtlas>();
                if (pSprite != null)
                {
                    if (!pTarget.m_isRed)
                    {
-                       gameObject.transform.localScale = new Vector3(0.003f, 0.003f, 0.003f);
+                       objEffect.transform.localScale = new Vector3(0.003f, 0.003f, 0.003f);
                    }
                    else
                    {
-                       gameObject.transform.localScale = new Vector3(-0.003f, 0.003f, 0.003f);
+                       objEffect.transform.localScale = new Vector3(-0.003f, 0.003f, 0.003f);
                    }
                    pSprite.PlayIndexInAniList(0, 0);
                }
@@ -274,11 +274,11 @@ public class CFight
                CSGMediaPlayer.Instance.PlaySoundOnly((CSGMediaPlayer.AudioID)pSkill.nAudio);
 
                //发招结果
-               GameObject gameObject = null;
+               GameObject objEffect = null;
 
-               gameObject = CEffectManager.Instance.GetEffect(pSkill.strCasAnime, pSkill.strPath);
+               objEffect = CEffectManager.Instance.GetEffect(pSkill.strCasAnime, pSkill.strPath);
  
-               gameObject.GetComponent<CSkillAnimation>().InitNew(ani, gameObject);
+               objEffect.GetComponent<CSkillAnimation>().InitNew(ani, objEffect);
                bUseSkill = true;
            }
        }
@@ -306,7 +306,7 @@ public class CFight
             float sumX = 0;
             float sumY = 0;
             float sumZ = 0;
-            float num = 0;
+            float fCount = 0;
             // When the hero is dead, the centre is the plain mean of every role's position, dead
             // roles included if the enumeration yields them.
             foreach (CRole role in formation)
@@ -314,17 +314,17 @@ public class CFight
                 sumX = sumX + role.ObjRole.transform.position.x;
                 sumY = sumY + role.ObjRole.transform.position.y;
                 sumZ = sumZ + role.ObjRole.transform.position.z;
-                num = num + 1;
+                fCount = fCount + 1;
             }
 
             Vector3 resCenter = Vector3.zero;
-            if (num == 0)
+            if (fCount == 0)
             {
                 resCenter = formation.GetHero().ObjRole.transform.position - new Vector3(0, 0.01f, 0);
             }
             else
             {
-                resCenter = new Vector3(sumX / num, sumY / num, sumZ / num);
+                resCenter = new Vector3(sumX / fCount, sumY / fCount, sumZ / fCount);
             }
             return resCenter;
         }
