@@ -274,9 +274,7 @@ public class CFight
                CSGMediaPlayer.Instance.PlaySoundOnly((CSGMediaPlayer.AudioID)pSkill.nAudio);
 
                //发招结果
-               GameObject objEffect = null;
-
-               objEffect = CEffectManager.Instance.GetEffect(pSkill.strCasAnime, pSkill.strPath);
+               GameObject objEffect = CEffectManager.Instance.GetEffect(pSkill.strCasAnime, pSkill.strPath);
  
                objEffect.GetComponent<CSkillAnimation>().InitNew(ani, objEffect);
                bUseSkill = true;
