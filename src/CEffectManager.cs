@@ -95,23 +95,23 @@ public class CEffectManager
             }
         }
 
-        GameObject gameObject = null;
+        GameObject objEffect = null;
 
         // Pool miss: a fresh instance is loaded and goes straight to the active list, so it joins
         // the pool only once Desotry returns it.
         var pInfo = FactoryManager.Instance.Load(szPath, szName, FactoryManager.FactoryType.Type_FactoryLocalRes, null, null, typeof(GameObject));
-        gameObject = (GameObject)pInfo.data;
+        objEffect = (GameObject)pInfo.data;
 
-        gameObject.tag = "Untagged";
+        objEffect.tag = "Untagged";
 
         CEffectObejct pEffect = new CEffectObejct();
         pEffect.szPrefabName = szName;
-        pEffect.objEffect = gameObject;
+        pEffect.objEffect = objEffect;
         m_lstActive.Add(pEffect);
 
-        BattleTest.listAllRoles.Add(gameObject);
+        BattleTest.listAllRoles.Add(objEffect);
 
-        return gameObject;
+        return objEffect;
     }
 
     /// <summary>
@@ -262,7 +262,7 @@ public class CEffectManager
     public void AddEffectReadyLoad(CTBLInfo.CSkillInfo info, int nCount = 1)
     {
 
-        ST_ReadyLoadObj pObj = null;
+        ST_ReadyLoadObj casEntry = null;
 
         string szRes = string.Empty;
         if (info.bPartical)
@@ -278,56 +278,56 @@ public class CEffectManager
         // keep the first path.
         if (!szRes.Equals(string.Empty))
         {
-            if (m_dicEffectReadyLoadObj.TryGetValue(szRes, out pObj))
+            if (m_dicEffectReadyLoadObj.TryGetValue(szRes, out casEntry))
             {
                 // Counts for the same resource name add up across calls, so duplicate requests
                 // grow the pool rather than being dropped.
-                pObj.nCount += nCount;
+                casEntry.nCount += nCount;
             }
             else
             {
-                pObj = new ST_ReadyLoadObj();
-                pObj.szPath = info.strPath;
-                pObj.szName = szRes;
-                pObj.nCount = nCount;
-                m_dicEffectReadyLoadObj.Add(pObj.szName, pObj);
+                casEntry = new ST_ReadyLoadObj();
+                casEntry.szPath = info.strPath;
+                casEntry.szName = szRes;
+                casEntry.nCount = nCount;
+                m_dicEffectReadyLoadObj.Add(casEntry.szName, casEntry);
             }
         }
 
         if (!info.strRlsAnime.Equals(string.Empty))
         {
-            ST_ReadyLoadObj pObj2 = null;
+            ST_ReadyLoadObj rlsEntry = null;
 
-            if (m_dicEffectReadyLoadObj.TryGetValue(info.strRlsAnime, out pObj2))
+            if (m_dicEffectReadyLoadObj.TryGetValue(info.strRlsAnime, out rlsEntry))
             {
-                pObj2.nCount += nCount;
+                rlsEntry.nCount += nCount;
             }
             else
             {
-                pObj2 = new ST_ReadyLoadObj();
-                pObj2.szPath = info.strPath;
-                pObj2.szName = info.strRlsAnime;
+                rlsEntry = new ST_ReadyLoadObj();
+                rlsEntry.szPath = info.strPath;
+                rlsEntry.szName = info.strRlsAnime;
                 // A new release-animation entry starts at 1 rather than nCount, while later
                 // requests for it still add nCount.
-                pObj2.nCount = 1;
-                m_dicEffectReadyLoadObj.Add(pObj2.szName, pObj2);
+                rlsEntry.nCount = 1;
+                m_dicEffectReadyLoadObj.Add(rlsEntry.szName, rlsEntry);
             }
         }
         if (!info.strHitAnime.Equals(string.Empty))
         {
-            ST_ReadyLoadObj pObj2 = null;
+            ST_ReadyLoadObj hitEntry = null;
 
-            if (m_dicEffectReadyLoadObj.TryGetValue(info.strHitAnime, out pObj2))
+            if (m_dicEffectReadyLoadObj.TryGetValue(info.strHitAnime, out hitEntry))
             {
-                pObj2.nCount += nCount;
+                hitEntry.nCount += nCount;
             }
             else
             {
-                pObj2 = new ST_ReadyLoadObj();
-                pObj2.szPath = info.strPath;
-                pObj2.szName = info.strHitAnime;
-                pObj2.nCount = nCount;
-                m_dicEffectReadyLoadObj.Add(pObj2.szName, pObj2);
+                hitEntry = new ST_ReadyLoadObj();
+                hitEntry.szPath = info.strPath;
+                hitEntry.szName = info.strHitAnime;
+                hitEntry.nCount = nCount;
+                m_dicEffectReadyLoadObj.Add(hitEntry.szName, hitEntry);
             }
         }
     }
@@ -389,14 +389,14 @@ public class CEffectManager
             // out without a load during the fight.
             for (int i = 0; i < sReadyLoadObj.nCount; i++)
             {
-                GameObject gameObject = null;
+                GameObject objEffect = null;
                 var pInfo = FactoryManager.Instance.Load(sReadyLoadObj.szPath, sReadyLoadObj.szName, FactoryManager.FactoryType.Type_FactoryLocalRes, null, null, typeof(GameObject));
-                gameObject = (GameObject)pInfo.data;
+                objEffect = (GameObject)pInfo.data;
 
                 CEffectObejct pEffect = new CEffectObejct();
                 pEffect.szPrefabName = sReadyLoadObj.szName;
-                pEffect.objEffect = gameObject;
-                gameObject.SetActive(false);
+                pEffect.objEffect = objEffect;
+                objEffect.SetActive(false);
 
                 m_lstFreeObject.Add(pEffect);
             }
@@ -405,22 +405,22 @@ public class CEffectManager
         //加载怪兽
         foreach (CTBLInfo.ST_Beasts pBeast in m_listBeast)
         {
-            GameObject gameObject = null;
+            GameObject objEffect = null;
             var pInfo = FactoryManager.Instance.Load(pBeast.szPath, pBeast.szName, FactoryManager.FactoryType.Type_FactoryLocalRes, null, null, typeof(GameObject));
-            gameObject = (GameObject)pInfo.data;
+            objEffect = (GameObject)pInfo.data;
 
             CEffectObejct pEffect = new CEffectObejct();
             pEffect.szPrefabName = pBeast.szName;
-            pEffect.objEffect = gameObject;
+            pEffect.objEffect = objEffect;
             // Unlike effects, beasts stay active and go into their own list, so GetEffect never
             // hands them out.
-            gameObject.SetActive(true);
+            objEffect.SetActive(true);
 
-            CBeast pScript = gameObject.GetComponent<CBeast>();
+            CBeast pScript = objEffect.GetComponent<CBeast>();
             // The CBeast component is added when the prefab lacks one, so SetInfo always has a
             // component to run on.
             if (pScript == null)
-                pScript = gameObject.AddComponent<CBeast>();
+                pScript = objEffect.AddComponent<CBeast>();
 
             //初始化怪兽
             pScript.SetInfo(pBeast.nID);
