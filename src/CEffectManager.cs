@@ -95,12 +95,10 @@ public class CEffectManager
             }
         }
 
-        GameObject objEffect = null;
-
         // Pool miss: a fresh instance is loaded and goes straight to the active list, so it joins
         // the pool only once Desotry returns it.
         var pInfo = FactoryManager.Instance.Load(szPath, szName, FactoryManager.FactoryType.Type_FactoryLocalRes, null, null, typeof(GameObject));
-        objEffect = (GameObject)pInfo.data;
+        GameObject objEffect = (GameObject)pInfo.data;
 
         objEffect.tag = "Untagged";
 
@@ -389,9 +387,8 @@ public class CEffectManager
             // out without a load during the fight.
             for (int i = 0; i < sReadyLoadObj.nCount; i++)
             {
-                GameObject objEffect = null;
                 var pInfo = FactoryManager.Instance.Load(sReadyLoadObj.szPath, sReadyLoadObj.szName, FactoryManager.FactoryType.Type_FactoryLocalRes, null, null, typeof(GameObject));
-                objEffect = (GameObject)pInfo.data;
+                GameObject objEffect = (GameObject)pInfo.data;
 
                 CEffectObejct pEffect = new CEffectObejct();
                 pEffect.szPrefabName = sReadyLoadObj.szName;
@@ -405,9 +402,8 @@ public class CEffectManager
         //加载怪兽
         foreach (CTBLInfo.ST_Beasts pBeast in m_listBeast)
         {
-            GameObject objEffect = null;
             var pInfo = FactoryManager.Instance.Load(pBeast.szPath, pBeast.szName, FactoryManager.FactoryType.Type_FactoryLocalRes, null, null, typeof(GameObject));
-            objEffect = (GameObject)pInfo.data;
+            GameObject objEffect = (GameObject)pInfo.data;
 
             CEffectObejct pEffect = new CEffectObejct();
             pEffect.szPrefabName = pBeast.szName;
