@@ -35,9 +35,9 @@ public class CTTime
     /// </summary>
     public double GetTimeSpan(System.DateTime dt1, System.DateTime dt2)
     {
-        System.TimeSpan tmp = dt1 - dt2;
+        System.TimeSpan span = dt1 - dt2;
 
-        return tmp.TotalMilliseconds;
+        return span.TotalMilliseconds;
     }
 
     //获取数据，字符串形式
@@ -194,16 +194,16 @@ public class CTTime
     /// </summary>
     public double GetCurTiMS()
     {
-        System.DateTime dt1970 = new System.DateTime(m_nTiSecBaseYear, m_nTiSecBaseMonth, m_nTiSecBaseDay);
-        System.TimeSpan tspan = System.DateTime.Now - dt1970;
+        System.DateTime dtBase = new System.DateTime(m_nTiSecBaseYear, m_nTiSecBaseMonth, m_nTiSecBaseDay);
+        System.TimeSpan tspan = System.DateTime.Now - dtBase;
 
         return tspan.TotalMilliseconds;
     }
 
     public double GetCurTiSec()
     {
-        System.DateTime dt1970 = new System.DateTime(m_nTiSecBaseYear, m_nTiSecBaseMonth, m_nTiSecBaseDay);
-        System.TimeSpan tspan = System.DateTime.Now - dt1970;
+        System.DateTime dtBase = new System.DateTime(m_nTiSecBaseYear, m_nTiSecBaseMonth, m_nTiSecBaseDay);
+        System.TimeSpan tspan = System.DateTime.Now - dtBase;
 
         return tspan.TotalSeconds;
     }
@@ -215,17 +215,17 @@ public class CTTime
     {
 
         System.TimeSpan resultTs = System.TimeSpan.FromSeconds(sec);
-        System.DateTime dt1970 = new System.DateTime(m_nTiSecBaseYear, m_nTiSecBaseMonth, m_nTiSecBaseDay);
+        System.DateTime dtBase = new System.DateTime(m_nTiSecBaseYear, m_nTiSecBaseMonth, m_nTiSecBaseDay);
 
-        dt1970 = dt1970 + resultTs;
+        dtBase = dtBase + resultTs;
 
-        return dt1970;
+        return dtBase;
     }
 
     public double GetTiSecByDT(System.DateTime dt)
     {
-        System.DateTime dt1970 = new System.DateTime(m_nTiSecBaseYear, m_nTiSecBaseMonth, m_nTiSecBaseDay);
-        System.TimeSpan tspan = dt - dt1970;
+        System.DateTime dtBase = new System.DateTime(m_nTiSecBaseYear, m_nTiSecBaseMonth, m_nTiSecBaseDay);
+        System.TimeSpan tspan = dt - dtBase;
         return tspan.TotalSeconds;
     }
 
@@ -339,8 +339,8 @@ class CTimeProcess
     //获取当前时间的秒数
     public System.TimeSpan GetTiSec()
     {
-        System.DateTime dt1970 = new System.DateTime(2000, 1, 1);
-        System.TimeSpan tspan = System.DateTime.Now - dt1970;
+        System.DateTime dtBase = new System.DateTime(2000, 1, 1);
+        System.TimeSpan tspan = System.DateTime.Now - dtBase;
         return tspan;
     }
 
@@ -348,11 +348,11 @@ class CTimeProcess
     {
         
         System.TimeSpan resultTs = System.TimeSpan.FromSeconds(Sec);
-        System.DateTime dt1970 = new System.DateTime(2000, 1, 1);
+        System.DateTime dtBase = new System.DateTime(2000, 1, 1);
 
-        dt1970 = dt1970 + resultTs;
+        dtBase = dtBase + resultTs;
         
-        return dt1970;
+        return dtBase;
     }
 
     //获取剩余时间
