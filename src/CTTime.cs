@@ -132,9 +132,7 @@ public class CTTime
         }
 
         // Any other length gives 0001-01-01 00:00:00 instead of throwing.
-        System.DateTime dtRet = new System.DateTime(1, 1, 1, 0, 0, 0);
-
-        return dtRet;
+        return System.DateTime.MinValue;
     }
 
     //是否为闰年
@@ -340,8 +338,7 @@ class CTimeProcess
     public System.TimeSpan GetTiSec()
     {
         System.DateTime dtBase = new System.DateTime(2000, 1, 1);
-        System.TimeSpan tspan = System.DateTime.Now - dtBase;
-        return tspan;
+        return System.DateTime.Now - dtBase;
     }
 
     public System.DateTime GetTiTime(int Sec)
