@@ -678,46 +678,46 @@ public class ITMsgProc
         byte[] byMsgDef = new byte[Marshal.SizeOf(MsgDef)];
         Marshal.Copy(structPtr, byMsgDef, 0, byMsgDef.Length);
         Marshal.FreeHGlobal(structPtr);
-        byte[] byTemp = BitConverter.GetBytes(objMsg.GetUsedSize() + sizeof(int));
+        byte[] bySizeTail = BitConverter.GetBytes(objMsg.GetUsedSize() + sizeof(int));
         //被压缩的原始数据
-        byte[] tmpTMsgOrgBuff;
+        byte[] byPlain;
 
 
-        tmpTMsgOrgBuff= new byte[byMsgDef.Length + objMsg.GetUsedSize() + byTemp.Length];
+        byPlain= new byte[byMsgDef.Length + objMsg.GetUsedSize() + bySizeTail.Length];
        
         int currindex = 0;
-        CComFunc.CopyByte(byMsgDef, 0, byMsgDef.Length, tmpTMsgOrgBuff, currindex);
+        CComFunc.CopyByte(byMsgDef, 0, byMsgDef.Length, byPlain, currindex);
         currindex += byMsgDef.Length;
-        CComFunc.CopyByte(byOriginBuff, 0, objMsg.GetUsedSize(), tmpTMsgOrgBuff, currindex);
+        CComFunc.CopyByte(byOriginBuff, 0, objMsg.GetUsedSize(), byPlain, currindex);
         currindex += objMsg.GetUsedSize();
-        CComFunc.CopyByte(byTemp, 0, byTemp.Length, tmpTMsgOrgBuff, currindex);
-        currindex += byTemp.Length;
+        CComFunc.CopyByte(bySizeTail, 0, bySizeTail.Length, byPlain, currindex);
+        currindex += bySizeTail.Length;
 
         //lzo压缩
-        byte[] byCompData = new byte[tmpTMsgOrgBuff.Length * 2];
+        byte[] byCompData = new byte[byPlain.Length * 2];
         CTEncrypt objE = CTEncrypt.Instance;
-        int ddd = objE.lzo_compress(ref tmpTMsgOrgBuff, tmpTMsgOrgBuff.Length, ref byCompData);
-        objE.Code_ShiftByte(ref byCompData, ddd);
+        int nCompSize = objE.lzo_compress(ref byPlain, byPlain.Length, ref byCompData);
+        objE.Code_ShiftByte(ref byCompData, nCompSize);
         MsgCommonHeader Common;
 	Common = new MsgCommonHeader();
 
         Common.cMsgFlag = 17;
         int nStructSize = Marshal.SizeOf(Common);
-        Common.stLength = ddd + nStructSize;
-        Common.stNoCLength = tmpTMsgOrgBuff.Length + nStructSize;
+        Common.stLength = nCompSize + nStructSize;
+        Common.stNoCLength = byPlain.Length + nStructSize;
         //先把MsgHeader填充上
         IntPtr Ptr = Marshal.AllocHGlobal(nStructSize);
         Marshal.StructureToPtr(Common, Ptr, true);
-        byte[] byTemp2 = new byte[nStructSize];
-        Marshal.Copy(Ptr, byTemp2, 0, byTemp2.Length);
+        byte[] byCommonHeader = new byte[nStructSize];
+        Marshal.Copy(Ptr, byCommonHeader, 0, byCommonHeader.Length);
         Marshal.FreeHGlobal(Ptr);
-        objE.Code_ShiftByte(ref byTemp2, byTemp2.Length);
+        objE.Code_ShiftByte(ref byCommonHeader, byCommonHeader.Length);
 
         //发送消息
         NetworkStream ns = m_Client.GetStream();
-        ns.Write(byTemp2, 0, nStructSize);
-        ns.Write(byCompData, 0, ddd);
-        m_TotalSend += (ulong)(nStructSize + ddd);
+        ns.Write(byCommonHeader, 0, nStructSize);
+        ns.Write(byCompData, 0, nCompSize);
+        m_TotalSend += (ulong)(nStructSize + nCompSize);
         if (m_CurMsgSize.Count > m_MaxLogSize)
         {
             m_CurMsgSize.RemoveAt(0);
@@ -725,7 +725,7 @@ public class ITMsgProc
         MsgInfo Info = new MsgInfo();
         Info.emDir = MsgInfo.MsgDir.Out;
         Info.nId = objMsg.GetDefID();
-        Info.nSize = nStructSize + ddd;
+        Info.nSize = nStructSize + nCompSize;
         Info.nRSize = objMsg.GetUsedSize();
         m_CurMsgSize.Add(Info);
         ns.Flush();
