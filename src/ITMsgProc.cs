@@ -671,7 +671,7 @@ public class ITMsgProc
 	CTCheck.CHECK(m_emConnState == EM_CONNSTATE.EM_Connected, "Socket已断开");
         byte[] byOriginBuff = objMsg.GetBuff();
         //准备要发的消息
-        MsgCommDef MsgDef = new MsgCommDef(1001);
+        MsgCommDef MsgDef = new MsgCommDef(MsgCommDef.DWTYPE);
         MsgDef.header.nExtSize = objMsg.GetUsedSize();
         IntPtr structPtr = Marshal.AllocHGlobal(Marshal.SizeOf(MsgDef));
         Marshal.StructureToPtr(MsgDef, structPtr, true);
@@ -701,7 +701,7 @@ public class ITMsgProc
         MsgCommonHeader Common;
 	Common = new MsgCommonHeader();
 
-        Common.cMsgFlag = 17;
+        Common.cMsgFlag = (byte)(enumMsgFlag.msgflag_compress | enumMsgFlag.msgflag_extern);
         int nStructSize = Marshal.SizeOf(Common);
         Common.stLength = nCompSize + nStructSize;
         Common.stNoCLength = byPlain.Length + nStructSize;
@@ -750,7 +750,7 @@ public class ITMsgProc
         Info.emDir = MsgInfo.MsgDir.In;
         Info.nSize = byOriginData.Length;
         byte[] byNoCOrgTemp = new byte[Common.stNoCLength * 2];
-        if ((Common.cMsgFlag & 1) != 0)
+        if ((Common.cMsgFlag & (int)enumMsgFlag.msgflag_compress) != 0)
         {
             int nRet = objE.lzo_decompress(ref byOriginData, Marshal.SizeOf(Common), ref byNoCOrgTemp);
             CTCheck.CHECK(nRet + Marshal.SizeOf(Common) == Common.stNoCLength);
@@ -782,10 +782,10 @@ public class ITMsgProc
             UnityEngine.Debug.Log(e.ToString());
         }
 
-        if (stMsg.header.dwType == 1001)
+        if (stMsg.header.dwType == MsgCommDef.DWTYPE)
         {
-            CTCheck.CHECK((Common.cMsgFlag & 16) != 0);
-            MsgCommDef objData = new MsgCommDef(1001);
+            CTCheck.CHECK((Common.cMsgFlag & (int)enumMsgFlag.msgflag_extern) != 0);
+            MsgCommDef objData = new MsgCommDef(MsgCommDef.DWTYPE);
             byte[] byData = new byte[byOriginData.Length - Marshal.SizeOf(objData) - sizeof(int)];
             CComFunc.CopyByte(byOriginData, Marshal.SizeOf(objData), byData.Length, byData, 0);
             if (byData.Length >= CTMsgDefMgr.Instance.GetDefHeader().nSize)
