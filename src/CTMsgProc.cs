@@ -1132,10 +1132,10 @@ public class CTMsgProc : ITMsgProc
             CTMsg msgSub = msg.GetSubMsg("msgSub[" + i + "]");
             int nBLID = msgSub.GetInt("TBLID");
             int nActive = msgSub.GetInt("Active");
-            int nCount1 = msgSub.GetInt("Count");
+            int nCdCount = msgSub.GetInt("Count");
             int nLeftTime = msgSub.GetInt("LeftTime");
             CCoolDown cd = CCoolDownMgr.Inst.Get(nBLID);
-            cd.Load(nActive == 0 ? false : true, nCount1, nLeftTime);
+            cd.Load(nActive == 0 ? false : true, nCdCount, nLeftTime);
             OnDealCoolDown(cd);
             Debug.Log("OnTMsgCoolDown CoolDown=" + nBLID + " LeftTime=" + cd.GetLeftTime());
         }
@@ -1149,13 +1149,13 @@ public class CTMsgProc : ITMsgProc
         // 2.
         if (id == 11 || id == 12)
         {
-            CCoolDown rand1 = CCoolDownMgr.Inst.Get(11);
-            CCoolDown rand2 = CCoolDownMgr.Inst.Get(12);
+            CCoolDown finiteCd = CCoolDownMgr.Inst.Get(11);
+            CCoolDown infiniteCd = CCoolDownMgr.Inst.Get(12);
             bool show = false;
             int leftTimes = 5 - (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.recruitcount);
             // The prompt shows when a free recruit remains and cooldown 11 is inactive, or when
             // cooldown 12 is inactive.
-            if (leftTimes > 0 && !rand1.m_bActive || !rand2.m_bActive)
+            if (leftTimes > 0 && !finiteCd.m_bActive || !infiniteCd.m_bActive)
                 show = true;
             CUIBase mainMenu = CUIManager.Instance.GetUI(CClientPreload_UI.UIIdentity.UIIdentity_UIHome);
             if (mainMenu != null)
@@ -1698,17 +1698,17 @@ public class CTMsgProc : ITMsgProc
         else if (retAck == ENUM_CommonRetAck.ENUM_CommonRetAck_GetGuildReward)
         {
             int nGuildLv = objTMsg.GetInt("ackn[0]");
-            int nType1 = objTMsg.GetInt("ackn[1]");
-            int nType2 = objTMsg.GetInt("ackn[2]");
-            int nType3 = objTMsg.GetInt("ackn[3]");
+            int nPick1 = objTMsg.GetInt("ackn[1]");
+            int nPick2 = objTMsg.GetInt("ackn[2]");
+            int nPick3 = objTMsg.GetInt("ackn[3]");
 
             // ackn[1..3] select one entry from each of the level's three reward tables. Each
             // selected item id must differ, because Dictionary.Add throws on a duplicate key.
             CTBLInfo.CGuildUpInfo guildUpInfo = CTBLInfo.Inst.getGuildUpInfo(nGuildLv);
             Dictionary<int, int> dicRaward = new Dictionary<int, int>();
-            dicRaward.Add(guildUpInfo.dicReward01[nType1].nItemID, guildUpInfo.dicReward01[nType1].nNum);
-            dicRaward.Add(guildUpInfo.dicReward02[nType2].nItemID, guildUpInfo.dicReward02[nType2].nNum);
-            dicRaward.Add(guildUpInfo.dicReward03[nType3].nItemID, guildUpInfo.dicReward03[nType3].nNum);
+            dicRaward.Add(guildUpInfo.dicReward01[nPick1].nItemID, guildUpInfo.dicReward01[nPick1].nNum);
+            dicRaward.Add(guildUpInfo.dicReward02[nPick2].nItemID, guildUpInfo.dicReward02[nPick2].nNum);
+            dicRaward.Add(guildUpInfo.dicReward03[nPick3].nItemID, guildUpInfo.dicReward03[nPick3].nNum);
 
             // The reward list is opened first and then looked up. InitAll runs only if GetUI finds
             // it right away.
