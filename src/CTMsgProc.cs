@@ -1147,10 +1147,10 @@ public class CTMsgProc : ITMsgProc
         // Cooldowns 11 and 12 both drive the lodge prompt, so a change to either re-reads both.
         // The free recruit count is 5 minus the recruits already used; for example, 3 used leaves
         // 2.
-        if (id == 11 || id == 12)
+        if (id == (int)EMCOOLDOWNID.RECRUIT_FINITE_CD || id == (int)EMCOOLDOWNID.RECRUIT_INFINITE_CD)
         {
-            CCoolDown finiteCd = CCoolDownMgr.Inst.Get(11);
-            CCoolDown infiniteCd = CCoolDownMgr.Inst.Get(12);
+            CCoolDown finiteCd = CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_FINITE_CD);
+            CCoolDown infiniteCd = CCoolDownMgr.Inst.Get((int)EMCOOLDOWNID.RECRUIT_INFINITE_CD);
             bool show = false;
             int leftTimes = 5 - (int)CPlayer.Instance.GetAttr(EM_ATTR_DEFINE.recruitcount);
             // The prompt shows when a free recruit remains and cooldown 11 is inactive, or when
