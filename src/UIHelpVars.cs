@@ -41,7 +41,7 @@ public class UIHelpVars
     /// <summary>
     /// Returns 0 to 255 parts in red, green, blue order, not scaled to 0 to 1.
     /// </summary>
-    public static Vector3 Int2GRB(int col)
+    public static Vector3 Int2RGB(int col)
     {
         int r = col >> 16;
         int g = (col >> 8) & 0xff;
@@ -49,7 +49,7 @@ public class UIHelpVars
 
         return new Vector3(r, g, b);
     }
-    public static int GRB2Int(int r, int g, int b)
+    public static int RGB2Int(int r, int g, int b)
     {
         return r << 16 | g << 8 | b;
     }
