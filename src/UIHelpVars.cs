@@ -101,16 +101,16 @@ public class UIHelpVars
         CUIGeneralEquipListSlot slot1 = ele1.objEle.GetComponent<CUIGeneralEquipListSlot>();
         CUIGeneralEquipListSlot slot2 = ele2.objEle.GetComponent<CUIGeneralEquipListSlot>();
 
-        IBagObj eleobj1 = CBagObjMgr.Instance.GetBagObj(slot1.GetEquipID());
-        IBagObj eleobj2 = CBagObjMgr.Instance.GetBagObj(slot2.GetEquipID());
+        IBagObj bagObj1 = CBagObjMgr.Instance.GetBagObj(slot1.GetEquipID());
+        IBagObj bagObj2 = CBagObjMgr.Instance.GetBagObj(slot2.GetEquipID());
 
-        CEquip equip1 = eleobj1 as CEquip;
-        CEquip equip2 = eleobj2 as CEquip;
+        CEquip equip1 = bagObj1 as CEquip;
+        CEquip equip2 = bagObj2 as CEquip;
 
-        CTBLInfo.ST_BagObjInfo Bagobj1 = CTBLInfo.Inst.GetBagObjInfo(equip1.nTBID);
-        CTBLInfo.ST_BagObjInfo Bagobj2 = CTBLInfo.Inst.GetBagObjInfo(equip2.nTBID);
+        CTBLInfo.ST_BagObjInfo info1 = CTBLInfo.Inst.GetBagObjInfo(equip1.nTBID);
+        CTBLInfo.ST_BagObjInfo info2 = CTBLInfo.Inst.GetBagObjInfo(equip2.nTBID);
 
-        if (Bagobj1.m_nQuality == Bagobj2.m_nQuality)
+        if (info1.m_nQuality == info2.m_nQuality)
         {
             if (equip1.nEquipLev == equip2.nEquipLev)
             {
@@ -123,7 +123,7 @@ public class UIHelpVars
         }
         else
         {
-            return Bagobj2.m_nQuality - Bagobj1.m_nQuality;
+            return info2.m_nQuality - info1.m_nQuality;
         }
     }
     public static int ComparePackEquip(UIGrid.ST_GridItem ele1, UIGrid.ST_GridItem ele2)
@@ -131,33 +131,33 @@ public class UIHelpVars
         CUIPackSlot slot1 = ele1.objEle.GetComponent<CUIPackSlot>();
         CUIPackSlot slot2 = ele2.objEle.GetComponent<CUIPackSlot>();
 
-        IBagObj eleobj1 = CBagObjMgr.Instance.GetBagObj(slot1.m_Slotinfo.nID);
+        IBagObj bagObj1 = CBagObjMgr.Instance.GetBagObj(slot1.m_Slotinfo.nID);
         // Returns 0 on any missing data, making the pair look equal, so a mixed list may not sort
         // consistently.
-        if (eleobj1 == null) return 0;
+        if (bagObj1 == null) return 0;
 
-        IBagObj eleobj2 = CBagObjMgr.Instance.GetBagObj(slot2.m_Slotinfo.nID);
-        if (eleobj2 == null) return 0;
+        IBagObj bagObj2 = CBagObjMgr.Instance.GetBagObj(slot2.m_Slotinfo.nID);
+        if (bagObj2 == null) return 0;
 
 
-        CEquip equip1 = eleobj1 as CEquip;
+        CEquip equip1 = bagObj1 as CEquip;
         if (equip1 == null) return 0;
 
-        CEquip equip2 = eleobj2 as CEquip;
+        CEquip equip2 = bagObj2 as CEquip;
         if (equip2 == null) return 0;
 
 
-        CTBLInfo.ST_BagObjInfo Bagobj1 = CTBLInfo.Inst.GetBagObjInfo(equip1.nTBID);
-        if (Bagobj1 == null) return 0;
+        CTBLInfo.ST_BagObjInfo info1 = CTBLInfo.Inst.GetBagObjInfo(equip1.nTBID);
+        if (info1 == null) return 0;
 
-        CTBLInfo.ST_BagObjInfo Bagobj2 = CTBLInfo.Inst.GetBagObjInfo(equip2.nTBID);
-        if (Bagobj2 == null) return 0;
+        CTBLInfo.ST_BagObjInfo info2 = CTBLInfo.Inst.GetBagObjInfo(equip2.nTBID);
+        if (info2 == null) return 0;
 
 
         // Larger bag type first, then quality, level and table id, all in descending order.
         if (equip1.nBagType == equip2.nBagType)
         {
-            if (Bagobj1.m_nQuality == Bagobj2.m_nQuality)
+            if (info1.m_nQuality == info2.m_nQuality)
             {
                 if (equip1.nEquipLev == equip2.nEquipLev)
                 {
@@ -170,7 +170,7 @@ public class UIHelpVars
             }
             else
             {
-                return Bagobj2.m_nQuality - Bagobj1.m_nQuality;
+                return info2.m_nQuality - info1.m_nQuality;
             }
         }
         else
@@ -185,28 +185,28 @@ public class UIHelpVars
         CUIPackSlot slot1 = ele1.objEle.GetComponent<CUIPackSlot>();
         CUIPackSlot slot2 = ele2.objEle.GetComponent<CUIPackSlot>();
 
-        IBagObj eleobj1 = CBagObjMgr.Instance.GetBagObj(slot1.m_Slotinfo.nID);
-        if (eleobj1 == null) return 0;
+        IBagObj bagObj1 = CBagObjMgr.Instance.GetBagObj(slot1.m_Slotinfo.nID);
+        if (bagObj1 == null) return 0;
 
-        IBagObj eleobj2 = CBagObjMgr.Instance.GetBagObj(slot2.m_Slotinfo.nID);
-        if (eleobj2 == null) return 0;
+        IBagObj bagObj2 = CBagObjMgr.Instance.GetBagObj(slot2.m_Slotinfo.nID);
+        if (bagObj2 == null) return 0;
 
 
-        CItem item1 = eleobj1 as CItem;
+        CItem item1 = bagObj1 as CItem;
         if (item1 == null) return 0;
 
-        CItem item2 = eleobj2 as CItem;
+        CItem item2 = bagObj2 as CItem;
         if (item2 == null) return 0;
 
 
-        CTBLInfo.ST_BagObjInfo Bagobj1 = CTBLInfo.Inst.GetBagObjInfo(item1.nTBID);
-        if (Bagobj1 == null) return 0;
+        CTBLInfo.ST_BagObjInfo info1 = CTBLInfo.Inst.GetBagObjInfo(item1.nTBID);
+        if (info1 == null) return 0;
 
-        CTBLInfo.ST_BagObjInfo Bagobj2 = CTBLInfo.Inst.GetBagObjInfo(item2.nTBID);
-        if (Bagobj2 == null) return 0;
+        CTBLInfo.ST_BagObjInfo info2 = CTBLInfo.Inst.GetBagObjInfo(item2.nTBID);
+        if (info2 == null) return 0;
 
         // Same quality puts the larger table id first, and equal ids put the bigger stack first.
-        if (Bagobj1.m_nQuality == Bagobj2.m_nQuality)
+        if (info1.m_nQuality == info2.m_nQuality)
         {
             if (item1.nTBID == item2.nTBID)
             {
@@ -219,7 +219,7 @@ public class UIHelpVars
         }
         else
         {
-            return Bagobj2.m_nQuality - Bagobj1.m_nQuality;
+            return info2.m_nQuality - info1.m_nQuality;
         }
 
     }
@@ -231,30 +231,30 @@ public class UIHelpVars
         CUIPackSlot slot1 = ele1.objEle.GetComponent<CUIPackSlot>();
         CUIPackSlot slot2 = ele2.objEle.GetComponent<CUIPackSlot>();
 
-        IBagObj eleobj1 = CBagObjMgr.Instance.GetBagObj(slot1.m_Slotinfo.nID);
-        if (eleobj1 == null) return 0;
+        IBagObj bagObj1 = CBagObjMgr.Instance.GetBagObj(slot1.m_Slotinfo.nID);
+        if (bagObj1 == null) return 0;
 
-        IBagObj eleobj2 = CBagObjMgr.Instance.GetBagObj(slot2.m_Slotinfo.nID);
-        if (eleobj2 == null) return 0;
+        IBagObj bagObj2 = CBagObjMgr.Instance.GetBagObj(slot2.m_Slotinfo.nID);
+        if (bagObj2 == null) return 0;
 
 
-        CEquip equip1 = eleobj1 as CEquip;
+        CEquip equip1 = bagObj1 as CEquip;
         if (equip1 == null) return 0;
 
-        CEquip equip2 = eleobj2 as CEquip;
+        CEquip equip2 = bagObj2 as CEquip;
         if (equip2 == null) return 0;
 
 
-        CTBLInfo.ST_BagObjInfo Bagobj1 = CTBLInfo.Inst.GetBagObjInfo(equip1.nTBID);
-        if (Bagobj1 == null) return 0;
+        CTBLInfo.ST_BagObjInfo info1 = CTBLInfo.Inst.GetBagObjInfo(equip1.nTBID);
+        if (info1 == null) return 0;
 
-        CTBLInfo.ST_BagObjInfo Bagobj2 = CTBLInfo.Inst.GetBagObjInfo(equip2.nTBID);
-        if (Bagobj2 == null) return 0;
+        CTBLInfo.ST_BagObjInfo info2 = CTBLInfo.Inst.GetBagObjInfo(equip2.nTBID);
+        if (info2 == null) return 0;
 
 
         if (equip1.nBagType == equip2.nBagType)
         {
-            if (Bagobj1.m_nQuality == Bagobj2.m_nQuality)
+            if (info1.m_nQuality == info2.m_nQuality)
             {
                 if (equip1.nEquipLev == equip2.nEquipLev)
                 {
@@ -267,7 +267,7 @@ public class UIHelpVars
             }
             else
             {
-                return Bagobj1.m_nQuality - Bagobj2.m_nQuality;
+                return info1.m_nQuality - info2.m_nQuality;
             }
         }
         else
@@ -281,27 +281,27 @@ public class UIHelpVars
         CUIPackSlot slot1 = ele1.objEle.GetComponent<CUIPackSlot>();
         CUIPackSlot slot2 = ele2.objEle.GetComponent<CUIPackSlot>();
 
-        IBagObj eleobj1 = CBagObjMgr.Instance.GetBagObj(slot1.m_Slotinfo.nID);
-        if (eleobj1 == null) return 0;
+        IBagObj bagObj1 = CBagObjMgr.Instance.GetBagObj(slot1.m_Slotinfo.nID);
+        if (bagObj1 == null) return 0;
 
-        IBagObj eleobj2 = CBagObjMgr.Instance.GetBagObj(slot2.m_Slotinfo.nID);
-        if (eleobj2 == null) return 0;
+        IBagObj bagObj2 = CBagObjMgr.Instance.GetBagObj(slot2.m_Slotinfo.nID);
+        if (bagObj2 == null) return 0;
 
 
-        CItem item1 = eleobj1 as CItem;
+        CItem item1 = bagObj1 as CItem;
         if (item1 == null) return 0;
 
-        CItem item2 = eleobj2 as CItem;
+        CItem item2 = bagObj2 as CItem;
         if (item2 == null) return 0;
 
 
-        CTBLInfo.ST_BagObjInfo Bagobj1 = CTBLInfo.Inst.GetBagObjInfo(item1.nTBID);
-        if (Bagobj1 == null) return 0;
+        CTBLInfo.ST_BagObjInfo info1 = CTBLInfo.Inst.GetBagObjInfo(item1.nTBID);
+        if (info1 == null) return 0;
 
-        CTBLInfo.ST_BagObjInfo Bagobj2 = CTBLInfo.Inst.GetBagObjInfo(item2.nTBID);
-        if (Bagobj2 == null) return 0;
+        CTBLInfo.ST_BagObjInfo info2 = CTBLInfo.Inst.GetBagObjInfo(item2.nTBID);
+        if (info2 == null) return 0;
 
-        if (Bagobj1.m_nQuality == Bagobj2.m_nQuality)
+        if (info1.m_nQuality == info2.m_nQuality)
         {
             // These three ids sort after other items of the same quality; two of them compare as
             // ordinary items.
@@ -328,7 +328,7 @@ public class UIHelpVars
         }
         else
         {
-            return Bagobj1.m_nQuality - Bagobj2.m_nQuality;
+            return info1.m_nQuality - info2.m_nQuality;
         }
 
     }
