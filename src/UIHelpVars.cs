@@ -88,8 +88,7 @@ public class UIHelpVars
         int nHours = nSec / 3600;
         int nMins = (nSec % 3600) / 60;
         int nSecs = nSec % 60;
-        string strContent = string.Format("{0:00}:{1:00}:{2:00}", nHours, nMins, nSecs);
-        return strContent;
+        return string.Format("{0:00}:{1:00}:{2:00}", nHours, nMins, nSecs);
     }
 
     /// <summary>
