@@ -114,13 +114,9 @@ public class CRoleManager
         string animSelect = string.Empty;
         string attachActionSelect = string.Empty;
 
-        GameObject objRole = null;
-
         attachActionSelect = info.strObjName;
         PartInfo partinfo = FactoryManager.Instance.Load(resName, attachActionSelect, FactoryManager.FactoryType.Type_FactoryLocalRes, null, null, typeof(GameObject));
-        objRole = (GameObject)(object)partinfo.data;
-
-        return objRole;
+        return (GameObject)partinfo.data;
     }
 
     /// <summary>
