@@ -29,13 +29,13 @@ public class CAnimationManager
 	/// </summary>
 	public AnimationClip GetAnimationByName(string strName)
 	{
-		AnimationClip value;
-		if (m_mAnimation.TryGetValue(strName, out value))
+		AnimationClip clip;
+		if (m_mAnimation.TryGetValue(strName, out clip))
 		{
-			return value;
+			return clip;
 		}
-		value = CreateAnimation(strName);
-		return value;
+		clip = CreateAnimation(strName);
+		return clip;
 	}
 
 	/// <summary>
@@ -45,8 +45,8 @@ public class CAnimationManager
 	public AnimationClip CreateAnimation(string strName)
 	{
 		AnimationClip animationClip = null;
-		string text = "Animation/" + strName;
-		animationClip = (UnityEngine.Resources.Load(text, typeof(AnimationClip)) as AnimationClip);
+		string strPath = "Animation/" + strName;
+		animationClip = (UnityEngine.Resources.Load(strPath, typeof(AnimationClip)) as AnimationClip);
 		m_mAnimation.Add(strName, animationClip);
 		return animationClip;
 	}
