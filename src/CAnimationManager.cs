@@ -34,8 +34,7 @@ public class CAnimationManager
 		{
 			return clip;
 		}
-		clip = CreateAnimation(strName);
-		return clip;
+		return CreateAnimation(strName);
 	}
 
 	/// <summary>
@@ -44,9 +43,8 @@ public class CAnimationManager
 	/// </summary>
 	public AnimationClip CreateAnimation(string strName)
 	{
-		AnimationClip animationClip = null;
 		string strPath = "Animation/" + strName;
-		animationClip = (UnityEngine.Resources.Load(strPath, typeof(AnimationClip)) as AnimationClip);
+		AnimationClip animationClip = (UnityEngine.Resources.Load(strPath, typeof(AnimationClip)) as AnimationClip);
 		m_mAnimation.Add(strName, animationClip);
 		return animationClip;
 	}
