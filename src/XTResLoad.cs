@@ -31,18 +31,18 @@ public class XTResLoad<T> : IXTResLoad where T : Element
     //计算Key
     public int AnalyzeKey(string strPath,string strName)
     {
-        string ss = null;
+        string strKeyPath = null;
         if (typeof(ElementLocalResource) == typeof(T))
         {
-            ss = strPath + "/" + strName;
+            strKeyPath = strPath + "/" + strName;
         }
         else
         {
-            ss = strPath + "/" + strName + ".assetbundle";
+            strKeyPath = strPath + "/" + strName + ".assetbundle";
         }
 
-        ss = XTAppPath.ReplaceString(ss);
-        return ss.GetHashCode();
+        strKeyPath = XTAppPath.ReplaceString(strKeyPath);
+        return strKeyPath.GetHashCode();
     }
 
     #region Stream
@@ -568,9 +568,9 @@ public class XTResLoad<T> : IXTResLoad where T : Element
             m_UseObj.RemoveAt(nIndex);
             m_useDestroy.RemoveAt(nIndex);
 
-            foreach (bool bb in m_useDestroy)
+            foreach (bool bDontDestroy in m_useDestroy)
             {
-                if (bb == true)
+                if (bDontDestroy == true)
                 {
                     m_donDestroyOnChgLv = true;
                     return;
@@ -628,9 +628,9 @@ public class XTResLoad<T> : IXTResLoad where T : Element
         public bool Destroy(Object obj)
         {
             m_nRefCount --;
-            foreach (int vv in m_ResList)
+            foreach (int nResKey in m_ResList)
             {
-                XTResouceLoad.Inst.DestroyTObj(vv);
+                XTResouceLoad.Inst.DestroyTObj(nResKey);
             }
             System.Reflection.MethodInfo mInfo = typeof(T).GetMethod("DestroyObj");
             object[] ob = new object[] { obj };
