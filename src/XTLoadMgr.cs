@@ -614,7 +614,7 @@ public class XTResouceLoad
     {
         iCountFrame++;
         int nNotNormal = 0; //不正确的资源
-        List<int> temp = new List<int>();
+        List<int> listRemove = new List<int>();
 
         if (m_AsyOp != null)
         {
@@ -672,7 +672,7 @@ public class XTResouceLoad
                     req.m_LoadObj = null;
                     req.m_TaskDone = true;
                     req.m_TaskList.Clear();
-                    temp.Add(req.m_ResName.GetHashCode());
+                    listRemove.Add(req.m_ResName.GetHashCode());
                     continue;
                 }
 
@@ -742,7 +742,7 @@ public class XTResouceLoad
                     }
                     req.m_TaskDone = true;
                     req.m_TaskList.Clear();
-                    temp.Add(req.m_ResName.GetHashCode());
+                    listRemove.Add(req.m_ResName.GetHashCode());
                 }
                 else
                 {
@@ -758,11 +758,11 @@ public class XTResouceLoad
 
         // Entries are removed after the loop, since a Dictionary can't be changed while it is
         // being enumerated.
-        foreach (int i in temp)
+        foreach (int i in listRemove)
         {
             m_WWWDic.Remove(i);
         }
-        temp.Clear();
+        listRemove.Clear();
 
         //消息处理对加载资源
         foreach (ObjectT t in m_Objs.Values)
@@ -784,25 +784,25 @@ public class XTResouceLoad
             if (t.m_nCount <= 0)
             {
 				DestroyBundle(t.m_ResName.GetHashCode());
-                temp.Add(t.m_ResName.GetHashCode());
+                listRemove.Add(t.m_ResName.GetHashCode());
             }
         }
 
-        foreach (int i in temp)
+        foreach (int i in listRemove)
         {
             RemoveTObj(i);
             m_ClearCount++;
         }
-        temp.Clear();
+        listRemove.Clear();
 		
 		foreach(KeyValuePair<int,AssetPack> assetBundle in m_assetPack)
 		{
 			if(assetBundle.Value.m_Count <= 0)
-				temp.Add(assetBundle.Key);
+				listRemove.Add(assetBundle.Key);
 		}
 		
 		
-		foreach(int key in temp)
+		foreach(int key in listRemove)
 		{
 			UnloadUseBundle(key);
 		} 
@@ -839,31 +839,31 @@ public class XTResouceLoad
 	
     public void ChgLevel()
     {
-        List<int> temp = new List<int>();
+        List<int> listRemove = new List<int>();
         //消息处理对加载资源
         foreach (ObjectT t in m_Objs.Values)
         {
             if (t.m_nCount <= 0)
             {
 				DestroyBundle(t.m_ResName.GetHashCode());
-                temp.Add(t.m_ResName.GetHashCode());
+                listRemove.Add(t.m_ResName.GetHashCode());
             }
         }
 
-        foreach (int i in temp)
+        foreach (int i in listRemove)
         {
             RemoveTObj(i);
             m_ClearCount++;
         }
-        temp.Clear();
+        listRemove.Clear();
 		
 		foreach(KeyValuePair<int,AssetPack> assetBundle in m_assetPack)
 		{
 			if(assetBundle.Value.m_Count <= 0)
-				temp.Add(assetBundle.Key);
+				listRemove.Add(assetBundle.Key);
 		}
 
-        foreach (int i in temp)
+        foreach (int i in listRemove)
         {
             UnloadUseBundle(i);
         }
