@@ -84,9 +84,9 @@ public class SpriteManager
     public Sprite LoadSprite(string path, string SpriteName)
     {
         Sprite sp = null;
-        int strKey = path.GetHashCode();
+        int nPathKey = path.GetHashCode();
         int spKey = SpriteName.GetHashCode();
-        if (!spriteDictionary.ContainsKey(strKey))
+        if (!spriteDictionary.ContainsKey(nPathKey))
         {
             // Loads the whole sheet once. Later calls for the same path are served from the cache.
             Sprite[] sprites = Resources.LoadAll<Sprite>(path);
@@ -95,13 +95,13 @@ public class SpriteManager
                 return sp;
             }
             Dictionary<int, Sprite> sprDic = new Dictionary<int, Sprite>();
-            spriteDictionary.Add(strKey, sprDic);
+            spriteDictionary.Add(nPathKey, sprDic);
             foreach (Sprite spr in sprites)
             {
-                spriteDictionary[strKey].Add(spr.name.GetHashCode(), spr);
+                spriteDictionary[nPathKey].Add(spr.name.GetHashCode(), spr);
             }
         }
-        if (!spriteDictionary[strKey].TryGetValue(spKey, out sp))
+        if (!spriteDictionary[nPathKey].TryGetValue(spKey, out sp))
         {
             return sp;
         }
@@ -110,7 +110,7 @@ public class SpriteManager
         {
             RefCount count = new RefCount();
             useInfo.Add(sp.GetInstanceID(), count);
-            useInfo[sp.GetInstanceID()].baseKey = strKey;
+            useInfo[sp.GetInstanceID()].baseKey = nPathKey;
         }
         useInfo[sp.GetInstanceID()].count ++;
         return sp;
