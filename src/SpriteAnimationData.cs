@@ -393,9 +393,9 @@ public class SpriteAnimationData : MonoBehaviour
             // at Speed 2 lasts 0.2 s.
             if (startTime > Times[currFrame] * Speed)
             {
-                int temp = currFrame + 1;
+                int nNext = currFrame + 1;
                 // After the last frame, playback wraps to frame 0.
-                currFrame = temp >= Frames.Length ? 0 : temp;
+                currFrame = nNext >= Frames.Length ? 0 : nNext;
                 startTime = 0;
                 sprite = Frames[currFrame];
             }
@@ -404,8 +404,8 @@ public class SpriteAnimationData : MonoBehaviour
         {
             if (Time.realtimeSinceStartup - startTime > Times[currFrame] * Speed)
             {
-                int temp = currFrame + 1;
-                currFrame = temp >= Frames.Length ? 0 : temp;
+                int nNext = currFrame + 1;
+                currFrame = nNext >= Frames.Length ? 0 : nNext;
                 // The stamp is renewed so the next frame is timed from this step.
                 startTime = Time.realtimeSinceStartup;
                 sprite = Frames[currFrame];
