@@ -156,10 +156,10 @@ public static class ProjectAnalytics
 
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         // Any currency other than Gold is labelled with the second name.
-        string str1 = priceType == CurrencyType.Gold ? "金币" : "元宝";
-        string str2 = ten ? "十连抽" : "单抽";
-        TalkingData.Instance.OnPurchase(str1 + str2, 1, price);
-        parameters.Add(str1, str2);
+        string strCurrency = priceType == CurrencyType.Gold ? "金币" : "元宝";
+        string strDraw = ten ? "十连抽" : "单抽";
+        TalkingData.Instance.OnPurchase(strCurrency + strDraw, 1, price);
+        parameters.Add(strCurrency, strDraw);
         TalkingDataGA.OnEvent("客栈抽武将", parameters);
     }
 
