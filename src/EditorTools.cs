@@ -52,13 +52,13 @@ public class EditorTools
         {
             return null;
         }
-        string path2 = GetVirtualPath(path);
+        string virtualPath = GetVirtualPath(path);
         if (Directory.Exists(path))
         {
-            return path2;
+            return virtualPath;
         }
-        int index = path2.LastIndexOf('.');
-        return path2.Substring(0, index);
+        int index = virtualPath.LastIndexOf('.');
+        return virtualPath.Substring(0, index);
     }
 
     public static string GetVirtualPath(string path)
@@ -67,17 +67,17 @@ public class EditorTools
         {
             return null;
         }
-        int num = path.IndexOf("Assets/Resources/");
-        if (num < 0)
+        int nIdx = path.IndexOf("Assets/Resources/");
+        if (nIdx < 0)
         {
-            num = path.IndexOf("Assets/");
-            if (num < 0)
+            nIdx = path.IndexOf("Assets/");
+            if (nIdx < 0)
             {
                 return path;
             }
-            return path.Substring(num + 7);
+            return path.Substring(nIdx + 7);
         }
-        return path.Substring(num + 17);
+        return path.Substring(nIdx + 17);
     }
 
     // 非关键点控制 使用这个
