@@ -80,10 +80,10 @@ public class CSweepMgr
 	{
 		if (this.sweepWait == null)
 		{
-			GameObject gameObject = obj as GameObject;
-			if (gameObject != null)
+			GameObject objWait = obj as GameObject;
+			if (objWait != null)
 			{
-				this.sweepWait = gameObject.GetComponent<CUISweepWait>();
+				this.sweepWait = objWait.GetComponent<CUISweepWait>();
 			}
 			this.sweepWait.onFinished = new CUISweepWait.OnFinished(this.OnAnimationEnd);
 		}
@@ -99,18 +99,18 @@ public class CSweepMgr
 		CUIManager.Instance.SetUIVisiable(CClientPreload_UI.UIIdentity.UIIdentity_UISweepTip, false, true);
 		if (this.uiSweep == null)
 		{
-			GameObject gameObject = obj as GameObject;
-			if (gameObject != null)
+			GameObject objSweep = obj as GameObject;
+			if (objSweep != null)
 			{
-				this.uiSweep = gameObject.GetComponent<CUISweep>();
+				this.uiSweep = objSweep.GetComponent<CUISweep>();
 			}
 		}
 		if (this.sweepWait == null)
 		{
-			GameObject gameObject2 = obj as GameObject;
-			if (gameObject2 != null)
+			GameObject objWait = obj as GameObject;
+			if (objWait != null)
 			{
-				this.sweepWait = gameObject2.GetComponent<CUISweepWait>();
+				this.sweepWait = objWait.GetComponent<CUISweepWait>();
 			}
 		}
 		this.sweepWait.OnDisabled();
@@ -154,16 +154,16 @@ public class CSweepMgr
 		this.m_HeroExp = msg.GetInt("Hexp");
 		this.m_SpOver = msg.GetInt("SpOver");
 		this.m_CountOver = msg.GetInt("CountOver");
-		int @int = msg.GetInt("ItemCount");
-		int int2 = msg.GetInt("HeroCount");
-		Debug.LogWarning("Item Count : " + @int + "HeroCount" + int2);
+		int nItemCount = msg.GetInt("ItemCount");
+		int nHeroCount = msg.GetInt("HeroCount");
+		Debug.LogWarning("Item Count : " + nItemCount + "HeroCount" + nHeroCount);
 		this.m_HeroStage.Clear();
-		for (int i = 0; i < int2; i++)
+		for (int i = 0; i < nHeroCount; i++)
 		{
 			this.m_HeroStage.Add(msg.GetInt("Hero[" + i + "]"));
 		}
 		this.m_awards.Clear();
-		for (int j = 0; j < @int; j++)
+		for (int j = 0; j < nItemCount; j++)
 		{
 			CTBLInfo.Award award = new CTBLInfo.Award();
 			award.BagID = msg.GetInt("Item[" + j + "].ItemID");
@@ -172,16 +172,16 @@ public class CSweepMgr
 			// same ID with counts 3 and 2 become one entry of 5; non-stacking items stay separate.
 			if (CTBLInfo.Inst.GetBagObjInfo(award.BagID).m_nMaxNum > 1 && this.m_awards.Count > 0)
 			{
-				bool flag = true;
+				bool bNewID = true;
 				for (int k = 0; k < this.m_awards.Count; k++)
 				{
 					if (this.m_awards[k].BagID == award.BagID)
 					{
-						flag = false;
+						bNewID = false;
 						this.m_awards[k].BagNum += award.BagNum;
 					}
 				}
-				if (flag)
+				if (bNewID)
 				{
 					this.m_awards.Add(award);
 				}
