@@ -199,15 +199,15 @@ public class CSGMediaPlayer
 			{
 				if (!CAudio.Instance.Playing(lay))
 				{
-					int num = 0;
+					int nPlaying = 0;
 					for (int i = stGroup.GroupBgein; i < stGroup.GroupEnd; i++)
 					{
 						if (CAudio.Instance.Playing(i))
 						{
-							num++;
+							nPlaying++;
 						}
 					}
-					if (num < stGroup.Max)
+					if (nPlaying < stGroup.Max)
 					{
 						CAudio.Instance.PlayeSound(CAudio.AudioType.Music, lay, CTBLInfo.Inst.GetAudioInfo((int)id), true, delay, change);
 					}
@@ -261,15 +261,15 @@ public class CSGMediaPlayer
 			{
 				if (!CAudio.Instance.Playing(lay))
 				{
-					int num = 0;
+					int nPlaying = 0;
 					for (int i = stGroup.GroupBgein; i < stGroup.GroupEnd; i++)
 					{
 						if (CAudio.Instance.Playing(i))
 						{
-							num++;
+							nPlaying++;
 						}
 					}
-					if (num < stGroup.Max)
+					if (nPlaying < stGroup.Max)
 					{
 						CAudio.Instance.PlayeSound(CAudio.AudioType.Music, lay, CTBLInfo.Inst.GetAudioInfo((int)id), false);
 					}
@@ -289,15 +289,15 @@ public class CSGMediaPlayer
 			{
 				if (!CAudio.Instance.Playing(lay))
 				{
-					int num = 0;
+					int nPlaying = 0;
 					for (int i = stGroup.GroupBgein; i < stGroup.GroupEnd; i++)
 					{
 						if (CAudio.Instance.Playing(i))
 						{
-							num++;
+							nPlaying++;
 						}
 					}
-					if (num < stGroup.Max)
+					if (nPlaying < stGroup.Max)
 					{
 						CAudio.Instance.PlayeSound(CAudio.AudioType.Music, lay, CTBLInfo.Inst.GetAudioInfo((int)id), false);
 					}
