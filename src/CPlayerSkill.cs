@@ -61,11 +61,11 @@ public class CPlayerSkill : MonoBehaviour
 			m_objSkill = partInfo.data as GameObject;
 			// position is a screen point; z is cleared after the conversion so the effect sits on
 			// the 2D battle plane.
-			Vector3 position2 = Camera.main.ScreenToWorldPoint(position);
-			position2.z = 0f;
-			m_objSkill.transform.position = position2;
-			EffectTimeLine component = m_objSkill.GetComponent<EffectTimeLine>();
-			component.Complete = delegate
+			Vector3 worldPos = Camera.main.ScreenToWorldPoint(position);
+			worldPos.z = 0f;
+			m_objSkill.transform.position = worldPos;
+			EffectTimeLine timeLine = m_objSkill.GetComponent<EffectTimeLine>();
+			timeLine.Complete = delegate
 			{
 				// Post-increment compares the old count, so the effect is destroyed on the
 				// completion after nCount repeats: nCount 2 destroys on the third Complete.
@@ -74,7 +74,7 @@ public class CPlayerSkill : MonoBehaviour
 					UnityEngine.Object.Destroy(m_objSkill);
 				}
 			};
-			component.CBEvent = delegate(FrameEvent evt)
+			timeLine.CBEvent = delegate(FrameEvent evt)
 			{
 				if (evt == FrameEvent.Attack)
 				{
@@ -85,7 +85,7 @@ public class CPlayerSkill : MonoBehaviour
 					debuffHandler(this);
 				}
 			};
-			component.Play();
+			timeLine.Play();
 			// Reparenting must happen before localPosition is read, so the centre is in the
 			// parent's space, the same space IsInSkill expects.
 			m_objSkill.transform.parent = parent.transform;
@@ -117,18 +117,18 @@ public class CPlayerSkill : MonoBehaviour
 			m_nDamage = m_pSkillData.nDamage;
 			PartInfo partInfo = FactoryManager.Instance.Load(m_pSkillData.strPath, m_pSkillData.strRes, FactoryManager.FactoryType.Type_FactoryLocalRes);
 			m_objSkill = partInfo.data as GameObject;
-			Vector3 position2 = Camera.main.ScreenToWorldPoint(position);
-			position2.z = 0f;
-			m_objSkill.transform.position = position2;
-			EffectTimeLine component = m_objSkill.GetComponent<EffectTimeLine>();
-			component.Complete = delegate
+			Vector3 worldPos = Camera.main.ScreenToWorldPoint(position);
+			worldPos.z = 0f;
+			m_objSkill.transform.position = worldPos;
+			EffectTimeLine timeLine = m_objSkill.GetComponent<EffectTimeLine>();
+			timeLine.Complete = delegate
 			{
 				if (m_nLooped++ >= m_pSkillData.nCount)
 				{
 					UnityEngine.Object.Destroy(m_objSkill);
 				}
 			};
-			component.CBEvent = delegate(FrameEvent evt)
+			timeLine.CBEvent = delegate(FrameEvent evt)
 			{
 				if (evt == FrameEvent.Attack)
 				{
@@ -139,7 +139,7 @@ public class CPlayerSkill : MonoBehaviour
 					debuffHandler(this);
 				}
 			};
-			component.Play();
+			timeLine.Play();
 			m_objSkill.transform.parent = parent.transform;
 			m_pointCenter = m_objSkill.transform.localPosition;
 			m_fRx = m_pSkillData.nChooseRange;
