@@ -30,13 +30,13 @@ public class CCfgFileLoader {
       } else if (strTemp.StartsWith("//")) {
         continue;
       } else if (m_mapNowSession != null) {
-        string[] temp = strTemp.Split(new char[] { ' ', '=' }, StringSplitOptions.RemoveEmptyEntries);
+        string[] tokens = strTemp.Split(new char[] { ' ', '=' }, StringSplitOptions.RemoveEmptyEntries);
         // Only the first two tokens count, so a value containing spaces is cut at the first space.
-        if (temp.Length < 2) continue;
-        if (!m_mapNowSession.ContainsKey(temp[0])) {
-          m_mapNowSession.Add(temp[0], temp[1]);
+        if (tokens.Length < 2) continue;
+        if (!m_mapNowSession.ContainsKey(tokens[0])) {
+          m_mapNowSession.Add(tokens[0], tokens[1]);
         } else {
-          Debug.LogError(temp[0] + "appeared more than 1 times.");
+          Debug.LogError(tokens[0] + "appeared more than 1 times.");
         }
       }
     }
@@ -51,9 +51,9 @@ public class CCfgFileLoader {
   /// </summary>
   public int GetInt(string paramName) {
     if (m_mapNowSession != null) {
-      string temp = string.Empty;
-      if (m_mapNowSession.TryGetValue(paramName, out temp)) {
-        return int.Parse(temp);
+      string strValue = string.Empty;
+      if (m_mapNowSession.TryGetValue(paramName, out strValue)) {
+        return int.Parse(strValue);
       }
     }
 
@@ -62,9 +62,9 @@ public class CCfgFileLoader {
 
   public float GetFloat(string paramName) {
     if (m_mapNowSession != null) {
-      string temp = string.Empty;
-      if (m_mapNowSession.TryGetValue(paramName, out temp)) {
-        return float.Parse(temp, System.Globalization.CultureInfo.InvariantCulture);
+      string strValue = string.Empty;
+      if (m_mapNowSession.TryGetValue(paramName, out strValue)) {
+        return float.Parse(strValue, System.Globalization.CultureInfo.InvariantCulture);
       }
     }
 
@@ -76,9 +76,9 @@ public class CCfgFileLoader {
   /// </summary>
   public bool GetBool(string paramName) {
     if (m_mapNowSession != null) {
-      string temp = string.Empty;
-      if (m_mapNowSession.TryGetValue(paramName, out temp)) {
-        int nTemp = int.Parse(temp);
+      string strValue = string.Empty;
+      if (m_mapNowSession.TryGetValue(paramName, out strValue)) {
+        int nTemp = int.Parse(strValue);
         return Convert.ToBoolean(nTemp);
       }
     }
@@ -88,9 +88,9 @@ public class CCfgFileLoader {
 
   public string GetString(string paramName) {
     if (m_mapNowSession != null) {
-      string temp = string.Empty;
-      if (m_mapNowSession.TryGetValue(paramName, out temp)) {
-        return temp;
+      string strValue = string.Empty;
+      if (m_mapNowSession.TryGetValue(paramName, out strValue)) {
+        return strValue;
       }
     }
 
