@@ -156,16 +156,16 @@ public class CDataChunk
         CTCheck.CHECK(pDesc.header.nID == nID);
         // The header slot of the chunk being closed must still lie inside the buffer window before
         // it is overwritten.
-        CTCheck.CHECK(m_nStartIdx + m_BuffSize >= pDesc.nOffset + (int)m_HeadSize);
+        CTCheck.CHECK(m_nStartIdx + m_BuffSize >= pDesc.nOffset + m_HeadSize);
         // 写长度
         ChunkHdr header = new ChunkHdr();
         header.nID = nID;
         // The payload size excludes the header itself. For a header of 8 bytes opened at offset 10
         // and a current offset of 30, dwSize is 12.
-        header.dwSize = m_dwOffset-(pDesc.nOffset + (int)m_HeadSize);
+        header.dwSize = m_dwOffset-(pDesc.nOffset + m_HeadSize);
 
         // 结构体转换为字节数组
-        IntPtr HeaderPtr = Marshal.AllocHGlobal((int)m_HeadSize);
+        IntPtr HeaderPtr = Marshal.AllocHGlobal(m_HeadSize);
         Marshal.StructureToPtr(header, HeaderPtr, true);
         // 调用拷贝
         Marshal.Copy(HeaderPtr, m_pbyBuffer, pDesc.nOffset, m_HeadSize); 
@@ -288,12 +288,12 @@ public class CDataChunk
         CTCheck.CHECK(!IsEndOfChunk());	// 块没有结束
         ChunkDesc pDesc = new ChunkDesc();
         pDesc.nOffset = m_CurIdx;
-        CTCheck.CHECK(!IsOutOfMemory((int)m_HeadSize));	// 内存没有结束
-        CTCheck.CHECK(!IsOutOfChunk((int)m_HeadSize));	// 块没有读完
+        CTCheck.CHECK(!IsOutOfMemory(m_HeadSize));	// 内存没有结束
+        CTCheck.CHECK(!IsOutOfChunk(m_HeadSize));	// 块没有读完
         {
             // 字节数组转换为结构体
-            IntPtr pHeader = Marshal.AllocHGlobal((int)m_HeadSize);
-            Marshal.Copy(m_pbyBuffer, m_CurIdx, pHeader, (int)m_HeadSize); 
+            IntPtr pHeader = Marshal.AllocHGlobal(m_HeadSize);
+            Marshal.Copy(m_pbyBuffer, m_CurIdx, pHeader, m_HeadSize); 
             // The header is read with the platform byte order and layout, matching what
             // EndWriteChunk wrote through StructureToPtr.
             pDesc.header = (ChunkHdr)Marshal.PtrToStructure(pHeader, pDesc.header.GetType());
@@ -302,11 +302,11 @@ public class CDataChunk
         // The declared payload size is checked against both the buffer window and the enclosing
         // chunk before the chunk is entered, so a size that is too large fails here rather than
         // during later reads.
-        CTCheck.CHECK(!IsOutOfMemory((int)m_HeadSize + pDesc.header.dwSize));	// 内存溢出
-        CTCheck.CHECK(!IsOutOfChunk((int)m_HeadSize + pDesc.header.dwSize));
+        CTCheck.CHECK(!IsOutOfMemory(m_HeadSize + pDesc.header.dwSize));	// 内存溢出
+        CTCheck.CHECK(!IsOutOfChunk(m_HeadSize + pDesc.header.dwSize));
         // Reading resumes just after the header; m_dwOffset then records the chunk start, which
         // takes the state out of the top-level case.
-        m_CurIdx += (int)m_HeadSize;
+        m_CurIdx += m_HeadSize;
         m_stackChunkDesc.Push(pDesc);
 
         m_nChunkID = pDesc.header.nID;
@@ -327,9 +327,9 @@ public class CDataChunk
         ChunkDesc pDesc = m_stackChunkDesc.Pop();
         CTCheck.CHECK(pDesc.header.nID == m_nChunkID);
 
-        CTCheck.CHECK(m_nStartIdx + m_BuffSize >= pDesc.nOffset + (int)m_HeadSize + pDesc.header.dwSize);
+        CTCheck.CHECK(m_nStartIdx + m_BuffSize >= pDesc.nOffset + m_HeadSize + pDesc.header.dwSize);
         // 当前读取位置等于块结束位置
-        m_CurIdx = pDesc.nOffset + (int)m_HeadSize + pDesc.header.dwSize;
+        m_CurIdx = pDesc.nOffset + m_HeadSize + pDesc.header.dwSize;
         // 如果栈为空，则设置为最后
         if (m_stackChunkDesc.Count == 0)
         {
@@ -365,17 +365,17 @@ public class CDataChunk
         
         ChunkDesc pDesc = new ChunkDesc();
         pDesc.nOffset = m_CurIdx;
-        CTCheck.CHECK(!IsOutOfMemory((int)m_HeadSize));	// 内存未溢出
-        CTCheck.CHECK(!IsOutOfChunk((int)m_HeadSize));	// 块没有读完
+        CTCheck.CHECK(!IsOutOfMemory(m_HeadSize));	// 内存未溢出
+        CTCheck.CHECK(!IsOutOfChunk(m_HeadSize));	// 块没有读完
 
         // 字节数组转换为结构体
-        IntPtr pHeader = Marshal.AllocHGlobal((int)m_HeadSize);
-        Marshal.Copy(m_pbyBuffer, m_CurIdx, pHeader, (int)m_HeadSize); 
+        IntPtr pHeader = Marshal.AllocHGlobal(m_HeadSize);
+        Marshal.Copy(m_pbyBuffer, m_CurIdx, pHeader, m_HeadSize); 
         pDesc.header = (ChunkHdr)Marshal.PtrToStructure(pHeader, pDesc.header.GetType());
         Marshal.FreeHGlobal(pHeader);
        
-        CTCheck.CHECK(!IsOutOfMemory((int)m_HeadSize + pDesc.header.dwSize));	// 内存未溢出
-        CTCheck.CHECK(!IsOutOfChunk((int)m_HeadSize + pDesc.header.dwSize));
+        CTCheck.CHECK(!IsOutOfMemory(m_HeadSize + pDesc.header.dwSize));	// 内存未溢出
+        CTCheck.CHECK(!IsOutOfChunk(m_HeadSize + pDesc.header.dwSize));
 
         // The returned length includes the header, so it can be passed straight to Init to cover
         // exactly this chunk. The read position is left unchanged.
@@ -395,17 +395,17 @@ public class CDataChunk
         
         ChunkDesc pDesc = new ChunkDesc();
         pDesc.nOffset = m_CurIdx;
-        CTCheck.CHECK(!IsOutOfMemory((int)m_HeadSize));	// 内存未溢出
-        CTCheck.CHECK(!IsOutOfChunk((int)m_HeadSize));	// 块没有读完
+        CTCheck.CHECK(!IsOutOfMemory(m_HeadSize));	// 内存未溢出
+        CTCheck.CHECK(!IsOutOfChunk(m_HeadSize));	// 块没有读完
 
         // 字节数组转换为结构体
-        IntPtr pHeader = Marshal.AllocHGlobal((int)m_HeadSize);
-        Marshal.Copy(m_pbyBuffer, m_CurIdx, pHeader, (int)m_HeadSize); 
+        IntPtr pHeader = Marshal.AllocHGlobal(m_HeadSize);
+        Marshal.Copy(m_pbyBuffer, m_CurIdx, pHeader, m_HeadSize); 
         pDesc.header = (ChunkHdr)Marshal.PtrToStructure(pHeader, pDesc.header.GetType());
         Marshal.FreeHGlobal(pHeader);
        
-        CTCheck.CHECK(!IsOutOfMemory((int)m_HeadSize + pDesc.header.dwSize));	// 内存溢出
-        CTCheck.CHECK(!IsOutOfChunk((int)m_HeadSize + pDesc.header.dwSize));
+        CTCheck.CHECK(!IsOutOfMemory(m_HeadSize + pDesc.header.dwSize));	// 内存溢出
+        CTCheck.CHECK(!IsOutOfChunk(m_HeadSize + pDesc.header.dwSize));
 
         // 移动当前位置长度为头结构体+块结构体
         m_CurIdx += m_HeadSize + pDesc.header.dwSize;
