@@ -328,7 +328,7 @@ public static class LoginUtility
 		CTCheck.CHECK(CTMsgProc.Instance.m_emConnState == ITMsgProc.EM_CONNSTATE.EM_Connected);
 
 		CTMsg tMsg = new CTMsg("MsgBindAccount");
-		tMsg.SetInt("Platform", (int)platform);
+		tMsg.SetInt("Platform", platform);
 		tMsg.SetInt("AccountId", CAccount.Instance.m_AccountID);
 		tMsg.SetInt("Result", 0);
 		tMsg.SetString("szName", account);
