@@ -121,14 +121,14 @@ public class CSynSysBottom
 
 	public void RegisterBriefChgDel(CSynSysBottom.OnSubBriefChg dlg)
 	{
-		this.m_pdgBrief = (CSynSysBottom.OnSubBriefChg)Delegate.Combine(this.m_pdgBrief, dlg);
+		this.m_pdgBrief += dlg;
 	}
 
 	public void UnRegisterBriefChgDel(CSynSysBottom.OnSubBriefChg dlg)
 	{
 		if (this.m_pdgBrief != null)
 		{
-			this.m_pdgBrief = (CSynSysBottom.OnSubBriefChg)Delegate.Remove(this.m_pdgBrief, dlg);
+			this.m_pdgBrief -= dlg;
 		}
 	}
 }
