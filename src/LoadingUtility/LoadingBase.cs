@@ -65,7 +65,7 @@ namespace LoadingUtility
 				Debug.LogError("Loading error!");
 				return;
 			}
-			m_loader.DlgLoaded = (DlgLoaded)Delegate.Remove(m_loader.DlgLoaded, (DlgLoaded)_OnLoaded);
+			m_loader.DlgLoaded -= _OnLoaded;
 			AddLoader(loader);
 			// Loaders gathered along the chain are passed to the overload matching their count;
 			// beyond five the step logs an error and the chain stops there.

@@ -25,7 +25,7 @@ namespace LoadingUtility
 			}
 			m_tasks.Add(task);
 			// Every task gets the handler, but only the last in the chain calls it.
-			task.m_dlgLoadedAll = (LoadingBase<TLOADER, TMEDIA>.DlgLoadedAll)Delegate.Combine(task.m_dlgLoadedAll, (LoadingBase<TLOADER, TMEDIA>.DlgLoadedAll)OnLoadedAll);
+			task.m_dlgLoadedAll += OnLoadedAll;
 			if (m_tasks.Count <= 1)
 			{
 				return true;
