@@ -418,7 +418,7 @@ public class ChatChannel
 	{
 		Debug.Log("聊天频道[" + chn + "]触发了一个行动[" + action + "]");
 		// Channel value 0 is rejected as empty before the action is applied.
-		if (chn == (emChatChannel)0)
+		if (chn == emChatChannel.emChatChannel_Null)
 		{
 			Debug.LogError("接收到空的聊天频道!");
 			return;
