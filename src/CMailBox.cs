@@ -593,9 +593,7 @@ public class CMailBox
                         orderby m.BodyFlag descending,
                                 m.State // new -> read
                         select m;
-        CMail[] szSorted = sortQuery.ToArray();
-
-        return szSorted;
+        return sortQuery.ToArray();
     }
 
     private enum EM_MailDef

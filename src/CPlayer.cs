@@ -231,8 +231,7 @@ class CPlayer : ISynAtomComp, IAttrProvider
 
     public override int LoadData(byte[] pData, int nSize)
     {
-        int nUsedSize = 0;
-        return nUsedSize;
+        return 0;
     }
 
     public override ISynAtomComp SASCCreator(int nRTTI, int id)

@@ -2276,15 +2276,12 @@ public class CRole : IMovableObj, ISMUser
 
     public bool IsActionEffectShow(EM_ACTIONEFFECT effectType)
     {
-        bool bShow = true;
         GameObject effect = null;
         if (!m_dicActionEffect.TryGetValue(effectType, out effect))
         {
             return false;
         }
 
-        bShow = effect.activeSelf;
-
-        return bShow;
+        return effect.activeSelf;
     }
 }

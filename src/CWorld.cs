@@ -68,8 +68,7 @@ public class CWorld
         UnityEngine.Object pref = Resources.Load(strPath);
         if (pref != null)
         {
-            GameObject obj = (GameObject)UnityEngine.Object.Instantiate(pref);
-            return obj;
+            return (GameObject)UnityEngine.Object.Instantiate(pref);
         }
         return null;
     }
