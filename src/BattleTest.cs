@@ -517,8 +517,8 @@ public class BattleTest : CSceneBase
             if (playerArmyData != null)
             {
                 int index = 0;
-                // isWin is no longer reset to 0 on each pass, so a trial is lost only while an
-                // enemy general stands.
+                // In a trial, only an enemy general still standing clears isWin, so a trial is lost
+                // only while an enemy general stands.
                 for (int i = 0; i < 20; i++)
                 {
                     int col = i % 5;
