@@ -284,15 +284,15 @@ public class AndroidSdk
             // segment 7 gives 3007; a segment of 1000 or more spills into the next event's range.
             int eType = (int)ae * 1000;
             eType += segment;
-            string key2 = "EventTime";
-            string val2 = CTTime.Instance.GetCurDataChar();
+            string strTimeKey = "EventTime";
+            string strTime = CTTime.Instance.GetCurDataChar();
             Dictionary<string, object> dic = new Dictionary<string, object>();
 
             s_dicEvent.Clear();
             s_dicEvent.Add(eType.ToString(), desc);
-            s_dicEvent.Add(key2, val2);
+            s_dicEvent.Add(strTimeKey, strTime);
             dic.Add(eType.ToString(), desc);
-            dic.Add(key2, val2);
+            dic.Add(strTimeKey, strTime);
 
             string name = Enum.GetName(typeof(GameDef.emAnalyticsEvent), ae);
             // The event id, description and time are sent as the event parameters.
