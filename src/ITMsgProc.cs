@@ -516,7 +516,7 @@ public class ITMsgProc
     public void AsynConnect(Int32 ip,int port, AsyncOpState.DlgOnTcpClientOpState dlg = null, params object[] data)
     {
         //先把整数转换为IP
-        IPAddress ipAddr = new IPAddress((long)ip);
+        IPAddress ipAddr = new IPAddress((long)(uint)ip);
         connectToIP = ipAddr.ToString();
         connectPort = port;
         
@@ -551,6 +551,12 @@ public class ITMsgProc
 		    break;
 		case AsyncOpState.AsyncOp.Read:
 		    int nBytes = m_Client.GetStream().EndRead(ar);
+		    if (nBytes == 0)
+		    {
+			// the server closed the connection
+			m_emConnState = EM_CONNSTATE.EM_Error;
+			break;
+		    }
 		    ProcRead(nBytes);
 		    m_Client.GetStream().BeginRead(m_RecBuff, m_CurIndex, 1024 - m_CurIndex, SocketCallback,
 			    new AsyncOpState(AsyncOpState.AsyncOp.Read, m_Client, null, null));
@@ -656,6 +662,8 @@ public class ITMsgProc
 		stream.Close();
 	    client.Close();
 	}
+	m_CurIndex = 0;
+	m_pGlueMsg = null;
 	m_emConnState = EM_CONNSTATE.EM_Disconnected;
     }
 
@@ -838,7 +846,8 @@ public class ITMsgProc
             nIndex += ncpyBytes;
             if (m_pGlueMsg.IsFull() == true)
             {
-                m_MsgPool.Enqueue(m_pGlueMsg);
+                lock (m_MsgPool)
+                    m_MsgPool.Enqueue(m_pGlueMsg);
                 m_pGlueMsg = null;
             }
         }
@@ -856,8 +865,11 @@ public class ITMsgProc
 	    CGlueMsg pGlueMsg = null;
 	    while (m_MsgPool.Count > 0)
 	    {
-		pGlueMsg = m_MsgPool.Peek();
-		m_MsgPool.Dequeue();
+		lock (m_MsgPool)
+		{
+		    pGlueMsg = m_MsgPool.Peek();
+		    m_MsgPool.Dequeue();
+		}
 		ProcMsg(pGlueMsg);
 	    }
 	}

@@ -199,6 +199,26 @@ public class LoginTests
         Assert.Equal(strName.EndsWith(strFemale) ? 0 : 1, ServerChar(strName).m_nSex);
     }
 
+    // A gate given as a number whose last byte is over 127, which closes the connection once the client's greeting is in:
+    // the client connects, then takes the close for a network error.
+    [Fact]
+    public void GateThatClosesIsANetworkError()
+    {
+        ServerGame.ToLogin(GameDef.emPlatformType.emPlatformType_UC, 1);
+        System.Net.IPAddress addr = System.Net.IPAddress.Parse("127.0.0.200");
+        System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(addr, 0);
+        listener.Start();
+        ITMsgProc proc = new ITMsgProc();
+        proc.AsynConnect(System.BitConverter.ToInt32(addr.GetAddressBytes(), 0), ((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+        Assert.True(listener.Server.Poll(5000000, System.Net.Sockets.SelectMode.SelectRead));
+        using (System.Net.Sockets.TcpClient gate = listener.AcceptTcpClient())
+        {
+            gate.GetStream().Read(new byte[1024], 0, 1024);
+        }
+        listener.Stop();
+        Assert.True(ServerGame.Until(delegate() { return proc.m_emConnState == ITMsgProc.EM_CONNSTATE.EM_Error; }, 5));
+    }
+
     // isNet 0: the login builds the local player and army (each general with its troop and an equipment bag) and the
     // home screen shows them.
     [Fact]
