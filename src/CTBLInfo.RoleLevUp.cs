@@ -35,7 +35,7 @@ public partial class CTBLInfo
             loader.GetIntByName("SoldierStep", out levUp.nSoldierStep);
             m_mRoleLevUp.Add(levUp.nPlayerLev, levUp);
         }
-        m_bInited[(int)emFileUse.emSkillCost] = true;
+        m_bInited[(int)emFileUse.emRoleLevUp] = true;
     }
 
     public CRoleLevUp GetRoleLevUpInfo(int nPlayerLev)
