@@ -31,9 +31,8 @@ public partial class CTBLInfo
             loader.GetIntByName("ID", out drop.nDropID);
 
             loader.GetStringByName("MDrop", out strDrop);
-            // Both MDrop and Drop cells must be filled with "id-num" pairs; an empty cell throws
-            // in int.Parse.
-            string[] arrDrop = strDrop.Split('|');
+            // Both MDrop and Drop cells hold "id-num" pairs; an empty cell gives no items.
+            string[] arrDrop = strDrop.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             if (arrDrop != null && arrDrop.Length > 0)
             {
                 for (int i = 0; i < arrDrop.Length; i++)
@@ -47,7 +46,7 @@ public partial class CTBLInfo
             }
 
             loader.GetStringByName("Drop", out strDrop);
-            arrDrop = strDrop.Split('|');
+            arrDrop = strDrop.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             if (arrDrop != null && arrDrop.Length > 0)
             {
                 for (int i = 0; i < arrDrop.Length; i++)

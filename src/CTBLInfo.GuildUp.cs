@@ -48,9 +48,8 @@ public partial class CTBLInfo
 
             string strReward01 = string.Empty;
             loader.GetStringByName("Reward01", out strReward01);
-            // Cell format "item-num|item-num"; an empty cell splits to one empty part and
-            // int.Parse throws. Every row needs all three reward columns.
-            string[] arrReward01 = strReward01.Split('|');
+            // Cell format "item-num|item-num"; an empty cell gives no rewards.
+            string[] arrReward01 = strReward01.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             if (arrReward01 != null && arrReward01.Length > 0)
             {
                 for (int i = 0; i < arrReward01.Length; i++)
@@ -65,7 +64,7 @@ public partial class CTBLInfo
 
             string strReward02 = string.Empty;
             loader.GetStringByName("Reward02", out strReward02);
-            string[] arrReward02 = strReward02.Split('|');
+            string[] arrReward02 = strReward02.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             if (arrReward02 != null && arrReward02.Length > 0)
             {
                 for (int i = 0; i < arrReward02.Length; i++)
@@ -80,7 +79,7 @@ public partial class CTBLInfo
 
             string strReward03 = string.Empty;
             loader.GetStringByName("Reward03", out strReward03);
-            string[] arrReward03 = strReward03.Split('|');
+            string[] arrReward03 = strReward03.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             if (arrReward03 != null && arrReward03.Length > 0)
             {
                 for (int i = 0; i < arrReward03.Length; i++)

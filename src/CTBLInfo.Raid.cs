@@ -48,8 +48,8 @@ public partial class CTBLInfo
 
             string strDrop = string.Empty;
             loader.GetStringByName("ShowDrop", out strDrop);
-            // Every row needs a ShowDrop cell; empty parts throw in int.Parse.
-            string[] arrDrop = strDrop.Split('|');
+            // An empty ShowDrop cell gives an empty list.
+            string[] arrDrop = strDrop.Split(new char[] { '|' }, System.StringSplitOptions.RemoveEmptyEntries);
             if (arrDrop != null && arrDrop.Length > 0)
             {
                 raid.Drop = new List<int>();
