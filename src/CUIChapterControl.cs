@@ -26,6 +26,9 @@ public class CUIChapterControl : MonoBehaviour
             int nomVar = CLevelQuest.GetLeveChapterStar(info.ID);
             int eltVar = CLevelQuest.GetLeveChapterStar(item.GetEliteQuestVarIdx());
             // Normal and elite star totals are summed, e.g. 25 normal plus 10 elite shows "35/60".
+            // The item keeps both, so a later change to one half keeps the other.
+            item.nNomVal = nomVar;
+            item.nEltVal = eltVar;
             item.txt_Rank.text = nomVar + eltVar + "/60";
             item.Lock = (status == CLevelQuest.EM_QuestStatus.Lock);
         }

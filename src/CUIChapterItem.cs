@@ -28,8 +28,8 @@ public class CUIChapterItem : MonoBehaviour
     private Collider[]       colliders;
     private CUIChapterNew    chapter;
     private UIDragScrollView scrollView;
-    private int nNomVal;
-    private int nEltVal;
+    public int nNomVal;
+    public int nEltVal;
 
     private bool             bLock;
     private bool             bEnabled;
@@ -39,6 +39,11 @@ public class CUIChapterItem : MonoBehaviour
         scrollView = this.gameObject.GetComponent<UIDragScrollView>();
         colliders = this.gameObject.GetComponentsInChildren<Collider>();
         CLevelQuest.Instance.RegQuestChapterStarDlg(ChapterStarChg);
+    }
+
+    void OnDestroy()
+    {
+        CLevelQuest.Instance.UnregQuestChapterStarDlg(ChapterStarChg);
     }
 
     /// <summary>
