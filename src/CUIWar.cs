@@ -277,6 +277,8 @@ public class CUIWar :  MonoBehaviour
             // grid_Chapter.
             Destroy(btn_Level[i].gameObject);
         }
+        CLevelQuest.Instance.UnregUesrDlg(OnCdnValueChg);
+        CLevelQuest.Instance.UnregQuestChapterStarDlg(OnChaterStarChg);
     }
 
     CLevelQuest.EM_QuestStatus GetChapterStatus(int[] levelList)
