@@ -115,6 +115,7 @@ public class CUIPlayerInfo : MonoBehaviour
     {
         RefreshPlayerInfo();
 
+        CPlayer.Instance.UnRegisterBaseInfoChgDel(RefreshPlayerInfo);
         CPlayer.Instance.RegisterBaseInfoChgDel(RefreshPlayerInfo);
     }
 	

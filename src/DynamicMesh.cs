@@ -106,7 +106,7 @@ public class DynamicMesh : MonoBehaviour {
         sprite = spriteEdit;
     }
 
-    void OnDestory()
+    void OnDestroy()
     {
         Destroy(gameObj);
     }
