@@ -109,9 +109,9 @@ public class BattleTest : CSceneBase
     public Dictionary<CTBLInfo.EM_CharType, int> m_dicUnitNum = new Dictionary<CTBLInfo.EM_CharType, int>();
     public void ClearUnitNum()
     {
-        foreach (var item in m_dicUnitNum)
+        foreach (var key in new List<CTBLInfo.EM_CharType>(m_dicUnitNum.Keys))
         {
-            m_dicUnitNum[item.Key] = 0;
+            m_dicUnitNum[key] = 0;
         }
     }
     public void AddUnit(CTBLInfo.EM_CharType type)
